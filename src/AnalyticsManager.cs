@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Static so callers can log without a scene object or instance.
+/// </summary>
+public static class AnalyticsManager
+{
+	public static void LogEvent(string eventName, Dictionary<string, object> eventValues, Dictionary<int, string> dimensions = null, Dictionary<int, float> metrics = null)
+	{
+	}
+
+	public static void LogSimpleEvent(string eventName)
+	{
+	}
+}

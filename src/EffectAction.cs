@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public abstract class EffectAction : MonoBehaviour
+{
+    [Header("Action")]
+    public GameObject prefabEffectFX;
+
+    public abstract void Apply();
+    public abstract void Undo();
+    public abstract void OnCreate();
+    public abstract void OnRelease();
+    public abstract bool IsEqualTo(EffectAction other);
+    public abstract void CopyFrom(EffectAction other, ItemStack item);
+
+    /// <summary>
+    /// Parents the new FX under target.
+    /// </summary>
+    protected void SpawnFX(GameObject target)
+    {
+        if (prefabEffectFX)
+        {
+            var fx = Instantiate(prefabEffectFX);
+            fx.transform.parent = target.transform;
+            // This sets the world position to the origin, not a position relative to target.
+            fx.transform.position = Vector3.zero;
+        }
+    }
+}

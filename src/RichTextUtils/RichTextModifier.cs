@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace RichTextUtils
+{
+    public class RichTextModifier
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace RichTextUtils
+{
+    public class RichTextParser
+    {
+        public void Parse(string text)
+        {
+
+        }
+    }
+}

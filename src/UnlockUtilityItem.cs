@@ -1,0 +1,15 @@
+using DarkTonic.MasterAudio;
+using EvsaLin;
+using UnityEngine;
+
+/// <summary>
+/// Empty component.
+/// </summary>
+public class UnlockUtilityItem : MonoBehaviour {
+
+	void Start () {
+	}
+	
+	void Update () {
+	}
+}
