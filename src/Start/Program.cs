@@ -1,0 +1,67 @@
+// The start: what Unity's first scene would have started. It sets the data folder, registers the scene builders
+// and prefabs, makes the first scene (a GameObject with ReviewScreenBehaviour, which loads "Managers") and runs
+// the engine stand-in's loop until Application.Quit, or --frames N.
+// Options: --data DIR (default ./data), --frames N, --keys FILE (lines "FRAME KEY": KEY pressed on that frame).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Start
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string data = "data", keys = null;
+            int frames = -1;
+            for (int i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "--data": data = args[++i]; break;
+                    case "--frames": frames = int.Parse(args[++i]); break;
+                    case "--keys": keys = args[++i]; break;
+                    default:
+                        Console.Error.WriteLine("usage: Game [--data DIR] [--frames N] [--keys FILE]");
+                        return 2;
+                }
+            }
+            var presses = keys == null ? new List<KeyValuePair<int, KeyCode>>() : ReadKeys(keys);
+            Setup(data);
+            while (!Application.isQuitting && (frames < 0 || Time.frameCount < frames))
+            {
+                foreach (var p in presses) if (p.Key == Time.frameCount + 1) Input.PressKey(p.Value);
+                EngineLoop.Step();
+            }
+            return 0;
+        }
+
+        // Sets the game up as the program starts: a fresh world, the builders, then the first scene.
+        public static void Setup(string dataFolder)
+        {
+            EngineLoop.Reset();
+            EngineLoop.DataFolder = dataFolder;
+            Directory.CreateDirectory(EngineLoop.DataFolder);
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+        }
+
+        // The key script: lines "FRAME KEY", KEY a KeyCode name or a key name ("a", "space", "mouse 0").
+        public static List<KeyValuePair<int, KeyCode>> ReadKeys(string path)
+        {
+            var presses = new List<KeyValuePair<int, KeyCode>>();
+            foreach (var raw in File.ReadAllLines(path))
+            {
+                var line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                var parts = line.Split(new[] { ' ', '\t' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                KeyCode key;
+                if (!Enum.TryParse(parts[1].Trim(), out key)) key = Input.KeyFromName(parts[1]);
+                presses.Add(new KeyValuePair<int, KeyCode>(int.Parse(parts[0]), key));
+            }
+            return presses;
+        }
+    }
+}

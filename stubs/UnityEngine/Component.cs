@@ -1,0 +1,75 @@
+// Stand-in for UnityEngine.Component and Behaviour: what is attached to a GameObject.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        [NonSerialized] internal GameObject owner;
+
+        public GameObject gameObject { get { return owner; } }
+        public Transform transform { get { return owner == null ? null : owner.transform; } }
+
+        public override string name
+        {
+            get { return owner == null ? base.name : owner.name; }
+            set { if (owner != null) owner.name = value; else base.name = value; }
+        }
+
+        public string tag { get { return owner.tag; } set { owner.tag = value; } }
+        public bool CompareTag(string tag) { return owner.CompareTag(tag); }
+
+        public T GetComponent<T>() { return owner.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return owner.GetComponent(type); }
+        public Component GetComponent(string type) { return owner.GetComponent(type); }
+        public bool TryGetComponent<T>(out T component) { return owner.TryGetComponent(out component); }
+        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
+        public void GetComponents<T>(List<T> results) { owner.GetComponents(results); }
+        public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
+        public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(false); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type, false); }
+        public Component GetComponentInChildren(Type type, bool includeInactive) { return owner.GetComponentInChildren(type, includeInactive); }
+        public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { owner.GetComponentsInChildren(includeInactive, results); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return owner.GetComponentsInChildren(type, includeInactive); }
+        public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
+        public Component GetComponentInParent(Type type) { return owner.GetComponentInParent(type); }
+        public T[] GetComponentsInParent<T>() { return owner.GetComponentsInParent<T>(false); }
+        public T[] GetComponentsInParent<T>(bool includeInactive) { return owner.GetComponentsInParent<T>(includeInactive); }
+
+        public void SendMessage(string methodName) { owner.SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, null, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessageUpwards(methodName, value, options); }
+        public void SendMessageUpwards(string methodName, SendMessageOptions options) { owner.SendMessageUpwards(methodName, null, options); }
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.BroadcastMessage(methodName, parameter, options); }
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { owner.BroadcastMessage(methodName, null, options); }
+    }
+
+    public class Behaviour : Component
+    {
+        [NonSerialized] bool isEnabled = true;
+
+        // The engine's own bookkeeping of the messages sent to this behaviour.
+        [NonSerialized] internal bool awoken;
+        [NonSerialized] internal bool enabledState;
+        [NonSerialized] internal bool started;
+
+        public bool enabled
+        {
+            get { return isEnabled; }
+            set
+            {
+                if (isEnabled == value) return;
+                isEnabled = value;
+                World.OnEnabledChanged(this);
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return isEnabled && owner != null && owner.activeInHierarchy && !destroyed; } }
+    }
+}

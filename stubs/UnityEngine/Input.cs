@@ -1,0 +1,103 @@
+// Stand-in for UnityEngine.Input: keys, buttons and axes are held by the stand-in and set by the start's key
+// script (PressKey, HoldKey, SetAxis, SetButton: the stand-in's own members); nothing is pressed otherwise.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> toPress = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> toRelease = new HashSet<KeyCode>();
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static readonly HashSet<string> buttons = new HashSet<string>();
+        static readonly HashSet<string> buttonsDown = new HashSet<string>();
+        static readonly HashSet<string> buttonsUp = new HashSet<string>();
+        static readonly HashSet<string> buttonsPrevious = new HashSet<string>();
+
+        public static Vector3 mousePosition { get; set; }
+        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
+        public static string inputString { get; private set; }
+        public static bool mousePresent { get { return false; } }
+        public static int touchCount { get { return 0; } }
+
+        // The key goes down at the start of the next frame, and up one frame later.
+        public static void PressKey(KeyCode key) { toPress.Add(key); }
+        public static void HoldKey(KeyCode key, bool isDown) { if (isDown) toPress.Add(key); else toRelease.Add(key); }
+        public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
+        public static void SetButton(string buttonName, bool isDown) { if (isDown) buttons.Add(buttonName); else buttons.Remove(buttonName); }
+
+        static readonly HashSet<KeyCode> pressedOnce = new HashSet<KeyCode>();
+
+        internal static void NextFrame()
+        {
+            down.Clear(); up.Clear();
+            foreach (var k in pressedOnce) if (!toPress.Contains(k)) toRelease.Add(k);
+            pressedOnce.Clear();
+            foreach (var k in toRelease) if (held.Remove(k)) up.Add(k);
+            toRelease.Clear();
+            var text = new System.Text.StringBuilder();
+            foreach (var k in toPress)
+            {
+                if (held.Add(k)) { down.Add(k); if (k >= KeyCode.A && k <= KeyCode.Z) text.Append((char)('a' + (k - KeyCode.A))); }
+                pressedOnce.Add(k);
+            }
+            toPress.Clear();
+            inputString = text.ToString();
+            buttonsDown.Clear(); buttonsUp.Clear();
+            foreach (var b in buttons) if (!buttonsPrevious.Contains(b)) buttonsDown.Add(b);
+            foreach (var b in buttonsPrevious) if (!buttons.Contains(b)) buttonsUp.Add(b);
+            buttonsPrevious.Clear(); buttonsPrevious.UnionWith(buttons);
+        }
+
+        internal static void Reset()
+        {
+            held.Clear(); down.Clear(); up.Clear(); toPress.Clear(); toRelease.Clear(); pressedOnce.Clear();
+            axes.Clear(); buttons.Clear(); buttonsDown.Clear(); buttonsUp.Clear(); buttonsPrevious.Clear();
+            mousePosition = Vector3.zero; inputString = "";
+        }
+
+        // Unity's key names ("a", "space", "mouse 0", "left shift", "up").
+        public static KeyCode KeyFromName(string name)
+        {
+            name = name.Trim().ToLowerInvariant();
+            if (name.StartsWith("mouse ")) return KeyCode.Mouse0 + int.Parse(name.Substring(6));
+            if (name.Length == 1 && name[0] >= 'a' && name[0] <= 'z') return KeyCode.A + (name[0] - 'a');
+            if (name.Length == 1 && name[0] >= '0' && name[0] <= '9') return KeyCode.Alpha0 + (name[0] - '0');
+            switch (name)
+            {
+                case "up": return KeyCode.UpArrow;
+                case "down": return KeyCode.DownArrow;
+                case "left": return KeyCode.LeftArrow;
+                case "right": return KeyCode.RightArrow;
+                case "enter": return KeyCode.Return;
+            }
+            KeyCode k;
+            if (Enum.TryParse(name.Replace(" ", ""), true, out k)) return k;
+            throw new ArgumentException("Input Key named: " + name + " is unknown");
+        }
+
+        public static bool GetKey(KeyCode key) { return held.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+        public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
+        public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
+        public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
+        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
+        public static bool anyKey { get { return held.Count > 0 || buttons.Count > 0; } }
+        public static bool anyKeyDown { get { return down.Count > 0 || buttonsDown.Count > 0; } }
+
+        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
+        public static float GetAxisRaw(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
+        public static bool GetButton(string buttonName) { return buttons.Contains(buttonName); }
+        public static bool GetButtonDown(string buttonName) { return buttonsDown.Contains(buttonName); }
+        public static bool GetButtonUp(string buttonName) { return buttonsUp.Contains(buttonName); }
+        public static string[] GetJoystickNames() { return new string[0]; }
+        public static void ResetInputAxes() { axes.Clear(); }
+    }
+}

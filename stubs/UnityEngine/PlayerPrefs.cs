@@ -1,0 +1,59 @@
+// Stand-in for UnityEngine.PlayerPrefs: kept in a JSON file in the start's data folder.
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, object> values;
+        static string loadedFrom;
+
+        static string FilePath { get { return Path.Combine(EngineLoop.DataFolder, "PlayerPrefs.json"); } }
+
+        static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (values == null || loadedFrom != FilePath)
+                {
+                    loadedFrom = FilePath;
+                    values = File.Exists(loadedFrom)
+                        ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(loadedFrom)) ?? new Dictionary<string, object>()
+                        : new Dictionary<string, object>();
+                }
+                return values;
+            }
+        }
+
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
+        public static void DeleteAll() { Values.Clear(); Save(); }
+
+        public static void SetInt(string key, int value) { Values[key] = (long)value; Save(); }
+        public static void SetFloat(string key, float value) { Values[key] = (double)value; Save(); }
+        public static void SetString(string key, string value) { Values[key] = value; Save(); }
+
+        public static int GetInt(string key, int defaultValue = 0)
+        {
+            object v; return Values.TryGetValue(key, out v) && v is long ? (int)(long)v : defaultValue;
+        }
+
+        public static float GetFloat(string key, float defaultValue = 0f)
+        {
+            object v; return Values.TryGetValue(key, out v) && v is double ? (float)(double)v : defaultValue;
+        }
+
+        public static string GetString(string key, string defaultValue = "")
+        {
+            object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
+        }
+
+        public static void Save()
+        {
+            Directory.CreateDirectory(EngineLoop.DataFolder);
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
+        }
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for UnityEngine.ScriptableObject: a data object; Awake and OnEnable are called as it is made.
+using System;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.name = "";
+            Messages.Call(so, "Awake", null, false);
+            Messages.Call(so, "OnEnable", null, false);
+            return so;
+        }
+
+        public static ScriptableObject CreateInstance(string className)
+        {
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                var t = asm.GetType(className);
+                if (t != null) return CreateInstance(t);
+            }
+            return null;
+        }
+    }
+}
