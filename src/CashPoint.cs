@@ -3,7 +3,6 @@ using EvsaLin;
 using EvsaLin.Languages.I2;
 using DG.Tweening;
 using I2.Loc;
-using PathologicalGames;
 using System;
 using System.Collections;
 using System.Collections.Generic;

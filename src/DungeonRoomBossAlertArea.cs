@@ -1,4 +1,3 @@
-using EZCameraShake;
 using UnityEngine;
 
 public class DungeonRoomBossAlertArea : MonoBehaviour

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using EvsaLin;
 using DarkTonic.MasterAudio;
-using PowerTools;
 using DG.Tweening;
 using EvsaLin.Languages.I2;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using EvsaLin;
-using PowerTools;
 
 public class GizmoBossPortalAttack : MonoBehaviour
 {

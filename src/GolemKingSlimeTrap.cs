@@ -1,7 +1,6 @@
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using UnityEngine;
 
 public class GolemKingSlimeTrap : MonoBehaviour

@@ -7,7 +7,6 @@ using EvsaLin;
 using EvsaLin.Languages;
 using EvsaLin.Languages.I2;
 using DarkTonic.MasterAudio;
-using Phantom;
 using EvsaLin.Platforms;
 
 /// <summary>

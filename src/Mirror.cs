@@ -1,6 +1,5 @@
 using EvsaLin.Languages;
 using DG.Tweening;
-using PathologicalGames;
 using UnityEngine;
 
 /// <summary>

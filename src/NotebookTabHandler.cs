@@ -47,7 +47,7 @@ public class NotebookTabHandler : MonoBehaviour
 
         if(tabInfo)
         {
-            labelCultureName.text = I2.Localization.Get("GUI/" + tabInfo.cultureName, 10);
+            labelCultureName.text = EvsaLin.Languages.I2.Localization.Get("GUI/" + tabInfo.cultureName, 10);
             // A null ornament keeps the sprite from the previously selected tab.
             if (tabInfo.ornament1 != null)
             {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using MoreMountains.Feedbacks;
 
 /// <summary>
 /// Base for GUI panels: shows and hides a Content child, fades an optional dark layer, and gates

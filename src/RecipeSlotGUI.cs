@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using DG.Tweening;
-using TMPro;
 using I2.Loc;
-using Malee;
 using DarkTonic.MasterAudio;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Gemserk.Utilities.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -53,7 +53,7 @@ public class ShowcaseInventoryPanel : SideInventoryPanelContainer
                 // Note items take their name from the quest localization table instead of their
                 // display name.
                 if(slot.item.name.Contains("Notes")) {
-                    this.labelSelectedItem.text = EvsaLin.Languages.I2.Localization.Get("QUEST/"+slot.item.nameKey);
+                    this.labelSelectedItem.text = EvsaLin.Languages.I2.Localization.Get("QUESTS/"+slot.item.nameKey);
                 }
                 else {
                     this.labelSelectedItem.text = slot.item.displayName;

@@ -23,7 +23,7 @@ public class TextLocalization : MonoBehaviour
 		
 		if (!string.IsNullOrEmpty(this.Key))
 		{
-			this.Value = Localization.Get(this.Key);
+			this.Value = EvsaLin.Languages.I2.Localization.Get(this.Key);
 		}
 		
 		// With no key the text keeps what is authored, unless Value was set before Start; a null

@@ -5,7 +5,6 @@ using EvsaLin.Languages.I2;
 using EvsaLin.Utils;
 using EvsaLin.Visitors;
 using DG.Tweening;
-using Pathfinding;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.SceneManagement;

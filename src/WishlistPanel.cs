@@ -3,9 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
 using UnityEngine.EventSystems;
-using UnityStandardAssets.CrossPlatformInput;
 using System;
-using FMODUnity;
 using DG.Tweening;
 using I2.Loc;
 

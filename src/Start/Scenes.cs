@@ -1,5 +1,6 @@
 // The start's scene builders: one per scene name that the code loads. Each makes the GameObjects with the
 // components that the code expects in that scene and sets only the fields that their Awake, Start and Update need.
+// The builders of each part of the game stand in their own file (Scenes.*.cs).
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -12,7 +13,11 @@ namespace Start
         public static void Register()
         {
             SceneManager.RegisterBuilder(First, BuildReviewScreen);
-            SceneManager.RegisterBuilder("Managers", BuildManagers);
+            RegisterCore();
+            RegisterHud();
+            RegisterTown();
+            RegisterDungeon();
+            RegisterOptions();
         }
 
         static void BuildReviewScreen()
@@ -20,8 +25,25 @@ namespace Start
             new GameObject("ReviewScreen").AddComponent<ReviewScreenBehaviour>();
         }
 
-        static void BuildManagers()
-        {
-        }
+        // "Managers" and "MainMenu", the managers' prefabs (Scenes.Core.cs).
+        static partial void RegisterCore();
+
+        // The HUD's and the camera's prefabs (Scenes.Hud.cs).
+        static partial void RegisterHud();
+
+        // "Town" and its prefabs (Scenes.Town.cs).
+        static partial void RegisterTown();
+
+        // "Dungeon" and its prefabs (Scenes.Dungeon.cs).
+        static partial void RegisterDungeon();
+
+        // The options screens' prefabs (Scenes.Options.cs).
+        static partial void RegisterOptions();
+
+        // The HUD and camera objects that live with the managers, in the town and in the dungeon (Scenes.Hud.cs);
+        // the builders of those scenes call them.
+        static partial void AddManagersHud();
+        static partial void AddTownHud();
+        static partial void AddDungeonHud();
     }
 }

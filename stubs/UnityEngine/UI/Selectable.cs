@@ -1,0 +1,304 @@
+// Stands in for Unity's UI controls (UnityEngine.UI): Selectable with its navigation and the EventSystem
+// selection, Navigation, Button, Toggle, Slider, Dropdown and InputField, holding their values and raising
+// their UnityEvents as the engine does (a submit or click presses a Button and flips a Toggle). Nothing is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [Serializable]
+    public struct Navigation
+    {
+        [Flags]
+        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+
+        public Mode mode { get; set; }
+        public Selectable selectOnUp { get; set; }
+        public Selectable selectOnDown { get; set; }
+        public Selectable selectOnLeft { get; set; }
+        public Selectable selectOnRight { get; set; }
+
+        public static Navigation defaultNavigation
+        {
+            get { return new Navigation { mode = Mode.Automatic }; }
+        }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class Selectable : UIBehaviour, IMoveHandler, ISelectHandler, IDeselectHandler
+    {
+        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+
+        private static readonly List<Selectable> s_Selectables = new List<Selectable>();
+
+        [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
+        [SerializeField] private bool m_Interactable = true;
+
+        public Transition transition { get; set; } = Transition.ColorTint;
+        public Graphic targetGraphic { get; set; }
+
+        public Navigation navigation
+        {
+            get { return m_Navigation; }
+            set { m_Navigation = value; }
+        }
+
+        public bool interactable
+        {
+            get { return m_Interactable; }
+            set
+            {
+                m_Interactable = value;
+                // A selectable that stops being interactable loses the selection.
+                if (!value && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
+                    EventSystem.current.SetSelectedGameObject(null);
+            }
+        }
+
+        // Interactable unless a CanvasGroup on it or above it forbids it.
+        public virtual bool IsInteractable()
+        {
+            if (!m_Interactable)
+                return false;
+            for (var t = transform; t != null; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group != null && group.enabled && !group.interactable)
+                    return false;
+            }
+            return true;
+        }
+
+        protected override void OnEnable()
+        {
+            s_Selectables.Add(this);
+        }
+
+        protected override void OnDisable()
+        {
+            s_Selectables.Remove(this);
+        }
+
+        public virtual void Select()
+        {
+            if (EventSystem.current == null || EventSystem.current.alreadySelecting)
+                return;
+            EventSystem.current.SetSelectedGameObject(gameObject);
+        }
+
+        public virtual void OnSelect(BaseEventData eventData) { }
+
+        public virtual void OnDeselect(BaseEventData eventData) { }
+
+        public virtual void OnMove(AxisEventData eventData)
+        {
+            switch (eventData.moveDir)
+            {
+                case MoveDirection.Right: Navigate(eventData, FindSelectableOnRight()); break;
+                case MoveDirection.Up: Navigate(eventData, FindSelectableOnUp()); break;
+                case MoveDirection.Left: Navigate(eventData, FindSelectableOnLeft()); break;
+                case MoveDirection.Down: Navigate(eventData, FindSelectableOnDown()); break;
+            }
+        }
+
+        private void Navigate(AxisEventData eventData, Selectable sel)
+        {
+            if (sel != null && sel.IsActive())
+                eventData.selectedObject = sel.gameObject;
+        }
+
+        public virtual Selectable FindSelectableOnLeft() { return Find(m_Navigation.selectOnLeft, Navigation.Mode.Horizontal, Vector3.left); }
+        public virtual Selectable FindSelectableOnRight() { return Find(m_Navigation.selectOnRight, Navigation.Mode.Horizontal, Vector3.right); }
+        public virtual Selectable FindSelectableOnUp() { return Find(m_Navigation.selectOnUp, Navigation.Mode.Vertical, Vector3.up); }
+        public virtual Selectable FindSelectableOnDown() { return Find(m_Navigation.selectOnDown, Navigation.Mode.Vertical, Vector3.down); }
+
+        private Selectable Find(Selectable explicitTarget, Navigation.Mode axis, Vector3 dir)
+        {
+            if (m_Navigation.mode == Navigation.Mode.Explicit)
+                return explicitTarget;
+            if ((m_Navigation.mode & axis) != 0)
+                return FindSelectable(transform.rotation * dir);
+            return null;
+        }
+
+        // Automatic navigation: among the other interactable selectables, the one lying in that direction
+        // whose distance along it is largest relative to its squared distance (near and straight ahead).
+        public Selectable FindSelectable(Vector3 dir)
+        {
+            dir = dir.normalized;
+            var pos = transform.position;
+            Selectable best = null;
+            var bestScore = float.NegativeInfinity;
+            foreach (var sel in s_Selectables)
+            {
+                if (sel == this || sel == null || !sel.IsInteractable() || sel.navigation.mode == Navigation.Mode.None)
+                    continue;
+                var to = sel.transform.position - pos;
+                var along = Vector3.Dot(dir, to);
+                if (along <= 0)
+                    continue;
+                var score = along / to.sqrMagnitude;
+                if (score > bestScore)
+                {
+                    bestScore = score;
+                    best = sel;
+                }
+            }
+            return best;
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick { get { return m_OnClick; } }
+
+        private void Press()
+        {
+            if (!IsActive() || !IsInteractable())
+                return;
+            m_OnClick.Invoke();
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left)
+                Press();
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            Press();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [SerializeField] private bool m_IsOn;
+
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set { m_IsOn = value; }
+        }
+
+        private void InternalToggle()
+        {
+            if (IsActive() && IsInteractable())
+                isOn = !isOn;
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left)
+                InternalToggle();
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            InternalToggle();
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        [SerializeField] private float m_MinValue;
+        [SerializeField] private float m_MaxValue = 1f;
+        [SerializeField] private float m_Value;
+
+        public float minValue
+        {
+            get { return m_MinValue; }
+            set { m_MinValue = value; this.value = m_Value; }
+        }
+
+        public float maxValue
+        {
+            get { return m_MaxValue; }
+            set { m_MaxValue = value; this.value = m_Value; }
+        }
+
+        // Kept within [minValue, maxValue].
+        public float value
+        {
+            get { return m_Value; }
+            set { m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); }
+        }
+    }
+
+    public class Dropdown : Selectable
+    {
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int> { }
+
+        [Serializable]
+        public class OptionData
+        {
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+            public string text { get; set; }
+        }
+
+        [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
+        [SerializeField] private int m_Value;
+        [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
+
+        public Text captionText { get; set; }
+
+        public List<OptionData> options { get { return m_Options; } }
+
+        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } }
+
+        // Clamped to the options; listeners hear only real changes, and an empty list keeps the value.
+        public int value
+        {
+            get { return m_Value; }
+            set
+            {
+                if (value == m_Value || m_Options.Count == 0)
+                    return;
+                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+                RefreshShownValue();
+                m_OnValueChanged.Invoke(m_Value);
+            }
+        }
+
+        public void AddOptions(List<string> options)
+        {
+            foreach (var o in options)
+                m_Options.Add(new OptionData(o));
+            RefreshShownValue();
+        }
+
+        // Closes the list if it is shown: the "Dropdown List" child that exists only while expanded.
+        public void Hide()
+        {
+            var list = transform.Find("Dropdown List");
+            if (list != null)
+                Destroy(list.gameObject);
+        }
+
+        public void RefreshShownValue()
+        {
+            if (captionText != null)
+                captionText.text = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)].text : "";
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        [SerializeField] private string m_Text = "";
+
+        public string text
+        {
+            get { return m_Text; }
+            set { m_Text = value ?? ""; }
+        }
+    }
+}
