@@ -1,6 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.U2D;
 using static DungeonBossRoom;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.AI;
 
 /// <summary>
 /// m_PolynavAgent is filled by Reset in the editor; Start subscribes to it without a null check.

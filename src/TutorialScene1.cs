@@ -6,7 +6,6 @@ using EvsaLin.Utils;
 using EvsaLin.Visitors;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.SceneManagement;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine.UI;

@@ -15,7 +15,7 @@ namespace Start
             SceneManager.RegisterBuilder(First, BuildReviewScreen);
             RegisterCore();
             RegisterHud();
-            RegisterTown();
+            RegisterShop();
             RegisterDungeon();
             RegisterOptions();
         }
@@ -25,14 +25,14 @@ namespace Start
             new GameObject("ReviewScreen").AddComponent<ReviewScreenBehaviour>();
         }
 
-        // "Managers" and "MainMenu", the managers' prefabs (Scenes.Core.cs).
+        // "Managers", "MainMenu" and "Town", the managers' and the hero's prefabs (Scenes.Core.cs, Scenes.Town.cs).
         static partial void RegisterCore();
 
         // The HUD's and the camera's prefabs (Scenes.Hud.cs).
         static partial void RegisterHud();
 
-        // "Town" and its prefabs (Scenes.Town.cs).
-        static partial void RegisterTown();
+        // The shop's, the visitors' and the items' prefabs (Scenes.Shop.cs).
+        static partial void RegisterShop();
 
         // "Dungeon" and its prefabs (Scenes.Dungeon.cs).
         static partial void RegisterDungeon();
@@ -40,10 +40,13 @@ namespace Start
         // The options screens' prefabs (Scenes.Options.cs).
         static partial void RegisterOptions();
 
-        // The HUD and camera objects that live with the managers, in the town and in the dungeon (Scenes.Hud.cs);
-        // the builders of those scenes call them.
+        // Parts that other builders put into a scene: the HUD and camera objects that live with the managers, in
+        // the town and in the dungeon (Scenes.Hud.cs); the shop and the village in the town (Scenes.Shop.cs);
+        // the options screens among the managers' GUI (Scenes.Options.cs).
         static partial void AddManagersHud();
         static partial void AddTownHud();
         static partial void AddDungeonHud();
+        static partial void AddShop();
+        static partial void AddManagersOptions();
     }
 }

@@ -130,7 +130,7 @@ namespace InControl
         double holdTime, nextRepeatTime;
         bool wasRepeated;
 
-        public PlayerAction(string name, PlayerActionSet owner)
+        internal PlayerAction(string name, PlayerActionSet owner)
         {
             Name = name;
             Owner = owner;

@@ -52,6 +52,7 @@ namespace UnityEngine
             {
                 if (c is Transform || c.destroyed) continue;
                 var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                FieldDefaults.FillNulls(copy);
                 copy.owner = to;
                 to.components.Add(copy);
                 var b = copy as Behaviour;

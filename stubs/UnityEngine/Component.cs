@@ -55,9 +55,9 @@ namespace UnityEngine
         [NonSerialized] bool isEnabled = true;
 
         // The engine's own bookkeeping of the messages sent to this behaviour.
-        [NonSerialized] internal bool awoken;
-        [NonSerialized] internal bool enabledState;
-        [NonSerialized] internal bool started;
+        [NonSerialized] internal bool engineAwoken;
+        [NonSerialized] internal bool engineEnabled;
+        [NonSerialized] internal bool engineStarted;
 
         public bool enabled
         {

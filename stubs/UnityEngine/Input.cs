@@ -2,6 +2,7 @@
 // script (PressKey, HoldKey, SetAxis, SetButton: the stand-in's own members); nothing is pressed otherwise.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -12,6 +13,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> toPress = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> toRelease = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> toHold = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static readonly HashSet<string> buttons = new HashSet<string>();
         static readonly HashSet<string> buttonsDown = new HashSet<string>();
@@ -26,7 +28,7 @@ namespace UnityEngine
 
         // The key goes down at the start of the next frame, and up one frame later.
         public static void PressKey(KeyCode key) { toPress.Add(key); }
-        public static void HoldKey(KeyCode key, bool isDown) { if (isDown) toPress.Add(key); else toRelease.Add(key); }
+        public static void HoldKey(KeyCode key, bool isDown) { if (isDown) toHold.Add(key); else toRelease.Add(key); }
         public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
         public static void SetButton(string buttonName, bool isDown) { if (isDown) buttons.Add(buttonName); else buttons.Remove(buttonName); }
 
@@ -40,12 +42,10 @@ namespace UnityEngine
             foreach (var k in toRelease) if (held.Remove(k)) up.Add(k);
             toRelease.Clear();
             var text = new System.Text.StringBuilder();
-            foreach (var k in toPress)
-            {
+            foreach (var k in toPress.Concat(toHold))
                 if (held.Add(k)) { down.Add(k); if (k >= KeyCode.A && k <= KeyCode.Z) text.Append((char)('a' + (k - KeyCode.A))); }
-                pressedOnce.Add(k);
-            }
-            toPress.Clear();
+            pressedOnce.UnionWith(toPress);
+            toPress.Clear(); toHold.Clear();
             inputString = text.ToString();
             buttonsDown.Clear(); buttonsUp.Clear();
             foreach (var b in buttons) if (!buttonsPrevious.Contains(b)) buttonsDown.Add(b);
@@ -55,7 +55,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            held.Clear(); down.Clear(); up.Clear(); toPress.Clear(); toRelease.Clear(); pressedOnce.Clear();
+            held.Clear(); down.Clear(); up.Clear(); toPress.Clear(); toRelease.Clear(); toHold.Clear(); pressedOnce.Clear();
             axes.Clear(); buttons.Clear(); buttonsDown.Clear(); buttonsUp.Clear(); buttonsPrevious.Clear();
             mousePosition = Vector3.zero; inputString = "";
         }

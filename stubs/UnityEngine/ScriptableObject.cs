@@ -11,6 +11,7 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = "";
+            FieldDefaults.FillNulls(so);
             Messages.Call(so, "Awake", null, false);
             Messages.Call(so, "OnEnable", null, false);
             return so;

@@ -86,6 +86,7 @@ namespace UnityEngine
                 foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (req != null && go.GetComponent(req) == null && !req.IsAbstract) AddComponent(go, req);
             var c = (Component)Activator.CreateInstance(type, true);
+            FieldDefaults.FillNulls(c);
             c.owner = go;
             go.components.Add(c);
             var b = c as Behaviour;
@@ -107,8 +108,8 @@ namespace UnityEngine
         static void ActivateBehaviour(Behaviour b)
         {
             if (b.destroyed || !b.gameObject.activeInHierarchy) return;
-            if (!b.awoken) { b.awoken = true; Messages.Send(b, "Awake"); }
-            if (b.enabled && !b.enabledState && !b.destroyed && b.gameObject.activeInHierarchy) { b.enabledState = true; Messages.Send(b, "OnEnable"); }
+            if (!b.engineAwoken) { b.engineAwoken = true; Messages.Send(b, "Awake"); }
+            if (b.enabled && !b.engineEnabled && !b.destroyed && b.gameObject.activeInHierarchy) { b.engineEnabled = true; Messages.Send(b, "OnEnable"); }
         }
 
         static void ActivateOwn(GameObject go)
@@ -137,7 +138,7 @@ namespace UnityEngine
                     var b = c as Behaviour;
                     if (b == null) continue;
                     if (b is MonoBehaviour) Scheduler.StopAll((MonoBehaviour)b);
-                    if (b.enabledState) { b.enabledState = false; Messages.Send(b, "OnDisable"); }
+                    if (b.engineEnabled) { b.engineEnabled = false; Messages.Send(b, "OnDisable"); }
                 }
         }
 
@@ -149,7 +150,7 @@ namespace UnityEngine
                 if (deferDepth > 0) { if (!pending.Contains(b.owner)) pending.Add(b.owner); }
                 else ActivateBehaviour(b);
             }
-            else if (b.enabledState) { b.enabledState = false; Messages.Send(b, "OnDisable"); }
+            else if (b.engineEnabled) { b.engineEnabled = false; Messages.Send(b, "OnDisable"); }
         }
 
         static List<GameObject> Hierarchy(GameObject go)
@@ -183,7 +184,7 @@ namespace UnityEngine
                     foreach (var c in g.components.ToArray())
                     {
                         var b = c as Behaviour;
-                        if (b != null && b.awoken) { Messages.Send(b, "OnDestroy"); }
+                        if (b != null && b.engineAwoken) { Messages.Send(b, "OnDestroy"); }
                     }
                 var p = go.transform.parent;
                 if (p != null) p.children.Remove(go.transform);
@@ -208,8 +209,8 @@ namespace UnityEngine
                 var b = comp as Behaviour;
                 if (b != null)
                 {
-                    if (b.enabledState) { b.enabledState = false; Messages.Send(b, "OnDisable"); }
-                    if (b.awoken) Messages.Send(b, "OnDestroy");
+                    if (b.engineEnabled) { b.engineEnabled = false; Messages.Send(b, "OnDisable"); }
+                    if (b.engineAwoken) Messages.Send(b, "OnDestroy");
                     behaviours.Remove(b);
                     if (b is MonoBehaviour) { Scheduler.StopAll((MonoBehaviour)b); Scheduler.CancelInvoke((MonoBehaviour)b, null); }
                 }
@@ -223,23 +224,23 @@ namespace UnityEngine
         }
 
         // The behaviours that get frame messages now: enabled, active, awoken, in load order.
-        internal static List<Behaviour> Running() { return behaviours.Where(b => b.enabledState && !b.destroyed).ToList(); }
+        internal static List<Behaviour> Running() { return behaviours.Where(b => b.engineEnabled && !b.destroyed).ToList(); }
 
         internal static void RunStarts()
         {
             foreach (var b in Running())
-                if (!b.started && b.enabledState && !b.destroyed) { b.started = true; Messages.Send(b, "Start"); }
+                if (!b.engineStarted && b.engineEnabled && !b.destroyed) { b.engineStarted = true; Messages.Send(b, "Start"); }
         }
 
         internal static void SendFrameMessage(string name)
         {
             foreach (var b in Running())
-                if (b.started && b.enabledState && !b.destroyed && Messages.Has(b, name)) Messages.Send(b, name);
+                if (b.engineStarted && b.engineEnabled && !b.destroyed && Messages.Has(b, name)) Messages.Send(b, name);
         }
 
         internal static void SendToAll(string name)
         {
-            foreach (var b in behaviours.ToArray()) if (!b.destroyed && b.awoken) Messages.Send(b, name);
+            foreach (var b in behaviours.ToArray()) if (!b.destroyed && b.engineAwoken) Messages.Send(b, name);
         }
 
         internal static bool SendMessage(GameObject go, string name, object value)

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace EvsaLin.Platforms {
     public class DRMFreeCloudSaveController : IPersistenFilesController {

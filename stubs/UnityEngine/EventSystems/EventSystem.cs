@@ -15,7 +15,7 @@ namespace UnityEngine.EventSystems
 
         public virtual bool IsActive()
         {
-            return enabled && gameObject.activeInHierarchy;
+            return isActiveAndEnabled;
         }
     }
 
@@ -160,8 +160,6 @@ namespace UnityEngine.EventSystems
             m_EventSystem = eventSystem;
         }
 
-        public BaseInputModule currentInputModule { get { return m_EventSystem != null ? m_EventSystem.currentInputModule : null; } }
-
         public GameObject selectedObject
         {
             get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
@@ -207,7 +205,6 @@ namespace UnityEngine.EventSystems
         public static readonly EventFunction<IMoveHandler> moveHandler = (h, e) => h.OnMove((AxisEventData)e);
         public static readonly EventFunction<ISubmitHandler> submitHandler = (h, e) => h.OnSubmit(e);
         public static readonly EventFunction<ICancelHandler> cancelHandler = (h, e) => h.OnCancel(e);
-        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
 
         // Calls the handler on each component of target that implements T and is active and enabled;
         // an exception in one is logged and the others still run. Returns whether any was called.

@@ -9,18 +9,18 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         private Texture2D m_Texture;
+        private Vector2 m_Pivot;
+        private float m_PixelsPerUnit = 100f;
 
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
 
         // The sprite's extent in world units around its pivot.
         public Bounds bounds
         {
             get
             {
-                var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f);
-                var center = new Vector3((rect.width * 0.5f - pivot.x) / pixelsPerUnit, (rect.height * 0.5f - pivot.y) / pixelsPerUnit, 0f);
+                var size = new Vector3(rect.width / m_PixelsPerUnit, rect.height / m_PixelsPerUnit, 0f);
+                var center = new Vector3((rect.width * 0.5f - m_Pivot.x) / m_PixelsPerUnit, (rect.height * 0.5f - m_Pivot.y) / m_PixelsPerUnit, 0f);
                 return new Bounds(center, size);
             }
         }
@@ -39,8 +39,8 @@ namespace UnityEngine
         {
             return new Sprite
             {
-                m_Texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height)
+                m_Texture = texture, rect = rect, m_PixelsPerUnit = pixelsPerUnit,
+                m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height)
             };
         }
     }

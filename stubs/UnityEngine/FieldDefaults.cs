@@ -1,0 +1,44 @@
+// Part of the engine stand-in: as the engine's serializer does for a component or data object it makes, the
+// serialized fields that are null get an empty value: strings "", arrays and lists empty, [Serializable] classes a
+// new instance.
+using System;
+using System.Collections;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class FieldDefaults
+    {
+        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+        public static void FillNulls(object target) { FillNulls(target, 0); }
+
+        static void FillNulls(object target, int depth)
+        {
+            for (var t = target.GetType(); t != null && t != typeof(object) && t.Assembly != typeof(FieldDefaults).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(Fields))
+                {
+                    if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) continue;
+                    if (f.GetValue(target) != null) continue;
+                    var value = Empty(f.FieldType, depth);
+                    if (value != null) f.SetValue(target, value);
+                }
+        }
+
+        static object Empty(Type type, int depth)
+        {
+            if (type == typeof(string)) return "";
+            if (type.IsArray && type.GetArrayRank() == 1) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) return Activator.CreateInstance(type);
+            if (depth < 7 && type.IsClass && !type.IsAbstract && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+                && !typeof(IDictionary).IsAssignableFrom(type) && !type.IsGenericType && type.IsDefined(typeof(SerializableAttribute), false)
+                && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            {
+                var value = Activator.CreateInstance(type, true);
+                FillNulls(value, depth + 1);
+                return value;
+            }
+            return null;
+        }
+    }
+}
