@@ -39,6 +39,7 @@ namespace DG.Tweening
         internal float elapsedDelay;
         internal float elapsed;
         internal int completedLoops;
+        internal int moves;        // counts DoGoto calls, so a callback that moves the tween is noticed
         internal Sequence sequenceParent;
 
         internal float FullDuration
@@ -105,6 +106,7 @@ namespace DG.Tweening
         internal void DoGoto(float to, bool callbacks)
         {
             EnsureStartup();
+            int move = ++moves;
             float full = FullDuration;
             if (to < 0f) to = 0f;
             if (to > full) to = full;
@@ -126,21 +128,22 @@ namespace DG.Tweening
                 if (position < 0f) position = 0f;
             }
             Apply(loopIndex, position, callbacks);
-            if (!active) return;
+            if (!active || moves != move) return;
 
             int nowCompleted = atEnd ? loops : (duration > 0f ? (int)Math.Floor(to / duration) : 0);
             int steps = nowCompleted - completedLoops;
             completedLoops = nowCompleted;
             if (callbacks) TweenManager.Fire(onUpdate);
-            for (int i = 0; i < steps && active && callbacks; i++) TweenManager.Fire(onStepComplete);
-            if (!active) return;
+            for (int i = 0; i < steps && active && callbacks && moves == move; i++) TweenManager.Fire(onStepComplete);
+            if (!active || moves != move) return;
 
             if (atEnd && !isComplete)
             {
                 isComplete = true;
                 isPlaying = false;
                 if (callbacks) TweenManager.Fire(onComplete);
-                if (active && autoKill && sequenceParent == null) DoKill();
+                // Not killed if OnComplete restarted or moved it.
+                if (active && autoKill && sequenceParent == null && isComplete && moves == move) DoKill();
             }
             else if (!atEnd)
             {
@@ -428,11 +431,12 @@ namespace DG.Tweening
         void Show(float time, bool callbacks)
         {
             bool fire = callbacks && innerCallbacks;
+            int move = moves;
             if (time >= playhead)
             {
                 foreach (var item in items.ToArray())
                 {
-                    if (!active) return;
+                    if (!active || moves != move) return;
                     if (item.callback != null)
                     {
                         if (fire && playhead < item.time && item.time <= time) TweenManager.Fire(item.callback);
@@ -461,6 +465,7 @@ namespace DG.Tweening
                     item.tween.DoGoto(Math.Max(0f, time - item.time), false);
                 }
             }
+            if (moves != move) return;
             playhead = time <= 0f && time < playhead ? -1f : time;
         }
 
