@@ -42,7 +42,7 @@ public class AmbientSoundManager
 		if (playTownAmbient)
 		{
 			// Only morning counts as day; any other time of day gets the night ambient.
-			if (TimeManagerV2.Instance.CurrrentDayTime == TimeManagerV2.DayTime.Morning)
+			if (TimeManagerV2.Instance.CurrrentDayTime == DayTime.Morning)
 			{
 				_currentAmbientPlaying.Add(MasterAudio.PlaySound(townWindAmbientSound));
 			}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
+using DG.Tweening;
 using EvsaLin;
 
 /// <summary>

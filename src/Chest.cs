@@ -818,7 +818,7 @@ public class Chest : MonoBehaviour, IActionable
                 particleEffect.Stop();
             }
 
-            if (!isLocked || HeroMerchant.Instance.currentMode == HeroMerchantManager.Mode.TOWN)
+            if (!isLocked || HeroMerchant.Instance.currentMode == HeroMerchant.HeroMerchantMode.ShopMode)
             {
                 var currentAnimState = _chestAnimator.GetCurrentAnimatorStateInfo(0);
 

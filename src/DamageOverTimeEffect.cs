@@ -114,7 +114,7 @@ public class DamageOverTimeEffect : MoonlighterEffect
 
 			// Enemy damage scales with the hero stats passed to Create or Init, so the enemy path
 			// needs _heroMerchantStats set.
-			enemy.DealDamageToEnemy( damagePerTick * _heroMerchantStats.strength.Value, bypassInvencibility: true );
+			enemy.DealDamageToEnemy( damagePerTick * _heroMerchantStats.strength.Value, effect: true );
 			PlaySound();
 
 			_ticks--;

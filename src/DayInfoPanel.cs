@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using I2.Loc;
 using EvsaLin;
-using EvsaLin.Extensions;
 
 /// <summary>
 /// Detail view for one calendar day; Init clears every field when the day has no quest, otherwise

@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
 using EvsaLin;
-using EvsaLin.Extensions;
 
 /// <summary>
 /// One day cell of the month grid; Init picks its sprite and colours from the quest state and

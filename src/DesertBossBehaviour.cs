@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using DG.Tweening;
-using EvsaLin.PlayerDataManagement;
 using EvsaLin.Platforms;
 using DarkTonic.MasterAudio;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using ItemMaster;
+using static ItemMaster;
 using System.Collections.Generic;
 using UnityEngine;
 

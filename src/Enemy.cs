@@ -133,8 +133,8 @@ public class Enemy : MonoBehaviour
 
         // Morning uses the daytime champion loot settings; every other day part uses the night
         // settings. Minimum and maximum drop counts are equal, so the count is fixed.
-        int itemCount = (TimeManagerV2.Instance.CurrrentDayTime == DayPart.Morning) ? Constants.GetInt("championDroppedItems") : Constants.GetInt("championDroppedItemsAtNight");
-        float probability = (TimeManagerV2.Instance.CurrrentDayTime == DayPart.Morning) ? Constants.GetFloat("championDroppedItemsProb") : Constants.GetFloat("championDroppedItemsProbAtNight");
+        int itemCount = (TimeManagerV2.Instance.CurrrentDayTime == DayTime.Morning) ? Constants.GetInt("championDroppedItems") : Constants.GetInt("championDroppedItemsAtNight");
+        float probability = (TimeManagerV2.Instance.CurrrentDayTime == DayTime.Morning) ? Constants.GetFloat("championDroppedItemsProb") : Constants.GetFloat("championDroppedItemsProbAtNight");
 
         ItemDrop _item = new ItemDrop();
         _item.item = Constants.GetString("championDroppedItemName");
@@ -183,13 +183,13 @@ public class Enemy : MonoBehaviour
                 {
                     // A directional drop throws the quest item from the enemy toward the hero.
                     if (this.isDirectionalDrop)
-                        stack.Drop(transform.position, (HeroMerchant.Instance.transform.position - transform.position), randomOffsetRadius:30, parent:DungeonManager.Instance.currentDungeonRoom.transform, directionalRadiusMin: this.directionalDropMinRadius, directionalRadiusMax: this.directionalDropMaxRadius);
+                        stack.Drop(transform.position, (HeroMerchant.Instance.transform.position - transform.position), maxAngle:30, parent:DungeonManager.Instance.currentDungeonRoom.transform, minRadius: this.directionalDropMinRadius, maxRadius: this.directionalDropMaxRadius);
                     else
-                        stack.Drop(transform.position, randomOffsetRadius: 30, parent: DungeonManager.Instance.currentDungeonRoom.transform);
+                        stack.Drop(transform.position, radius: 30, parent: DungeonManager.Instance.currentDungeonRoom.transform);
                 }
                 else
                 {
-                    stack.Drop(transform.position, randomOffsetRadius: 30, parent: null);
+                    stack.Drop(transform.position, radius: 30, parent: null);
                 }
             }
         }

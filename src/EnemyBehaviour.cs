@@ -242,7 +242,7 @@ public class EnemyBehaviour : MonoBehaviour {
     /// The Y motion is two half-time tweens, up to the arc peak and then down. X runs in parallel
     /// for the full time.
     /// </summary>
-    public virtual void MakeJump (Vector3 endPosition, float height, float time, System.Action callback, Ease xEase = Ease.Linear) {
+    public virtual void MakeJump (Vector3 endPosition, float height, float time, System.Action callback = null, Ease xEase = Ease.Linear) {
         jumpTime = time;
         jumpEndPosition = endPosition;
         jumpCallback = callback;

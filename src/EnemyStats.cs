@@ -1,8 +1,5 @@
 using System;
 using EvsaLin.Platforms;
-using EvsaLin.Tools;
-using EvsaLin.Utility;
-using EvsaLin.Rooms;
 using EvsaLin;
 using System.Collections.Generic;
 using UnityEngine;

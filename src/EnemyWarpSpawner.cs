@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
-using EvsaLin.Extensions;
 using UnityEngine;
 
 /// <summary>

@@ -558,6 +558,11 @@ public class GizmoBoss : BossBehaviour
         CameraManager.Instance.MoveTo(machineAnimator.transform.position, 0.8f, allowMouse: false);
     }
 
+    public void ShowBossGUI()
+    {
+        HUDManager.Instance.OnBossBattleStart(this);
+    }
+
     public void OnEndedBossStartAnimation()
     {
         enemyAnimator.SetTrigger("StartWakeAnimation");

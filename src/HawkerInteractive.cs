@@ -1,9 +1,7 @@
 using EvsaLin.Languages;
-using EvsaLin.Shopkeeper;
 using EvsaLin;
 using System;
 using UnityEngine;
-using EvsaLin.Analytics;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using Localization = EvsaLin.Languages.I2.Localization;

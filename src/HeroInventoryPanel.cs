@@ -375,8 +375,8 @@ public class HeroInventoryPanel : SideInventoryPanelContainer
 						{
 							// The bag slot gets whatever was equipped before, completing the swap
 							// after the flight animation.
-							slot.SetItemStack(equippedStack, playSound: false);
-							slotByEquipmentSlot.SetItemStack(itemStack, playSound: false);
+							slot.SetItemStack(equippedStack, forInitialize: false);
+							slotByEquipmentSlot.SetItemStack(itemStack, forInitialize: false);
 							_tempInventoryOccupiedIndexes.Remove(animatingItem);
 						});
 					}
@@ -438,8 +438,8 @@ public class HeroInventoryPanel : SideInventoryPanelContainer
 			num2 = num3;
 			HUDManager.Instance.PlayItemAnimation(overrideSprite, slot.RectTransform.position, slotByEquipmentSlot2.RectTransform.position, 0.4f).OnComplete(delegate
 			{
-				slot.SetItemStack(slotByEquipmentSlot2.itemStack, playSound: false);
-				slotByEquipmentSlot2.SetItemStack(itemStack, playSound: false);
+				slot.SetItemStack(slotByEquipmentSlot2.itemStack, forInitialize: false);
+				slotByEquipmentSlot2.SetItemStack(itemStack, forInitialize: false);
 				_tempInventoryOccupiedIndexes.Remove(animatingItem2);
 			});
 		}
@@ -447,7 +447,7 @@ public class HeroInventoryPanel : SideInventoryPanelContainer
 		// drained it; a swapped stack keeps quantity and lives on in the equipment slot.
 		if (num3 == num2)
 		{
-			slot.SetItemStack(null, playSound: false);
+			slot.SetItemStack(null, forInitialize: false);
 			if (itemStack.Quantity == 0)
 			{
 				UnityEngine.Object.Destroy(itemStack.gameObject);
@@ -540,12 +540,12 @@ public class HeroInventoryPanel : SideInventoryPanelContainer
 	private void SetEquippedItems()
 	{
 		HeroMerchantInventory heroMerchantInventory = HeroMerchant.Instance.heroMerchantInventory;
-		headSlot.SetItemStack(heroMerchantInventory.GetEquippedStackBySlot(headSlot.type), playSound: true);
-		bodySlot.SetItemStack(heroMerchantInventory.GetEquippedStackBySlot(bodySlot.type), playSound: true);
-		bootsSlot.SetItemStack(heroMerchantInventory.GetEquippedStackBySlot(bootsSlot.type), playSound: true);
-		potionSlot.SetItemStack(heroMerchantInventory.GetEquippedStackBySlot(potionSlot.type), playSound: true);
-		weaponSlot[0].SetItemStack(heroMerchantInventory.GetEquippedStackBySlot(HeroMerchantInventory.EquipmentSlot.Weapon1), playSound: true);
-		weaponSlot[1].SetItemStack(heroMerchantInventory.GetEquippedStackBySlot(HeroMerchantInventory.EquipmentSlot.Weapon2), playSound: true);
+		headSlot.SetItemStack(heroMerchantInventory.GetEquippedStackBySlot(headSlot.type), forInitialize: true);
+		bodySlot.SetItemStack(heroMerchantInventory.GetEquippedStackBySlot(bodySlot.type), forInitialize: true);
+		bootsSlot.SetItemStack(heroMerchantInventory.GetEquippedStackBySlot(bootsSlot.type), forInitialize: true);
+		potionSlot.SetItemStack(heroMerchantInventory.GetEquippedStackBySlot(potionSlot.type), forInitialize: true);
+		weaponSlot[0].SetItemStack(heroMerchantInventory.GetEquippedStackBySlot(HeroMerchantInventory.EquipmentSlot.Weapon1), forInitialize: true);
+		weaponSlot[1].SetItemStack(heroMerchantInventory.GetEquippedStackBySlot(HeroMerchantInventory.EquipmentSlot.Weapon2), forInitialize: true);
 		// Repaints the set selector to the current state, because the change event only fires on
 		// later changes.
 		HeroMerchantInventory_OnEquippedWeaponSetChange(heroMerchantInventory.GetEquippedWeaponSet());
@@ -565,7 +565,7 @@ public class HeroInventoryPanel : SideInventoryPanelContainer
 	{
 		EquipmentInventorySlotGUI equipmentInventorySlotGUI = null;
 		equipmentInventorySlotGUI = GetSlotByEquipmentSlot(slot);
-		equipmentInventorySlotGUI.SetItemStack(null, playSound: true);
+		equipmentInventorySlotGUI.SetItemStack(null, forInitialize: true);
 		UpdateLabels();
 	}
 
@@ -576,7 +576,7 @@ public class HeroInventoryPanel : SideInventoryPanelContainer
 		// A slot with no matching panel slot returns null and is ignored here.
 		if ((bool)equipmentInventorySlotGUI)
 		{
-			equipmentInventorySlotGUI.SetItemStack(arg1, playSound: true);
+			equipmentInventorySlotGUI.SetItemStack(arg1, forInitialize: true);
 			UpdateLabels();
 		}
 	}

@@ -94,7 +94,9 @@ public class HeroMerchant : MonoBehaviour
     public enum DamageType
     {
         Normal,
-        ItemDrain
+        ItemDrain,
+        Slam,
+        Bite
     }
 
     public enum HeroMerchantMode

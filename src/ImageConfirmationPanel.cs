@@ -37,7 +37,7 @@ public class ImageConfirmationPanel : Panel
 
         // HUD state and both GUIManager flags are saved here and written back in Disable, so
         // Enable and Disable must run in pairs.
-        isHUDEnabled = HUDManager.Instance.isHidden;
+        isHUDEnabled = !HUDManager.Instance.isHidden;
         HUDManager.Instance.HideAll();
 
         canOpenPause = GUIManager.Instance.canOpenPause;

@@ -119,8 +119,8 @@ public class DecorativeItemMaster : AutoConsumableItemMaster
 [System.Serializable]
 public class WeaponEquipmentMaster : EquipmentItemMaster
 {
-    [Header("Weapon Master")]
     public enum WeaponType { None, ShortSword, BigSword, Spear, Gloves, Bow }
+    [Header("Weapon Master")]
     public WeaponType weaponType;
     public float mainAttackCooldown;
     public float secondaryAttackCooldown;

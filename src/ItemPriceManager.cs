@@ -218,7 +218,7 @@ public class ItemPriceManager : ScriptableObject, ISerializationCallbackReceiver
         return (int)(GetCorrectPrice(item) * (1f + Constants.GetFloat("cheapPrizeLimitPercentage") + overprice));
     }
 
-    public int GetSlightlyOverpricedPrice(ItemMaster item, float overprice)
+    public int GetSlightlyOverpricedPrice(ItemMaster item, float overprice = 0f)
     {
         int correctPrice = GetCorrectPrice(item);
         int expensivePrice = GetExpensivePrice(item, overprice);

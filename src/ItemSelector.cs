@@ -239,6 +239,33 @@ public class ItemSelector : MonoBehaviour
         SelectSlot(0);
     }
 
+    /// <summary>
+    /// Fills a tab with its name, items and flags (null flags leave them empty); the selected tab is
+    /// redrawn at once, the others when they are selected.
+    /// </summary>
+    public void SetTabInfo(int index, string name, IEnumerable<ItemMaster> items, IEnumerable<bool> unlocked = null, IEnumerable<bool> seen = null)
+    {
+        if (index < 0 || index >= tabs.Count)
+            return;
+
+        TabInfo tab = tabs[index];
+        tab.name = name;
+        tab.items.Clear();
+        tab.items.AddRange(items);
+        tab.unlocked.Clear();
+        if (unlocked != null)
+            tab.unlocked.AddRange(unlocked);
+        tab.seen.Clear();
+        if (seen != null)
+            tab.seen.AddRange(seen);
+
+        if (tab == _selectedTab)
+        {
+            textSelectedTabName.text = tab.name;
+            SetItems(tab.items, tab.unlocked, tab.seen);
+        }
+    }
+
     public int SelectNextTab()
     {
         int nextTab = GetNextNonEmptyTab(SelectedTab);

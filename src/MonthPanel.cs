@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using EvsaLin;
-using EvsaLin.Extensions;
 
 public class MonthPanel : MonoBehaviour {
 

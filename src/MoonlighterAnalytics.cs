@@ -102,7 +102,7 @@ public static class MoonlighterAnalytics
         {
             // With no TimeManagerV2 instance the action stays "go_to_dungeon", so that event is
             // logged a second time.
-            if (TimeManagerV2.Instance.CurrrentDayTime == TimeDayState.Day)
+            if (TimeManagerV2.Instance.CurrrentDayTime == DayTime.Morning)
                 simpleEventParams["action"] = "go_to_dungeon_day";
             else
                 simpleEventParams["action"] = "go_to_dungeon_night";

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Extensions;
 using DG.Tweening;
 using DarkTonic.MasterAudio;
-using NormalDungeon;
 
 public class MotherGolemBehaviour : EnemyBehaviour
 {

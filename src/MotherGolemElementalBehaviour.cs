@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using Extensions;
-using NormalDungeon;
 using DarkTonic.MasterAudio;
 
 

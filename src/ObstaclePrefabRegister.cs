@@ -1,4 +1,4 @@
-using ItemMaster;
+using static ItemMaster;
 using UnityEngine;
 
 public class ObstaclePrefabRegister

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using EvsaLin.Languages;
-using EvsaLin.Tools;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DarkTonic.MasterAudio;
-using Extensions;
 using DG.Tweening;
 
 public class PatrolGolemBehaviour : EnemyBehaviour

@@ -93,7 +93,7 @@ public class PlaylistManager : MonoBehaviour {
 		townHawkerPlaylistController.FadeToVolume(0f, 1f);
 		townBankerPlaylistController.FadeToVolume(0f, 1f);
 
-		if (TimeManagerV2.Instance.CurrrentDayTime == TimeManagerV2.DayTime.Morning)
+		if (TimeManagerV2.Instance.CurrrentDayTime == DayTime.Morning)
 		{
 			townPlaylistController.FadeToVolume(1f, 1f);
 		}
@@ -118,7 +118,7 @@ public class PlaylistManager : MonoBehaviour {
 			townHawkerPlaylistController.StartPlaylist("TownHawkerPlaylist");
 			townBankerPlaylistController.StartPlaylist("TownBankerPlaylist");
 
-			if (TimeManagerV2.Instance.CurrrentDayTime == TimeManagerV2.DayTime.Morning)
+			if (TimeManagerV2.Instance.CurrrentDayTime == DayTime.Morning)
 			{
 				townPlaylistController.StartPlaylist("TownPlaylist");
 			}
@@ -137,7 +137,7 @@ public class PlaylistManager : MonoBehaviour {
 			townNightPlaylistController.FadeToVolume(0f);
 
 			// Only the base track for the current time of day becomes audible, with no fade.
-			if (TimeManagerV2.Instance.CurrrentDayTime == TimeManagerV2.DayTime.Morning)
+			if (TimeManagerV2.Instance.CurrrentDayTime == DayTime.Morning)
 			{
 				townPlaylistController.FadeToVolume(1f, 0f);
 			}

@@ -15,7 +15,7 @@ public class PositionChecker : TutorialChecker
 		}
 	}
 
-	public void Init(Vector3 t, float r)
+	public void Init(Vector3 t, float r = 1f)
 	{
 		target = t;
 		radius = r;

@@ -220,7 +220,7 @@ public class RecipeManager : MonoBehaviour
         }
     }
 
-    public EnchantmentRecipe GetEnchantment(string itemName, int level)
+    public EnchantmentRecipe GetEnchantment(string itemName, int level = 0)
     {
         if (_enchantmentsByItemName.ContainsKey(itemName))
         {

@@ -5,7 +5,6 @@ using UnityEngine.EventSystems;
 using EvsaLin.Languages;
 using EvsaLin.Languages.I2;
 using EvsaLin.Platforms;
-using EvsaLin.Platforms.Achievements;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 

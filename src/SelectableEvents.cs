@@ -10,9 +10,9 @@ using UnityEngine.UI;
 public class SelectableEvents : MonoBehaviour, IMoveHandler, ISelectHandler, IDeselectHandler, IPointerClickHandler, ISubmitHandler
 {
     public event Action<Vector2> OnMoveEvent;
-    public event Action OnSelectEvent;
-    public event Action OnDeselectEvent;
-    public event Action OnClickEvent;
+    public Action OnSelectEvent;
+    public Action OnDeselectEvent;
+    public Action OnClickEvent;
     public bool isSelected;
     private Selectable _selectable;
 

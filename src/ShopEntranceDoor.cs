@@ -169,7 +169,7 @@ public class ShopEntranceDoor : MonoBehaviour, IActionable
 		//play effects
 		PlayShopDoorClosing();
 		PlaylistManager.Instance.StartTownPlaylist();
-		if (TimeManagerV2.Instance.CurrrentDayTime == TimeManagerV2.DayTime.Day)
+		if (TimeManagerV2.Instance.CurrrentDayTime == DayTime.Morning)
 		{
 
 			AmbientSoundManager.PlayTownMorningAmbient();

@@ -70,8 +70,8 @@ public class ShopManager : MonoBehaviour
         public string name;
         public int quantity;
     }
-    System.Queue<Visitor> visitorsInQueue=new System.Queue<Visitor>();
-    System.Queue<QuestVisitor> questVisitorsInQueue = new System.Queue<QuestVisitor>();
+    Queue<Visitor> visitorsInQueue=new Queue<Visitor>();
+    Queue<QuestVisitor> questVisitorsInQueue = new Queue<QuestVisitor>();
 
     public List<ShowcaseSlot> itemPoints;
 

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using EvsaLin.Languages.I2;
-using EvsaLin.Rendering;
 using I2.Loc;
 using System;
 using System.Collections;

@@ -96,4 +96,8 @@ public class Showcase : MonoBehaviour, IActionable
 	public string GetLongPressedActionText() {
 		return string.Empty;
 	}
+
+	public bool IsLongPressedActionBlocked() {
+		return true;
+	}
 }

@@ -104,14 +104,14 @@ public class ShowcaseSlotGUI : InventorySlotGUI
         else
         {
             // Empty slot shows the NotPopular icon but the Normal tag colour.
-            popularityImage.sprite = popularityImages[(int)ItemPriceInfo.Popularity.NotPopular];
+            popularityImage.sprite = popularityImages[(int)ItemPriceInfo.Popularity.Low];
             popularityImage.SetNativeSize();
             SetLabelNumber(0, 0);
             ownerShowcase.itemPositions[slotIndex].SetPrice(0);
             Image imageTagBg = _selectableWithItem.GetComponent<Image>();
             if (imageTagBg)
             {
-                imageTagBg.color = Constants.GetColorArray("popularityTagColor")[(int)ItemPriceInfo.Popularity.Normal];
+                imageTagBg.color = Constants.GetColorArray("popularityTagColor")[(int)ItemPriceInfo.Popularity.Neutral];
             }
         }
         return success;

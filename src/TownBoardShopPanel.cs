@@ -1,5 +1,4 @@
 using DG.Tweening;
-using EvsaLin.Extensions;
 using EvsaLin.Languages.I2;
 using EvsaLin.Platforms;
 using System;

@@ -243,7 +243,7 @@ public class TownCinematics : MonoBehaviour
                     controller.TeleportTo(lastLevelDungeonDoor.transform.position + new Vector3(0, -600, 0));
                     controller.SetDirection(HeroMerchantController.Direction.Back);
                     controller.MoveAutomaticallyToPoint(lastLevelDungeonDoor.transform.position + new Vector3(0, -100, 0),
-                        1.5f, goToLocalTransfrom:true, randomnessEnabled:false);
+                        1.5f, useAnimation:true, timeIndependent:false);
                     // Retargeting the camera a frame later gives the area switch and teleport time
                     // to settle first.
                     DOVirtual.DelayedCall(0.1f, delegate
@@ -485,7 +485,7 @@ public class TownCinematics : MonoBehaviour
                                                         {
                                                             UnlockBossEndAnimation();
                                                         }, 0.5f,
-                                                        waitUntilOpenAnimationFinished: true);
+                                                        activeHUD: true);
                                                 }, 0.5f);
                                             }, true);
                                         }, true);

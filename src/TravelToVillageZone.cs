@@ -45,7 +45,7 @@ public class TravelToVillageZone : MonoBehaviour {
         // Cinematic arrivals only reset town volumes, start no ambient or playlist, and leave
         // controls locked after the fade.
         if (!iscinematic) {
-            if (TimeManagerV2.Instance.CurrrentDayTime == TimeManagerV2.DayTime.Morning) {
+            if (TimeManagerV2.Instance.CurrrentDayTime == DayTime.Morning) {
                 AmbientSoundManager.PlayTownMorningAmbient();
             }
             else {

@@ -3,7 +3,6 @@ using DarkTonic.MasterAudio;
 using EvsaLin;
 using EvsaLin.Languages.I2;
 using EvsaLin.Utils;
-using EvsaLin.Visitors;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.SceneManagement;

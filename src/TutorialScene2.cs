@@ -615,7 +615,7 @@ public class TutorialScene2 : TutorialScene
         GUIManager.Instance.PreventPanelChange();
         // Waits for the right trigger and then switches the inventory by hand to the notebook
         // half, index 1.
-        TutorialChecker tc = TutorialChecker.Create<KeyPressedChecker>(gameObject, () =>
+        KeyPressedChecker tc = TutorialChecker.Create<KeyPressedChecker>(gameObject, () =>
         {
             HeroInventoryPanel panel = FindObjectOfType<HeroInventoryPanel>();
             panel.animator.SetInteger("ActivePanel", 1);
@@ -678,7 +678,7 @@ public class TutorialScene2 : TutorialScene
         StartJumping(HUDManager.Instance.transformBagInfo);
 
         SideInventoryPanelContainer.Initial = GameObject.FindObjectOfType<NotebookPanel>();
-        TutorialChecker tcc = TutorialChecker.Create<KeyPressedChecker>(gameObject, Scene9_16);
+        KeyPressedChecker tcc = TutorialChecker.Create<KeyPressedChecker>(gameObject, Scene9_16);
         tcc.Init(new InControl.PlayerAction[] { GUIManager.Instance.input.Action4, GUIManager.Instance.input.Action2 });
 
         GUIManager.Instance.input.Enabled = true;

@@ -264,7 +264,7 @@ public class TutorialScene3 : TutorialScene
         var worldPosition = parent.position;
         // The world position is kept and re-applied after parenting, so the stack sits exactly on
         // the spawn point whatever the parent's scale.
-        itemStack.SetParent(parent, worldPositionStays: false);
+        itemStack.SetParent(parent, reset: false);
         itemStack.transform.position = worldPosition;
         itemStack.Show();
         itemStack.pickOnWalk.CanPick = true;
@@ -289,7 +289,7 @@ public class TutorialScene3 : TutorialScene
         CameraManager.Instance.RewindPixelatedEffect(0.3f);
         HeroMerchant.Instance.heroMerchantController.DisableHeroMerchantArt();
         // ResetWill runs while the screen is dark; ActivateWill runs once it fades back in.
-        GUIManager.Instance.FadeBoth(ResetWill, ActivateWill, 0.5f, blockPanels: true);
+        GUIManager.Instance.FadeBoth(ResetWill, ActivateWill, 0.5f, activeHUDOnFadeIn: true);
         PlaylistManager.Instance.StartDungeonPlaylist(0, ItemMaster.Culture.Golem);
     }
 

@@ -68,7 +68,7 @@ public static void MoveAgentTo(Vector3 endPos, DummyMind agent, System.Action en
 	Debug.DrawLine(_agentMind.transform.position, endPos, Color.red, 10000);
 }
 
-public static void MoveAgentToNoPathfinding(Vector3 endPos, DummyMind agent, System.Action endCallback) {
+public static void MoveAgentToNoPathfinding(Vector3 endPos, DummyMind agent, System.Action endCallback = null) {
 	_agentMind = agent;
 	_endConversationCallback = endCallback;
 	SetAgentLookAtFree(_agentMind, 0.15f);

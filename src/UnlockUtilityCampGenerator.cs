@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using EvsaLin;
-using EvsaLin.Extensions;
 using EvsaLin.Languages.I2;
 using DG.Tweening;
 using UnityEngine;

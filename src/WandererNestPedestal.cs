@@ -4,7 +4,6 @@ using DarkTonic.MasterAudio;
 using EvsaLin;
 using EvsaLin.Languages.I2;
 using DG.Tweening;
-using EvsaLin.Extensions;
 
 /// <summary>
 /// Puts a culture-specific item in the chest and shows a copy on the pedestal; an empty chest

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DataKeys;
 using EvsaLin.Languages.I2;
 using UnityEngine;
 

@@ -192,7 +192,7 @@ public class WitchPotionsPanel : MonoBehaviour
         MasterAudio.PlaySound("shop_item_sold");
 
         if(selectedRecipe != null)
-            craftedItem.Show(selectedRecipe.GetCraftedItem().GetSprite());
+            craftedItem.Show(ItemDatabase.GetSprite(selectedRecipe.GetCraftedItem()));
 
         // Stops the same button press from also reaching other GUI handlers.
         GUIManager.Instance.preventInputPropagation = true;
@@ -210,7 +210,7 @@ public class WitchPotionsPanel : MonoBehaviour
             {
                 // Scatters each ingredient at a random point within 50 units of the centre.
                 animationIngredients[i].transform.localPosition = UnityEngine.Random.insideUnitCircle * _ingredientRadius;
-                animationIngredients[i].Show(selectedRecipe.ingredients[i].GetRequiredItem().GetSprite());
+                animationIngredients[i].Show(ItemDatabase.GetSprite(selectedRecipe.ingredients[i].GetRequiredItem()));
             }
             else
             {
@@ -329,7 +329,7 @@ public class WitchPotionsPanel : MonoBehaviour
         // If the inventory is full the potion is dropped at the hero's feet instead of being lost.
         if (!HeroMerchant.Instance.heroMerchantInventory.TryAddItem(stack))
         {
-            stack.Drop(HeroMerchant.Instance.transform.position, Vector3.down);
+            stack.Drop(HeroMerchant.Instance.transform.position, Vector3.down, 30f);
         }
 
         // An emptied stack is destroyed; a stack only partly added keeps its remainder.

@@ -80,7 +80,7 @@ public class WitchSlotGUI : InventorySlotGUI
         this.imageItem.enabled = r != null;
         if(r != null)
         {
-            this.imageItem.sprite = r.GetCraftedItem().GetSprite();
+            this.imageItem.sprite = ItemDatabase.GetSprite(r.GetCraftedItem());
 
             // Locked recipes show as a faint black silhouette at 0.2 alpha; unlocked ones show in
             // full colour.

@@ -1,7 +1,8 @@
 // The start: what Unity's first scene would have started. It sets the data folder, registers the scene builders
 // and prefabs, makes the first scene (a GameObject with ReviewScreenBehaviour, which loads "Managers") and runs
 // the engine stand-in's loop until Application.Quit, or --frames N.
-// Options: --data DIR (default ./data), --frames N, --keys FILE (lines "FRAME KEY": KEY pressed on that frame).
+// Options: --data DIR (default ./data), --frames N, --keys FILE (lines "FRAME KEY": KEY pressed on that frame),
+// --slot N (once the main menu is up, slot N is played: loaded into the town, a new game if it was never saved).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +16,7 @@ namespace Start
         public static int Main(string[] args)
         {
             string data = "data", keys = null;
-            int frames = -1;
+            int frames = -1, slot = -1;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -23,13 +24,14 @@ namespace Start
                     case "--data": data = args[++i]; break;
                     case "--frames": frames = int.Parse(args[++i]); break;
                     case "--keys": keys = args[++i]; break;
+                    case "--slot": slot = int.Parse(args[++i]); break;
                     default:
-                        Console.Error.WriteLine("usage: Game [--data DIR] [--frames N] [--keys FILE]");
+                        Console.Error.WriteLine("usage: Game [--data DIR] [--frames N] [--keys FILE] [--slot N]");
                         return 2;
                 }
             }
             var presses = keys == null ? new List<KeyValuePair<int, KeyCode>>() : ReadKeys(keys);
-            Setup(data);
+            Setup(data, slot);
             while (!Application.isQuitting && (frames < 0 || Time.frameCount < frames))
             {
                 foreach (var p in presses) if (p.Key == Time.frameCount + 1) Input.PressKey(p.Value);
@@ -39,8 +41,9 @@ namespace Start
         }
 
         // Sets the game up as the program starts: a fresh world, the builders, then the first scene.
-        public static void Setup(string dataFolder)
+        public static void Setup(string dataFolder, int slot = -1)
         {
+            Scenes.SlotToLoad = slot;
             EngineLoop.Reset();
             EngineLoop.DataFolder = dataFolder;
             Directory.CreateDirectory(EngineLoop.DataFolder);

@@ -1,19 +1,176 @@
-// The start's builders of the "Managers" and "MainMenu" scenes.
+// The start's builders of the "Managers" and "MainMenu" scenes, and the hero's prefab. "Managers" is loaded
+// single by the review screen and stays; GameManager loads the main menu, the town and the dungeon beside it.
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Start
 {
     public static partial class Scenes
     {
+        /// <summary>
+        /// The slot that the start plays once the main menu is up (--slot N); -1 for none.
+        /// </summary>
+        public static int SlotToLoad = -1;
+
+        /// <summary>
+        /// Prefabs that code finds by name through PrefabRegister ("ItemStack"...): each part adds its own in its
+        /// Register*; the "Managers" builder hands them to the scene's PrefabRegister.
+        /// </summary>
+        public static readonly List<GameObject> RegisteredPrefabs = new List<GameObject>();
+
+        public const string HeroPrefab = "Hero/HeroMerchant";
+
         static partial void RegisterCore()
         {
+            RegisteredPrefabs.Clear();
             SceneManager.RegisterBuilder("Managers", BuildManagers);
+            SceneManager.RegisterBuilder(GameManager.MainMenuScene, BuildMainMenu);
+            SceneManager.RegisterBuilder(GameManager.TownScene, BuildTown);
+            Prefab.Make(HeroPrefab, BuildHero);
         }
 
         static void BuildManagers()
         {
+            // First, so that its Awake reads the platform and the data before the other managers wake.
+            GameObject core = new GameObject("GameManager");
+            GameManager gameManager = core.AddComponent<GameManager>();
+            core.AddComponent<HeroStatistics>();
+            gameManager.heroMerchantPrefab = Resources.Load<GameObject>(HeroPrefab);
+            gameManager.emblemPortalPrefab = Resources.Load<GameObject>("Dungeon/EmblemPortal");
+
+            new GameObject("PrefabRegister").AddComponent<PrefabRegister>().prefabs = new List<GameObject>(RegisteredPrefabs);
+            // Items brought back from the dungeon wait here for the results panel and the rival.
+            new GameObject("RecuperableItems");
+
+            GameObject canvas = new GameObject("Canvas - GUI", typeof(RectTransform));
+            GUIManager gui = canvas.AddComponent<GUIManager>();
+            gui.content = RectChild(canvas, "Content");
+            gui.dynamicBackground = RectChild(canvas, "DynamicBackground");
+            gui.dynamicForeground = RectChild(canvas, "DynamicForeground");
+            gui.darkLayer = RectChild(canvas, "DarkLayer").gameObject.AddComponent<Image>();
+            gui.darkLayer.enabled = false;
+            gui.fade = RectChild(canvas, "Fade").gameObject.AddComponent<Image>();
+            gui.fade.color = new Color(0f, 0f, 0f, 0f);
+            gui.fade.enabled = false;
+
+            // The wheel of the day's time, turned while the shop is open and when the day changes.
+            GameObject wheelPanel = RectChild(canvas, "DayAfternoonPanel").gameObject;
+            DayAfternoonPanel dayAfternoon = wheelPanel.AddComponent<DayAfternoonPanel>();
+            dayAfternoon.transformWheel = RectChild(wheelPanel, "Wheel");
+            dayAfternoon.transformDayTimeWheel = RectChild(dayAfternoon.transformWheel.gameObject, "DayTimeWheel");
+            dayAfternoon.imageFade = RectChild(wheelPanel, "Fade").gameObject.AddComponent<Image>();
+            dayAfternoon.textDayMonth = RectChild(wheelPanel, "DayMonth").gameObject.AddComponent<Text>();
+            gui.dayAfternoonPanel = dayAfternoon;
+
+            new GameObject("TimeManagerV2").AddComponent<TimeManagerV2>();
+            new GameObject("RecipeManager").AddComponent<RecipeManager>();
+            new GameObject("SoundManager").AddComponent<SoundManager>();
+
+            // One playlist controller for each of the manager's playlists.
+            PlaylistManager playlists = new GameObject("PlaylistManager").AddComponent<PlaylistManager>();
+            foreach (FieldInfo field in typeof(PlaylistManager).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.FieldType == typeof(PlaylistController))
+                {
+                    GameObject controller = new GameObject(field.Name);
+                    controller.transform.SetParent(playlists.transform, false);
+                    field.SetValue(playlists, controller.AddComponent<PlaylistController>());
+                }
+            }
+
             AddManagersHud();
+            AddManagersDungeon();
+            AddManagersOptions();
+        }
+
+        static RectTransform RectChild(GameObject parent, string name)
+        {
+            GameObject child = new GameObject(name, typeof(RectTransform));
+            child.transform.SetParent(parent.transform, false);
+            return (RectTransform)child.transform;
+        }
+
+        static GameObject Child(GameObject parent, string name, params System.Type[] components)
+        {
+            GameObject child = new GameObject(name, components);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        /// <summary>
+        /// The hero with the parts his Init finds by name: his art, the weapon and armour pieces, the trail.
+        /// </summary>
+        static void BuildHero(GameObject hero)
+        {
+            hero.tag = "Player";
+            hero.AddComponent<Rigidbody2D>();
+            hero.AddComponent<BoxCollider2D>();
+            hero.AddComponent<Animator>();
+            hero.AddComponent<SMAnimatorHandler>();
+            hero.AddComponent<HeroMerchantStats>();
+            HeroMerchantInventory inventory = hero.AddComponent<HeroMerchantInventory>();
+            HeroMerchantController controller = hero.AddComponent<HeroMerchantController>();
+            HeroMerchant merchant = hero.AddComponent<HeroMerchant>();
+            merchant.heroMerchantController = controller;
+
+            merchant.depthOrderer = Child(hero, "HeroMerchantArt", typeof(SpriteRenderer), typeof(SpriteDepthOrderRender)).GetComponent<SpriteDepthOrderRender>();
+            Child(hero, "AbilityGhostEffect", typeof(GhostEffect));
+            // What stands on each side of him, to act on.
+            controller.frontActionArea = Child(hero, "FrontActionArea", typeof(BoxCollider2D), typeof(ActionArea));
+            controller.backActionArea = Child(hero, "BackActionArea", typeof(BoxCollider2D), typeof(ActionArea));
+            controller.leftActionArea = Child(hero, "LeftActionArea", typeof(BoxCollider2D), typeof(ActionArea));
+            controller.rightActionArea = Child(hero, "RightActionArea", typeof(BoxCollider2D), typeof(ActionArea));
+            controller.MerchantHeroMerchantTrail = Child(hero, "MerchantTrail", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            controller.foresHeroMerchantTrail = Child(hero, "ForestTrail", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            controller.abilityEffect = Child(hero, "AbilityEffect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            // The items he carries hang from him, so they go with him from scene to scene.
+            inventory.weaponParent = Child(hero, "Weapon");
+            inventory.headParent = Child(hero, "Head", typeof(SpriteRenderer), typeof(Animator));
+            inventory.bodyParent = Child(hero, "Body", typeof(SpriteRenderer), typeof(Animator));
+            inventory.bootsParent = Child(hero, "Boots", typeof(SpriteRenderer), typeof(Animator));
+            inventory.abilityParent = Child(hero, "Ability");
+            inventory.potionParent = Child(hero, "Potion");
+            inventory.bagInventoryParent = Child(hero, "Bag");
+        }
+
+        static void BuildMainMenu()
+        {
+            GameObject menu = new GameObject("MainMenu", typeof(RectTransform));
+            Child(menu, "Logo", typeof(Image), typeof(MainMenuLogoSequence));
+            Child(menu, "CloudLeft", typeof(Image), typeof(MainMenuCloud)).GetComponent<MainMenuCloud>().moveDirection = MainMenuCloud.StartScreenCloudMoveDirection.Left;
+            Child(menu, "CloudRight", typeof(Image), typeof(MainMenuCloud)).GetComponent<MainMenuCloud>().moveDirection = MainMenuCloud.StartScreenCloudMoveDirection.Right;
+            Child(menu, "LowCloud", typeof(Image), typeof(MainMenuLowCloud));
+
+            if (SlotToLoad >= 0)
+            {
+                menu.AddComponent<SlotFromStart>().slot = SlotToLoad;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Stands in for the slot screen that the main menu lacks: once the menu is up, the slot given to the start
+    /// is played through GameManager (a new game when the slot has never been saved).
+    /// </summary>
+    public class SlotFromStart : MonoBehaviour
+    {
+        public int slot;
+
+        IEnumerator Start()
+        {
+            while (!GameManager.Instance.NotLoadingScene || SceneManager.GetActiveScene().name != GameManager.MainMenuScene)
+            {
+                yield return null;
+            }
+
+            Debug.Log("Playing slot " + slot);
+            GameManager.Instance.SelectGameSlot(slot);
+            GameManager.Instance.LoadTownSceneFromMainMenu();
         }
     }
 }

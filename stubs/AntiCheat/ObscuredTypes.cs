@@ -18,6 +18,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public override bool Equals(object obj) { return obj is ObscuredFloat && Equals((ObscuredFloat)obj); }
         public override int GetHashCode() { return hiddenValue.GetHashCode(); }
         public override string ToString() { return hiddenValue.ToString(); }
+        public string ToString(string format) { return hiddenValue.ToString(format); }
     }
 
     [Serializable]

@@ -51,7 +51,7 @@ namespace UnityEngine
             foreach (var c in from.components)
             {
                 if (c is Transform || c.destroyed) continue;
-                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                var copy = (Component)World.New(c.GetType());
                 FieldDefaults.FillNulls(copy);
                 copy.owner = to;
                 to.components.Add(copy);
@@ -72,7 +72,7 @@ namespace UnityEngine
 
         static Object CloneAsset(Object original)
         {
-            var copy = (Object)Activator.CreateInstance(original.GetType(), true);
+            var copy = (Object)World.New(original.GetType());
             CopyFields(original, copy, new Dictionary<object, object> { { original, copy } });
             copy.name = original.name + "(Clone)";
             if (copy is ScriptableObject) { Messages.Call(copy, "Awake", null, false); Messages.Call(copy, "OnEnable", null, false); }

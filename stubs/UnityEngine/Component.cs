@@ -52,7 +52,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        [NonSerialized] bool isEnabled = true;
+        [NonSerialized] bool isDisabled;
 
         // The engine's own bookkeeping of the messages sent to this behaviour.
         [NonSerialized] internal bool engineAwoken;
@@ -61,15 +61,15 @@ namespace UnityEngine
 
         public bool enabled
         {
-            get { return isEnabled; }
+            get { return !isDisabled; }
             set
             {
-                if (isEnabled == value) return;
-                isEnabled = value;
+                if (isDisabled != value) return;
+                isDisabled = !value;
                 World.OnEnabledChanged(this);
             }
         }
 
-        public bool isActiveAndEnabled { get { return isEnabled && owner != null && owner.activeInHierarchy && !destroyed; } }
+        public bool isActiveAndEnabled { get { return !isDisabled && owner != null && owner.activeInHierarchy && !destroyed; } }
     }
 }

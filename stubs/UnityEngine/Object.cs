@@ -10,20 +10,24 @@ namespace UnityEngine
         static int lastInstanceId;
 
         [NonSerialized] internal bool destroyed;
-        [NonSerialized] readonly int instanceId = --lastInstanceId;
-        [NonSerialized] string objectName = "";
+        [NonSerialized] int instanceId;
+        [NonSerialized] string objectName;
 
         public virtual string name
         {
-            get { return objectName; }
+            get { return objectName ?? ""; }
             set { objectName = value ?? ""; }
         }
 
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() { return instanceId; }
+        public int GetInstanceID()
+        {
+            if (instanceId == 0) instanceId = --lastInstanceId;
+            return instanceId;
+        }
 
-        public override int GetHashCode() { return instanceId; }
+        public override int GetHashCode() { return GetInstanceID(); }
 
         public override bool Equals(object other)
         {

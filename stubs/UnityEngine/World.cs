@@ -85,7 +85,7 @@ namespace UnityEngine
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (req != null && go.GetComponent(req) == null && !req.IsAbstract) AddComponent(go, req);
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = (Component)New(type);
             FieldDefaults.FillNulls(c);
             c.owner = go;
             go.components.Add(c);
@@ -100,6 +100,14 @@ namespace UnityEngine
                 }
             }
             return c;
+        }
+
+        // A script without a parameterless constructor is made without running one, as the engine does.
+        internal static object New(Type type)
+        {
+            return type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
         }
 
         // A behaviour made by Instantiate: it runs with the others once the clone is done.

@@ -30,5 +30,14 @@ namespace Game.Tests
             }
             Assert.True(condition(), what + " did not happen within " + maxFrames + " frames");
         }
+
+        // A program runs Platform.Init once; tests start the game many times in one process, so the platform's
+        // controllers (destroyed with the world) are dropped at each reset and made again by the next GameManager.
+        static TestGame()
+        {
+            EngineLoop.Resetting += () => typeof(EvsaLin.Platforms.Platform)
+                .GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, null);
+        }
     }
 }

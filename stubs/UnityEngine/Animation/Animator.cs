@@ -24,6 +24,9 @@ namespace UnityEngine
         public int fullPathHash { get { return m_Path; } }
         public float normalizedTime { get { return m_NormalizedTime; } }
 
+        // There are no clips: a state without motion lasts one second.
+        public float length { get { return 1f; } }
+
         public bool IsName(string name)
         {
             int hash = Animator.StringToHash(name);

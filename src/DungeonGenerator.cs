@@ -1,0 +1,343 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Builds a dungeon floor under the scene's DungeonManager. A floor is drawn from a seed (DungeonLevelBlueprint):
+/// each cell of the plan gets a room whose layout, taken from the DungeonRoomDatabase, has doors on the sides the
+/// plan joins; joined rooms' doors lead into each other. The first room gets the entrance behind the hero, the
+/// last one the exit to the next floor (or, on the last floor, the door of the culture's boss room when there is
+/// one). OnGeneratedDungeon fires once the floor stands.
+/// </summary>
+public static class DungeonGenerator
+{
+    public static event Action OnGeneratedDungeon;
+
+    /// <summary>
+    /// The floor standing now (culture, floor and seed), as a save record for the emblem portal.
+    /// </summary>
+    public static DungeonSaveInfo currentFloor;
+
+    public const string DatabasePath = "DungeonRoomDatabase";
+    public const string EntranceDoorPath = "DungeonGeneration/LastLevelDoor";
+    public const string ExitDoorPath = "DungeonGeneration/NextLevelDoor";
+    public const string BossRoomsPath = "DungeonGeneration/BossRooms/";
+
+    const int LastLevel = 2;
+    static readonly Vector2 roomSpacing = new Vector2(640f, 400f);
+
+    public static void GenerateDungeon(ItemMaster.Culture culture, int level, bool isTest)
+    {
+        Generate(culture, level, UnityEngine.Random.Range(1, int.MaxValue), isTest, null);
+    }
+
+    /// <summary>
+    /// The floor of the record, rebuilt from its seed; the hero comes back to the room that holds its portal.
+    /// </summary>
+    public static void GenerateSavedDungeon(DungeonSaveInfo info)
+    {
+        Generate(info.culture, info.floor, info.seed, false, info);
+    }
+
+    /// <summary>
+    /// A floor made by hand: the prefab's rooms, already joined, become the floor.
+    /// </summary>
+    public static void GenerateDungeonPrefab(GameObject prefab)
+    {
+        DungeonManager manager = GetManager();
+        if (manager == null)
+            return;
+        ClearFloor(manager);
+
+        GameObject instance = UnityEngine.Object.Instantiate(prefab);
+        while (instance.transform.childCount > 0)
+            instance.transform.GetChild(0).SetParent(manager.transform, true);
+        UnityEngine.Object.Destroy(instance);
+
+        var rooms = new List<DungeonRoom>(manager.GetComponentsInChildren<DungeonRoom>(true));
+        DungeonRoom first = rooms.Find(r => r.isInit);
+        if (first == null)
+            first = rooms[0];
+
+        manager.level = 0;
+        manager.culture = first.roomInfo.culture;
+        foreach (DungeonRoom room in rooms)
+        {
+            room.InitializeRoom();
+            room.RoomPlaced(0, false);
+            room.gameObject.SetActive(room == first);
+        }
+
+        currentFloor = new DungeonSaveInfo { culture = manager.culture, floor = 0 };
+        Finish(manager, rooms, first, first);
+    }
+
+    static void Generate(ItemMaster.Culture culture, int level, int seed, bool isTest, DungeonSaveInfo saved)
+    {
+        DungeonManager manager = GetManager();
+        if (manager == null)
+            return;
+        ClearFloor(manager);
+
+        DungeonRoomDatabase database = Resources.Load<DungeonRoomDatabase>(DatabasePath);
+        if (database.database.rooms == null)
+            database.LoadFromJSON();
+
+        // The rooms' own random picks (obstacle and enemy packs) follow the seed too.
+        UnityEngine.Random.InitState(seed);
+        DungeonLevelBlueprint plan = DungeonLevelBlueprint.Create(seed, isTest ? 1 : 7 + level * 2);
+
+        manager.level = level;
+        manager.culture = culture;
+        currentFloor = new DungeonSaveInfo { culture = culture, floor = level, seed = seed };
+
+        GameObject bossRoomPrefab = level == LastLevel ? Resources.Load<GameObject>(BossRoomsPath + culture) : null;
+        int exitSide = -1;
+        DungeonLevelBlueprint.Cell last = plan.last;
+        if (!isTest)
+        {
+            exitSide = plan.GetFreeSide(last);
+            if (exitSide == -1)
+            {
+                bossRoomPrefab = null;
+                exitSide = Array.FindIndex(last.doors, joined => !joined);
+            }
+        }
+
+        // Minimap coordinates start at 0; the boss room, beyond the last room, counts too.
+        int minX = plan.cells.Min(c => c.x), minY = plan.cells.Min(c => c.y);
+        if (bossRoomPrefab != null)
+        {
+            minX = Mathf.Min(minX, last.x + DungeonLevelBlueprint.StepX(exitSide));
+            minY = Mathf.Min(minY, last.y + DungeonLevelBlueprint.StepY(exitSide));
+        }
+
+        var rooms = new List<DungeonRoom>();
+        var roomOf = new Dictionary<DungeonLevelBlueprint.Cell, DungeonRoom>();
+        foreach (DungeonLevelBlueprint.Cell cell in plan.cells)
+        {
+            var sides = new List<DungeonRoomInfo.Doors>();
+            for (int side = 0; side < 4; side++)
+            {
+                if (cell.doors[side] || (cell == plan.first && side == DungeonLevelBlueprint.South) || (cell == last && side == exitSide))
+                    sides.Add((DungeonRoomInfo.Doors)(1 << side));
+            }
+
+            DungeonRoomInfo info;
+            if (isTest)
+                info = database.testRoomInfo;
+            else if (cell == plan.first)
+                info = database.initRoomInfo;
+            else if (cell == plan.healing)
+                info = database.healingRoomInfo;
+            else
+                info = PickRoom(database.GetRoomsByCulture(culture, level), sides);
+
+            info = JsonUtility.FromJson<DungeonRoomInfo>(JsonUtility.ToJson(info));
+            info.culture = culture;
+            info.availableDoors = sides;
+
+            DungeonRoom room = UnityEngine.Object.Instantiate(database.dungeonRoomPrefab, manager.transform).GetComponent<DungeonRoom>();
+            room.gameObject.SetActive(false);
+            room.name = "Room_" + (cell.x - minX) + "_" + (cell.y - minY) + "_" + info.name;
+            room.transform.localPosition = new Vector3(cell.x * roomSpacing.x, cell.y * roomSpacing.y, 0f);
+            room.x = cell.x - minX;
+            room.y = cell.y - minY;
+            room.isInit = cell == plan.first;
+            room.isEnd = cell == last;
+            room.InitializeRoom(info);
+
+            rooms.Add(room);
+            roomOf[cell] = room;
+        }
+
+        foreach (DungeonLevelBlueprint.Cell cell in plan.cells)
+        {
+            foreach (int side in new[] { DungeonLevelBlueprint.North, DungeonLevelBlueprint.East })
+            {
+                if (cell.doors[side])
+                {
+                    DungeonLevelBlueprint.Cell next = plan.GetCell(cell.x + DungeonLevelBlueprint.StepX(side), cell.y + DungeonLevelBlueprint.StepY(side));
+                    Join(roomOf[cell].roomDoors[side], roomOf[next].roomDoors[DungeonLevelBlueprint.Opposite(side)]);
+                }
+            }
+        }
+
+        DungeonRoom first = roomOf[plan.first];
+        manager.initialDungeonRoom = null;
+        manager.healingDungeonRoom = plan.healing != null ? roomOf[plan.healing] : null;
+        manager.bossRoom = null;
+
+        if (!isTest)
+        {
+            first.AddSpecialInitDoor(Resources.Load<GameObject>(EntranceDoorPath), DungeonLevelBlueprint.South);
+            first.GetComponentInChildren<DungeonLastLevelDoor>(true).Initialize();
+
+            DungeonRoom end = roomOf[last];
+            if (bossRoomPrefab != null)
+            {
+                DungeonBossRoom bossRoom = PlaceBossRoom(manager, bossRoomPrefab, end, exitSide, last);
+                bossRoom.x = last.x + DungeonLevelBlueprint.StepX(exitSide) - minX;
+                bossRoom.y = last.y + DungeonLevelBlueprint.StepY(exitSide) - minY;
+                manager.bossRoom = bossRoom;
+                rooms.Add(bossRoom);
+            }
+            else
+            {
+                end.ReplaceSpecialDoor(UnityEngine.Object.Instantiate(Resources.Load<GameObject>(ExitDoorPath)), end.roomDoors[exitSide]);
+                NextLevelDoor exit = end.GetComponentInChildren<NextLevelDoor>(true);
+                exit.culture = culture;
+                exit.Init(level, end);
+            }
+        }
+
+        foreach (DungeonRoom room in rooms)
+        {
+            if (!(room is DungeonBossRoom))
+                room.RoomPlaced(level, level > 0 && !room.isInit && room != manager.healingDungeonRoom && UnityEngine.Random.value < 0.2f);
+        }
+
+        DungeonRoom current = first;
+        if (saved != null)
+        {
+            Vector2 portal = saved.portalPosition;
+            current = rooms.OrderBy(r => Vector2.Distance(r.transform.position, portal)).First();
+        }
+        // The entrance door listens to the first room once it shows.
+        manager.initialDungeonRoom = first;
+        first.gameObject.SetActive(true);
+        current.gameObject.SetActive(true);
+
+        Debug.Log("DUNGEON - " + culture + " floor " + level + " generated from seed " + seed + ": " + rooms.Count + " rooms");
+        Finish(manager, rooms, first, current);
+    }
+
+    static void Finish(DungeonManager manager, List<DungeonRoom> rooms, DungeonRoom first, DungeonRoom current)
+    {
+        manager.dungeonRooms = rooms;
+        manager.initialDungeonRoom = first;
+        manager.currentDungeonRoom = current;
+        manager.totalDungeonRooms = rooms.Count;
+        manager.visitedDungeonRooms = 0;
+        manager.chestCount = 0;
+        manager.StartCoroutine(Announce(manager, rooms));
+    }
+
+    /// <summary>
+    /// The floor is announced on the next frame, once its rooms have woken: the manager starts, the minimap
+    /// draws it and OnGeneratedDungeon fires (the loading screen listens from the moment generation starts).
+    /// </summary>
+    static IEnumerator Announce(DungeonManager manager, List<DungeonRoom> rooms)
+    {
+        yield return null;
+        manager.Init();
+        manager.enabled = true;
+
+        if (HUDManager.Instance && HUDManager.Instance.minimap)
+        {
+            int width = 0, height = 0;
+            foreach (DungeonRoom room in rooms)
+            {
+                width = Mathf.Max(width, room.x + 1);
+                height = Mathf.Max(height, room.y + 1);
+            }
+            HUDManager.Instance.minimap.LoadDungeonGraphics(new Vector2(width, height), rooms);
+        }
+
+        if (OnGeneratedDungeon != null)
+            OnGeneratedDungeon();
+    }
+
+    static DungeonManager GetManager()
+    {
+        DungeonManager manager = DungeonManager.Instance;
+        if (manager == null)
+            Debug.LogError("DUNGEON - no DungeonManager in the scene: the dungeon scene is not loaded");
+        return manager;
+    }
+
+    static void ClearFloor(DungeonManager manager)
+    {
+        foreach (DungeonRoom room in manager.GetComponentsInChildren<DungeonRoom>(true))
+        {
+            room.transform.SetParent(null);
+            UnityEngine.Object.Destroy(room.gameObject);
+        }
+    }
+
+    /// <summary>
+    /// A layout with doors on all the given sides, weighted by its weight; with none, the layout that allows the
+    /// most of them.
+    /// </summary>
+    static DungeonRoomInfo PickRoom(List<DungeonRoomInfo> rooms, List<DungeonRoomInfo.Doors> sides)
+    {
+        List<DungeonRoomInfo> fitting = rooms.FindAll(r => sides.TrueForAll(s => r.availableDoors.Contains(s)));
+        if (fitting.Count == 0)
+        {
+            fitting = rooms.OrderByDescending(r => sides.Count(s => r.availableDoors.Contains(s))).Take(1).ToList();
+            Debug.LogWarning("DUNGEON - no room layout has doors on " + string.Join(",", sides) + "; using " + fitting[0].name);
+        }
+
+        float total = fitting.Sum(r => r.weight);
+        float roll = UnityEngine.Random.Range(0f, total);
+        foreach (DungeonRoomInfo room in fitting)
+        {
+            roll -= room.weight;
+            if (roll <= 0f)
+                return room;
+        }
+        return fitting[fitting.Count - 1];
+    }
+
+    /// <summary>
+    /// Two facing doors lead into each other: passing one puts the hero at the other's entry point.
+    /// </summary>
+    static void Join(DungeonDoor door, DungeonDoor other)
+    {
+        if (door == null || other == null)
+        {
+            Debug.LogError("DUNGEON - a joined side has no door: " + (door ? door.doorRoom.name : "?") + " / " + (other ? other.doorRoom.name : "?"));
+            return;
+        }
+        door.destinationRoom = other.doorRoom;
+        door.playerEnterDestinyRoomPoint = EntryPoint(other);
+        other.destinationRoom = door.doorRoom;
+        other.playerEnterDestinyRoomPoint = EntryPoint(door);
+    }
+
+    static Transform EntryPoint(DungeonDoor door)
+    {
+        Transform point = door.transform.Find("EnterPoint");
+        return point != null ? point : door.transform;
+    }
+
+    /// <summary>
+    /// Puts the culture's boss room beyond the given side of the last room: the boss room's entrance door goes
+    /// into the last room's wall, and its south door leads back.
+    /// </summary>
+    static DungeonBossRoom PlaceBossRoom(DungeonManager manager, GameObject prefab, DungeonRoom end, int side, DungeonLevelBlueprint.Cell last)
+    {
+        DungeonBossRoom bossRoom = UnityEngine.Object.Instantiate(prefab, manager.transform).GetComponent<DungeonBossRoom>();
+        bossRoom.gameObject.SetActive(false);
+        bossRoom.transform.localPosition = new Vector3((last.x + DungeonLevelBlueprint.StepX(side)) * roomSpacing.x, (last.y + DungeonLevelBlueprint.StepY(side)) * roomSpacing.y, 0f);
+        bossRoom.roomInfo.culture = manager.culture;
+
+        DungeonBossRoomEnterDoor enterDoor = bossRoom.bossRoomEnterDoor;
+        end.ReplaceSpecialDoor(enterDoor.gameObject, end.roomDoors[side]);
+        enterDoor.previousRoom = end;
+        enterDoor.bossRoom = bossRoom;
+        enterDoor.destinationRoom = bossRoom;
+        enterDoor.playerEnterDestinyRoomPoint = bossRoom.playerBossRoomDestinyPoint;
+        Transform back = EntryPoint(enterDoor);
+        back.position = enterDoor.transform.position + (end.transform.position - enterDoor.transform.position).normalized * 48f;
+
+        bossRoom.southDoor.doorRoom = bossRoom;
+        bossRoom.southDoor.destinationRoom = end;
+        bossRoom.southDoor.playerEnterDestinyRoomPoint = EntryPoint(enterDoor);
+
+        manager.dungeonBoosEnterDoor = enterDoor;
+        return bossRoom;
+    }
+}

@@ -1,0 +1,247 @@
+// The HUD's and the camera's part of the scenes: the camera rig (CameraManager), the HUD (HUDManager, under the
+// GUI canvas) and the image pop-up that hides it live with the managers; the town gives the camera its areas. Also the dialog prefabs that the code
+// instantiates by path: "Citizen/CitizenDialog" and "Dialogs/InteractiveDialog".
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using DigitalRuby.SimpleLUT;
+
+namespace Start
+{
+    public static partial class Scenes
+    {
+        static partial void RegisterHud()
+        {
+            Prefab.Make("Citizen/CitizenDialog", BuildCitizenDialog);
+            Prefab.Make("Dialogs/InteractiveDialog", BuildInteractiveDialog);
+        }
+
+        static partial void AddManagersHud()
+        {
+            BuildCameraRig();
+            BuildHud();
+        }
+
+        /// <summary>
+        /// The town holds the village and the dungeon entrances, the two areas the camera keeps to there. With no
+        /// layout in this build they are wide enough for anything placed in the town.
+        /// </summary>
+        static partial void AddTownHud()
+        {
+            CameraManager.Instance.townArea = new Rect(Vector2.zero, new Vector2(4096f, 4096f));
+            CameraManager.Instance.dungeonEntrancesArea = new Rect(Vector2.zero, new Vector2(4096f, 4096f));
+        }
+
+        static void BuildCameraRig()
+        {
+            // Built inactive so that CameraManager wakes with its cameras set.
+            GameObject rig = new GameObject("CameraManager");
+            rig.SetActive(false);
+            CameraManager manager = rig.AddComponent<CameraManager>();
+
+            // A room is 20 x 11 tiles of 24 units: a view 270 units high and 16:9 wide shows one.
+            Camera main = HudChild(rig, "Main Camera", typeof(Camera)).GetComponent<Camera>();
+            main.tag = "MainCamera";
+            main.orthographicSize = 135f;
+            main.transform.localPosition = new Vector3(0f, 0f, -10f);
+            main.gameObject.AddComponent<PixelBoy>().enabled = false;
+            MorningNightFilter filter = main.gameObject.AddComponent<MorningNightFilter>();
+            filter.nightEffect_v2 = main.gameObject.AddComponent<SimpleLUT>();
+            filter.nightEffect_v2.Amount = 0f;
+            filter.townNightFilter = Resources.Load<Texture2D>("Camera/TownNightFilter");
+            filter.shopNightFilter = Resources.Load<Texture2D>("Camera/ShopNightFilter");
+            filter.pirateDungeonFilter = Resources.Load<Texture2D>("Camera/PirateDungeonFilter");
+
+            Camera antiNight = HudChild(rig, "AntiNight Camera", typeof(Camera)).GetComponent<Camera>();
+            antiNight.orthographicSize = main.orthographicSize;
+            antiNight.transform.localPosition = main.transform.localPosition;
+            Camera gui = HudChild(rig, "GUI Camera", typeof(Camera)).GetComponent<Camera>();
+            gui.orthographicSize = main.orthographicSize;
+            gui.transform.localPosition = main.transform.localPosition;
+
+            manager._camera = main;
+            manager._AntiNightCamera = antiNight;
+            manager._GUICamera = gui;
+            manager.nightFilter = filter;
+            rig.SetActive(true);
+        }
+
+        /// <summary>
+        /// The HUD under the GUI canvas, set as GUIManager.HUDSPanel. Its parts: Money, BagInfo (background, icon,
+        /// button), Consumable, Attack, Boss, the minimap panel, the pendant shortcut, the wanderer warning and the
+        /// holder of the flying items.
+        /// </summary>
+        static void BuildHud()
+        {
+            GameObject hud = new GameObject("HUD", typeof(RectTransform));
+            hud.SetActive(false);
+            HUDManager manager = hud.AddComponent<HUDManager>();
+            GUIManager gui = Object.FindObjectOfType<GUIManager>();
+            if (gui)
+            {
+                hud.transform.SetParent(gui.transform, false);
+                gui.HUDSPanel = manager;
+            }
+
+            manager.moneyGroup = HudChild(hud, "Money", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            manager.textGold = HudChild(manager.moneyGroup.gameObject, "Gold", typeof(Text)).GetComponent<Text>();
+
+            manager.BagInfo = HudChild(hud, "BagInfo", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            manager.imageBackgroundBag = HudChild(manager.BagInfo.gameObject, "Background", typeof(Image)).GetComponent<Image>();
+            HudChild(manager.BagInfo.gameObject, "Icon", typeof(Image));
+            manager.imageButtonBag = HudChild(manager.BagInfo.gameObject, "Button", typeof(Image)).GetComponent<Image>();
+
+            manager.consumableGroup = HudChild(hud, "Consumable", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            manager.imageConsumable = HudChild(manager.consumableGroup.gameObject, "Icon", typeof(Image)).GetComponent<Image>();
+            manager.textConsumableQuantity = HudChild(manager.consumableGroup.gameObject, "Quantity", typeof(Text)).GetComponent<Text>();
+            manager.spriteEmptyConsumable = Resources.Load<Sprite>("HUD/EmptyConsumable");
+
+            manager.attackGroup = HudChild(hud, "Attack", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            manager.imageWeaponSet = HudChild(manager.attackGroup.gameObject, "WeaponSet", typeof(Image)).GetComponent<Image>();
+
+            manager.bossGroup = HudChild(hud, "Boss", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            manager.imageBossHealth = HudChild(manager.bossGroup.gameObject, "Health", typeof(Image)).GetComponent<Image>();
+            manager.imageBossHealth.type = Image.Type.Filled;
+            manager.textBossName = HudChild(manager.bossGroup.gameObject, "Name", typeof(Text)).GetComponent<Text>();
+
+            manager.minimap = BuildMinimap(hud);
+            manager.pendantShortcutHUD = BuildPendantShortcut(hud);
+            manager.wandererFeedback = BuildWandererFeedback(hud);
+            manager.itemAnimationsParent = (RectTransform)HudChild(hud, "ItemAnimations").transform;
+
+            hud.SetActive(true);
+
+            if (gui)
+            {
+                gui.imageConfirmationPanel = BuildImageConfirmation(gui.gameObject);
+            }
+        }
+
+        /// <summary>
+        /// The full-screen picture that hides the HUD until the player confirms it (GUIManager's image pop-up).
+        /// </summary>
+        static ImageConfirmationPanel BuildImageConfirmation(GameObject canvas)
+        {
+            GameObject go = HudChild(canvas, "ImageConfirmationPanel", typeof(CanvasGroup));
+            ImageConfirmationPanel panel = go.AddComponent<ImageConfirmationPanel>();
+            panel.canvasGroup = go.GetComponent<CanvasGroup>();
+            GameObject content = HudChild(go, "Content");
+            panel.fade = HudChild(content, "Fade", typeof(Image)).GetComponent<Image>();
+            panel.image = HudChild(content, "Image", typeof(Image)).GetComponent<Image>();
+            panel.coonfirmationButton = HudChild(content, "Confirm", typeof(CanvasGroup), typeof(Image)).GetComponent<CanvasGroup>();
+            return panel;
+        }
+
+        /// <summary>
+        /// Child 0 ("Content") is the visible map, which the panel shows only inside a dungeon.
+        /// </summary>
+        static MinimapPanel BuildMinimap(GameObject hud)
+        {
+            GameObject go = HudChild(hud, "Minimap");
+            GameObject content = HudChild(go, "Content");
+            MinimapPanel minimap = go.AddComponent<MinimapPanel>();
+            minimap.roomWidth = 32;
+            minimap.roomHeight = 32;
+            minimap.currentRoomColor = Color.white;
+            minimap.defaultRoomColor = new Color(0.6f, 0.6f, 0.6f, 1f);
+            GameObject scroll = HudChild(content, "Scroll", typeof(ScrollRect));
+            minimap.rect = scroll.GetComponent<ScrollRect>();
+            minimap.contentBackground = (RectTransform)HudChild(scroll, "Background").transform;
+            minimap.contentTopLayer = (RectTransform)HudChild(scroll, "TopLayer").transform;
+            minimap.rect.content = minimap.contentBackground;
+            minimap.minimapDetailLabel = HudChild(content, "DetailLabel", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+
+            // The room, door and icon sprites are art: placeholders named by their field.
+            foreach (FieldInfo field in typeof(MinimapPanel).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.FieldType == typeof(Sprite))
+                {
+                    field.SetValue(minimap, Resources.Load<Sprite>("HUD/Minimap/" + field.Name));
+                }
+            }
+            return minimap;
+        }
+
+        static PendantShortcutHUD BuildPendantShortcut(GameObject hud)
+        {
+            GameObject go = HudChild(hud, "PendantShortcut");
+            PendantShortcutHUD pendant = go.AddComponent<PendantShortcutHUD>();
+            pendant.imagePendant = HudChild(go, "Pendant", typeof(Image)).GetComponent<Image>();
+            pendant.imagePendantFill = HudChild(pendant.imagePendant.gameObject, "Fill", typeof(Image)).GetComponent<Image>();
+            pendant.imagePendantWave = HudChild(pendant.imagePendant.gameObject, "Wave", typeof(Image)).GetComponent<Image>();
+            pendant.imageMirror = HudChild(go, "Mirror", typeof(Image), typeof(MirrorSounds)).GetComponent<Image>();
+            HudChild(pendant.imageMirror.gameObject, "Items");
+            pendant.imageMirrorGradient = HudChild(pendant.imageMirror.gameObject, "Gradient", typeof(Image)).GetComponent<Image>();
+
+            pendant.mirrorAnimations = ScriptableObject.CreateInstance<SpriteAnimationDataCollection>();
+            pendant.mirrorAnimations.Add(SpriteAnimation("MirrorOpen", "HUD/Mirror/Open"));
+            pendant.mirrorAnimations.Add(SpriteAnimation("MirrorClose", "HUD/Mirror/Close"));
+            return pendant;
+        }
+
+        static WandererFeedback BuildWandererFeedback(GameObject hud)
+        {
+            GameObject go = HudChild(hud, "WandererFeedback", typeof(Image));
+            WandererFeedback feedback = go.AddComponent<WandererFeedback>();
+            feedback.image = go.GetComponent<Image>();
+            feedback.wandererIdleAnimations = new System.Collections.Generic.List<SpriteAnimationData>
+            {
+                SpriteAnimation("WandererIdle", "HUD/Wanderer/Idle")
+            };
+            feedback.wandererSpot = SpriteAnimation("WandererSpot", "HUD/Wanderer/Spot");
+            feedback.wandererAngry = SpriteAnimation("WandererAngry", "HUD/Wanderer/Angry");
+            return feedback;
+        }
+
+        /// <summary>
+        /// A one-frame animation of a placeholder sprite, at 12 frames a second.
+        /// </summary>
+        static SpriteAnimationData SpriteAnimation(string name, string spritePath)
+        {
+            SpriteAnimationData data = ScriptableObject.CreateInstance<SpriteAnimationData>();
+            data.name = name;
+            data.fps = 12;
+            data.sprites.Add(Resources.Load<Sprite>(spritePath));
+            return data;
+        }
+
+        /// <summary>
+        /// The speech bubble of citizens and scripted characters: child 0 the tail, child 1 the background with
+        /// the portrait, the text and the next button.
+        /// </summary>
+        static void BuildCitizenDialog(GameObject root)
+        {
+            root.AddComponent<RectTransform>();
+            root.AddComponent<CanvasGroup>();
+            root.AddComponent<CitizenDialog>();
+            HudChild(root, "Tail", typeof(Image));
+            GameObject background = HudChild(root, "Background", typeof(Image));
+            HudChild(background, "Portrait", typeof(Image));
+            HudChild(background, "Text", typeof(Text), typeof(CanvasGroup));
+            HudChild(background, "Next", typeof(Image));
+        }
+
+        /// <summary>
+        /// The accept/cancel bubble: child 0 accepts, child 1 cancels.
+        /// </summary>
+        static void BuildInteractiveDialog(GameObject root)
+        {
+            root.AddComponent<RectTransform>();
+            root.AddComponent<CanvasGroup>();
+            root.AddComponent<InteractiveDialog>();
+            HudChild(root, "Accept", typeof(Image), typeof(Button));
+            HudChild(root, "Cancel", typeof(Image), typeof(Button));
+        }
+
+        static GameObject HudChild(GameObject parent, string name, params System.Type[] components)
+        {
+            GameObject child = new GameObject(name, components);
+            if (child.GetComponent<RectTransform>() == null && parent.GetComponent<RectTransform>() != null)
+            {
+                child.AddComponent<RectTransform>();
+            }
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+    }
+}

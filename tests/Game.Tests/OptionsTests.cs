@@ -1,0 +1,202 @@
+// Options (job 4): settings changed in the options pop-up, written to the options file and read back at the next
+// start; keys rebound through the controls tab; and the rules those rest on.
+using System.IO;
+using System.Linq;
+using InControl;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class OptionsTests
+    {
+        // Starts the game in the given data folder, as the program does, until the managers' GUI is up.
+        static string StartIn(string folder)
+        {
+            // A fresh process has no action sets yet: the one kept by a previous test is let go.
+            Object.DestroyImmediate(InputActionsManager.Instance);
+            global::Start.Program.Setup(folder);
+            TestGame.RunUntil(() => GUIManager.Instance != null && GUIManager.Instance.optionsPanel.Content != null, 3000, "the managers' GUI");
+            EngineLoop.Run(30);
+            return folder;
+        }
+
+        static void Press(KeyCode key, int framesAfter = 12)
+        {
+            Input.PressKey(key);
+            EngineLoop.Run(framesAfter);
+        }
+
+        static OptionsPanel OpenOptions()
+        {
+            GUIManager.Instance.ShowOptionsPopUp();
+            EngineLoop.Run(20);
+            return GUIManager.Instance.optionsPanel;
+        }
+
+        // The controls tab is two tabs right of the game tab; the device selector then shows the keyboard rows.
+        static OptionsControlTabContent OpenKeyboardControls()
+        {
+            OpenOptions();
+            Press(KeyCode.C);
+            Press(KeyCode.C, 30);
+            var controls = Object.FindObjectOfType<OptionsControlTabContent>();
+            Assert.Equal(controls.dropdownDevice.gameObject, EventSystem.current.currentSelectedGameObject);
+            Press(KeyCode.D, 30);
+            Assert.True(controls.keyboardSelectables.parent.activeInHierarchy);
+            return controls;
+        }
+
+        // Selects the row, presses Return to listen and then the new key.
+        static void Rebind(OptionsControlSelectable row, KeyCode newKey)
+        {
+            EventSystem.current.SetSelectedGameObject(row.gameObject);
+            Press(KeyCode.Return, 5);
+            Press(newKey, 30);
+        }
+
+        static bool HasKey(PlayerAction action, Key key)
+        {
+            return action.UnfilteredBindings.Contains(new KeyBindingSource(key));
+        }
+
+        [Fact]
+        public void TextSpeedChangedInTheGameTabIsSavedAndReadBackAtTheNextStart()
+        {
+            string folder = StartIn(TestGame.Start());
+            OptionsPanel panel = OpenOptions();
+            var game = Object.FindObjectOfType<OptionsGameTabContent>();
+            Assert.Equal(1, game.dropdownTextSpeed.Index);
+
+            EventSystem.current.SetSelectedGameObject(game.dropdownTextSpeed.gameObject);
+            Press(KeyCode.D);
+            Assert.Equal(2, OptionsManager.Get("GAME", "TextSpeed", 1));
+
+            Press(KeyCode.Backspace, 30);
+            Assert.False(panel.IsActive());
+            string file = Directory.GetFiles(folder, "options.ini", SearchOption.AllDirectories).Single();
+            Assert.Contains("TextSpeed=2", File.ReadAllText(file));
+
+            // Nothing of this run is kept in memory: the next start reads the file.
+            OptionsManager.LoadString(string.Empty);
+            StartIn(folder);
+            Assert.Equal(2, OptionsManager.Get("GAME", "TextSpeed", 1));
+            OpenOptions();
+            Assert.Equal(2, Object.FindObjectOfType<OptionsGameTabContent>().dropdownTextSpeed.Index);
+        }
+
+        [Fact]
+        public void KeyReboundInTheControlsTabDrivesTheHerosActionAndSurvivesARestart()
+        {
+            string folder = StartIn(TestGame.Start());
+            OptionsControlTabContent controls = OpenKeyboardControls();
+            HeroMerchantActions actions = InputActionsManager.Instance.actions;
+            OptionsControlSelectable mainAttack = controls.keyboardSelectables.mainAttack;
+            Assert.Equal("J", mainAttack.textButtonPreview.text);
+
+            Rebind(mainAttack, KeyCode.H);
+            Assert.True(HasKey(actions.Action1, Key.H));
+            Assert.False(HasKey(actions.Action1, Key.J));
+            Assert.Equal("H", mainAttack.textButtonPreview.text);
+
+            Input.PressKey(KeyCode.H);
+            EngineLoop.Step();
+            Assert.True(actions.Action1.WasPressed);
+
+            Press(KeyCode.Backspace, 30);
+            Assert.False(GUIManager.Instance.optionsPanel.IsActive());
+
+            StartIn(folder);
+            Assert.NotSame(actions, InputActionsManager.Instance.actions);
+            Assert.True(HasKey(InputActionsManager.Instance.actions.Action1, Key.H));
+            Assert.False(HasKey(InputActionsManager.Instance.actions.Action1, Key.J));
+        }
+
+        [Fact]
+        public void KeyTakenFromAnotherActionGivesItTheReboundActionsOldKey()
+        {
+            StartIn(TestGame.Start());
+            OptionsControlTabContent controls = OpenKeyboardControls();
+            HeroMerchantActions actions = InputActionsManager.Instance.actions;
+
+            // K is the secondary attack's (Action3) key.
+            Rebind(controls.keyboardSelectables.mainAttack, KeyCode.K);
+
+            Assert.True(HasKey(actions.Action1, Key.K));
+            Assert.True(HasKey(actions.Action3, Key.J));
+            Assert.False(HasKey(actions.Action3, Key.K));
+            Assert.Equal("J", controls.keyboardSelectables.secondaryAttack.textButtonPreview.text);
+        }
+
+        [Fact]
+        public void ResetPutsTheDefaultKeysBack()
+        {
+            StartIn(TestGame.Start());
+            OptionsControlTabContent controls = OpenKeyboardControls();
+            Rebind(controls.keyboardSelectables.roll, KeyCode.X);
+            Assert.True(HasKey(InputActionsManager.Instance.actions.LeftTrigger, Key.X));
+
+            EventSystem.current.SetSelectedGameObject(controls.buttonReset.gameObject);
+            Press(KeyCode.Return, 30);
+
+            PlayerAction roll = InputActionsManager.Instance.actions.LeftTrigger;
+            Assert.True(HasKey(roll, Key.Space));
+            Assert.False(HasKey(roll, Key.X));
+            Assert.Equal("Space", controls.keyboardSelectables.roll.textButtonPreview.text);
+            Assert.False(GUIManager.Instance.optionsPanel.blockInput);
+        }
+
+        [Fact]
+        public void ListeningWithoutAKeyStopsAfterFourSecondsAndKeepsTheBinding()
+        {
+            StartIn(TestGame.Start());
+            OptionsControlTabContent controls = OpenKeyboardControls();
+            PlayerAction attack = InputActionsManager.Instance.actions.Action1;
+
+            EventSystem.current.SetSelectedGameObject(controls.keyboardSelectables.mainAttack.gameObject);
+            Press(KeyCode.Return, 5);
+            Assert.True(attack.IsListeningForBinding);
+            Assert.True(GUIManager.Instance.optionsPanel.blockInput);
+
+            EngineLoop.Run(4 * 60 + 30);
+            Assert.False(attack.IsListeningForBinding);
+            Assert.False(GUIManager.Instance.optionsPanel.blockInput);
+            Assert.True(HasKey(attack, Key.J));
+        }
+
+        [Fact]
+        public void VSyncTurnedOffIsAppliedWhenTheOptionsAreReadAtTheNextStart()
+        {
+            string folder = StartIn(TestGame.Start());
+            OpenOptions();
+            Press(KeyCode.C, 20);
+            var graphics = Object.FindObjectOfType<OptionsGraphicTabContent>();
+            EventSystem.current.SetSelectedGameObject(graphics.dropdownVSync.gameObject);
+            Press(KeyCode.A);
+            Assert.Equal(0, QualitySettings.vSyncCount);
+            Press(KeyCode.Backspace, 30);
+
+            OptionsManager.LoadString(string.Empty);
+            StartIn(folder);
+            Assert.Equal(0, QualitySettings.vSyncCount);
+        }
+
+        [Fact]
+        public void FirstStartTakesTheBundledOptionsAndLaterStartsOnlyTheirOwnCopy()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+            string bundled = Path.Combine(folder, "StreamingAssets", "options.ini");
+            Directory.CreateDirectory(Path.GetDirectoryName(bundled));
+            File.WriteAllText(bundled, "[GAME]\nTextSpeed=0\n");
+
+            StartIn(folder);
+            Assert.Equal(0, OptionsManager.Get("GAME", "TextSpeed", 1));
+
+            File.WriteAllText(bundled, "[GAME]\nTextSpeed=2\n");
+            OptionsManager.LoadString(string.Empty);
+            StartIn(folder);
+            Assert.Equal(0, OptionsManager.Get("GAME", "TextSpeed", 1));
+        }
+    }
+}

@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ShopTests
+    {
+        // A new slot played in the town, as the start's --slot N does.
+        static void PlayTown()
+        {
+            global::Start.Program.Setup(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")), 0);
+            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
+                && GameManager.Instance.NotLoadingScene && ShopManager.Instance != null && ShopManager.Instance.references != null, 900, "the town");
+            Random.InitState(7);
+        }
+
+        static ItemStack PutOnShowcase(string item, int quantity, int unitPrice)
+        {
+            ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName(item), quantity);
+            stack.unitSellingPrice = unitPrice;
+            ShopManager.Instance.references.shopShowcases[0].SetItemInPosition(stack, 0);
+            return stack;
+        }
+
+        static VisitorMind Judging(ItemStack stack)
+        {
+            VisitorMind judge = null;
+            TestGame.RunUntil(() => (judge = System.Array.Find(Object.FindObjectsOfType<VisitorMind>(), x => x.PickedItem() == stack
+                || x.LastItemValoration != ItemPriceValoration.Ignore)) != null, 3000, "a visitor judging the price");
+            return judge;
+        }
+
+        // The engine's animator ends a speech bubble when its clip is over; the stand-in runs no clips, so the
+        // test ends it through the bubble's state handler as the animator's state would.
+        static void EndBubble(VisitorMind mind, string state)
+        {
+            mind.transform.Find("Art/Bubble").GetComponent<SMAnimatorHandler>().InternalStateExit(Animator.StringToHash(state));
+        }
+
+        // The hero's action on an interactive: its trigger's event, as the action button fires it.
+        static void ActOn(Component interactive, ActionTrigger.ActionTriggerType type)
+        {
+            System.Array.Find(interactive.GetComponents<ActionTrigger>(), x => x.type == type).onExecuteAction.Invoke();
+        }
+
+        static int Gold { get { return (int)(float)HeroMerchant.Instance.heroMerchantStats.gold.Value; } }
+
+        [Fact]
+        public void ADaysSaleTakesAFairlyPricedStackFromTheShowcaseToTheCounterForGold()
+        {
+            PlayTown();
+            ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
+            CultureManager.Instance.DiscoverItem(ore);
+            int price = ItemPriceManager.Instance.GetCorrectPrice(ore);
+            ItemStack stack = PutOnShowcase("Iron Ore", 3, price);
+            int gold = Gold;
+
+            // Holding the action on the shop's door opens the shop.
+            ActOn(ShopManager.Instance.references.shopEntranceDoor, ActionTrigger.ActionTriggerType.longPressedActionTrigger);
+            Assert.False(ShopManager.Instance.IsShopClosed);
+            VisitorMind visitor = Judging(stack);
+            TestGame.RunUntil(() => visitor.PickedItem() == stack, 300, "the visitor taking the stack");
+            Assert.Equal(ItemPriceValoration.Cheap, visitor.LastItemValoration);
+            Assert.Null(ShopManager.Instance.references.shopShowcases[0].itemPositions[0].itemStack);
+
+            EndBubble(visitor, "TalkCheap");
+            CashPoint cash = ShopManager.Instance.references.shopCash;
+            TestGame.RunUntil(() => cash.visitorBuying != null, 1200, "the visitor at the counter");
+            EngineLoop.Run(40);
+            ActOn(cash, ActionTrigger.ActionTriggerType.instantActionTrigger);
+
+            Assert.Equal(gold + price * 3, Gold);
+            Assert.Equal(price, ItemPriceManager.Instance.GetLastPrice(ore, ItemPriceValoration.Cheap));
+            TestGame.RunUntil(() => cash.visitorBuying == null && visitor == null, 1200, "the visitor leaving");
+        }
+
+        [Fact]
+        public void AStackPricedFarAboveItsValueIsRefusedAndTheRefusalRemembered()
+        {
+            PlayTown();
+            ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
+            CultureManager.Instance.DiscoverItem(ore);
+            int price = ItemPriceManager.Instance.GetCorrectPrice(ore) * 3;
+            ItemStack stack = PutOnShowcase("Iron Ore", 2, price);
+            int gold = Gold;
+
+            ShopManager.Instance.references.shopEntranceDoor.OpenShop();
+            VisitorMind visitor = Judging(stack);
+            Assert.Equal(ItemPriceValoration.TooExpensive, visitor.LastItemValoration);
+            Assert.Equal(price, ItemPriceManager.Instance.GetLastPrice(ore, ItemPriceValoration.TooExpensive));
+            EndBubble(visitor, "TalkTooExpensive");
+            EngineLoop.Run(120);
+
+            Assert.Same(stack, ShopManager.Instance.references.shopShowcases[0].itemPositions[0].itemStack);
+            Assert.Null(visitor.PickedItem());
+            Assert.Equal(gold, Gold);
+        }
+
+        // Exposes the visitors' judgement of a price.
+        class Judge : CommonVisitorMind
+        {
+            public ItemPriceValoration Of(ItemStack stack, float overprice) { return GetPriceValoration(stack, overprice); }
+        }
+
+        [Fact]
+        public void APriceIsJudgedAgainstTheItemsValueAndTheVisitorsOverprice()
+        {
+            PlayTown();
+            var judge = new GameObject("Judge").AddComponent<Judge>();
+            ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName("Golem Shard"), 1);
+            int value = ItemPriceManager.Instance.GetCorrectPrice(stack.master);
+            var cases = new Dictionary<float, ItemPriceValoration>
+            {
+                { 0.5f, ItemPriceValoration.TooCheap }, { 0.95f, ItemPriceValoration.Cheap }, { 1f, ItemPriceValoration.Cheap },
+                { 1.1f, ItemPriceValoration.Expensive }, { 2f, ItemPriceValoration.TooExpensive }
+            };
+            foreach (var c in cases)
+            {
+                stack.unitSellingPrice = (int)(value * c.Key);
+                Assert.Equal(c.Value, judge.Of(stack, 0f));
+            }
+            // A noble's overprice makes an expensive price a fair one.
+            stack.unitSellingPrice = (int)(value * 1.1f);
+            Assert.Equal(ItemPriceValoration.Cheap, judge.Of(stack, 0.2f));
+
+            // A quest's proof item is cloned into the catalogue once, has no value and is ignored.
+            Quest hunt = QuestManager.GetQuests(x => !string.IsNullOrEmpty(x.killQuestTarget))[0];
+            QuestManager.GenerateItemForQuest(hunt);
+            QuestManager.GenerateItemForQuest(hunt);
+            ItemMaster notes = ItemDatabase.GetItemByName(hunt.killQuestTarget);
+            Assert.True(ItemDatabase.IsGenerated(notes));
+            Assert.Single(ItemDatabase.GetItems(x => x.name == hunt.killQuestTarget));
+            ItemStack proof = ItemStack.Create(notes, 1);
+            proof.unitSellingPrice = 100;
+            Assert.Equal(ItemPriceValoration.Ignore, judge.Of(proof, 0f));
+        }
+
+        [Fact]
+        public void TheCatalogueGivesEachItemItsKindAndStacksFillUpToTheirMaximum()
+        {
+            PlayTown();
+            Assert.IsType<ConsumableItemMaster>(ItemDatabase.GetItemByName("HP Potion I"));
+            Assert.IsType<ShortSwordWeaponMaster>(ItemDatabase.GetItemByName("Training Sword"));
+            Assert.Null(ItemDatabase.GetItemByName("No Such Item"));
+            Assert.Null(ItemDatabase.CloneItem("", "KEY", ItemDatabase.GetItemByName("Coin")));
+
+            HeroMerchantInventory bag = HeroMerchant.Instance.heroMerchantInventory;
+            ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
+            Assert.True(bag.TryAddItem(ItemStack.Create(ore, 8)));
+            Assert.True(bag.TryAddItem(ItemStack.Create(ore, 5)));
+            var stacks = new List<ItemStack>();
+            bag.GetAllItemsNonAlloc(ore, stacks);
+            Assert.Equal(new[] { ore.maxStack, 13 - ore.maxStack }, stacks.ConvertAll(x => x.Quantity).ToArray());
+
+            // A potion is kept for the dungeon: outside it, using one spends nothing.
+            ItemStack potion = ItemStack.Create(ItemDatabase.GetItemByName("HP Potion I"), 2);
+            Assert.False(potion.Consumable.SendConsumeEvent());
+            Assert.Equal(2, potion.Quantity);
+            // A decoration is used on pickup and becomes the shop's to place.
+            Assert.True(bag.TryAddItem(ItemStack.Create(ItemDatabase.GetItemByName("MerchantTablePot"), 1)));
+            Assert.Contains("MerchantTablePot", GameManager.Instance.currentGameSlot.decorativeItemsDiscovered);
+        }
+
+        [Fact]
+        public void AQuestAcceptedFromAVisitorComesDueOnADayNoOtherGiverReturns()
+        {
+            PlayTown();
+            ActOn(ShopManager.Instance.references.shopEntranceDoor, ActionTrigger.ActionTriggerType.longPressedActionTrigger);
+            VisitorGenerator generator = ShopManager.Instance.visitorGenerator;
+            VisitorGenerator.QuestVisitorGenerationParams giver = generator.questVisitors[0];
+            Agent agent = generator.SpawnVisitor(generator.questVisitorPrefab.gameObject);
+            agent.GetComponent<Animator>().runtimeAnimatorController = giver.runtimeAnimatorController;
+            QuestVisitorMind mind = agent.GetComponent<QuestVisitorMind>();
+            mind.visitorType = giver.questVisitorType;
+            QuestPoint point = ShopManager.Instance.references.shopQuest;
+            TestGame.RunUntil(() => point.offeringVisitor == agent, 1200, "the quest giver at the quest point");
+            // Another giver already comes back on the day this quest would be due.
+            var other = new ActiveQuest(mind.selectedQuest, true, "Other");
+            HeroMerchant.Instance.activeQuests.Add(other);
+
+            // The hero accepts in the quest panel.
+            agent.SendAgentMessage(new QuestTransactionComplete(true));
+            EngineLoop.Run(10);
+
+            ActiveQuest accepted = HeroMerchant.Instance.activeQuests.Find(x => x.giverVisitorPrefabName == giver.runtimeAnimatorController.name);
+            Assert.Same(mind.selectedQuest, accepted.quest);
+            Assert.Equal(MoonlighterCalendar.TotalDays + accepted.quest.daysToComplete, other.completeDay);
+            Assert.Equal(other.completeDay + 1, accepted.completeDay);
+            Assert.Null(point.offeringVisitor);
+        }
+
+        [Fact]
+        public void ABagEffectReachesOnlyTheNeighboursInsideTheGrid()
+        {
+            Assert.Equal(-HeroMerchantInventory.width + 1, InventorySlotAction.GetIndexByDirection(InventorySlotAction.Direction.TopRight));
+            int lastOfFirstRow = HeroMerchantInventory.width - 1;
+            Assert.False(InventorySlotAction.CanAffectSlotFrom(lastOfFirstRow, InventorySlotAction.Direction.Right));
+            Assert.False(InventorySlotAction.CanAffectSlotFrom(lastOfFirstRow, InventorySlotAction.Direction.Top));
+            Assert.True(InventorySlotAction.CanAffectSlotFrom(lastOfFirstRow, InventorySlotAction.Direction.BottomLeft));
+            Assert.False(InventorySlotAction.CanAffectSlotFrom(HeroMerchantInventory.width, InventorySlotAction.Direction.Left));
+        }
+    }
+}
