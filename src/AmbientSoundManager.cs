@@ -68,13 +68,13 @@ public class AmbientSoundManager
 			{
 				playSoundResult.ActingVariation.FadeOutNow(0.2f);
 				
-				var name = playSoundResult.ActingVariation.SoundGroupName;
+				var variation = playSoundResult.ActingVariation;
 				// The hard stop waits for the 0.2 s fade; the shared id lets the next call finish
 				// it early.
 				DOVirtual.DelayedCall(0.2f,
 					() =>
 					{
-						MasterAudio.StopAllOfSound(name);
+						variation.Stop();
 					}).SetId("ambient");
 			}
 			_currentAmbientPlaying.Clear();

@@ -31,6 +31,7 @@ public class CalendarPanel : SideInventoryPanelContainer
 	public override void Enable()
 	{
 		base.Enable();
+		_daysPassedOffset = _monthOffset = 0;
 		monthPanel.Init(MoonlighterCalendar.TotalDays);
 		for (int i = 0; i < imageQuest.Count; i++)
 		{

@@ -439,6 +439,7 @@ public class CarnivorousMutaeBossBehaviour : BossBehaviour {
         }
     }
     public void OnEnemyDead(EnemyBehaviour enemy){
+        spawnedEnemies.Remove(enemy);
     }
 
     Vector3 GetRandomCircleBorderPoint(float radius)

@@ -151,6 +151,14 @@ public class DecorativePanel : Panel {
         _maxPage = _validItems.Count / decorativeSlots.Count;
     }
 
+    public override void Enable() {
+        base.Enable();
+
+        // The first page of decorations is shown, with its first one selected, and the panel takes input.
+        SetPage(0);
+        receiveInput = true;
+    }
+
     public override void Disable() {
         base.Disable();
 

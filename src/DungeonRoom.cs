@@ -158,6 +158,13 @@ public class DungeonRoom : MonoBehaviour
             }
         }
 
+        // The chests the layout placed belong to the room (the special chests register themselves as they start).
+        foreach (Chest chest in GetComponentsInChildren<Chest>(true))
+        {
+            if (chest.GetType() == typeof(Chest) && !roomChests.Contains(chest))
+                roomChests.Add(chest);
+        }
+
         _pendingEnemies = null;
         if (roomInfo.enemiesSpawnPacks != null && roomInfo.enemiesSpawnPacks.Count > 0)
         {
@@ -221,6 +228,10 @@ public class DungeonRoom : MonoBehaviour
             CancelInvoke("SpawnPendingEnemies");
             CancelInvoke("StartEnemies");
             Invoke(_pendingEnemies != null ? "SpawnPendingEnemies" : "StartEnemies", enemiesAppearDelay);
+        }
+        else
+        {
+            UnlockChests();
         }
 
         if (OnRoomEnter != null)
@@ -387,9 +398,19 @@ public class DungeonRoom : MonoBehaviour
     {
         if (HeroMerchant.Instance && IsCurrentRoom())
             HeroMerchant.Instance.IsInCombat = false;
+        UnlockChests();
 
         if (OnAllEnemiesDefeated != null)
             OnAllEnemiesDefeated();
+    }
+
+    /// <summary>
+    /// A room's chests stay locked while it holds enemies.
+    /// </summary>
+    void UnlockChests()
+    {
+        foreach (Chest chest in GetComponentsInChildren<Chest>())
+            chest.isLocked = false;
     }
 
     bool IsCurrentRoom()

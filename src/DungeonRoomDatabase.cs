@@ -133,6 +133,10 @@ public class DungeonRoomDatabase : ScriptableObject
     [ContextMenu("SaveRoomsToJSON")]
     public void SaveRoomsToJSON()
     {
+        // Written back as LoadFromJSON reads it, into the project's Resources folder.
+        _lastFile = System.IO.Path.Combine(Application.dataPath, "Resources/" + filename + ".json");
+        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_lastFile));
+        System.IO.File.WriteAllText(_lastFile, JsonUtility.ToJson(database, true));
     }
 
     private void RefreshAssets()

@@ -104,11 +104,7 @@ public class GameManager : MonoBehaviour
 
         // The platform first: the saves and the options are read through it.
         Platform.Init();
-        AchievementDatabase achievements = null;
-        if (FsJSONManager.Deserialize<AchievementDatabase>(Resources.Load<TextAsset>("achievements").text, ref achievements))
-        {
-            Platform.Achievements.Init(achievements);
-        }
+        Platform.Achievements.Init(new MoonlighterAchievements());
 
         Constants.ReadDefaultFile();
         ItemDatabase.Init();
@@ -138,6 +134,12 @@ public class GameManager : MonoBehaviour
 
     private void Update()
     {
+        // The developer's console (HUDDebug opens and closes the panel as this flag says; the panel clears it).
+        if (debug && Input.GetKeyDown(KeyCode.BackQuote))
+        {
+            consoleDebug = !consoleDebug;
+        }
+
         if (currentGameSlot != null && _hero != null)
         {
             currentGameSlot.achievements.totalPlayTime += Time.unscaledDeltaTime;
@@ -473,6 +475,12 @@ public class GameManager : MonoBehaviour
         string previous = _loadedScene;
         _loadedScene = null;
         NotLoadingScene = false;
+        // A panel that has just closed itself (the results) still holds the GUI's slot until the GUI's next
+        // frame; it is let go now, so that the loading panel can open.
+        if (GUIManager.Instance && GUIManager.Instance.currentInventory && !GUIManager.Instance.currentInventory.IsActive())
+        {
+            GUIManager.Instance.currentInventory = null;
+        }
         _willInDungeon = false;
         _dungeonPortal = null;
         return previous;

@@ -788,7 +788,7 @@ public class HeroMerchantController : MonoBehaviour
     private void Start()
     {
         _lowerDeadZone = Constants.GetFloat("lowerDeadZone");
-        _quickConsumeUsePendantDelay = Constants.GetFloat("quickConsumeFirstDelay");
+        _quickConsumeItemDelay = Constants.GetFloat("quickConsumeFirstDelay");
         holesMask = 1 << LayerMask.NameToLayer("SunkenObstacle");
         items = 1 << LayerMask.NameToLayer("Item");
         UpdateTrailByCulture(ItemMaster.Culture.Merchant);
@@ -1861,7 +1861,7 @@ public class HeroMerchantController : MonoBehaviour
         {
             blockDirection = Vector3.up;
         }
-        if (state.IsName("BlockPunchkDown") || state.IsName("BlockingDownMove") || state.IsName("BlockingDown"))
+        if (state.IsName("BlockPunchDown") || state.IsName("BlockingDownMove") || state.IsName("BlockingDown"))
         {
             blockDirection = -1f * Vector3.up;
         }
@@ -1873,8 +1873,8 @@ public class HeroMerchantController : MonoBehaviour
         {
             blockDirection = -1f * Vector3.right;
         }
-        // The enemy must be within 60° of the block direction to be blocked.
-        return Vector3.Angle(blockDirection, enemy.transform.position - transform.position) < defensiveFieldOfVisionAngle;
+        // The enemy must be within 60° of the block direction to be blocked; with no block playing there is none.
+        return blockDirection != Vector3.zero && Vector3.Angle(blockDirection, enemy.transform.position - transform.position) < defensiveFieldOfVisionAngle;
     }
 
     public bool IsObjectInFieldOfVision(GameObject otherObject)

@@ -80,10 +80,10 @@ public class MoonlighterConsoleDebugPanel : MonoBehaviour
 		{
 			"Enemies/Animations/Desert/BardPuppet", "Enemies/Animations/Desert/ClothTangle", "Enemies/Animations/Desert/DesertBabySlime", "Enemies/Animations/Desert/DesertSlime", "Enemies/Animations/Desert/FirePuppet", "Enemies/Animations/Desert/KatamariGolem", "Enemies/Animations/Desert/LavaCatapultGolem", "Enemies/Animations/Desert/MagicianPuppet", "Enemies/Animations/Desert/MotherGolem", "Enemies/Animations/Desert/PatrolGolem"
 		},
-		new string[12]
+		new string[10]
 		{
-			"Enemies/Animations/Tesla/DeathGenerator", "Enemies/Animations/Tesla/ElectricPost", "Enemies/Animations/Tesla/ElectromagneticBall", "Enemies/Animations/Tesla/GraafGenerator", "Enemies/Animations/Tesla/Recharger", "Enemies/Animations/Tesla/RepairDrone", "Enemies/Animations/Tesla/TechBabySlime", "Enemies/Animations/Tesla/TechResultAnimations", "Enemies/Animations/Tesla/TechSlime", "Enemies/Animations/Tesla/TechTurret",
-			"Enemies/Animations/Tesla/TeslaBoss", "Enemies/Animations/Tesla/TeslaTangle"
+			"Enemies/Animations/Tesla/DeathGenerator", "Enemies/Animations/Tesla/ElectricPost", "Enemies/Animations/Tesla/ElectromagneticBall", "Enemies/Animations/Tesla/GraafGenerator", "Enemies/Animations/Tesla/Recharger", "Enemies/Animations/Tesla/RepairDrone", "Enemies/Animations/Tesla/TechBabySlime", "Enemies/Animations/Tesla/TechSlime", "Enemies/Animations/Tesla/TechTurret",
+			"Enemies/Animations/Tesla/TeslaTangle"
 		},
 		new string[1] { "Enemies/Animations/Common/Wanderer" }
 	};

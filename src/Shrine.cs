@@ -40,7 +40,7 @@ public class Shrine : MonoBehaviour, IActionable {
     }
 
     public bool IsInstantActionBlocked () {
-        return myRoom.AreAllEnemiesDefeated ();
+        return !myRoom.AreAllEnemiesDefeated ();
     }
 
     public string GetInstantActionText () {

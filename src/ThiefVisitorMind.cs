@@ -145,6 +145,9 @@ public class ThiefVisitorMind : CommonVisitorMind
         _movingTo = MovingTo.None;
         _lapse = lapse;
         _state = State.Visiting;
+        // A victim given up is dropped, so the next search looks for one again.
+        _showcaseToSteal = null;
+        _visitorToSteal = null;
     }
      
     protected void ChangeToSearchingVictim()

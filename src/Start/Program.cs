@@ -2,7 +2,11 @@
 // and prefabs, makes the first scene (a GameObject with ReviewScreenBehaviour, which loads "Managers") and runs
 // the engine stand-in's loop until Application.Quit, or --frames N.
 // Options: --data DIR (default ./data), --frames N, --keys FILE (lines "FRAME KEY": KEY pressed on that frame),
-// --slot N (once the main menu is up, slot N is played: loaded into the town, a new game if it was never saved).
+// --slot N (once the main menu is up, slot N is played: loaded into the town, a new game if it was never saved),
+// --scene NAME (once the main menu is up, the developer scene NAME opens in its place, e.g. RoomEditor),
+// --debug (GameManager.debug: the debug shortcuts, and the console panel that BackQuote opens),
+// --tutorial N (once the main menu is up, slot N is played as a new game starts: the tutorial's next scene not yet
+// played, from the intro; the town once the tutorial has been played).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,8 +19,9 @@ namespace Start
     {
         public static int Main(string[] args)
         {
-            string data = "data", keys = null;
-            int frames = -1, slot = -1;
+            string data = "data", keys = null, scene = null;
+            bool debug = false;
+            int frames = -1, slot = -1, tutorial = -1;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -25,13 +30,16 @@ namespace Start
                     case "--frames": frames = int.Parse(args[++i]); break;
                     case "--keys": keys = args[++i]; break;
                     case "--slot": slot = int.Parse(args[++i]); break;
+                    case "--scene": scene = args[++i]; break;
+                    case "--debug": debug = true; break;
+                    case "--tutorial": tutorial = int.Parse(args[++i]); break;
                     default:
-                        Console.Error.WriteLine("usage: Game [--data DIR] [--frames N] [--keys FILE] [--slot N]");
+                        Console.Error.WriteLine("usage: Game [--data DIR] [--frames N] [--keys FILE] [--slot N] [--scene NAME] [--debug] [--tutorial N]");
                         return 2;
                 }
             }
             var presses = keys == null ? new List<KeyValuePair<int, KeyCode>>() : ReadKeys(keys);
-            Setup(data, slot);
+            Setup(data, slot, scene, debug, tutorial);
             while (!Application.isQuitting && (frames < 0 || Time.frameCount < frames))
             {
                 foreach (var p in presses) if (p.Key == Time.frameCount + 1) Input.PressKey(p.Value);
@@ -41,9 +49,12 @@ namespace Start
         }
 
         // Sets the game up as the program starts: a fresh world, the builders, then the first scene.
-        public static void Setup(string dataFolder, int slot = -1)
+        public static void Setup(string dataFolder, int slot = -1, string scene = null, bool debug = false, int tutorial = -1)
         {
+            Scenes.TutorialSlot = tutorial;
             Scenes.SlotToLoad = slot;
+            Scenes.SceneToOpen = scene;
+            Scenes.DebugTools = debug;
             EngineLoop.Reset();
             EngineLoop.DataFolder = dataFolder;
             Directory.CreateDirectory(EngineLoop.DataFolder);

@@ -31,12 +31,15 @@ namespace Start
             SceneManager.RegisterBuilder("Managers", BuildManagers);
             SceneManager.RegisterBuilder(GameManager.MainMenuScene, BuildMainMenu);
             SceneManager.RegisterBuilder(GameManager.TownScene, BuildTown);
+            RegisterItems();
             Prefab.Make(HeroPrefab, BuildHero);
         }
 
         static void BuildManagers()
         {
-            // First, so that its Awake reads the platform and the data before the other managers wake.
+            // Before GameManager, whose Awake fills it with the recipes (its own Awake starts it empty).
+            new GameObject("RecipeManager").AddComponent<RecipeManager>();
+            // Next, so that its Awake reads the platform and the data before the other managers wake.
             GameObject core = new GameObject("GameManager");
             GameManager gameManager = core.AddComponent<GameManager>();
             core.AddComponent<HeroStatistics>();
@@ -46,8 +49,11 @@ namespace Start
             new GameObject("PrefabRegister").AddComponent<PrefabRegister>().prefabs = new List<GameObject>(RegisteredPrefabs);
             // Items brought back from the dungeon wait here for the results panel and the rival.
             new GameObject("RecuperableItems");
+            // Items sent home from the dungeon (the home chest, the send-to-shop effect) wait here for the shop.
+            new GameObject("RescuedItems");
 
             GameObject canvas = new GameObject("Canvas - GUI", typeof(RectTransform));
+            canvas.AddComponent<Canvas>();
             GUIManager gui = canvas.AddComponent<GUIManager>();
             gui.content = RectChild(canvas, "Content");
             gui.dynamicBackground = RectChild(canvas, "DynamicBackground");
@@ -66,9 +72,9 @@ namespace Start
             dayAfternoon.imageFade = RectChild(wheelPanel, "Fade").gameObject.AddComponent<Image>();
             dayAfternoon.textDayMonth = RectChild(wheelPanel, "DayMonth").gameObject.AddComponent<Text>();
             gui.dayAfternoonPanel = dayAfternoon;
+            AddManagersHero(canvas);
 
             new GameObject("TimeManagerV2").AddComponent<TimeManagerV2>();
-            new GameObject("RecipeManager").AddComponent<RecipeManager>();
             new GameObject("SoundManager").AddComponent<SoundManager>();
 
             // One playlist controller for each of the manager's playlists.
@@ -86,6 +92,10 @@ namespace Start
             AddManagersHud();
             AddManagersDungeon();
             AddManagersOptions();
+            AddManagersTown();
+            AddManagersStory();
+            AddManagersTools();
+            AddManagersMisc();
         }
 
         static RectTransform RectChild(GameObject parent, string name)
@@ -111,7 +121,9 @@ namespace Start
             hero.AddComponent<Rigidbody2D>();
             hero.AddComponent<BoxCollider2D>();
             hero.AddComponent<Animator>();
-            hero.AddComponent<SMAnimatorHandler>();
+            SMAnimatorHandler states = hero.AddComponent<SMAnimatorHandler>();
+            states.names = HeroStates();
+            states.nameHashes = states.names.ConvertAll(Animator.StringToHash);
             hero.AddComponent<HeroMerchantStats>();
             HeroMerchantInventory inventory = hero.AddComponent<HeroMerchantInventory>();
             HeroMerchantController controller = hero.AddComponent<HeroMerchantController>();
@@ -128,6 +140,18 @@ namespace Start
             controller.MerchantHeroMerchantTrail = Child(hero, "MerchantTrail", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             controller.foresHeroMerchantTrail = Child(hero, "ForestTrail", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             controller.abilityEffect = Child(hero, "AbilityEffect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            // Holding B in the dungeon charges the pendant (or feeds the mirror); only grass and the tutorial turn it off.
+            controller.canUseMirrorShortcut = true;
+            controller.potionGameObjectEffect = Resources.Load<GameObject>("Hero/PotionEffect");
+            // The flash of a shield charge lost to a hit, and its wave.
+            merchant.spriteRendererWillShieldLoss = Child(hero, "ShieldLoss", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            merchant.spriteRendererWillShieldLossWave = Child(hero, "ShieldLossWave", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            merchant.willShieldLossAnimation = ScriptableObject.CreateInstance<SpriteAnimationData>();
+            merchant.willShieldLossAnimation.sprites.Add(Resources.Load<Sprite>("Hero/ShieldLoss"));
+            merchant.willShieldLossAnimation.fps = 12f;
+            merchant.willShieldLossWaveAnimation = ScriptableObject.CreateInstance<SpriteAnimationData>();
+            merchant.willShieldLossWaveAnimation.sprites.Add(Resources.Load<Sprite>("Hero/ShieldLossWave"));
+            merchant.willShieldLossWaveAnimation.fps = 12f;
             // The items he carries hang from him, so they go with him from scene to scene.
             inventory.weaponParent = Child(hero, "Weapon");
             inventory.headParent = Child(hero, "Head", typeof(SpriteRenderer), typeof(Animator));

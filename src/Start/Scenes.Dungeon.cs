@@ -18,6 +18,8 @@ namespace Start
 
         // The enemies of each culture's folder (the folder names of EnemiesPrefabRegister).
         static readonly string[] EnemyFolders = { "Golem", "Forest", "Desert", "Tesla" };
+        // What each culture's common enemies drop (items.json).
+        static readonly string[] EnemyLoot = { "Slime Jelly", "Vine Fibre", "Desert Glass", "Copper Wire" };
         static readonly EnemyBehaviour.CommonEnemyCulture[] EnemyCultures =
         {
             EnemyBehaviour.CommonEnemyCulture.Golem, EnemyBehaviour.CommonEnemyCulture.Forest,
@@ -53,14 +55,15 @@ namespace Start
             for (int i = 0; i < EnemyFolders.Length; i++)
             {
                 EnemyBehaviour.CommonEnemyCulture culture = EnemyCultures[i];
+                string loot = EnemyLoot[i];
                 Prefab.Make("Enemies/" + EnemyFolders[i] + "/" + culture + "Slime", enemy =>
                 {
                     DungeonPart(enemy, "WillAbsorbedPoint", Vector3.zero);
-                    BuildEnemy(enemy).AddComponent<Slime2_0Behaviour>().slimeCulture = culture;
+                    BuildEnemy(enemy, loot).AddComponent<Slime2_0Behaviour>().slimeCulture = culture;
                 });
                 Prefab.Make("Enemies/" + EnemyFolders[i] + "/" + culture + "Tangle", enemy =>
                 {
-                    BuildEnemy(enemy).AddComponent<TangleBehaviour>().tangleCulture = culture;
+                    BuildEnemy(enemy, loot).AddComponent<TangleBehaviour>().tangleCulture = culture;
                 });
                 // The rocks that a layout's rock tiles become (DungeonRoomGenerator: "<Culture>Rock").
                 string rock = culture + "Rock";
@@ -79,7 +82,15 @@ namespace Start
                 DungeonPart(key, "Trail", Vector3.zero, typeof(TrailRenderer));
             });
             GameObject kingRock = Prefab.Make("DungeonGeneration/BossRooms/GolemKingRock", BuildGolemKingRock);
-            Prefab.Make(DungeonGenerator.BossRoomsPath + ItemMaster.Culture.Golem, room => BuildGolemBossRoom(room, kingRock));
+            Prefab.Make(DungeonGenerator.BossRoomsPath + ItemMaster.Culture.Golem, room => BuildBossRoom<DungeonBossRoom>(room, ItemMaster.Culture.Golem, r => BuildGolemKing(r, kingRock)));
+            // The other cultures' last floors end in their bosses' rooms, the unknown dungeon in Gizmo's.
+            Prefab.Make("DungeonGeneration/BossRooms/CarnivorousMutaeSeed", BuildCarnivorousMutaeSeed);
+            Prefab.Make(DungeonGenerator.BossRoomsPath + ItemMaster.Culture.Forest, room => BuildBossRoom<DungeonBossRoom>(room, ItemMaster.Culture.Forest, BuildCarnivorousMutae));
+            Prefab.Make(DungeonGenerator.BossRoomsPath + ItemMaster.Culture.Desert, room => BuildBossRoom<DungeonBossRoom>(room, ItemMaster.Culture.Desert, BuildNaja));
+            Prefab.Make(DungeonGenerator.BossRoomsPath + ItemMaster.Culture.Tech, room => BuildBossRoom<DungeonBossRoom>(room, ItemMaster.Culture.Tech, BuildTeslaBoss));
+            Prefab.Make(DungeonGenerator.BossRoomsPath + ItemMaster.Culture.Unknown, room => BuildBossRoom<DungeonFinalBossRoom>(room, ItemMaster.Culture.Unknown, BuildGizmo));
+
+            RegisterDungeonObjects();
 
             DungeonRoomGenerator generator = ScriptableObject.CreateInstance<DungeonRoomGenerator>();
             FillArt(generator);
@@ -91,6 +102,111 @@ namespace Start
             JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>(database.filename).text, database);
             database.dungeonRoomPrefab = Resources.Load<GameObject>(DungeonRoomPrefab);
             Resources.RegisterAsset(DungeonGenerator.DatabasePath, database);
+        }
+
+        const string CommonObjects = "DungeonGeneration/Obstacles/Common/";
+
+        /// <summary>
+        /// What room layouts place besides enemies (DungeonRoomInfo.prefabSpawnPacks and the falling floor tiles,
+        /// found by name among the common obstacles): chests, breakable boxes, the shrine that locks its room, the
+        /// floors that give way, the chests of the special rooms; and the Golem dungeon's slime trap with its
+        /// scissors.
+        /// </summary>
+        static void RegisterDungeonObjects()
+        {
+            GameObject breakParticles = Prefab.Make("DungeonGeneration/Obstacles/BreakParticles", go => go.AddComponent<ParticleSystem>());
+            Prefab.Make(CommonObjects + "WoodenChest", go => DungeonChest(go.AddComponent<Chest>(), Chest.chestType.WOOD).generateRandomContentOnInit = true);
+            Prefab.Make(CommonObjects + "IronChest", go => DungeonChest(go.AddComponent<Chest>(), Chest.chestType.IRON).generateRandomContentOnInit = true);
+            Prefab.Make(CommonObjects + "Box", go => BuildBreakable(go, breakParticles));
+            Prefab.Make(CommonObjects + "Shrine", go =>
+            {
+                go.AddComponent<Animator>();
+                Art(go, "Art");
+                Calls(Trigger(Node(go, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger, go), go.AddComponent<Shrine>(), "OnButtonPressed");
+            });
+            foreach (string culture in new[] { "Golem", "Forest", "Desert", "Tech" })
+            {
+                Prefab.Make(CommonObjects + culture + "FallingFloor", go =>
+                {
+                    go.AddComponent<Animator>();
+                    go.AddComponent<BoxCollider2D>().isTrigger = true;
+                    DungeonPart(go, "Art", Vector3.zero, typeof(SpriteRenderer), typeof(Animator));
+                    go.AddComponent<FallingFloor>();
+                });
+            }
+
+            // A timed room's chest sinks into the slime unless the room is cleared in time.
+            Prefab.Make(CommonObjects + "TimedChest", go =>
+            {
+                TimedChestSlime slime = go.AddComponent<TimedChestSlime>();
+                slime.chestMaterial = Resources.Load<Material>("DungeonGeneration/TimedChestSlime");
+                DungeonPart(go, "Slime", Vector3.zero, typeof(SpriteRenderer));
+                GameObject chest = DungeonPart(go, "Chest", Vector3.zero);
+                slime.chest = DungeonChest(chest.AddComponent<Chest>(), Chest.chestType.GOLD);
+                slime.chest.generateRandomContentOnInit = true;
+            });
+            GameObject nextLevelPortal = Prefab.Make("DungeonGeneration/NextLevelPortal", go => go.AddComponent<NextLevelPortal>());
+            Prefab.Make(CommonObjects + "NextFloorChest", go =>
+            {
+                NextFloorChest chest = go.AddComponent<NextFloorChest>();
+                DungeonChest(chest, Chest.chestType.PEDESTAL).chestOpenAtStart = true;
+                chest.portalPrefab = nextLevelPortal;
+            });
+            Prefab.Make(CommonObjects + "DungeonToHomeChest", go => DungeonChest(go.AddComponent<DungeonToHomeChest>(), Chest.chestType.PEDESTAL).chestOpenAtStart = true);
+
+            // The trap is an enemy of the Golem dungeon; its scissors stand beside it in the layout.
+            Prefab.Make("DungeonGeneration/Obstacles/Golem/SlimeTrapScissors", go =>
+            {
+                go.tag = "HardEnemy";
+                go.AddComponent<Animator>();
+                DungeonPart(go, "Art", Vector3.zero, typeof(SpriteRenderer));
+                go.AddComponent<SlimeTrapScissorsBehaviour>();
+            });
+            Prefab.Make("Enemies/Golem/SlimeTrap", go =>
+            {
+                BuildEnemy(go, EnemyLoot[0]).tag = "HardEnemy";
+                go.AddComponent<SlimeTrapBehaviour>().spawnPrefab = Resources.Load<GameObject>("Enemies/Golem/GolemSlime");
+            });
+        }
+
+        // A chest of the dungeon: the hero opens it from its trigger, once its room lets him.
+        static T DungeonChest<T>(T chest, Chest.chestType type) where T : Chest
+        {
+            GameObject go = chest.gameObject;
+            go.tag = "Chest";
+            go.AddComponent<Animator>();
+            go.AddComponent<BoxCollider2D>().size = Vector2.one * RoomTileSize;
+            Art(go, "Art");
+            Calls(Trigger(Node(go, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger, go), chest, "OpenChest");
+            chest.type = type;
+            chest.capacity = 8;
+            chest.fixedDrop = new List<Chest.ChestDrop>();
+            chest.particleEffect = DungeonPart(go, "Particles", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            return chest;
+        }
+
+        // A box that breaks like an enemy dies, leaving its pieces and maybe an item.
+        static void BuildBreakable(GameObject box, GameObject breakParticles)
+        {
+            box.tag = "SoftEnemy";
+            box.AddComponent<Rigidbody2D>();
+            box.AddComponent<BoxCollider2D>().size = Vector2.one * RoomTileSize;
+            box.AddComponent<Animator>();
+            box.AddComponent<PolyNavAgent>();
+            DungeonPart(box, "Sprite", Vector3.zero, typeof(SpriteRenderer));
+            DungeonPart(box, "Obstacle", Vector3.zero, typeof(BoxCollider2D), typeof(PolyNavObstacle));
+            box.AddComponent<EnemyStats>();
+            box.AddComponent<BreakableObject>().prefabName = "Box";
+            BreakableBoxBehaviour behaviour = box.AddComponent<BreakableBoxBehaviour>();
+            behaviour.skins = new List<BreakableObjectBehaviour.BreakableObjectSkin>
+            {
+                new BreakableObjectBehaviour.BreakableObjectSkin
+                {
+                    breakParticles = breakParticles.GetComponent<ParticleSystem>(),
+                    fullHealthSprite = Resources.Load<Sprite>("DungeonGeneration/Box"),
+                    breakSprite = Resources.Load<Sprite>("DungeonGeneration/BoxBroken")
+                }
+            };
         }
 
         // The dungeon's panels among the managers' GUI; BuildManagers calls it.
@@ -134,6 +250,100 @@ namespace Start
                     field.SetValue(scroll, new List<Sprite> { Resources.Load<Sprite>("GUI/DungeonScroll/" + field.Name) });
             }
             typeof(GUIManager).GetField("dungeonWelcomeScroll", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gui, scroll);
+
+            BuildDungeonResultsPanel(gui.gameObject);
+        }
+
+        /// <summary>
+        /// The results of a trip (GUIManager.GoToResultsPanel finds it among its children): how it ended, the bag
+        /// slot by slot (one ResultSlotGUI per bag slot, which are also the inventory panel's slots), the chests
+        /// and enemies of the run and the trail of floors reached. Its animator's "Open" state lets it take input.
+        /// </summary>
+        static void BuildDungeonResultsPanel(GameObject gui)
+        {
+            GameObject panelObject = new GameObject("DungeonResultsPanel", typeof(RectTransform), typeof(Animator));
+            panelObject.SetActive(false);
+            panelObject.transform.SetParent(gui.transform, false);
+            panelObject.GetComponent<Animator>().AddStateBehaviour<InventroyPanelOpenState>("Open");
+            DungeonResultsPanel panel = panelObject.AddComponent<DungeonResultsPanel>();
+            GameObject content = DungeonPart(panelObject, "Content", Vector3.zero, typeof(RectTransform));
+
+            panel.willDeathAnimation = SpriteAnimation("GUI/Results/WillDeath");
+            panel.dungeonPortalAnimation = SpriteAnimation("GUI/Results/Portal");
+            panel.spritePendant = Resources.Load<Sprite>("GUI/Results/Pendant");
+            panel.spriteEmblem = Resources.Load<Sprite>("GUI/Results/Emblem");
+            panel.chestAnimations = ScriptableObject.CreateInstance<SpriteAnimationDataCollection>();
+            foreach (string chest in new[] { "WoodenChest", "IronChest", "GoldChest", "PurpleChest", "BossChest" })
+                panel.chestAnimations.Add(SpriteAnimation(chest));
+            panel.chestOpenDuration = 1f;
+            panel.enemiesDuration = 1f;
+
+            panel.textReason = ResultsPart<Text>(content, "Reason");
+            panel.imageResult = ResultsPart<Image>(content, "Result");
+            panel.imageHow = ResultsPart<Image>(content, "How");
+            panel.imageReason = ResultsPart<Image>(content, "ReasonBase");
+            panel.imageChest = ResultsPart<Image>(content, "Chests");
+            panel.imageEnemies = ResultsPart<Image>(content, "Enemies");
+            panel.textChestsCount = ResultsPart<Text>(panel.imageChest.gameObject, "Count");
+            panel.textEnemiesCount = ResultsPart<Text>(panel.imageEnemies.gameObject, "Count");
+            panel.rectTransformChestsBackground = (RectTransform)ResultsPart<FlexibleGridLayout>(panel.imageChest.gameObject, "Background").transform;
+            panel.rectTransformEnemiesBackground = (RectTransform)ResultsPart<FlexibleGridLayout>(panel.imageEnemies.gameObject, "Background").transform;
+            panel.replayButton = ResultsPart<Image>(content, "ReplayButton").gameObject;
+            panel.replayText = ResultsPart<Text>(content, "ReplayText").gameObject;
+            panel.returnButton = ResultsPart<Image>(content, "ReturnButton").gameObject;
+            panel.returnText = ResultsPart<Text>(content, "ReturnText").gameObject;
+
+            // The trail: a gradient and three circles, each with its half and full images.
+            DungeonTrailGizmo trail = ResultsPart<DungeonTrailGizmo>(content, "Trail");
+            trail.imageProgress = ResultsPart<Image>(trail.gameObject, "Progress");
+            trail.transformCircles = new List<Transform>();
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject circle = DungeonPart(trail.gameObject, "Circle" + i, Vector3.zero, typeof(RectTransform));
+                ResultsPart<Image>(circle, "Image - HalfCircle");
+                ResultsPart<Image>(circle, "Image - FullCircle");
+                trail.transformCircles.Add(circle.transform);
+            }
+            panel.dungeonTrailGizmo = trail;
+
+            // One slot per bag slot; the slot prefab's parts come from its own GetReferences.
+            InventorySlotGUIData slotData = ScriptableObject.CreateInstance<InventorySlotGUIData>();
+            foreach (FieldInfo field in typeof(InventorySlotGUIData).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.FieldType == typeof(Sprite))
+                    field.SetValue(slotData, Resources.Load<Sprite>("GUI/InventorySlot/" + field.Name));
+            }
+            GameObject bag = DungeonPart(content, "Bag", Vector3.zero, typeof(RectTransform));
+            panel.slots = new List<InventorySlotGUI>();
+            panel.resultSlots = new List<ResultSlotGUI>();
+            panel.utilitySlots = new List<UtilityInventorySlot>();
+            for (int i = 0; i < BagSlots; i++)
+            {
+                ResultSlotGUI slot = ResultsPart<ResultSlotGUI>(bag, "Slot" + i);
+                slot.GetComponent<RectTransform>().sizeDelta = Vector2.one * 32;
+                slot.data = slotData;
+                slot.GetReferences();
+                panel.slots.Add(slot);
+                panel.resultSlots.Add(slot);
+            }
+
+            panelObject.SetActive(true);
+        }
+
+        // The constants' bagSize (they are read when GameManager wakes, after the managers' scene is built).
+        const int BagSlots = 20;
+
+        static T ResultsPart<T>(GameObject parent, string name) where T : Component
+        {
+            return DungeonPart(parent, name, Vector3.zero, typeof(RectTransform), typeof(T)).GetComponent<T>();
+        }
+
+        static SpriteAnimationData SpriteAnimation(string name)
+        {
+            SpriteAnimationData animation = ScriptableObject.CreateInstance<SpriteAnimationData>();
+            animation.name = name;
+            animation.sprites.Add(Resources.Load<Sprite>(name));
+            return animation;
         }
 
         /// <summary>
@@ -147,13 +357,20 @@ namespace Start
             DungeonManager manager = managerObject.AddComponent<DungeonManager>();
             manager.enabled = false;
             manager.dungeonRooms = new List<DungeonRoom>();
+            // What broken boxes may leave.
+            manager.breakableObjectNames = new List<string> { "Coin", "Slime Jelly", "HP Potion I" };
+            manager.breakableObjectProbs = new List<float> { 0.5f, 0.35f, 0.15f };
             managerObject.SetActive(true);
 
             GameObject polyNav = new GameObject("PolyNav");
             polyNav.AddComponent<BoxCollider2D>().size = new Vector2(RoomFloorWidth, RoomFloorHeight);
             manager.polyNavInstance = polyNav.AddComponent<PolyNav2D>();
 
+            // Where dropped items lie (ItemStack.Show/Drop parent them to the tagged object).
+            new GameObject("ItemCanvas").tag = "ItemCanvas";
+
             AddDungeonHud();
+            AddDungeonStory();
         }
 
         /// <summary>
@@ -212,14 +429,15 @@ namespace Start
         }
 
         /// <summary>
-        /// The Golem King's room: its only door is the south one, which opens when the king dies; the door into
-        /// the room waits among its parts until the floor generator sets it in the last room's wall. The king's
-        /// chest appears when he dies, with the key that flies to the hero.
+        /// A boss's room: its only door is the south one, which opens when the boss dies; the door into the room
+        /// waits among its parts until the floor generator sets it in the last room's wall; the area at the door
+        /// wakes the boss when the hero steps in. The boss's chest appears when he dies, with the key that flies to
+        /// the hero.
         /// </summary>
-        static void BuildGolemBossRoom(GameObject roomObject, GameObject kingRock)
+        static void BuildBossRoom<T>(GameObject roomObject, ItemMaster.Culture culture, System.Func<DungeonBossRoom, BossBehaviour> makeBoss) where T : DungeonBossRoom
         {
-            DungeonBossRoom room = roomObject.AddComponent<DungeonBossRoom>();
-            room.roomInfo = new DungeonRoomInfo { culture = ItemMaster.Culture.Golem, name = "GolemBoss", canContainChampion = false };
+            T room = roomObject.AddComponent<T>();
+            room.roomInfo = new DungeonRoomInfo { culture = culture, name = culture + "Boss", canContainChampion = false };
             room.roomInfo.enemiesSpawnPacks.Clear();
             BuildRoomParts(roomObject, room, side =>
             {
@@ -233,6 +451,9 @@ namespace Start
             room.bossRoomEnterDoor = enter.AddComponent<DungeonBossRoomEnterDoor>();
             DungeonPart(enter, "EnterPoint", Vector3.up * RoomTileSize * 2);
             room.playerBossRoomDestinyPoint = DungeonPart(roomObject, "PlayerDestinyPoint", new Vector3(0f, -RoomFloorHeight * 0.5f + RoomTileSize * 2)).transform;
+            GameObject alert = DungeonPart(roomObject, "BossAlertArea", room.playerBossRoomDestinyPoint.localPosition + Vector3.up * RoomTileSize * 2, typeof(BoxCollider2D));
+            alert.GetComponent<BoxCollider2D>().isTrigger = true;
+            alert.AddComponent<DungeonRoomBossAlertArea>().bossRoom = room;
             room.portalDoor = DungeonPart(roomObject, "PortalDoor", new Vector3(0f, RoomFloorHeight * 0.25f)).transform;
             room.BossHolder = DungeonPart(roomObject, "BossHolder", new Vector3(0f, RoomTileSize * 3)).transform;
             room.bossKeyPrefab = Resources.Load<GameObject>("DungeonGeneration/BossKey");
@@ -244,25 +465,195 @@ namespace Start
             GameObject chestTrigger = DungeonPart(chestObject, "Trigger", Vector3.zero, typeof(BoxCollider2D));
             chestTrigger.AddComponent<ActionTrigger>().actionableHolder = chestObject;
             room.bossChest = chestObject.AddComponent<Chest>();
-            room.bossChest.type = Chest.chestType.WOOD;
+            room.bossChest.type = Chest.chestType.BLUE;
             room.bossChest.capacity = 8;
             chestObject.SetActive(false);
 
-            GameObject king = DungeonPart(room.BossHolder.gameObject, "GolemKing", Vector3.zero, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Animator), typeof(PolyNavAgent));
-            king.tag = "HardEnemy";
-            DungeonPart(king, "Sprite", Vector3.zero, typeof(SpriteRenderer));
-            king.AddComponent<EnemyStats>();
-            Enemy kingEnemy = king.AddComponent<Enemy>();
-            kingEnemy.initAtStart = true;
-            kingEnemy.itemDrops = new List<ItemDrop>();
-            GolemKingBoss boss = king.AddComponent<GolemKingBoss>();
-            boss.rockMovemments = new List<RockMovement> { new RockMovement { numOfLineRocks = 1, numOfRocksPerLine = 1 } };
-            boss.attackRockPrefabs = new List<GameObject> { kingRock };
-            boss.pushAttack = DungeonPart(king, "ForcePush", Vector3.zero).AddComponent<GolemKingForcePushAttack>();
-            boss.pushAttack.boss = boss;
+            BossBehaviour boss = makeBoss(room);
             room.Boss = boss;
             room.bossRoomEnterDoor.Boss = boss;
             room.southDoor.Boss = boss;
+        }
+
+        // A boss under the room's holder: its stats are those of its name (EnemyStats).
+        static T Boss<T>(DungeonBossRoom room, string name) where T : BossBehaviour
+        {
+            GameObject body = DungeonPart(room.BossHolder.gameObject, name, Vector3.zero, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Animator), typeof(PolyNavAgent));
+            body.tag = "HardEnemy";
+            DungeonPart(body, "Sprite", Vector3.zero, typeof(SpriteRenderer));
+            body.AddComponent<EnemyStats>();
+            Enemy enemy = body.AddComponent<Enemy>();
+            enemy.initAtStart = true;
+            enemy.itemDrops = new List<ItemDrop>();
+            return body.AddComponent<T>();
+        }
+
+        static BossBehaviour BuildGolemKing(DungeonBossRoom room, GameObject kingRock)
+        {
+            GolemKingBoss boss = Boss<GolemKingBoss>(room, "GolemKing");
+            boss.rockMovemments = new List<RockMovement> { new RockMovement { numOfLineRocks = 1, numOfRocksPerLine = 1 } };
+            boss.attackRockPrefabs = new List<GameObject> { kingRock };
+            boss.pushAttack = DungeonPart(boss.gameObject, "ForcePush", Vector3.zero).AddComponent<GolemKingForcePushAttack>();
+            boss.pushAttack.boss = boss;
+            boss.pushAttack.forcePushParticles = DungeonPart(boss.pushAttack.gameObject, "Push", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.pushAttack.forceSparklesParticles = DungeonPart(boss.pushAttack.gameObject, "Sparkles", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.pushAttack.forceSparklesParticlesContinuous = DungeonPart(boss.pushAttack.gameObject, "SparklesLoop", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.pushAttack.lightsAnimator = DungeonPart(boss.pushAttack.gameObject, "Lights", Vector3.zero, typeof(Animator)).GetComponent<Animator>();
+            return boss;
+        }
+
+        // The forest's boss: a plant rooted in its room, whose minions hatch from the seeds it spits.
+        static BossBehaviour BuildCarnivorousMutae(DungeonBossRoom room)
+        {
+            CarnivorousMutaeBossBehaviour boss = Boss<CarnivorousMutaeBossBehaviour>(room, "CarnivorousMutae");
+            boss.baseRenderOrderer = boss.transform.Find("Sprite").gameObject.AddComponent<SpriteDepthOrderRender>();
+            boss.tentacles = new List<CarnivorousMutaeBossTentacle>();
+            boss.chestRoots = new List<CarnivorousMutaeBossRoots>();
+            boss.maxSpawnedEnemies = 3;
+            boss.ySpawnpointOffset = RoomTileSize;
+            boss.rootsRadius = RoomTileSize * 3;
+            boss.spawnEffect = DungeonPart(boss.gameObject, "SpawnEffect", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.CarnivorousMutaeSpawnProjectile = Resources.Load<GameObject>("DungeonGeneration/BossRooms/CarnivorousMutaeSeed");
+            return boss;
+        }
+
+        // The seed the mutae spits: where it lands, a cutting (a turret minion of the mutae) grows.
+        static void BuildCarnivorousMutaeSeed(GameObject seed)
+        {
+            CarnivorousMutaeBossSpawnProjectile projectile = seed.AddComponent<CarnivorousMutaeBossSpawnProjectile>();
+            projectile.projectileArt = DungeonPart(seed, "Art", Vector3.zero, typeof(SpriteRenderer));
+            projectile.height = RoomTileSize * 3;
+            GameObject cutting = Prefab.Make("DungeonGeneration/BossRooms/Cutting", minion =>
+            {
+                minion.tag = "SoftEnemy";
+                minion.AddComponent<Rigidbody2D>();
+                minion.AddComponent<BoxCollider2D>().size = Vector2.one * 16;
+                minion.AddComponent<Animator>();
+                minion.AddComponent<PolyNavAgent>();
+                DungeonPart(minion, "Sprite", Vector3.zero, typeof(SpriteRenderer));
+                minion.AddComponent<EnemyStats>();
+                minion.AddComponent<Enemy>().itemDrops = new List<ItemDrop>();
+                minion.AddComponent<CuttingBehaviour>().head = DungeonPart(minion, "Head", Vector3.zero).transform;
+            });
+            projectile.enemyPrefab = cutting;
+        }
+
+        // The desert's boss, Naja: a head whose body pieces shield it, one per attack.
+        static BossBehaviour BuildNaja(DungeonBossRoom room)
+        {
+            DesertBossBehaviour boss = Boss<DesertBossBehaviour>(room, "Naja");
+            boss.head = DungeonPart(boss.gameObject, "Head", Vector3.zero, typeof(Rigidbody2D), typeof(CircleCollider2D));
+            boss.headBodyCollider = boss.head.GetComponent<CircleCollider2D>();
+            boss.headBodyCollider.enabled = false;
+            boss.cameraTarget = boss.head.transform;
+            boss.engage = boss.head.transform;
+            boss.moodyEffect = DungeonPart(boss.head, "MoodyEffect", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.piecesOutEffect = DungeonPart(boss.gameObject, "PiecesOutEffect", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.beams = new List<BeamSet> { new BeamSet { beams = new List<DynamicWaterBeam>() } };
+            boss.LavaAttackPosition = boss.FireAttackPosition = boss.ElementalAttackPosition = boss.LavaCanonPosition = boss.head.transform;
+            // The points of the room it wanders between, with the headings it may take from each.
+            boss.refPoints = new List<DesertBossRefPoint>();
+            foreach (Vector2 corner in new[] { new Vector2(-1, -1), new Vector2(1, -1), new Vector2(-1, 1), new Vector2(1, 1) })
+            {
+                boss.refPoints.Add(new DesertBossRefPoint
+                {
+                    angle = 30f,
+                    position = Vector2.Scale(corner, new Vector2(RoomFloorWidth, RoomFloorHeight) * 0.3f),
+                    availableDirections = new List<float> { corner.x < 0 ? 0f : 180f, corner.y < 0 ? 90f : 270f }
+                });
+            }
+
+            boss.pieces = new List<DesertBossBodyPiece>();
+            Transform follow = boss.head.transform;
+            DesertBossBodyPiece previous = null;
+            foreach (DesertBossBehaviour.DesertBossAttacks attack in new[] { DesertBossBehaviour.DesertBossAttacks.Rombus, DesertBossBehaviour.DesertBossAttacks.Square,
+                DesertBossBehaviour.DesertBossAttacks.Triangle, DesertBossBehaviour.DesertBossAttacks.Circle })
+            {
+                GameObject pieceObject = DungeonPart(room.BossHolder.gameObject, "NajaPiece", Vector3.down * RoomTileSize * (boss.pieces.Count + 1),
+                    typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(Animator), typeof(PolyNavAgent));
+                pieceObject.tag = "HardEnemy";
+                DungeonPart(pieceObject, "Sprite", Vector3.zero, typeof(SpriteRenderer), typeof(SpriteDepthOrderRender));
+                pieceObject.AddComponent<EnemyStats>();
+                Enemy enemy = pieceObject.AddComponent<Enemy>();
+                enemy.initAtStart = true;
+                enemy.itemDrops = new List<ItemDrop>();
+                DesertBossBodyPiece piece = pieceObject.AddComponent<DesertBossBodyPiece>();
+                piece.attack = attack;
+                piece.boss = boss;
+                piece.body = pieceObject.GetComponent<Rigidbody2D>();
+                piece.embers = DungeonPart(pieceObject, "Embers", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                piece.bounce = DungeonPart(pieceObject, "Bounce", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                piece.engage = pieceObject.transform;
+                piece.target = previous;
+                piece.targetTransform = follow;
+                boss.pieces.Add(piece);
+                follow = pieceObject.transform;
+                previous = piece;
+            }
+            return boss;
+        }
+
+        // The tech dungeon's boss: it jumps between fixed points of its room, behind the room's barriers.
+        static BossBehaviour BuildTeslaBoss(DungeonBossRoom room)
+        {
+            room.upperBarrier = DungeonPart(room.gameObject, "UpperBarrier", Vector3.up * RoomFloorHeight * 0.5f, typeof(Animator)).GetComponent<Animator>();
+            room.lowerBarrier = DungeonPart(room.gameObject, "LowerBarrier", Vector3.down * RoomFloorHeight * 0.5f, typeof(Animator)).GetComponent<Animator>();
+            TeslaBoss boss = Boss<TeslaBoss>(room, "TeslaBoss");
+            boss.fade = DungeonPart(boss.gameObject, "Fade", Vector3.zero, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            boss.fixedMovePositions = new List<Transform>();
+            foreach (Vector2 point in new[] { new Vector2(-0.3f, 0.2f), new Vector2(0.3f, 0.2f), new Vector2(0f, 0.35f) })
+                boss.fixedMovePositions.Add(DungeonPart(room.gameObject, "FixedPoint", Vector2.Scale(point, new Vector2(RoomFloorWidth, RoomFloorHeight))).transform);
+            boss.dashAdvisor = DungeonPart(boss.gameObject, "DashAdvisor", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.electricBallContainer = DungeonPart(boss.gameObject, "Balls", Vector3.zero).transform;
+            return boss;
+        }
+
+        /// <summary>
+        /// The unknown dungeon's end: Gizmo fights by his machine; beaten, he crawls into it and comes back as its
+        /// second phase, with its tentacles and spawners, in the room's second look.
+        /// </summary>
+        static BossBehaviour BuildGizmo(DungeonBossRoom bossRoom)
+        {
+            DungeonFinalBossRoom room = (DungeonFinalBossRoom)bossRoom;
+            room.firstPhaseRoom = DungeonPart(room.gameObject, "FirstPhase", Vector3.zero, typeof(SpriteRenderer));
+            room.secondPhaseRoom = DungeonPart(room.gameObject, "SecondPhase", Vector3.zero, typeof(SpriteRenderer));
+            room.secondPhaseRoom.SetActive(false);
+
+            GizmoBoss gizmo = Boss<GizmoBoss>(room, "Gizmo");
+            gizmo.machine = DungeonPart(room.gameObject, "Machine", new Vector3(0f, RoomFloorHeight * 0.3f), typeof(Animator)).transform;
+            gizmo.machineAnimator = gizmo.machine.GetComponent<Animator>();
+            gizmo.machineCameraTarget = gizmo.machine;
+            gizmo.machineDestruction = DungeonPart(gizmo.machine.gameObject, "Destruction", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            gizmo.conversation = DungeonPart(gizmo.gameObject, "Conversation", Vector3.zero, typeof(I2Conversation)).GetComponent<I2Conversation>();
+            gizmo.headAnimator = DungeonPart(gizmo.gameObject, "Head", Vector3.zero, typeof(Animator)).GetComponent<Animator>();
+            gizmo.deadBoss = DungeonPart(room.gameObject, "DeadGizmo", Vector3.zero, typeof(SpriteRenderer));
+            gizmo.deadBoss.SetActive(false);
+
+            GizmoPhase2Boss phase2 = Boss<GizmoPhase2Boss>(room, "GizmoPhase2");
+            // The room wires only the first phase to itself; the second knows its room from the start.
+            phase2.GetComponent<Enemy>().enemyRoom = room;
+            phase2.willExpectatorPosition = DungeonPart(room.gameObject, "WillExpectatorPosition", room.playerBossRoomDestinyPoint.localPosition).transform;
+            phase2.leftTentacle = DungeonPart(phase2.gameObject, "LeftTentacle", Vector3.left * RoomTileSize * 3, typeof(Animator)).GetComponent<Animator>();
+            phase2.rightTentacle = DungeonPart(phase2.gameObject, "RightTentacle", Vector3.right * RoomTileSize * 3, typeof(Animator)).GetComponent<Animator>();
+            phase2.waveCircle = DungeonPart(phase2.gameObject, "WaveCircle", Vector3.zero, typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
+            phase2.waveEffects = new List<ParticleSystem>();
+            phase2.deathBlobAnimation = DungeonPart(phase2.gameObject, "DeathBlob", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            phase2.deathCorruptionAnimation = DungeonPart(phase2.gameObject, "DeathCorruption", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            phase2.centerSpawner = WarpSpawner(phase2, "CenterSpawner", Vector3.zero);
+            phase2.left1Spawner = WarpSpawner(phase2, "Left1Spawner", new Vector3(-0.3f, 0.1f));
+            phase2.left2Spawner = WarpSpawner(phase2, "Left2Spawner", new Vector3(-0.3f, -0.2f));
+            phase2.right1Spawner = WarpSpawner(phase2, "Right1Spawner", new Vector3(0.3f, 0.1f));
+            phase2.right2Spawner = WarpSpawner(phase2, "Right2Spawner", new Vector3(0.3f, -0.2f));
+            phase2.gameObject.SetActive(false);
+            room.bossPhase2 = phase2;
+            return gizmo;
+        }
+
+        static EnemyWarpSpawner WarpSpawner(GizmoPhase2Boss boss, string name, Vector3 place)
+        {
+            EnemyWarpSpawner spawner = DungeonPart(boss.transform.parent.parent.gameObject, name, Vector3.Scale(place, new Vector3(RoomFloorWidth, RoomFloorHeight)), typeof(Animator)).AddComponent<EnemyWarpSpawner>();
+            spawner.isActive = false;
+            return spawner;
         }
 
         /// <summary>
@@ -279,7 +670,7 @@ namespace Start
             rock.RandomEnemyPrefabs = new List<Enemy>();
         }
 
-        static GameObject BuildEnemy(GameObject enemy)
+        static GameObject BuildEnemy(GameObject enemy, string loot)
         {
             enemy.tag = "SoftEnemy";
             enemy.layer = LayerMask.NameToLayer("GroundEnemy");
@@ -289,7 +680,7 @@ namespace Start
             enemy.AddComponent<PolyNavAgent>();
             DungeonPart(enemy, "Sprite", Vector3.zero, typeof(SpriteRenderer));
             enemy.AddComponent<EnemyStats>();
-            enemy.AddComponent<Enemy>().itemDrops = new List<ItemDrop>();
+            enemy.AddComponent<Enemy>().itemDrops = new List<ItemDrop> { new ItemDrop { item = loot, dropProbability = 1f, minDropRate = 1, maxDropRate = 1 } };
             return enemy;
         }
 

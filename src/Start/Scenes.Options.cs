@@ -58,7 +58,7 @@ namespace Start
             tab.stepSliderScreenshake.activationCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 
             tab.dropdownRumble = OptionsSelector(tab.transform, "Rumble", 3, "Off", "On");
-            tab.dropdownDifficulty = OptionsSelector(tab.transform, "Difficulty", 4, "Normal", "Hard");
+            tab.dropdownDifficulty = OptionsSelector(tab.transform, "Difficulty", 4, "Easy", "Normal", "Hard");
             tab.buttonCredits = OptionsButton(tab.transform, "Credits", 5);
             return tab;
         }

@@ -2,7 +2,10 @@
 // generator and agent system, VillageManager with the town's interactives, the town's navigation map) and the
 // prefabs RegisterShop makes (the shop of each level with its showcases, cash point, queues, chests and sales
 // box; beds, bed chests and cash machines; the visitors; the item stack). Positions are in the game's units.
+// AddManagersTown puts the town people's panels among the managers' GUI (blacksmith, witch, rival, hawker,
+// banker, town board, decorations, quests, the day's results) with the prefabs those panels instantiate.
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -39,6 +42,7 @@ namespace Start
             var offsets = ScriptableObject.CreateInstance<FakeIdleOffsetDatabase>();
             offsets.data = new List<FakeIdleOffsetDatabase.FakeIdleOffset>();
             Resources.RegisterAsset("FakeIdleOffsetDatabase", offsets);
+            RegisterTownPeople();
         }
 
         static partial void AddShop()
@@ -83,14 +87,30 @@ namespace Start
             village.AddComponent<NightTownInstanceHandler>();
             manager.Blacksmith = Shopkeeper<BlackSmithInteractive>(village, "Blacksmith", new Vector3(-200f, 100f));
             manager.Witch = Shopkeeper<WitchInteractive>(village, "Witch", new Vector3(200f, 100f));
+            // The witch asks whether it is potions or enchantments; her pet keeps to her corner.
+            var witch = manager.Witch.GetComponent<WitchInteractive>();
+            witch.I2SelectionKey = "GUI/WITCH_SELECTION";
+            witch.I2SelectionFirstOptionKey = "GUI/WITCH_OPTION_POTIONS";
+            witch.I2SelectionSecondOptionKey = "GUI/WITCH_OPTION_ENCHANTMENTS";
+            witch.witchPet = Art(manager.Witch, "WitchPet", new Vector3(20f, -10f)).gameObject;
+            witch.petAllowedArea = new Rect(170f, 70f, 60f, 60f);
             manager.Rival = Shopkeeper<RivalInteractive>(village, "Rival", new Vector3(200f, -100f));
             var hawker = Shopkeeper<HawkerInteractive>(village, "Hawker", new Vector3(-200f, -100f));
             hawker.GetComponent<HawkerInteractive>().initTrigger = hawker.GetComponent<ActionTrigger>();
             manager.Hawker = hawker;
             manager.Banker = Node(village, "Banker", new Vector3(100f, -200f));
             Trigger(manager.Banker, ActionTrigger.ActionTriggerType.instantActionTrigger, manager.Banker);
-            manager.Banker.AddComponent<BankerInteractive>();
-            Shopkeeper<TownBoardInteractive>(village, "TownBoard", new Vector3(60f, 80f));
+            var banker = manager.Banker.AddComponent<BankerInteractive>();
+            banker.citizenName = "Banker";
+            banker.I2KeyUnlock = "GUI/BANKER_UNLOCK";
+            banker.I2KeyCannotInvest = "GUI/BANKER_CANNOT_INVEST";
+            banker.I2KeyAlreadyInvested = "GUI/BANKER_ALREADY_INVESTED";
+            banker.I2KeyAlreadyGathered = "GUI/BANKER_ALREADY_GATHERED";
+            // The town board asks whether it is the staff or the shop's upgrades.
+            var board = Shopkeeper<TownBoardInteractive>(village, "TownBoard", new Vector3(60f, 80f)).GetComponent<TownBoardInteractive>();
+            board.I2SelectionKey = "GUI/TOWNBOARD_SELECTION";
+            board.I2SelectionFirstOptionKey = "GUI/TOWNBOARD_OPTION_STAFF";
+            board.I2SelectionSecondOptionKey = "GUI/TOWNBOARD_OPTION_SHOP";
             manager.BlockedBlacksmith = Node(village, "BlockedBlacksmith", new Vector3(-200f, 100f));
             manager.BlockedWitch = Node(village, "BlockedWitch", new Vector3(200f, 100f));
             manager.BlockedRival = Node(village, "BlockedRival", new Vector3(200f, -100f));
@@ -138,6 +158,13 @@ namespace Start
             var keeper = go.AddComponent<T>();
             keeper.stand = stand;
             keeper.citizenName = name;
+            // The townsfolk's first words when hired, then one of their greetings.
+            string key = "GUI/" + name.ToUpper();
+            if (typeof(T) != typeof(TownBoardInteractive))
+            {
+                keeper.I2UnlockGreetingPrefix = key + "_UNLOCK";
+                keeper.I2GreetingPrefix = key + "_GREETING_1";
+            }
             keeper.gameObjectWarningSignal = Node(go, "WarningSignal", new Vector3(0f, 30f));
             return go;
         }
@@ -313,6 +340,8 @@ namespace Start
             var chest = go.AddComponent<Chest>();
             Calls(trigger, chest, "OpenChest");
             chest.type = type;
+            // The prefab's size: Chest has no parameterless constructor, so its field initialisers don't run.
+            chest.capacity = 28;
             chest.chestOpenAtStart = true;
             chest.allwaysUnlocked = true;
             chest.canContainEffects = true;
@@ -446,8 +475,9 @@ namespace Start
             go.AddComponent<ShopHelper>();
             BuildVisitorBody(go, "ShopHelper");
             var employerGo = Node(go, "Employer");
-            Trigger(employerGo, ActionTrigger.ActionTriggerType.instantActionTrigger, employerGo);
+            var talk = Trigger(employerGo, ActionTrigger.ActionTriggerType.instantActionTrigger, employerGo);
             var employer = employerGo.AddComponent<ShopHelperEmployer>();
+            Calls(talk, employer, "OnWillInteract");
             employer.gameObjectWarningSignal = Node(employerGo, "WarningSignal", new Vector3(0f, 30f));
         }
 
@@ -455,6 +485,534 @@ namespace Start
         {
             go.AddComponent<QuestVisitor>();
             BuildVisitorBody(go, "QuestMerchant");
+        }
+
+        // ---------------------------------------------------------------------------------------------------
+        // The town's people: their GUI panels, which live with the managers under GUIManager's canvas
+        // (AddManagersTown), and the prefabs those panels instantiate.
+        // ---------------------------------------------------------------------------------------------------
+
+        const string ConfirmationPrefab = "GUI/ShoperConfirmationPanel";
+        static InventorySlotGUIData townSlotData;
+
+        static void RegisterTownPeople()
+        {
+            Prefab.Make(ConfirmationPrefab, BuildShoperConfirmation);
+            Prefab.Make("Items/Arrows", go => go.AddComponent<RectTransform>());
+            // The rows of the day's results: an item sold (its image first), an item of the sales box or the
+            // helper, an item whose popularity changed (its image, then the arrow).
+            Prefab.Make("GUI/ShopResults/ItemSold", go => TownFill(go.AddComponent<ShopResultItemSold>(), go));
+            Prefab.Make("GUI/ShopResults/SalesBoxItemSold", go => UiChild(go, "Image").AddComponent<Image>());
+            Prefab.Make("GUI/ShopResults/PopularityChanged", go =>
+            {
+                UiChild(go, "Image").AddComponent<Image>();
+                UiChild(go, "Arrow").AddComponent<Image>();
+            });
+            // Shared with other parts: made here only where no part has made them yet.
+            if (Resources.Load<GameObject>("Tutorial/TutorialDialog") == null)
+                Prefab.Make("Tutorial/TutorialDialog", go => BuildBubble(go, go.AddComponent<TutorialDialog>(), false));
+            if (Resources.Load<GameObject>("Dialogs/DialogGUIWithButton") == null)
+                Prefab.Make("Dialogs/DialogGUIWithButton", go => BuildBubble(go, go.AddComponent<DialogGUIWithButton>(), true));
+        }
+
+        static partial void AddManagersTown()
+        {
+            GUIManager gui = Object.FindObjectOfType<GUIManager>();
+            if (!gui)
+                return;
+            townSlotData = ScriptableObject.CreateInstance<InventorySlotGUIData>();
+            GameObject canvas = gui.gameObject;
+            TownPanelField(gui, "blacksmithPanel", BuildBlacksmithPanel(canvas));
+            TownPanelField(gui, "witchPanel", BuildWitchPanel(canvas));
+            TownPanelField(gui, "rivalPanel", BuildRivalPanel(canvas));
+            TownPanelField(gui, "hawkerPanel", BuildHawkerPanel(canvas));
+            TownPanelField(gui, "bankerPanel", BuildBankerPanel(canvas));
+            TownPanelField(gui, "townboardPanel", BuildTownBoardPanel(canvas));
+            TownPanelField(gui, "decorativePanel", BuildDecorativePanel(canvas));
+            TownPanelField(gui, "questPanel", BuildQuestPanel(canvas));
+            TownPanelField(gui, "shopResultsPanel", BuildShopResultsPanel(canvas));
+        }
+
+        // The panel was built inactive, so that each part wakes with its references set: it wakes now, active
+        // (GUIManager.Start inits the active panels, which hide their "Content"), and GUIManager holds it. Each
+        // panel has its own place, so that moving the selection never leads into another panel's buttons.
+        static void TownPanelField(GUIManager gui, string field, Panel panel)
+        {
+            panel.transform.localPosition = new Vector3(1000f * panel.transform.GetSiblingIndex(), 0f);
+            panel.gameObject.SetActive(true);
+            typeof(GUIManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gui, panel);
+        }
+
+        // A panel with its "Content"; an inventory panel takes input while its animator is in the "Open" state.
+        static T TownPanel<T>(GameObject canvas, out GameObject content) where T : Panel
+        {
+            GameObject go = UiChild(canvas, typeof(T).Name);
+            go.SetActive(false);
+            content = UiChild(go, "Content");
+            Animator animator = null;
+            if (typeof(InventoryPanel).IsAssignableFrom(typeof(T)))
+            {
+                animator = go.AddComponent<Animator>();
+                animator.AddStateBehaviour<InventroyPanelOpenState>("Open");
+            }
+            T panel = go.AddComponent<T>();
+            if (animator)
+                (panel as InventoryPanel).animator = animator;
+            return panel;
+        }
+
+        // The parts a GUI component's prefab holds and its code reaches: each empty reference to a Text, an
+        // Image, a nested GUI part... becomes a child named after the field (nested parts filled in turn);
+        // sprites and sprite animations get placeholders. The bases' fields (Panel, InventoryPanel) are left.
+        static void TownFill(Component part, GameObject parent)
+        {
+            for (System.Type t = part.GetType(); t != typeof(MonoBehaviour) && t != typeof(Panel) && t != typeof(InventoryPanel); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
+                        continue;
+                    System.Type type = f.FieldType;
+                    object value = f.GetValue(part);
+                    if (value is Object && (Object)value != null)
+                        continue;
+                    // The shopkeepers' pop-up, below the panel's middle.
+                    if (f.Name == "shoperConfirmationPanelPrefab")
+                        f.SetValue(part, Resources.Load<GameObject>(ConfirmationPrefab));
+                    else if (f.Name == "shoperConfirmationPanelInitialPos")
+                        f.SetValue(part, new Vector2(0f, -150f));
+                    else if (type == typeof(GameObject) && !f.Name.EndsWith("Prefab") && !f.Name.StartsWith("prefab"))
+                        f.SetValue(part, UiChild(parent, f.Name));
+                    else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !typeof(Panel).IsAssignableFrom(type))
+                        f.SetValue(part, TownPart(parent, f.Name, type));
+                    else if (type == typeof(Sprite))
+                        f.SetValue(part, Resources.Load<Sprite>("GUI/" + f.Name));
+                    else if (type == typeof(SpriteAnimationData))
+                        f.SetValue(part, TownAnimation("GUI/" + f.Name));
+                    else if (type == typeof(RichTextColorTable))
+                        f.SetValue(part, ScriptableObject.CreateInstance<RichTextColorTable>());
+                    else if (type == typeof(List<Sprite>) && (value == null || ((List<Sprite>)value).Count == 0))
+                        f.SetValue(part, new List<Sprite> { Resources.Load<Sprite>("GUI/" + f.Name) });
+                }
+            }
+        }
+
+        static Component TownPart(GameObject parent, string name, System.Type type)
+        {
+            if (typeof(InventorySlotGUI).IsAssignableFrom(type))
+                return TownSlot(parent, name, type);
+            GameObject go = UiChild(parent, name);
+            if (type == typeof(I2.Loc.Localize))
+            {
+                var localize = go.AddComponent<I2.Loc.Localize>();
+                localize.mTarget = go.AddComponent<Text>();
+                return localize;
+            }
+            if (type == typeof(CustomScrollbar))
+                go.AddComponent<Canvas>();
+            if (type == typeof(ButtonPrizeHandler))
+                go.AddComponent<Button>();
+            Component part = go.GetComponent(type) ?? go.AddComponent(type);
+            if (type.Assembly == typeof(GUIManager).Assembly)
+                TownFill(part, go);
+            return part;
+        }
+
+        // A slot with the children its GetReferences lays out; the selectable that the selectors select.
+        static InventorySlotGUI TownSlot(GameObject parent, string name, System.Type type)
+        {
+            GameObject go = UiChild(parent, name);
+            // The selectors move the selection between their slots themselves.
+            go.AddComponent<Button>().navigation = new Navigation { mode = Navigation.Mode.None };
+            var slot = (InventorySlotGUI)go.AddComponent(type);
+            slot.data = townSlotData;
+            slot.GetReferences();
+            return slot;
+        }
+
+        static List<InventorySlotGUI> TownSlots(GameObject parent, int count, System.Type type)
+        {
+            var slots = new List<InventorySlotGUI>();
+            for (int i = 0; i < count; i++)
+                slots.Add(TownSlot(parent, "Slot" + i, type));
+            return slots;
+        }
+
+        static List<CraftAnimationIngredient> TownIngredients(GameObject parent, int count)
+        {
+            var ingredients = new List<CraftAnimationIngredient>();
+            for (int i = 0; i < count; i++)
+                ingredients.Add((CraftAnimationIngredient)TownPart(parent, "Ingredient" + i, typeof(CraftAnimationIngredient)));
+            return ingredients;
+        }
+
+        static SpriteAnimationData TownAnimation(string spritePath)
+        {
+            var data = ScriptableObject.CreateInstance<SpriteAnimationData>();
+            data.fps = 12;
+            data.sprites.Add(Resources.Load<Sprite>(spritePath));
+            return data;
+        }
+
+        // Tabs for the selectors: each tab's first child is the part that rises when it is selected.
+        static Transform TownTabs(GameObject parent, int count)
+        {
+            GameObject tabs = UiChild(parent, "Tabs");
+            for (int i = 0; i < count; i++)
+                UiChild(UiChild(tabs, "Tab" + i), "Image").AddComponent<Image>();
+            return tabs.transform;
+        }
+
+        // A grid of item slots (rows of four), its tabs, the selected tab's name and the scroll bar.
+        static ItemSelector TownItemSelector(GameObject parent, int tabs, int slots)
+        {
+            GameObject go = UiChild(parent, "ItemSelector");
+            var selector = go.AddComponent<ItemSelector>();
+            selector.tabsParent = TownTabs(go, tabs);
+            selector.slots = TownSlots(go, slots, typeof(InventorySlotGUI));
+            TownFill(selector, go);
+            return selector;
+        }
+
+        // A recipe's or an offer's details: the item, its price and the rows of ingredients.
+        static BuyDetailsPanel TownBuyDetails(GameObject parent)
+        {
+            GameObject go = UiChild(parent, "BuyDetails");
+            var details = go.AddComponent<BuyDetailsPanel>();
+            for (int i = 0; i < 4; i++)
+                details.ingredientSlots.Add((RequiredIngredientSlotGUI)TownPart(go, "Ingredient" + i, typeof(RequiredIngredientSlotGUI)));
+            TownFill(details, go);
+            return details;
+        }
+
+        // The message and yes/no pop-up of the shopkeepers' panels: the yes and no buttons answer it.
+        static void BuildShoperConfirmation(GameObject go)
+        {
+            go.AddComponent<RectTransform>();
+            go.AddComponent<Canvas>();
+            var panel = go.AddComponent<ShoperConfirmationPanel>();
+            GameObject text = UiChild(go, "Text");
+            panel.text = text.AddComponent<Text>();
+            text.AddComponent<I2.Loc.Localize>().mTarget = panel.text;
+            text.AddComponent<I2.Loc.LocalizationParamsManager>();
+            // Yes to the left of no.
+            panel.buttonAccept = TownAnswerButton(go, "Accept", -30f, out panel.imageAccept, out panel.textYes);
+            panel.buttonCancel = TownAnswerButton(go, "Cancel", 30f, out panel.imageCancel, out panel.textNo);
+            Calls(panel.buttonAccept, panel, "OnAccept");
+            Calls(panel.buttonCancel, panel, "OnCancel");
+            panel.animationYes = TownAnimation("GUI/Yes");
+            panel.animationNo = TownAnimation("GUI/No");
+        }
+
+        static Button TownAnswerButton(GameObject parent, string name, float x, out Image animation, out Text text)
+        {
+            GameObject go = UiChild(parent, name);
+            go.transform.localPosition = new Vector3(x, -20f);
+            Button button = go.AddComponent<Button>();
+            button.targetGraphic = go.AddComponent<Image>();
+            animation = UiChild(go, "Animation").AddComponent<Image>();
+            text = UiChild(go, "Text").AddComponent<Text>();
+            return button;
+        }
+
+        // A click on the button calls the method, as the prefab's persistent listener would.
+        static void Calls(Button button, Component target, string method)
+        {
+            var calls = button.GetComponent<TriggerCalls>() ?? button.gameObject.AddComponent<TriggerCalls>();
+            calls.calls.Add(new TriggerCalls.Call { button = button, target = target, method = method });
+        }
+
+        // A speech bubble: the tail (child 0), the background (child 1) with the text, which has its own
+        // canvas group; the bubble with a button has the button's label before the text.
+        static void BuildBubble(GameObject go, Component bubble, bool withButton)
+        {
+            go.AddComponent<RectTransform>();
+            go.AddComponent<CanvasGroup>();
+            UiChild(go, "Tail").AddComponent<Image>();
+            GameObject background = UiChild(go, "Background");
+            background.AddComponent<Image>();
+            if (withButton)
+                UiChild(background, "Button").AddComponent<Text>();
+            GameObject text = UiChild(background, "Text");
+            text.AddComponent<Text>();
+            text.AddComponent<CanvasGroup>();
+        }
+
+        static Panel BuildBlacksmithPanel(GameObject canvas)
+        {
+            GameObject content;
+            var panel = TownPanel<BlacksmithPanel>(canvas, out content);
+            // Six tabs (armour, short sword, big sword, spear, gloves, bow) over a common slot and two rows.
+            GameObject selectorObject = UiChild(content, "ItemSelector");
+            var selector = selectorObject.AddComponent<TreeItemSelector>();
+            selector.tabsParent = TownTabs(selectorObject, 6);
+            selector.slots = TownSlots(selectorObject, 9, typeof(BlacksmithSlotGUI));
+            TownFill(selector, selectorObject);
+            panel.itemSelector = selector;
+            panel.animationIngredients = TownIngredients(content, 4);
+            TownFill(panel, content);
+            return panel;
+        }
+
+        static Panel BuildWitchPanel(GameObject canvas)
+        {
+            GameObject content;
+            var panel = TownPanel<WitchPanel>(canvas, out content);
+
+            // The two views side by side.
+            GameObject potionsObject = UiChild(content, "Potions");
+            potionsObject.transform.localPosition = new Vector3(-200f, 0f);
+            var potions = potionsObject.AddComponent<WitchPotionsPanel>();
+            potions.itemSelector = TownItemSelector(potionsObject, 0, 8);
+            potions.buyDetailsPanel = TownBuyDetails(potionsObject);
+            potions.animationIngredients = TownIngredients(potionsObject, 4);
+            TownFill(potions, potionsObject);
+            panel.panelWitchPotions = potions;
+
+            GameObject enchantmentsObject = UiChild(content, "Enchantments");
+            enchantmentsObject.transform.localPosition = new Vector3(200f, 0f);
+            var enchantments = enchantmentsObject.AddComponent<WitchEnchantmentsPanel>();
+            enchantments.itemSelector = TownItemSelector(enchantmentsObject, 6, 8);
+            enchantments.animationIngredients = TownIngredients(enchantmentsObject, 4);
+            TownFill(enchantments, enchantmentsObject);
+            panel.panelWitchEnchantments = enchantments;
+            return panel;
+        }
+
+        static Panel BuildRivalPanel(GameObject canvas)
+        {
+            GameObject content;
+            var panel = TownPanel<RivalPanel>(canvas, out content);
+            // The five cultures' tabs and the lost weapons' tab.
+            panel.itemSelector = TownItemSelector(content, 6, 8);
+            panel.buyDetailsPanel = TownBuyDetails(content);
+            TownFill(panel, content);
+            return panel;
+        }
+
+        static Panel BuildHawkerPanel(GameObject canvas)
+        {
+            GameObject content;
+            var panel = TownPanel<HawkerPanel>(canvas, out content);
+            // A tab for each dungeon culture's decorations.
+            panel.itemSelector = TownItemSelector(content, 4, 8);
+            TownFill(panel, content);
+            return panel;
+        }
+
+        static Panel BuildBankerPanel(GameObject canvas)
+        {
+            GameObject content;
+            var panel = TownPanel<BankerPanel>(canvas, out content);
+            panel.I2KeyInvestmentConfirmation = "GUI/BANKER_INVESTMENT_CONFIRMATION";
+            panel.I2KeyMinimumInvestment = "GUI/BANKER_MINIMUM_INVESTMENT";
+            panel.I2KeyInvestmentAccepted = "GUI/BANKER_INVESTMENT_ACCEPTED";
+            panel.I2KeyGatherInfo = "GUI/BANKER_GATHER_INFO";
+            panel.I2KeyGatherAccepted = "GUI/BANKER_GATHER_ACCEPTED";
+            panel.I2KeyGatherCancel = "GUI/BANKER_GATHER_CANCEL";
+            // The eight days shown from the investment's day, as GetDayReferences reads them: the first and
+            // the last have no rate.
+            GameObject days = UiChild(content, "Days");
+            for (int i = 0; i < 8; i++)
+                TownBankerDay(days, "Day" + i, i > 0 && i < 7);
+            panel.daysParent = (RectTransform)days.transform;
+            panel.currentDayTransform = TownBankerDay(content, "CurrentDay", true).transform;
+            // One button for each digit of the sum, from the highest; up adds its amount, down takes it.
+            GameObject prizes = UiChild(content, "Prizes");
+            for (int digit = 4; digit >= 0; digit--)
+            {
+                var handler = (ButtonPrizeHandler)TownPart(prizes, "Digit" + digit, typeof(ButtonPrizeHandler));
+                handler.transform.localPosition = new Vector3(-20f * digit, 0f);
+                handler.GetComponent<Button>().navigation = new Navigation { mode = Navigation.Mode.Horizontal };
+                handler.moneyToAdd = (int)Mathf.Pow(10, digit);
+                panel.buttonPrizeHandlers.Add(handler);
+            }
+            TownFill(panel, content);
+            return panel;
+        }
+
+        static GameObject TownBankerDay(GameObject parent, string name, bool withRate)
+        {
+            GameObject day = UiChild(parent, name);
+            UiChild(day, "Text - Month").AddComponent<Text>();
+            GameObject dayBase = UiChild(day, "Image - BankerDayBase");
+            dayBase.AddComponent<Image>();
+            UiChild(dayBase, "Text - Day").AddComponent<Text>();
+            if (withRate)
+            {
+                UiChild(dayBase, "Image - BankerDay").AddComponent<Image>();
+                GameObject percentage = UiChild(dayBase, "Percentage");
+                UiChild(percentage, "Image - PercentageArrow").AddComponent<Image>();
+                UiChild(percentage, "Text - Percentage").AddComponent<Text>();
+                UiChild(dayBase, "Image - QuestionMark").AddComponent<Image>();
+            }
+            return day;
+        }
+
+        static Panel BuildTownBoardPanel(GameObject canvas)
+        {
+            GameObject content;
+            var panel = TownPanel<TownBoardPanel>(canvas, out content);
+
+            // The two pages side by side.
+            GameObject staffObject = UiChild(content, "Staff");
+            staffObject.transform.localPosition = new Vector3(-400f, 0f);
+            var staff = staffObject.AddComponent<TownBoardStaffPanel>();
+            var types = (TownBoardStaffPanel.TownBoardStaffEntry.Type[])System.Enum.GetValues(typeof(TownBoardStaffPanel.TownBoardStaffEntry.Type));
+            foreach (var type in types)
+            {
+                var data = ScriptableObject.CreateInstance<TownboardStaffData>();
+                data.titleLocKey = "GUI/" + type.ToString().ToUpper() + "_TITLE";
+                staff.entries.Add(new TownBoardStaffPanel.TownBoardStaffEntry
+                {
+                    type = type, data = data,
+                    slot = TownBoardSlot(staffObject, type.ToString(), new Vector3(40f * (int)type, 0f))
+                });
+            }
+            staff.yesButtonGameObject = TownYesNo(staffObject, "Yes", -30f);
+            staff.noButtonGameObject = TownYesNo(staffObject, "No", 30f);
+            TownFill(staff, staffObject);
+            panel.staffPanel = staff;
+
+            GameObject shopObject = UiChild(content, "Shop");
+            shopObject.transform.localPosition = new Vector3(400f, 0f);
+            var shop = shopObject.AddComponent<TownBoardShopPanel>();
+            shop.shopEntries = TownBoardEntries(shopObject, TownBoardShopPanel.TownBoardShopEntry.Type.Shop, 3);
+            shop.salesBoxEntries = TownBoardEntries(shopObject, TownBoardShopPanel.TownBoardShopEntry.Type.SalesBox, 3);
+            shop.cashMachineEntries = TownBoardEntries(shopObject, TownBoardShopPanel.TownBoardShopEntry.Type.CashMachine, 3);
+            shop.bedEntries = TownBoardEntries(shopObject, TownBoardShopPanel.TownBoardShopEntry.Type.Bed, 3);
+            shop.bedChestEntries = TownBoardEntries(shopObject, TownBoardShopPanel.TownBoardShopEntry.Type.BedChest, 3);
+            shop.yesButtonGameObject = TownYesNo(shopObject, "Yes", -30f);
+            shop.noButtonGameObject = TownYesNo(shopObject, "No", 30f);
+            TownFill(shop, shopObject);
+            panel.shopPanel = shop;
+            return panel;
+        }
+
+        // One entry per upgrade level of a kind, as many as its cost list in the constants holds: a row per
+        // kind, its levels from left to right.
+        static List<TownBoardShopPanel.TownBoardShopEntry> TownBoardEntries(GameObject parent, TownBoardShopPanel.TownBoardShopEntry.Type type, int levels)
+        {
+            var entries = new List<TownBoardShopPanel.TownBoardShopEntry>();
+            for (int i = 0; i < levels; i++)
+            {
+                var data = ScriptableObject.CreateInstance<TownBoardShopData>();
+                data.titleLocKey = "GUI/TOWNBOARD_" + type.ToString().ToUpper() + "_TITLE";
+                TownBoardSlotGUI slot = TownBoardSlot(parent, type + "" + i, new Vector3(40f * i, -40f * (int)type));
+                entries.Add(new TownBoardShopPanel.TownBoardShopEntry
+                {
+                    type = type, data = data, slot = slot,
+                    imagePurchased = UiChild(slot.gameObject, "Purchased").AddComponent<Image>()
+                });
+            }
+            return entries;
+        }
+
+        // The board's entries are moved between by the selection's own navigation, as laid out.
+        static TownBoardSlotGUI TownBoardSlot(GameObject parent, string name, Vector3 position)
+        {
+            var slot = (TownBoardSlotGUI)TownSlot(parent, name, typeof(TownBoardSlotGUI));
+            slot.transform.localPosition = position;
+            slot.GetComponent<Button>().navigation = new Navigation { mode = Navigation.Mode.Automatic };
+            return slot;
+        }
+
+        // The town board's yes or no button, below the entries: its base image and selectable, and the
+        // children "Animation", "Selector" and "Text" that the panels find by name.
+        static GameObject TownYesNo(GameObject parent, string name, float x)
+        {
+            GameObject go = UiChild(parent, name);
+            go.transform.localPosition = new Vector3(x, -300f);
+            go.AddComponent<Image>();
+            go.AddComponent<Button>();
+            UiChild(go, "Animation").AddComponent<Image>();
+            UiChild(go, "Selector").AddComponent<Image>();
+            UiChild(go, "Text").AddComponent<Text>();
+            return go;
+        }
+
+        static Panel BuildDecorativePanel(GameObject canvas)
+        {
+            GameObject content;
+            var panel = TownPanel<DecorativePanel>(canvas, out content);
+            // Each slot marks whether its decoration stands in the shop ("Equipped").
+            panel.decorativeSlots = TownSlots(content, 6, typeof(InventorySlotGUI));
+            panel.decorativeSlots.ForEach(slot => UiChild(slot.gameObject, "Equipped"));
+            // Each stat's total: its icon ("Image"), its value ("Text") and the change a choice would make
+            // ("Text - Modified", with its "Image - Arrow").
+            foreach (FieldInfo f in typeof(DecorativePanel).GetFields())
+            {
+                if (f.FieldType == typeof(GameObject) && f.Name.EndsWith("TotalEffect"))
+                {
+                    GameObject stat = UiChild(content, f.Name);
+                    UiChild(stat, "Image").AddComponent<Image>();
+                    UiChild(stat, "Text").AddComponent<Text>();
+                    GameObject modified = UiChild(stat, "Text - Modified");
+                    modified.AddComponent<Text>();
+                    UiChild(modified, "Image - Arrow").AddComponent<Image>();
+                    f.SetValue(panel, stat);
+                }
+            }
+            TownFill(panel, content);
+            return panel;
+        }
+
+        // The day's results (and the helper's sales): the shop's tab with its five sections (sold, sales box,
+        // stolen, quests, the helper's) and the popularity tab with three (popular, neutral, low).
+        static Panel BuildShopResultsPanel(GameObject canvas)
+        {
+            GameObject content;
+            var panel = TownPanel<ShopResultsPanel>(canvas, out content);
+            var shopTab = TownResultsTab<ShopResultsShopTab>(content, "ShopTab", 5);
+            shopTab.prefabItemSold = Resources.Load<GameObject>("GUI/ShopResults/ItemSold");
+            shopTab.prefabSalesBoxItemSold = Resources.Load<GameObject>("GUI/ShopResults/SalesBoxItemSold");
+            panel.shopTab = shopTab;
+            var popularityTab = TownResultsTab<ShopResultsPopularityTab>(content, "PopularityTab", 3);
+            popularityTab.prefabPopularityChanged = Resources.Load<GameObject>("GUI/ShopResults/PopularityChanged");
+            panel.popularityTab = popularityTab;
+            TownFill(panel, content);
+            return panel;
+        }
+
+        // A tab's sections each hold their icon, their canvas, the gold text and the rows added to them.
+        static T TownResultsTab<T>(GameObject parent, string name, int sections) where T : ShopResultsTab
+        {
+            GameObject go = UiChild(parent, name);
+            var tab = go.AddComponent<T>();
+            tab.canvasGroup = go.AddComponent<CanvasGroup>();
+            tab.tabs = new ShopResultsTab.ShopResultTabSection[sections];
+            for (int i = 0; i < sections; i++)
+            {
+                GameObject section = UiChild(go, "Section" + i);
+                tab.tabs[i] = new ShopResultsTab.ShopResultTabSection
+                {
+                    tabCanvas = section.AddComponent<Canvas>(),
+                    tabContent = (RectTransform)section.transform,
+                    tabIcon = UiChild(section, "Icon").AddComponent<Image>()
+                };
+                UiChild(section, "Gold").AddComponent<Text>();
+                tab.tabs[i].tabInternalContent = (RectTransform)UiChild(section, "Items").transform;
+            }
+            GameObject scroll = UiChild(go, "Scroll");
+            tab.scroll = scroll.AddComponent<ScrollRect>();
+            tab.scroll.content = (RectTransform)UiChild(scroll, "Content").transform;
+            tab.content = tab.scroll.content;
+            TownFill(tab, go);
+            return tab;
+        }
+
+        static Panel BuildQuestPanel(GameObject canvas)
+        {
+            GameObject content;
+            var panel = TownPanel<QuestPanel>(canvas, out content);
+            panel.I2KeyEstimatedDay = "GUI/QUEST_DAY";
+            panel.I2KeyDaysLeft = "GUI/QUEST_REMAINING_DAYS";
+            panel.I2KeyEstimatedDayReturn = "GUI/QUEST_DAY";
+            panel.I2KeyDaysLeftReturn = "GUI/QUEST_REMAINING_DAYS";
+            panel.I2KeyQuestStatusCompleted = "GUI/QUEST_STATUS_COMPLETED";
+            panel.I2KeyQuestStatusFailed = "GUI/QUEST_STATUS_FAILED";
+            TownFill(panel, content);
+            return panel;
         }
     }
 
@@ -468,6 +1026,7 @@ namespace Start
         public class Call
         {
             public ActionTrigger trigger;
+            public Button button;
             public Component target;
             public string method;
         }
@@ -480,7 +1039,10 @@ namespace Start
             {
                 Component target = call.target;
                 System.Reflection.MethodInfo method = target.GetType().GetMethod(call.method, System.Type.EmptyTypes);
-                call.trigger.onExecuteAction.AddListener(() => method.Invoke(target, null));
+                if (call.button)
+                    call.button.onClick.AddListener(() => method.Invoke(target, null));
+                else
+                    call.trigger.onExecuteAction.AddListener(() => method.Invoke(target, null));
             }
         }
     }

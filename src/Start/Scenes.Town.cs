@@ -13,11 +13,10 @@ namespace Start
             new GameObject("InitialPosition").tag = "InitialPosition";
             new GameObject("PortalInitialPosition").tag = "PortalInitialPosition";
             new GameObject("EmblemPortalPosition");
-            // Items brought home by the chest that sends them from the dungeon.
-            new GameObject("RescuedItems");
 
             AddTownHud();
             AddShop();
+            AddTownStory();
         }
     }
 }

@@ -18,6 +18,9 @@ namespace Start
             RegisterShop();
             RegisterDungeon();
             RegisterOptions();
+            RegisterStory();
+            RegisterTools();
+            RegisterMisc();
         }
 
         static void BuildReviewScreen()
@@ -48,5 +51,18 @@ namespace Start
         static partial void AddDungeonHud();
         static partial void AddShop();
         static partial void AddManagersOptions();
+
+        // The town's people and their panels (Scenes.Shop.cs), the calendar, tutorials, cinematics, notebook and
+        // achievements (Scenes.Story.cs), the room editor and the debug tools (Scenes.Tools.cs), languages,
+        // sound, analytics and bundles (Scenes.Misc.cs).
+        static partial void RegisterStory();
+        static partial void RegisterTools();
+        static partial void RegisterMisc();
+        static partial void AddManagersTown();
+        static partial void AddManagersStory();
+        static partial void AddManagersTools();
+        static partial void AddManagersMisc();
+        static partial void AddTownStory();
+        static partial void AddDungeonStory();
     }
 }

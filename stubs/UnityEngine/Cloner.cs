@@ -75,6 +75,7 @@ namespace UnityEngine
             var copy = (Object)World.New(original.GetType());
             CopyFields(original, copy, new Dictionary<object, object> { { original, copy } });
             copy.name = original.name + "(Clone)";
+            if (copy is ScriptableObject) World.madeAssets.Add(copy);
             if (copy is ScriptableObject) { Messages.Call(copy, "Awake", null, false); Messages.Call(copy, "OnEnable", null, false); }
             return copy;
         }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Resources: a TextAsset comes from a file under the program's Resources folder
-// (src/Resources, copied to the output; the path without extension); a prefab or other asset is what the start
-// registered under that path (RegisterPrefab/RegisterAsset, the stand-in's own members), else null; art
-// (sprites, textures, materials, clips...) is a blank placeholder named by its path.
+// (src/Resources, copied to the output; the path without extension) or under Application.dataPath's; a prefab or
+// other asset is what the start registered under that path (RegisterPrefab/RegisterAsset, the stand-in's own
+// members), else null; art (sprites, textures, materials, clips...) is a blank placeholder named by its path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -87,6 +87,7 @@ namespace UnityEngine
         {
             var all = World.FindObjectsOfType(typeof(T), true, false).Cast<T>().ToList();
             all.AddRange(registered.Values.OfType<T>());
+            all.AddRange(World.madeAssets.OfType<T>().Where(o => !o.destroyed && !all.Contains(o)));
             return all.ToArray();
         }
 
@@ -100,9 +101,16 @@ namespace UnityEngine
             return go != null && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
         }
 
+        // A file that the game's editor tools saved under Application.dataPath's Resources (the project's
+        // Assets/Resources in the engine's editor) is read before the program's own.
         static TextAsset LoadText(string path)
         {
-            var dir = Path.GetDirectoryName(Path.Combine(Folder, path));
+            return LoadText(Path.Combine(Application.dataPath, "Resources"), path) ?? LoadText(Folder, path);
+        }
+
+        static TextAsset LoadText(string folder, string path)
+        {
+            var dir = Path.GetDirectoryName(Path.Combine(folder, path));
             var file = Path.GetFileName(path);
             if (!Directory.Exists(dir)) return null;
             var match = Directory.GetFiles(dir, file + ".*").OrderBy(f => f).FirstOrDefault();

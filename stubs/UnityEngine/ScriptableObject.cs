@@ -12,6 +12,7 @@ namespace UnityEngine
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = "";
             FieldDefaults.FillNulls(so);
+            World.madeAssets.Add(so);
             Messages.Call(so, "Awake", null, false);
             Messages.Call(so, "OnEnable", null, false);
             return so;

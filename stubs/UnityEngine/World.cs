@@ -22,6 +22,8 @@ namespace UnityEngine
         static readonly List<Behaviour> behaviours = new List<Behaviour>();
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly List<GameObject> pending = new List<GameObject>();
+        // The data objects made while the program runs (ScriptableObject.CreateInstance, Instantiate of one).
+        internal static readonly List<Object> madeAssets = new List<Object>();
         static int deferDepth;
         internal static int assetDepth;
 
@@ -32,6 +34,8 @@ namespace UnityEngine
         internal static void Reset()
         {
             foreach (var go in live.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+            foreach (var asset in madeAssets.ToArray()) DestroyNow(asset);
+            madeAssets.Clear();
             live.Clear(); behaviours.Clear(); destroyQueue.Clear(); pending.Clear();
             deferDepth = 0; assetDepth = 0;
             scenes.Clear();
@@ -228,6 +232,7 @@ namespace UnityEngine
             }
             var so = obj as ScriptableObject;
             if (so != null) { Messages.Call(so, "OnDisable", null, false); Messages.Call(so, "OnDestroy", null, false); }
+            madeAssets.Remove(obj);
             obj.destroyed = true;
         }
 

@@ -7,6 +7,17 @@ namespace Game.Tests
 {
     public class DungeonTests
     {
+        // A program plays one game, the tests many in one process: handlers that a finished game's objects left
+        // on static events (the hero skips unsubscribing once the GameManager is gone) would act in the next.
+        static DungeonTests()
+        {
+            EngineLoop.Resetting += () =>
+            {
+                WorldDungeonDoor.OnDungeonPortalActivate = null;
+                typeof(DungeonGenerator).GetField("OnGeneratedDungeon", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            };
+        }
+
         // As the start's --slot N: the hero in the town.
         static void PlayInTown()
         {
@@ -199,6 +210,157 @@ namespace Game.Tests
             Assert.Equal(ItemMaster.Culture.Golem, GameManager.Instance.bossDefeatedCulture);
             Assert.True(room.bossChest.gameObject.activeSelf);
             Assert.False(hero.IsInCombat);
+        }
+
+        // The results screen takes input once its animator is in the open state (the controller's move on "Opened").
+        static DungeonResultsPanel OpenResults(bool died, string reason)
+        {
+            EngineLoop.Run(2);
+            DungeonResultsPanel panel = (DungeonResultsPanel)GUIManager.Instance.CurrentInventory;
+            Assert.True(panel.IsActive());
+            Assert.Equal(died, panel.replayButton.activeSelf);
+            Assert.Equal(EvsaLin.Languages.I2.Localization.Get("GUI/RESULT_SCREEN_REASON_" + reason), panel.textReason.text);
+            panel.animator.Play("Open");
+            return panel;
+        }
+
+        // A GUI button (J = A, Backspace = B), and the town or dungeon it leads to.
+        static void PressAndWait(KeyCode key, System.Func<bool> arrived)
+        {
+            Input.PressKey(key);
+            TestGame.RunUntil(() => arrived() && GameManager.Instance.NotLoadingScene, 900, "the trip after " + key);
+            EngineLoop.Run(60);
+        }
+
+        static ItemStack Stack(string item, int quantity, int slot)
+        {
+            ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName(item), quantity);
+            HeroMerchant.Instance.heroMerchantInventory.SetItem(stack, slot);
+            return stack;
+        }
+
+        [Fact]
+        public void HoldingBTheHeroPaysThePendantAndGoesHomeWithHisWholeBag()
+        {
+            DungeonManager manager = EnterDungeon(ItemMaster.Culture.Golem, 5);
+            HeroMerchant hero = HeroMerchant.Instance;
+            ItemStack loot = Stack("Iron Ore", 3, 12);
+            hero.heroMerchantStats.gold.Value = 1000;
+
+            Input.HoldKey(KeyCode.L, true);
+            TestGame.RunUntil(() => HUDManager.Instance.pendantShortcutHUD.IsChargingPendant, 60, "the pendant's charge");
+            Assert.Equal(1000, hero.heroMerchantStats.gold.Value);
+            TestGame.RunUntil(() => hero.heroMerchantStats.gold.Value < 1000, 120, "the pendant's use");
+            Input.HoldKey(KeyCode.L, false);
+            EngineLoop.Run(2);
+            Assert.Equal(1000 - Constants.GetIntArray("merchantPendantNeededMoney")[(int)ItemMaster.Culture.Golem], hero.heroMerchantStats.gold.Value);
+            Assert.Equal(0f, Time.timeScale);
+
+            // The end of the pendant's animation, as the hero's animator state tells his handler.
+            hero.GetComponent<SMAnimatorHandler>().InternalStateExit(Animator.StringToHash("UsePendant"));
+            DungeonResultsPanel panel = OpenResults(false, "PENDANT");
+            Assert.Equal(loot, panel.resultSlots[12].itemStack);
+
+            PressAndWait(KeyCode.Backspace, () => GameManager.Instance.IsTownSceneLoaded());
+            Assert.Equal("Town", TestGame.ActiveScene);
+            Assert.Equal(loot, hero.heroMerchantInventory.GetItem(12));
+            Assert.Equal(3, loot.Quantity);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(panel.IsActive());
+        }
+
+        [Fact]
+        public void WithoutGoldForThePendantHoldingBKeepsTheHeroInTheDungeon()
+        {
+            EnterDungeon(ItemMaster.Culture.Golem, 5);
+            HeroMerchant hero = HeroMerchant.Instance;
+            hero.heroMerchantStats.gold.Value = 99;
+
+            Input.HoldKey(KeyCode.L, true);
+            EngineLoop.Run(180);
+            Input.HoldKey(KeyCode.L, false);
+            EngineLoop.Run(2);
+
+            Assert.Equal(99, hero.heroMerchantStats.gold.Value);
+            Assert.False(HUDManager.Instance.pendantShortcutHUD.IsChargingPendant);
+            Assert.Null(GUIManager.Instance.CurrentInventory);
+            Assert.True(GameManager.Instance.IsWillInDungeon());
+        }
+
+        // Dies to a hit, and the death animation ends (its event by hand).
+        static DungeonResultsPanel Die()
+        {
+            HeroMerchant hero = HeroMerchant.Instance;
+            hero.DealDamageToPlayer(100000f, "GolemSlime");
+            Assert.True(hero.heroMerchantStats.isDead);
+            EngineLoop.Run(2);
+            hero.OnWillDeathAnimationEnded();
+            return OpenResults(true, "DIED");
+        }
+
+        [Fact]
+        public void DyingLosesTheBagBeyondThePocketButSetsItsEquipmentAside()
+        {
+            EnterDungeon(ItemMaster.Culture.Golem, 5);
+            ItemStack pocket = Stack("Iron Ore", 2, 1);
+            ItemStack sword = Stack("Iron Sword", 1, 7);
+            ItemStack loot = Stack("Golem Shard", 3, 12);
+
+            DungeonResultsPanel panel = Die();
+            // The lost slots fill up as the bag's part of the screen plays.
+            EngineLoop.Run(300);
+            Assert.Equal(1f, panel.resultSlots[12].imageLost.fillAmount);
+            Assert.Equal(0f, panel.resultSlots[1].imageLost.fillAmount);
+
+            PressAndWait(KeyCode.Backspace, () => GameManager.Instance.IsTownSceneLoaded());
+            HeroMerchantInventory bag = HeroMerchant.Instance.heroMerchantInventory;
+            Assert.Equal(pocket, bag.GetItem(1));
+            Assert.Null(bag.GetItem(7));
+            Assert.Null(bag.GetItem(12));
+            Assert.True(loot == null);
+            Assert.Equal(GameObject.Find("RecuperableItems").transform, sword.transform.parent);
+        }
+
+        [Fact]
+        public void RetryingAfterDeathStartsTheDungeonAgainAtTheNextDayTime()
+        {
+            DungeonManager manager = EnterDungeon(ItemMaster.Culture.Forest, 5);
+            DayTime before = TimeManagerV2.Instance.CurrrentDayTime;
+            Die();
+
+            PressAndWait(KeyCode.J, () => GameManager.Instance.IsWillInDungeon() && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf);
+            manager = DungeonManager.Instance;
+            Assert.Equal(0, manager.level);
+            Assert.Equal(ItemMaster.Culture.Forest, manager.culture);
+            Assert.NotEqual(before, TimeManagerV2.Instance.CurrrentDayTime);
+            Assert.False(HeroMerchant.Instance.heroMerchantStats.isDead);
+            Assert.Equal(HeroMerchant.Instance.heroMerchantStats.currentHealth.maxValue, HeroMerchant.Instance.heroMerchantStats.currentHealth.Value);
+        }
+
+        [Fact]
+        public void TheEmblemsPortalKeepsTheFloorToComeBackTo()
+        {
+            DungeonManager manager = EnterDungeon(ItemMaster.Culture.Golem, 5);
+            HeroMerchant hero = HeroMerchant.Instance;
+            int seed = DungeonGenerator.currentFloor.seed;
+            hero.heroMerchantStats.gold.Value = 1000;
+            hero.UseMerchantEmblem();
+            Assert.Equal(1000 - Constants.GetIntArray("merchantEmblemNeededMoney")[(int)ItemMaster.Culture.Golem], hero.heroMerchantStats.gold.Value);
+            EmblemPortal portal = manager.currentDungeonRoom.portal;
+            EngineLoop.Run(2);
+
+            portal.GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
+            OpenResults(false, "PORTAL");
+            PressAndWait(KeyCode.Backspace, () => GameManager.Instance.IsTownSceneLoaded());
+            Assert.Equal(seed, GameManager.Instance.currentGameSlot.emblemDungeon.seed);
+
+            // The portal waits in the town and leads back to the same floor.
+            TestGame.RunUntil(() => Object.FindObjectOfType<EmblemPortal>() != null, 300, "the town's portal");
+            EngineLoop.Run(2);
+            Object.FindObjectOfType<EmblemPortal>().GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
+            TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene, 900, "the way back");
+            Assert.Equal(seed, DungeonGenerator.currentFloor.seed);
+            Assert.Equal(ItemMaster.Culture.Golem, DungeonManager.Instance.culture);
         }
     }
 }

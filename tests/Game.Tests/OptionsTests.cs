@@ -1,5 +1,5 @@
 // Options (job 4): settings changed in the options pop-up, written to the options file and read back at the next
-// start; keys rebound through the controls tab; and the rules those rest on.
+// start; keys rebound through the controls tab; and the rules those rest on. The wishlist (job 19): kept in the slot.
 using System.IO;
 using System.Linq;
 using InControl;
@@ -104,6 +104,10 @@ namespace Game.Tests
             EngineLoop.Step();
             Assert.True(actions.Action1.WasPressed);
 
+            // A menu key (the GUI's back, L) goes to the GUI's own action set.
+            Rebind(controls.keyboardSelectables.back, KeyCode.N);
+            Assert.True(HasKey(GUIManager.Instance.input.Action2, Key.N));
+
             Press(KeyCode.Backspace, 30);
             Assert.False(GUIManager.Instance.optionsPanel.IsActive());
 
@@ -111,6 +115,8 @@ namespace Game.Tests
             Assert.NotSame(actions, InputActionsManager.Instance.actions);
             Assert.True(HasKey(InputActionsManager.Instance.actions.Action1, Key.H));
             Assert.False(HasKey(InputActionsManager.Instance.actions.Action1, Key.J));
+            Assert.True(HasKey(GUIManager.Instance.input.Action2, Key.N));
+            Assert.False(HasKey(GUIManager.Instance.input.Action2, Key.L));
         }
 
         [Fact]
@@ -183,6 +189,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheShopsTwoOptionDialogTypesAtTheChosenTextSpeed()
+        {
+            StartIn(TestGame.Start());
+            var dialog = Object.Instantiate(Resources.Load<GameObject>("Dialogs/OptionsDialog")).GetComponent<OptionsDialog>();
+            const string text = "Would you like to buy this sword today";
+
+            // Fast: 50 characters a second.
+            OptionsManager.Set("GAME", "TextSpeed", 2);
+            dialog.ShowDialog(text, "Yes", "No");
+            EngineLoop.Run(66);
+            Assert.True(dialog.IsWaitingForInput());
+            dialog.HideDialog();
+
+            // Normal: 24 characters a second.
+            OptionsManager.Set("GAME", "TextSpeed", 1);
+            dialog.ShowDialog(text, "Yes", "No");
+            EngineLoop.Run(66);
+            Assert.False(dialog.IsWaitingForInput());
+            EngineLoop.Run(60);
+            Assert.True(dialog.IsWaitingForInput());
+        }
+
+        [Fact]
         public void FirstStartTakesTheBundledOptionsAndLaterStartsOnlyTheirOwnCopy()
         {
             string folder = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
@@ -197,6 +226,46 @@ namespace Game.Tests
             OptionsManager.LoadString(string.Empty);
             StartIn(folder);
             Assert.Equal(0, OptionsManager.Get("GAME", "TextSpeed", 1));
+        }
+    }
+
+    public class WishlistTests
+    {
+        // As the start's --slot N: once the main menu is up, the slot is played in the town.
+        static void PlaySlot(string data, int slot)
+        {
+            global::Start.Program.Setup(data, slot);
+            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
+                && GameManager.Instance.NotLoadingScene, 900, "the town");
+        }
+
+        [Fact]
+        public void AWishlistedRecipeIsKeptInTheSlotAndMarksItsIngredients()
+        {
+            string data = TestGame.Start();
+            PlaySlot(data, 2);
+            HeroMerchant.Instance.wishlistManager.AddRecipe(RecipeManager.Instance.GetRecipe("Iron Sword"));
+            GameManager.Instance.SaveAll();
+
+            PlaySlot(data, 2);
+            WishlistManager wishlist = HeroMerchant.Instance.wishlistManager;
+            Assert.Equal(1, wishlist.Count);
+            Assert.True(wishlist.ContainsRecipeFor(ItemDatabase.GetItemByName("Iron Sword")));
+            Assert.True(wishlist.IsIngredient(ItemDatabase.GetItemByName("Iron Ore")));
+            Assert.False(wishlist.IsIngredient(ItemDatabase.GetItemByName("Slime Jelly")));
+        }
+
+        [Fact]
+        public void SavedNamesFindRecipesThenEnchantmentsAndSkipTheUnknown()
+        {
+            PlaySlot(TestGame.Start(), 2);
+            var wishlist = new WishlistManager();
+
+            wishlist.LoadFromString("Iron Sword;No Such Thing;Training Sword;Iron Sword");
+
+            Assert.Equal(2, wishlist.Count);
+            Assert.Equal("Iron Sword;Training Sword", wishlist.SaveToString());
+            Assert.True(wishlist.IsIngredient(ItemDatabase.GetItemByName("Golem Shard")));
         }
     }
 }

@@ -20,6 +20,7 @@ namespace I2.Loc
             // index 2 of 3 gives 0. An empty list never reaches the modulo.
             if (CurLang < 0) CurLang = 0;
             else CurLang = (CurLang + 1) % langs.Count;
+            if (CurLang < langs.Count) LocalizationManager.CurrentLanguage = langs[CurLang];
 
             // Rescheduling here repeats the step every 3 seconds.
             Invoke("test", 3f);

@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine.AssetBundle, its load requests and WWW: there are no bundles, so
+// Stand-in for UnityEngine.AssetBundle, its load requests and WWW: there are no bundle files, so
 // every bundle load gives null, as for a missing bundle; WWW reads local files and reaches no network.
+// A bundle the start makes itself (new AssetBundle { name = "..." }) stands for one of the game's bundles:
+// its assets are what the start registered under "<bundle name>/<asset name>", art a placeholder (Resources).
 using System.IO;
 
 namespace UnityEngine
@@ -19,7 +21,7 @@ namespace UnityEngine
             return request;
         }
 
-        public T LoadAsset<T>(string name) where T : Object { return null; }
+        public T LoadAsset<T>(string name) where T : Object { return Resources.Load<T>(this.name + "/" + name); }
 
         public void Unload(bool unloadAllLoadedObjects) { }
     }

@@ -1,0 +1,243 @@
+// The start's tools part: the developer's debug tools among the managers (HUDDebug and the console panel under the
+// GUI canvas, opened while GameManager.debug is on) and the "RoomEditor" developer scene (the dungeon room editor
+// with its menus, tile grid and the prefabs of its buttons), which --scene RoomEditor opens instead of the main menu.
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Start
+{
+    public static partial class Scenes
+    {
+        public const string RoomEditorScene = "RoomEditor";
+
+        /// <summary>
+        /// The scene the start opens once the main menu is up, in its place (--scene NAME); null for none.
+        /// </summary>
+        public static string SceneToOpen;
+
+        /// <summary>
+        /// The debug shortcuts, overlays and console are on (--debug): GameManager.debug.
+        /// </summary>
+        public static bool DebugTools;
+
+        // The editor's grid: a pixel of the tile view is a unit of the room (20 x 11 tiles of 24).
+        const int EditorTilesX = 20, EditorTilesY = 11, EditorTileSize = 24;
+
+        static partial void RegisterTools()
+        {
+            SceneManager.RegisterBuilder(RoomEditorScene, BuildRoomEditor);
+            // The editor's test play makes the hero from "HeroMerchant".
+            Resources.RegisterPrefab("HeroMerchant", Resources.Load<GameObject>(HeroPrefab));
+            // ... and moves the entry points of its room's doors, unconnected: the room prefab's doors start with
+            // their own entry points (the floor generator points them at the facing doors' when it connects rooms).
+            foreach (DungeonDoor door in Resources.Load<GameObject>(DungeonRoomPrefab).GetComponentsInChildren<DungeonDoor>(true))
+            {
+                if (!door.playerEnterDestinyRoomPoint)
+                    door.playerEnterDestinyRoomPoint = door.transform.Find("EnterPoint");
+            }
+
+            Prefab.Make("RoomEditor/RoomButton", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Image>();
+                go.AddComponent<Button>();
+                go.AddComponent<DungeonRoomEditorButton>().textHolder = ToolPart(go, "Text", typeof(Text)).GetComponent<Text>();
+            });
+            Prefab.Make("RoomEditor/EnemyButton", go => go.AddComponent<RoomEditorEnemyButton>().image = ToolImage(go));
+            Prefab.Make("RoomEditor/ObstacleButton", go => go.AddComponent<RoomEditorObstacleButton>().image = ToolImage(go));
+            Prefab.Make("RoomEditor/PrefabButton", go => go.AddComponent<RoomEditorPrefabButton>().image = ToolImage(go));
+            Prefab.Make("RoomEditor/EnemyInRoom", go => go.AddComponent<RoomEditorEnemyMoveButton>().image = ToolImage(go));
+            Prefab.Make("RoomEditor/PrefabInRoom", go =>
+            {
+                RoomEditorPrefabInRoom prefab = go.AddComponent<RoomEditorPrefabInRoom>();
+                prefab.image = ToolImage(go);
+                prefab.button = go.AddComponent<Button>();
+                GameObject info = ToolPart(go, "Info");
+                info.SetActive(false);
+                prefab.infoHolder = (RectTransform)info.transform;
+                prefab.X = ToolPart(info, "X", typeof(InputField)).GetComponent<InputField>();
+                prefab.Y = ToolPart(info, "Y", typeof(InputField)).GetComponent<InputField>();
+            });
+            Prefab.Make("RoomEditor/Tile", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Canvas>();
+                RoomEditorTileButton tile = go.AddComponent<RoomEditorTileButton>();
+                tile.obstacleImage = ToolPart(go, "Obstacle", typeof(Image)).GetComponent<Image>();
+                tile.enemyImage = ToolPart(go, "Enemy", typeof(Image)).GetComponent<Image>();
+            });
+        }
+
+        /// <summary>
+        /// HUDDebug (the debug overlay and shortcuts) and the console debug panel it opens and closes as
+        /// GameManager.consoleDebug says, under the GUI canvas, closed until then.
+        /// </summary>
+        static partial void AddManagersTools()
+        {
+            Object.FindObjectOfType<GameManager>().debug = DebugTools;
+            GUIManager gui = Object.FindObjectOfType<GUIManager>();
+
+            GameObject panelObject = ToolPart(gui.gameObject, "ConsoleDebugPanel");
+            panelObject.SetActive(false);
+            MoonlighterConsoleDebugPanel panel = panelObject.AddComponent<MoonlighterConsoleDebugPanel>();
+            panel.shopSelector = ToolPart(panelObject, "Shop", typeof(Dropdown)).GetComponent<Dropdown>();
+            panel.starterPackSelector = ToolPart(panelObject, "StarterPack", typeof(Dropdown)).GetComponent<Dropdown>();
+            panel.teleportToSelector = ToolPart(panelObject, "TeleportTo", typeof(Dropdown)).GetComponent<Dropdown>();
+            panel.itemGiverPageSelector = ToolPart(panelObject, "ItemPage", typeof(Dropdown)).GetComponent<Dropdown>();
+            panel.itemGiverFullStackCheck = ToolPart(panelObject, "FullStack", typeof(Toggle)).GetComponent<Toggle>();
+            panel.enemySpawnerPageSelector = ToolPart(panelObject, "EnemyPage", typeof(Dropdown)).GetComponent<Dropdown>();
+            panel.itemGiverHolder = ToolPart(panelObject, "ItemGiver").transform;
+            panel.itemGiverButtons = GridButtons(panel.itemGiverHolder, 4, 5);
+            panel.enemySpawnerHolder = ToolPart(panelObject, "EnemySpawner").transform;
+            panel.enemySpawnerButtons = GridButtons(panel.enemySpawnerHolder, 3, 4);
+            panel.firstSelectedGameObject = panel.itemGiverButtons[0].button.gameObject;
+
+            new GameObject("HUDDebug").AddComponent<HUDDebug>().consoleDebugPanel = panel;
+
+            if (SceneToOpen != null)
+                new GameObject("SceneFromStart").AddComponent<SceneFromStart>().scene = SceneToOpen;
+        }
+
+        // A grid of rows of buttons, each with its icon (child 0) and label, as the panel's references read them.
+        static List<MoonlighterConsoleDebugPanel.GridButtonReferences> GridButtons(Transform holder, int rows, int columns)
+        {
+            var buttons = new List<MoonlighterConsoleDebugPanel.GridButtonReferences>();
+            for (int i = 0; i < rows; i++)
+            {
+                GameObject row = ToolPart(holder.gameObject, "Row" + i);
+                for (int j = 0; j < columns; j++)
+                {
+                    GameObject button = ToolPart(row, "Button" + j, typeof(Button));
+                    buttons.Add(new MoonlighterConsoleDebugPanel.GridButtonReferences
+                    {
+                        button = button.GetComponent<Button>(),
+                        image = ToolPart(button, "Icon", typeof(Image)).GetComponent<Image>(),
+                        text = ToolPart(button, "Label", typeof(Text)).GetComponent<Text>()
+                    });
+                }
+            }
+            return buttons;
+        }
+
+        /// <summary>
+        /// The dungeon room editor: its culture buttons, menus of rooms, enemies, obstacles and prefabs, the tile view
+        /// (a pixel is a unit of the room) and the room's fields. Its test play needs a game: the managers'
+        /// GameManager plays a new slot in test mode (the hero starts in dungeon mode).
+        /// </summary>
+        static void BuildRoomEditor()
+        {
+            GameManager.Instance.isTest = true;
+            GameManager.Instance.ResetSlot();
+
+            // The test play's navigation area, which the dungeon manager moves from room to room.
+            GameObject polyNav = new GameObject("PolyNav");
+            polyNav.AddComponent<BoxCollider2D>().size = new Vector2(EditorTilesX * EditorTileSize, EditorTilesY * EditorTileSize);
+            polyNav.AddComponent<PolyNav2D>();
+
+            GameObject root = new GameObject("DungeonRoomEditor", typeof(RectTransform));
+            DungeonRoomEditorGUI editor = root.AddComponent<DungeonRoomEditorGUI>();
+            editor.group = root.AddComponent<CanvasGroup>();
+            editor.database = Resources.Load<DungeonRoomDatabase>(DungeonGenerator.DatabasePath);
+            editor.dungeonroomPrefab = Resources.Load<GameObject>(DungeonRoomPrefab);
+            editor.roomPrefab = Resources.Load<GameObject>("RoomEditor/RoomButton");
+            editor.enemyPrefab = Resources.Load<GameObject>("RoomEditor/EnemyButton");
+            editor.obstaclePrefab = Resources.Load<GameObject>("RoomEditor/ObstacleButton");
+            editor.prefabPrefab = Resources.Load<GameObject>("RoomEditor/PrefabButton");
+            editor.prefabInRoomPrefab = Resources.Load<GameObject>("RoomEditor/PrefabInRoom");
+            editor.enemyInRoomPrefab = Resources.Load<GameObject>("RoomEditor/EnemyInRoom");
+            editor.tilePrefab = Resources.Load<GameObject>("RoomEditor/Tile");
+
+            editor.RoomsHolder = ToolRect(root, "Rooms");
+            editor.enemiesHolder = ToolRect(root, "Enemies");
+            editor.obstaclesHolder = ToolRect(root, "Obstacles");
+            editor.PrefabsHolder = ToolRect(root, "Prefabs");
+            foreach (RectTransform menu in new[] { editor.enemiesHolder, editor.obstaclesHolder, editor.PrefabsHolder })
+            {
+                ToolRect(menu.gameObject, "Content");
+                menu.gameObject.SetActive(false);
+            }
+            GameObject cultures = ToolPart(root, "Cultures");
+            foreach (ItemMaster.Culture culture in new[] { ItemMaster.Culture.Golem, ItemMaster.Culture.Forest, ItemMaster.Culture.Desert, ItemMaster.Culture.Tech })
+            {
+                RoomEditorCultureButton button = ToolPart(cultures, culture.ToString(), typeof(Button)).AddComponent<RoomEditorCultureButton>();
+                button.culture = culture;
+                button.roomEditor = editor;
+            }
+            editor.tilesHolder = ToolRect(root, "Tiles");
+            editor.tilesHolder.gameObject.AddComponent<GridLayoutGroup>();
+            editor.tilesHolder.sizeDelta = new Vector2(EditorTilesX * EditorTileSize, EditorTilesY * EditorTileSize);
+            editor.prefabsInRoomHolder = ToolRect(root, "PrefabsInRoom");
+
+            editor.inputRoomName = ToolPart(root, "RoomName", typeof(InputField)).GetComponent<InputField>();
+            editor.inputWeight = ToolPart(root, "Weight", typeof(InputField)).GetComponent<InputField>();
+            editor.packSlider = ToolPart(root, "Pack", typeof(Slider)).GetComponent<Slider>();
+            editor.level1 = ToolToggle(root, "Level1");
+            editor.level2 = ToolToggle(root, "Level2");
+            editor.level3 = ToolToggle(root, "Level3");
+            editor.isChampion = ToolToggle(root, "Champion");
+            editor.isTimed = ToolToggle(root, "Timed");
+            editor.NorthDoor = ToolToggle(root, "NorthDoor");
+            editor.SouthDoor = ToolToggle(root, "SouthDoor");
+            editor.WestDoor = ToolToggle(root, "WestDoor");
+            editor.EastDoor = ToolToggle(root, "EastDoor");
+
+            editor.holesSprite = Resources.Load<Sprite>("RoomEditor/Holes");
+            editor.noneHolesSprite = Resources.Load<Sprite>("RoomEditor/NoneHoles");
+            editor.rocksSprite = Resources.Load<Sprite>("RoomEditor/Rocks");
+            editor.rocksHolesSprite = Resources.Load<Sprite>("RoomEditor/RocksHoles");
+            editor.fallingFloorsSprite = Resources.Load<Sprite>("RoomEditor/FallingFloors");
+            editor.slimeSprite = Resources.Load<Sprite>("RoomEditor/Slime");
+            editor.chestSprite = Resources.Load<Sprite>("RoomEditor/Chest");
+        }
+
+        static GameObject ToolPart(GameObject parent, string name, params System.Type[] components)
+        {
+            GameObject part = new GameObject(name, typeof(RectTransform));
+            foreach (System.Type component in components)
+                part.AddComponent(component);
+            part.transform.SetParent(parent.transform, false);
+            return part;
+        }
+
+        static RectTransform ToolRect(GameObject parent, string name)
+        {
+            return (RectTransform)ToolPart(parent, name).transform;
+        }
+
+        static Toggle ToolToggle(GameObject parent, string name)
+        {
+            return ToolPart(parent, name, typeof(Toggle)).GetComponent<Toggle>();
+        }
+
+        static Image ToolImage(GameObject go)
+        {
+            go.AddComponent<RectTransform>();
+            return go.AddComponent<Image>();
+        }
+    }
+
+    /// <summary>
+    /// Opens the developer scene given to the start (--scene NAME) once the main menu is up, in its place: the main
+    /// menu is unloaded and the scene loaded beside the managers as the active one.
+    /// </summary>
+    public class SceneFromStart : MonoBehaviour
+    {
+        public string scene;
+
+        IEnumerator Start()
+        {
+            while (!GameManager.Instance.NotLoadingScene || SceneManager.GetActiveScene().name != GameManager.MainMenuScene)
+            {
+                yield return null;
+            }
+
+            Debug.Log("Opening scene " + scene);
+            GameManager.Instance.UnloadMainMenuScene();
+            yield return SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
+            SceneManager.SetActiveScene(SceneManager.GetSceneByName(scene));
+        }
+    }
+}

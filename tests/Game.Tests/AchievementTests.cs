@@ -1,0 +1,128 @@
+using System.Collections.Generic;
+using System.Linq;
+using EvsaLin.Platforms;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class AchievementTests
+    {
+        static void PlayTown()
+        {
+            // A program has one CultureManager for its whole run; each test's world makes its own, and those of
+            // earlier tests would still hear the hero's (static) pick-up event.
+            typeof(HeroMerchantInventory).GetField("OnItemAddedToInventory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            global::Start.Program.Setup(TestGame.Start(), 0);
+            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
+                && GameManager.Instance.NotLoadingScene && HeroMerchant.Instance != null, 900, "the town");
+        }
+
+        static bool Unlocked(string id)
+        {
+            bool achieved;
+            return SteamUserStats.GetAchievement(id, out achieved) && achieved;
+        }
+
+        static float Stat(string id)
+        {
+            float value;
+            SteamUserStats.GetStat(id, out value);
+            return value;
+        }
+
+        [Fact]
+        public void PickingUpTheLastUnknownItemOfTheDungeonsCompletesTheNotebookAchievementOnThePlatform()
+        {
+            PlayTown();
+            List<ItemMaster> dungeonItems = ItemDatabase.GetItems(x => x.culture >= ItemMaster.Culture.Golem && x.culture <= ItemMaster.Culture.Tech
+                && !ItemDatabase.IsGenerated(x) && !(x is AutoConsumableItemMaster));
+            Assert.True(dungeonItems.Count > 1);
+
+            // Each item the hero picks up is written in the notebook.
+            foreach (ItemMaster item in dungeonItems)
+            {
+                Assert.False(Unlocked("COMPLETE_NOTEBOOK"));
+                Assert.True(HeroMerchant.Instance.heroMerchantInventory.TryAddItem(ItemStack.Create(item, 1)));
+                Assert.True(CultureManager.Instance.IsItemDiscovered(item));
+            }
+
+            Assert.True(Unlocked("COMPLETE_NOTEBOOK"));
+            // The unlock is stored with the platform's stats on a later frame.
+            EngineLoop.Run(3);
+            Assert.Contains(Enumerable.Range(0, (int)SteamUserStats.GetNumAchievements()), i => SteamUserStats.GetAchievementName((uint)i) == "COMPLETE_NOTEBOOK");
+        }
+
+        [Fact]
+        public void EnemiesKilledInADungeonCountOnThePlatformsStatsAndTheThousandthGolemUnlocksItsAchievement()
+        {
+            PlayTown();
+            WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
+            TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
+                && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf, 900, "the dungeon");
+            EngineLoop.Run(2);
+            DungeonManager manager = DungeonManager.Instance;
+            DungeonDoor door = manager.currentDungeonRoom.roomDoors.First(d => d != null && d.destinationRoom != null && d.destinationRoom != manager.healingDungeonRoom);
+            DungeonRoom room = door.destinationRoom;
+            door.OnPlayerEnter(HeroMerchant.Instance.gameObject);
+            TestGame.RunUntil(() => room.roomEnemies.Count > 1, 120, "the enemies");
+
+            // The hero has beaten 998 golems in earlier games.
+            Platform.Achievements.SetStatValue("GOLEM_ENEMIES_KILLED_NUM", 998f);
+            float killed = Stat("ENEMIES_KILLED");
+            List<Enemy> enemies = new List<Enemy>(room.roomEnemies);
+            enemies[0].enemyStats.CurrentHealth = 0;
+            Assert.Equal(killed + 1, Stat("ENEMIES_KILLED"));
+            Assert.Equal(999f, Stat("GOLEM_ENEMIES_KILLED_NUM"));
+            Assert.False(Unlocked("KILL_GOLEM_ENEMIES_TIMES"));
+
+            enemies[1].enemyStats.CurrentHealth = 0;
+            Assert.Equal(1000f, Stat("GOLEM_ENEMIES_KILLED_NUM"));
+            Assert.True(Unlocked("KILL_GOLEM_ENEMIES_TIMES"));
+            Assert.False(Unlocked("KILL_A_LOT_OF_ENEMIES"));
+        }
+
+        [Fact]
+        public void AStatSharedByTwoAchievementsUnlocksEachAtItsOwnTarget()
+        {
+            PlayTown();
+            // A tree's coins, as TreeBehaviour counts them.
+            Platform.Achievements.AddToStatValue("MONEY_TREE_NUM", 1);
+            Assert.True(Unlocked("MONEY_TREE_ONCE"));
+            Assert.False(Unlocked("MONEY_TREE_TIMES"));
+
+            Platform.Achievements.AddToStatValue("MONEY_TREE_NUM", 98);
+            Assert.False(Unlocked("MONEY_TREE_TIMES"));
+            Platform.Achievements.AddToStatValue("MONEY_TREE_NUM", 1);
+            Assert.True(Unlocked("MONEY_TREE_TIMES"));
+            Assert.Equal(100f, Platform.Achievements.GetStatValue("MONEY_TREE_NUM"));
+            Assert.Equal(100f, Stat("MONEY_TREE_NUM"));
+        }
+
+        [Fact]
+        public void TheHerosDeathsAreCountedIntoTheSlotAndDyingWithAFullBagUnlocksItsAchievement()
+        {
+            PlayTown();
+            HeroMerchant hero = HeroMerchant.Instance;
+            ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
+            for (int i = 0; i < hero.heroMerchantInventory.slots.Length; i++)
+            {
+                Assert.True(hero.heroMerchantInventory.TryAddItem(ItemStack.Create(ore, ore.maxStack)));
+            }
+            GameManager.Instance.LoadDungeonScene(ItemMaster.Culture.Golem, 0);
+            TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
+                && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf, 900, "the dungeon");
+
+            // A blow that takes his last health; the death animation's end event tells the game he is dead.
+            hero.heroMerchantStats.currentHealth.Value = 0f;
+            Assert.True(hero.heroMerchantStats.isDead);
+            hero.OnWillDeathAnimationEnded();
+
+            Assert.Equal(1, HeroStatistics.Instance.totalWillDeaths);
+            Assert.True(Unlocked("DEATH_INVENTORY_FULL"));
+            GameManager.Instance.SerializeGameSlot();
+            Assert.Equal(1, GameManager.Instance.currentGameSlot.achievements.willDeaths);
+        }
+    }
+}

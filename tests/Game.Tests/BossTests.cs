@@ -1,0 +1,232 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The bosses at the end of each dungeon's last floor. Their animations' events (the end of a wake or death
+    // animation, the end of a move) are called by hand, as the animator would.
+    public class BossTests
+    {
+        static BossTests()
+        {
+            EngineLoop.Resetting += () => WorldDungeonDoor.OnDungeonPortalActivate = null;
+        }
+
+        // The hero, armed, walks through the last floor's boss door; the area past it wakes the boss.
+        static T EnterBossRoom<T>(ItemMaster.Culture culture) where T : BossBehaviour
+        {
+            global::Start.Program.Setup(TestGame.Start(), 1);
+            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
+                && GameManager.Instance.NotLoadingScene, 900, "the town");
+            HeroMerchant hero = HeroMerchant.Instance;
+            hero.heroMerchantInventory.SetEquippedItemByType(ItemStack.Create(ItemDatabase.GetItemByName("Training Sword"), 1), HeroMerchantInventory.EquipmentSlot.Weapon1);
+            GameManager.Instance.LoadDungeonScene(culture, 2);
+            TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
+                && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf, 900, "the last floor");
+            EngineLoop.Run(2);
+
+            DungeonBossRoom room = DungeonManager.Instance.bossRoom;
+            hero.TeleportToFloorEnd();
+            EngineLoop.Run(2);
+            room.bossRoomEnterDoor.OnPlayerEnter(hero.gameObject);
+            room.bossRoomEnterDoor.OnDoorClosed();
+            EngineLoop.Run(2);
+            Assert.Equal(room, DungeonManager.Instance.currentDungeonRoom);
+
+            room.GetComponentInChildren<DungeonRoomBossAlertArea>().SendMessage("OnTriggerEnter2D", hero.GetComponent<Collider2D>());
+            Assert.True(hero.IsInCombat);
+            Assert.False(hero.canUsePendant);
+            return (T)room.Boss;
+        }
+
+        // What the room gives for a beaten boss: the culture, the chest, the way out.
+        static void AssertRewarded(DungeonBossRoom room, ItemMaster.Culture culture)
+        {
+            Assert.Equal(culture, GameManager.Instance.bossDefeatedCulture);
+            Assert.True(room.bossChest.gameObject.activeSelf);
+            Assert.False(HeroMerchant.Instance.IsInCombat);
+        }
+
+        [Fact]
+        public void TheGolemKingPushesAfterEachMoveInTurnButNotOnceDead()
+        {
+            GolemKingBoss king = EnterBossRoom<GolemKingBoss>(ItemMaster.Culture.Golem);
+            king.EndedBossStartAnimation();
+            Animator animator = king.GetComponent<Animator>();
+            Animator lights = king.pushAttack.lightsAnimator;
+
+            var moves = new List<int>();
+            for (int i = 0; i < 4; i++)
+            {
+                king.OnMovemmentEnded();
+                moves.Add(animator.GetInteger("curentMovemment"));
+                Assert.True(lights.GetBool("Glow"));
+                king.pushAttack.EndPush();
+                lights.ResetTrigger("Glow");
+            }
+            Assert.Equal(new[] { 2, 0, 1, 2 }, moves);
+
+            king.enemy.enemyStats.CurrentHealth = 0;
+            king.OnMovemmentEnded();
+            Assert.False(lights.GetBool("Glow"));
+            king.EndedBossDieAnimation();
+            AssertRewarded((DungeonBossRoom)king.enemy.enemyRoom, ItemMaster.Culture.Golem);
+        }
+
+        [Fact]
+        public void TheMutaeSkipsItsSeedsWhileItsCuttingsAreAtTheCapAndTakesThemWithItsDeath()
+        {
+            CarnivorousMutaeBossBehaviour mutae = EnterBossRoom<CarnivorousMutaeBossBehaviour>(ItemMaster.Culture.Forest);
+            mutae.OnEndedBossStartAnimation();
+            Animator animator = mutae.GetComponent<Animator>();
+            Assert.Equal(1, animator.GetInteger("curentMovemment"));
+
+            // Its seeds land after two seconds and grow into cuttings.
+            for (int i = 0; i < mutae.maxSpawnedEnemies; i++)
+                mutae.DoSpawnAttack();
+            EngineLoop.Run(150);
+            List<CuttingBehaviour> cuttings = Object.FindObjectsOfType<CuttingBehaviour>().ToList();
+            Assert.Equal(mutae.maxSpawnedEnemies, cuttings.Count);
+
+            var moves = new List<int>();
+            for (int i = 0; i < 4; i++)
+            {
+                mutae.OnMovemmentEnded();
+                moves.Add(animator.GetInteger("curentMovemment"));
+            }
+            Assert.Equal(new[] { 2, 3, 0, 2 }, moves);
+
+            // A cutting cut down frees a place for the seeds.
+            cuttings[0].enemy.enemyStats.CurrentHealth = 0;
+            mutae.OnMovemmentEnded();
+            mutae.OnMovemmentEnded();
+            Assert.Equal(0, animator.GetInteger("curentMovemment"));
+            mutae.OnMovemmentEnded();
+            Assert.Equal(1, animator.GetInteger("curentMovemment"));
+
+            mutae.enemy.enemyStats.CurrentHealth = 0;
+            EngineLoop.Step();
+            Assert.All(cuttings.Skip(1), c => Assert.True(c == null));
+            Assert.Equal(1, HeroStatistics.Instance.carnivorousMutaesKilledThisRun);
+            mutae.OnEndedBossDieAnimation();
+            mutae.EndedBossDieAnimation();
+            AssertRewarded(DungeonManager.Instance.bossRoom, ItemMaster.Culture.Forest);
+        }
+
+        [Fact]
+        public void NajasHeadTakesNoHarmUntilItsBodyPiecesAreDestroyed()
+        {
+            DesertBossBehaviour naja = EnterBossRoom<DesertBossBehaviour>(ItemMaster.Culture.Desert);
+            naja.OnEndedBossStartAnimation();
+            EnemyStats head = naja.enemy.enemyStats;
+            List<DesertBossBodyPiece> pieces = new List<DesertBossBodyPiece>(naja.pieces);
+            Assert.Equal(4, pieces.Count);
+
+            foreach (DesertBossBodyPiece piece in pieces)
+            {
+                head.CurrentHealth = 0;
+                Assert.True(head.isAlive);
+                piece.enemy.enemyStats.CurrentHealth = 0;
+                Assert.DoesNotContain(piece, naja.pieces);
+            }
+            Assert.Empty(naja.pieces);
+
+            head.CurrentHealth = 0;
+            Assert.False(head.isAlive);
+            Assert.Equal(1, HeroStatistics.Instance.najaKilledThisRun);
+            naja.OnEndedBossDieAnimation();
+            AssertRewarded(DungeonManager.Instance.bossRoom, ItemMaster.Culture.Desert);
+        }
+
+        [Fact]
+        public void TheTeslaBossNeverRepeatsAMoveAndItsDeathLowersTheRoomsBarriers()
+        {
+            TeslaBoss tesla = EnterBossRoom<TeslaBoss>(ItemMaster.Culture.Tech);
+            DungeonBossRoom room = DungeonManager.Instance.bossRoom;
+            Assert.True(room.upperBarrier.GetBool("Activate"));
+            tesla.OnEndedBossStartAnimation();
+            Animator animator = tesla.GetComponent<Animator>();
+
+            var moves = new List<int>();
+            for (int i = 0; i < 8; i++)
+            {
+                TestGame.RunUntil(() => animator.GetInteger("CurrentMovemment") >= 0, 400, "the next move");
+                moves.Add(animator.GetInteger("CurrentMovemment"));
+                // The end of the move's animation.
+                tesla.SendMessage("OnMovemmentEnded");
+                Assert.Equal(-1, animator.GetInteger("CurrentMovemment"));
+            }
+            for (int i = 1; i < moves.Count; i++)
+                Assert.NotEqual(moves[i - 1], moves[i]);
+            Assert.True(moves.Distinct().Count() > 2);
+
+            tesla.enemy.enemyStats.CurrentHealth = 0;
+            Assert.True(room.lowerBarrier.GetBool("Activate"));
+            tesla.OnEndedBossDieAnimation();
+            Assert.True(room.upperBarrier.GetBool("Deactivate"));
+            Assert.True(room.lowerBarrier.GetBool("Deactivate"));
+            AssertRewarded(room, ItemMaster.Culture.Tech);
+        }
+
+        // Gizmo's wake ends in his talk, the first time; A goes through it.
+        static void TalkToGizmo(GizmoBoss gizmo)
+        {
+            gizmo.OnEndedBossStartAnimation();
+            for (int i = 0; i < 40 && !GUIManager.Instance.canOpenPause; i++)
+            {
+                Input.PressKey(KeyCode.J);
+                EngineLoop.Run(3);
+            }
+            Assert.True(GUIManager.Instance.canOpenPause);
+        }
+
+        [Fact]
+        public void GizmoBeatenCrawlsIntoHisMachineAndComesBackAsItsSecondPhase()
+        {
+            GizmoBoss gizmo = EnterBossRoom<GizmoBoss>(ItemMaster.Culture.Unknown);
+            DungeonFinalBossRoom room = (DungeonFinalBossRoom)DungeonManager.Instance.bossRoom;
+            TalkToGizmo(gizmo);
+
+            gizmo.enemy.enemyStats.CurrentHealth = 0;
+            Assert.Equal(gizmo, room.Boss);
+            Assert.NotEqual(ItemMaster.Culture.Unknown, GameManager.Instance.bossDefeatedCulture);
+
+            // Once down, he crawls to the machine, which takes him in.
+            gizmo.AlmostDieAnimationFinished();
+            Animator machine = gizmo.machine.GetComponent<Animator>();
+            TestGame.RunUntil(() => machine.GetBool("EnterMachine"), 900, "Gizmo in his machine");
+            Assert.True(Vector2.Distance(gizmo.machine.position, gizmo.transform.position) < 1f);
+            gizmo.OnEnterMachine();
+            EngineLoop.Run(90);
+
+            Assert.Equal(room.bossPhase2, room.Boss);
+            Assert.True(room.bossPhase2.gameObject.activeSelf);
+            Assert.False(gizmo.gameObject.activeSelf);
+            Assert.True(room.secondPhaseRoom.activeSelf);
+            Assert.False(room.firstPhaseRoom.activeSelf);
+        }
+
+        [Fact]
+        public void GizmosSecondPhaseDeathEndsTheDungeonsInTheTown()
+        {
+            GizmoBoss gizmo = EnterBossRoom<GizmoBoss>(ItemMaster.Culture.Unknown);
+            DungeonFinalBossRoom room = (DungeonFinalBossRoom)DungeonManager.Instance.bossRoom;
+            TalkToGizmo(gizmo);
+            room.ReplaceBoss();
+            GizmoPhase2Boss phase2 = (GizmoPhase2Boss)room.bossPhase2;
+            phase2.OnEndedBossStartAnimation();
+            Enemy minion = room.SpawnEnemy(new DungeonRoomInfo.EnemySpawn { index = 30, enemy = new PrefabSpawnInfo { name = "GolemSlime" } }, 30);
+
+            phase2.enemy.enemyStats.CurrentHealth = 0;
+            EngineLoop.Step();
+            Assert.True(minion == null);
+            Assert.Equal(ItemMaster.Culture.Unknown, GameManager.Instance.bossDefeatedCulture);
+
+            // The corruption grows for ten seconds; then the screen fades and the hero is back in the town.
+            TestGame.RunUntil(() => GameManager.Instance.IsTownSceneLoaded() && GameManager.Instance.NotLoadingScene, 1200, "the town");
+            Assert.Equal("Town", TestGame.ActiveScene);
+        }
+    }
+}

@@ -1,0 +1,269 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // What the rooms hold besides enemies: chests, boxes, shrines, floors that give way, traps, and the chests of
+    // the special rooms. Animation events and trigger messages are called by hand, as the engine would.
+    public class DungeonObjectTests
+    {
+        static DungeonObjectTests()
+        {
+            EngineLoop.Resetting += () => WorldDungeonDoor.OnDungeonPortalActivate = null;
+        }
+
+        // The Golem dungeon's first floor; seed 30 puts a treasure room, a collapsing room and a slime trap's room
+        // beside the first one.
+        static DungeonManager EnterGolemDungeon(int seed)
+        {
+            global::Start.Program.Setup(TestGame.Start(), 1);
+            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
+                && GameManager.Instance.NotLoadingScene, 900, "the town");
+            Random.InitState(seed);
+            HeroMerchant.Instance.LoadDungeonScene(ItemMaster.Culture.Golem);
+            TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
+                && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf && GUIManager.Instance.fade.color.a <= 0f, 900, "the dungeon");
+            EngineLoop.Run(2);
+            return DungeonManager.Instance;
+        }
+
+        // Through the first room's door into the room of that layout; its enemies appear.
+        static DungeonRoom WalkInto(string layout)
+        {
+            DungeonRoom first = DungeonManager.Instance.currentDungeonRoom;
+            DungeonDoor door = first.roomDoors.First(d => d != null && d.destinationRoom != null && d.destinationRoom.roomInfo.name == layout);
+            door.OnPlayerEnter(HeroMerchant.Instance.gameObject);
+            EngineLoop.Run(60);
+            Assert.Equal(door.destinationRoom, DungeonManager.Instance.currentDungeonRoom);
+            return door.destinationRoom;
+        }
+
+        static void DefeatEnemies(DungeonRoom room)
+        {
+            foreach (Enemy enemy in new List<Enemy>(room.roomEnemies))
+                enemy.enemyStats.CurrentHealth = 0;
+            Assert.True(room.isRoomCleared);
+        }
+
+        // As a layout places it, in the room the hero is in.
+        static T Place<T>(string name, Vector2 position) where T : Component
+        {
+            DungeonRoom room = DungeonManager.Instance.currentDungeonRoom;
+            GameObject instance = Object.Instantiate(ObstaclePrefabRegister.GetCommonObstacleByName(name), room.transform);
+            instance.transform.localPosition = position;
+            EngineLoop.Run(2);
+            return instance.GetComponentInChildren<T>();
+        }
+
+        static void Open(Chest chest)
+        {
+            // The chest's controller rests in its closed state.
+            chest.GetComponent<Animator>().Play("Closed");
+            chest.GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
+        }
+
+        [Fact]
+        public void ARoomsChestOpensOnlyOnceItsEnemiesAreDefeatedAndCountsForTheRun()
+        {
+            EnterGolemDungeon(30);
+            DungeonRoom room = WalkInto("Golem_Treasure");
+            Chest chest = Assert.Single(room.roomChests);
+            List<ItemStack> content = chest.ChestContent.Where(s => s != null).ToList();
+            Assert.NotEmpty(content);
+            Assert.All(content, s => Assert.Equal(ItemMaster.Culture.Golem, s.master.culture));
+            Assert.True(chest.isLocked);
+            Assert.True(chest.GetComponentInChildren<ActionTrigger>().IsBlocked);
+
+            Open(chest);
+            Assert.False(chest.isChestOpened);
+
+            DefeatEnemies(room);
+            Assert.False(chest.isLocked);
+            Assert.False(chest.GetComponentInChildren<ActionTrigger>().IsBlocked);
+            Open(chest);
+            Assert.True(chest.isChestOpened);
+            Assert.Equal(1, HeroStatistics.Instance.woodenChestsOpenedThisRun);
+            Assert.Equal(1, HeroStatistics.Instance.chestsOpenedThisRun);
+
+            // A second opening of the same chest counts no more.
+            chest.CloseChest();
+            Open(chest);
+            Assert.Equal(1, HeroStatistics.Instance.chestsOpenedThisRun);
+        }
+
+        [Fact]
+        public void ABrokenBoxStopsBlockingAndLeavesAtMostOneItemOfTheFloorsTable()
+        {
+            EnterGolemDungeon(30);
+            DungeonRoom room = WalkInto("Golem_Treasure");
+            BreakableObject[] boxes = room.GetComponentsInChildren<BreakableObject>();
+            Assert.Equal(2, boxes.Length);
+            Assert.DoesNotContain(boxes, b => room.roomEnemies.Contains(b));
+
+            foreach (BreakableObject box in boxes)
+            {
+                SpriteRenderer art = box.GetComponentInChildren<SpriteRenderer>();
+                Assert.Equal(box.GetComponent<BreakableBoxBehaviour>().skins[0].fullHealthSprite, art.sprite);
+                box.enemyStats.CurrentHealth = 0;
+                Assert.Equal(box.GetComponent<BreakableBoxBehaviour>().skins[0].breakSprite, art.sprite);
+                Assert.All(box.GetComponentsInChildren<Collider2D>(), c => Assert.False(c.enabled));
+                Assert.False(box.GetComponentInChildren<PolyNavObstacle>().enabled);
+                List<ItemStack> drops = box.GetComponentsInChildren<ItemStack>().ToList();
+                drops.AddRange(room.GetComponentsInChildren<ItemStack>().Where(s => Vector2.Distance(s.transform.position, box.transform.position) < 100f));
+                Assert.True(drops.Distinct().Count() <= 1);
+                Assert.All(drops, s => Assert.Contains(s.master.name, DungeonManager.Instance.breakableObjectNames));
+            }
+            Assert.False(room.isRoomCleared);
+        }
+
+        [Fact]
+        public void AShrinesRoomStaysShutAfterItsFightUntilTheShrineIsUsed()
+        {
+            EnterGolemDungeon(28);
+            DungeonRoom room = WalkInto("Golem_Shrine");
+            Shrine shrine = room.GetComponentInChildren<Shrine>();
+            Assert.True(room.isLocked);
+            Assert.True(shrine.IsInstantActionBlocked());
+
+            DefeatEnemies(room);
+            Assert.All(room.roomDoors.Where(d => d != null), d => Assert.False(d.isOpened));
+            Assert.False(shrine.IsInstantActionBlocked());
+
+            shrine.GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
+            Assert.False(room.isLocked);
+            Assert.All(room.roomDoors.Where(d => d != null), d => Assert.True(d.isOpened));
+        }
+
+        [Fact]
+        public void AFallingFloorGivesWayUnderTheHeroAndIsWholeAgainWhenHeComesBack()
+        {
+            DungeonManager manager = EnterGolemDungeon(30);
+            DungeonRoom first = manager.currentDungeonRoom;
+            DungeonRoom room = WalkInto("Golem_Collapse");
+            FallingFloor[] floors = room.GetComponentsInChildren<FallingFloor>();
+            Assert.Equal(12, floors.Length);
+            FallingFloor floor = floors[0];
+            int tile = room.TranslatePositionToTile(floor.transform.position);
+            Assert.Equal((int)DungeonLevelBlueprint.Object.FALLING_FLOOR, room.obstaclesGrid[tile]);
+
+            bool fell = false;
+            FallingFloor.OnFallingFloorFall += () => fell = true;
+            floor.SendMessage("OnTriggerEnter2D", HeroMerchant.Instance.GetComponent<Collider2D>());
+            Assert.True(fell);
+            Assert.Equal((int)DungeonLevelBlueprint.Object.HOLE, room.obstaclesGrid[tile]);
+            Assert.Equal((int)DungeonLevelBlueprint.Object.FALLING_FLOOR, room.obstaclesGrid[room.TranslatePositionToTile(floors[1].transform.position)]);
+
+            DefeatEnemies(room);
+            room.roomDoors.First(d => d != null && d.destinationRoom == first).OnPlayerEnter(HeroMerchant.Instance.gameObject);
+            EngineLoop.Run(30);
+            first.roomDoors.First(d => d != null && d.destinationRoom == room).OnPlayerEnter(HeroMerchant.Instance.gameObject);
+            EngineLoop.Run(30);
+            Assert.Equal((int)DungeonLevelBlueprint.Object.FALLING_FLOOR, room.obstaclesGrid[tile]);
+            FallingFloor.OnFallingFloorFall = null;
+        }
+
+        [Fact]
+        public void ASlimeTrapSpawnsAtMostFiveSlimesWhileTheHeroKeepsAway()
+        {
+            EnterGolemDungeon(30);
+            DungeonRoom room = WalkInto("Golem_SlimeTrap");
+            SlimeTrapBehaviour trap = room.roomEnemies.Select(e => e.GetComponent<SlimeTrapBehaviour>()).First(t => t != null);
+            Assert.NotNull(trap.pairedScissors);
+
+            // Far from the trap and its scissors, the hero sees it get ready to spawn.
+            HeroMerchant.Instance.transform.position = room.transform.position + new Vector3(200f, -110f);
+            Animator animator = trap.GetComponent<Animator>();
+            TestGame.RunUntil(() => animator.GetBool("SpawnSlime"), 700, "the trap's spawn");
+            for (int i = 0; i < 7; i++)
+                trap.SpawnSlime();
+            Assert.Equal(5, room.GetComponentsInChildren<Slime2_0Behaviour>().Length);
+
+            SlimeTrapScissorsBehaviour scissors = trap.pairedScissors;
+            trap.enemy.enemyStats.CurrentHealth = 0;
+            EngineLoop.Run(120);
+            Assert.Null(scissors.pairedSlimeTrapSlime);
+            Assert.Equal(1, HeroStatistics.Instance.golemSlimeTrapsKilledThisRun);
+        }
+
+        [Fact]
+        public void ATimedChestSinksAwayUnlessItsRoomIsClearedInTime()
+        {
+            EnterGolemDungeon(30);
+            DungeonRoom room = WalkInto("Golem_Treasure");
+            int enemies = room.roomEnemies.Count;
+            Assert.True(enemies > 0);
+
+            TimedChestSlime late = Place<TimedChestSlime>("TimedChest", new Vector2(-96f, 0f));
+            Chest lost = late.chest;
+            Assert.False(lost.GetComponent<Collider2D>().enabled);
+            EngineLoop.Run(enemies * 5 * 60 + 30);
+            Assert.True(lost == null);
+
+            TimedChestSlime saved = Place<TimedChestSlime>("TimedChest", new Vector2(96f, 0f));
+            Chest chest = saved.chest;
+            EngineLoop.Run(60);
+            DefeatEnemies(room);
+            EngineLoop.Run(enemies * 5 * 60);
+            Assert.True(chest != null);
+            Assert.True(chest.GetComponent<Collider2D>().enabled);
+            Assert.False(chest.isLocked);
+        }
+
+        [Fact]
+        public void TheNextFloorChestFedFiveStacksOpensAWayDownToTheNextFloor()
+        {
+            EnterGolemDungeon(30);
+            NextFloorChest chest = Place<NextFloorChest>("NextFloorChest", new Vector2(0f, 48f));
+            Assert.Contains(chest, DungeonManager.Instance.currentDungeonRoom.roomChests);
+
+            // Four stacks are not enough.
+            Open(chest);
+            for (int i = 0; i < 4; i++)
+                chest.TryAddItem(ItemStack.Create(ItemDatabase.GetItemByName("Iron Ore"), 10));
+            chest.CloseChest();
+            Assert.False(chest.GetComponent<Animator>().GetBool("DeSpawn"));
+
+            Open(chest);
+            chest.TryAddItem(ItemStack.Create(ItemDatabase.GetItemByName("Slime Jelly"), 10));
+            chest.CloseChest();
+            Assert.True(chest.GetComponent<Animator>().GetBool("DeSpawn"));
+            // The end of its going away.
+            chest.CreatePortal();
+            Assert.NotNull(DungeonManager.Instance.currentDungeonRoom.GetComponentInChildren<NextLevelPortal>());
+            EngineLoop.Run(2);
+
+            // The hero drops through it.
+            HeroMerchant.Instance.heroMerchantController.PlayFallAnimation();
+            TestGame.RunUntil(() => DungeonManager.Instance != null && DungeonManager.Instance.level == 1 && GameManager.Instance.NotLoadingScene, 900, "the next floor");
+            Assert.Equal(ItemMaster.Culture.Golem, DungeonManager.Instance.culture);
+        }
+
+        [Fact]
+        public void TheHomeChestSendsToTheShopWhatItsChestsHaveRoomForAndDropsTheRest()
+        {
+            EnterGolemDungeon(30);
+            GameSlot slot = GameManager.Instance.currentGameSlot;
+            Transform rescued = GameObject.Find("RescuedItems").transform;
+            // What was sent home before leaves three places in the shop's chests.
+            int free = slot.shopSaveInfo.shopChests.Sum(c => c.items.Count(i => string.IsNullOrEmpty(i.name))) - rescued.childCount;
+            for (int i = 0; i < free - 3; i++)
+                ItemStack.Create(ItemDatabase.GetItemByName("Coin"), 1).transform.SetParent(rescued);
+            int before = rescued.childCount;
+            DungeonToHomeChest chest = Place<DungeonToHomeChest>("DungeonToHomeChest", new Vector2(0f, 48f));
+
+            Open(chest);
+            for (int i = 0; i < 5; i++)
+                chest.SetItem(ItemStack.Create(ItemDatabase.GetItemByName(i % 2 == 0 ? "Iron Ore" : "Golem Shard"), 1), i);
+            chest.CloseChest();
+            // Its closing, then its going away, end in these events.
+            chest.TeleportChest();
+            chest.DropUnteleportedItems();
+
+            Assert.Equal(before + 3, rescued.childCount);
+            Assert.Equal(2, DungeonManager.Instance.currentDungeonRoom.GetComponentsInChildren<ItemStack>().Length);
+            Assert.True(chest.GetComponent<Animator>().GetBool("DeSpawn"));
+        }
+    }
+}
