@@ -55,6 +55,29 @@ namespace Start
         }
 
         /// <summary>
+        /// Last of the registrations: what the hero's items and combat need on prefabs that other parts make (asked for
+        /// in SCENES.md, added here unless their part has made it): the item stack's "Logic" part, under which an
+        /// equipment's in-game art hangs (Equipment.Init), and a depth orderer on the enemies' sprites (a slime that
+        /// holds the hero draws itself over him).
+        /// </summary>
+        static partial void RegisterHero()
+        {
+            GameObject stack = Resources.Load<GameObject>("ItemStack");
+            if (stack != null && stack.transform.Find("Logic") == null)
+            {
+                Prefab.Make("ItemStack/Logic", logic => { }).transform.SetParent(stack.transform, false);
+            }
+            foreach (GameObject enemy in Resources.LoadAll<GameObject>("Enemies"))
+            {
+                Transform sprite = enemy.transform.Find("Sprite");
+                if (sprite != null && sprite.GetComponent<SpriteRenderer>() != null && sprite.GetComponent<SpriteDepthOrderRender>() == null)
+                {
+                    sprite.gameObject.AddComponent<SpriteDepthOrderRender>();
+                }
+            }
+        }
+
+        /// <summary>
         /// An item's in-game art: its animator and, under "InGameArt", the sprite drawn over the hero (the inventory's
         /// preview reads InGameArt's first child). A weapon's art holds the hitboxes of its two attacks.
         /// </summary>

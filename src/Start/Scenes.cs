@@ -21,6 +21,7 @@ namespace Start
             RegisterStory();
             RegisterTools();
             RegisterMisc();
+            RegisterHero();
         }
 
         static void BuildReviewScreen()
@@ -58,6 +59,7 @@ namespace Start
         static partial void RegisterStory();
         static partial void RegisterTools();
         static partial void RegisterMisc();
+        static partial void RegisterHero();
         static partial void AddManagersTown();
         static partial void AddManagersStory();
         static partial void AddManagersTools();
