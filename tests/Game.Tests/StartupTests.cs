@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +17,17 @@ namespace Game.Tests
             Assert.Equal("ReviewScreen", TestGame.ActiveScene);
             EngineLoop.Run(4);
             Assert.Equal("Managers", TestGame.ActiveScene);
+        }
+
+        [Fact]
+        public void AKeyOfTheStartsKeyScriptReachesTheHerosInventoryAction()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            string keys = Path.Combine(data, "keys.txt");
+            File.WriteAllText(keys, "# the inventory, once the town is up\n850 I\n");
+            Assert.Equal(0, global::Start.Program.Main(new[] { "--data", data, "--slot", "0", "--frames", "860", "--keys", keys }));
+            Assert.IsType<HeroInventoryPanel>(GUIManager.Instance.CurrentInventory);
         }
     }
 }
