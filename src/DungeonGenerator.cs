@@ -71,7 +71,8 @@ public static class DungeonGenerator
         }
 
         currentFloor = new DungeonSaveInfo { culture = manager.culture, floor = 0 };
-        Finish(manager, rooms, first, first);
+        // A floor made by hand (the tutorial's) handles the hero's death itself: no results screen.
+        Finish(manager, rooms, first, first, false);
     }
 
     static void Generate(ItemMaster.Culture culture, int level, int seed, bool isTest, DungeonSaveInfo saved)
@@ -211,10 +212,10 @@ public static class DungeonGenerator
         current.gameObject.SetActive(true);
 
         Debug.Log("DUNGEON - " + culture + " floor " + level + " generated from seed " + seed + ": " + rooms.Count + " rooms");
-        Finish(manager, rooms, first, current);
+        Finish(manager, rooms, first, current, true);
     }
 
-    static void Finish(DungeonManager manager, List<DungeonRoom> rooms, DungeonRoom first, DungeonRoom current)
+    static void Finish(DungeonManager manager, List<DungeonRoom> rooms, DungeonRoom first, DungeonRoom current, bool deathToResults)
     {
         manager.dungeonRooms = rooms;
         manager.initialDungeonRoom = first;
@@ -222,17 +223,18 @@ public static class DungeonGenerator
         manager.totalDungeonRooms = rooms.Count;
         manager.visitedDungeonRooms = 0;
         manager.chestCount = 0;
-        manager.StartCoroutine(Announce(manager, rooms));
+        manager.StartCoroutine(Announce(manager, rooms, deathToResults));
     }
 
     /// <summary>
     /// The floor is announced on the next frame, once its rooms have woken: the manager starts, the minimap
     /// draws it and OnGeneratedDungeon fires (the loading screen listens from the moment generation starts).
     /// </summary>
-    static IEnumerator Announce(DungeonManager manager, List<DungeonRoom> rooms)
+    static IEnumerator Announce(DungeonManager manager, List<DungeonRoom> rooms, bool deathToResults)
     {
         yield return null;
-        manager.Init();
+        if (deathToResults)
+            manager.Init();
         manager.enabled = true;
 
         if (HUDManager.Instance && HUDManager.Instance.minimap)

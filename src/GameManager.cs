@@ -537,6 +537,18 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
+    /// A tutorial scene that starts a new game from the main menu (a slot played from the tutorial) goes
+    /// straight to the dungeon or the town: the slot's managers and hero are made from it first.
+    /// </summary>
+    void InitFromGameSlotForTutorial(string previous)
+    {
+        if (previous == MainMenuScene)
+        {
+            InitFromGameSlot();
+        }
+    }
+
+    /// <summary>
     /// Plays the selected slot from the main menu: the town is loaded and the slot's state put into it.
     /// </summary>
     public void LoadTownSceneFromMainMenu()
@@ -608,6 +620,7 @@ public class GameManager : MonoBehaviour
     {
         isTownLoadedFromMainmenu = false;
         string previous = LeaveScene();
+        InitFromGameSlotForTutorial(previous);
         GUIManager.Instance.GoToDungeonLoadingPanel(false, ItemMaster.Culture.Merchant);
         StartCoroutine(LoadTown(previous, false, prepare, onLoaded));
     }
@@ -630,9 +643,20 @@ public class GameManager : MonoBehaviour
 
         ShopManager.Instance.Init();
 
+        // The dungeons' gates show how far the slot has come.
+        TownCinematics cinematics = FindObjectOfType<TownCinematics>();
+        if (cinematics)
+        {
+            cinematics.UpdateLastDungeonDoorAnimation();
+        }
+
         if (prepare != null)
         {
+            // What the tutorial prepares is its own: made among the managers, where the tutorial runs, it outlives
+            // the town when the tutorial goes on to the dungeon.
+            SceneManager.SetActiveScene(gameObject.scene);
             prepare();
+            SceneManager.SetActiveScene(SceneManager.GetSceneByName(TownScene));
         }
 
         if (fromMainMenu)
@@ -655,12 +679,34 @@ public class GameManager : MonoBehaviour
 
         if (onLoaded != null)
         {
+            // Once the town is shown: what prepare made has started by then.
+            yield return null;
             onLoaded();
         }
 
         if (fromDungeon && !isSceneLoadedFromEmblemPortal && bossDefeatedCulture != ItemMaster.Culture.Developer && bossDefeatedCulture != ItemMaster.Culture.Unknown)
         {
             PlayUnlockBossAnimationAfterEmblem(HeroMerchant.Instance.heroMerchantStats.isDead);
+        }
+        else if (fromDungeon && bossDefeatedCulture != ItemMaster.Culture.Developer && bossDefeatedCulture != ItemMaster.Culture.Unknown)
+        {
+            // Through the portal after a boss, the hero comes out of his culture's gate: at the end of its spit
+            // (WorldDungeonDoor.OnFinishedSpitAnimation) the gate's unlock cinematic plays.
+            foreach (WorldDungeonDoor gate in FindObjectsOfType<WorldDungeonDoor>())
+            {
+                if (gate.dungeonType == bossDefeatedCulture)
+                {
+                    gate.PlaySpitAnimation();
+                }
+            }
+        }
+        else if (fromDungeon && HeroMerchant.Instance.heroMerchantStats.isDead)
+        {
+            // Dead in the dungeon, the hero wakes up in his bed in the shop (ChangeToShopMode revives him).
+            HeroMerchant.Instance.ChangeToShopMode();
+            HeroMerchant.Instance.heroMerchantController.DisableHeroMerchantArt();
+            CameraManager.Instance.TeleportCameraToPoint(ShopManager.Instance.references.shopCameraPoint.gameObject, false);
+            ShopManager.Instance.PlayWillBedAnimation();
         }
     }
 
@@ -713,6 +759,7 @@ public class GameManager : MonoBehaviour
     {
         isTownLoadedFromMainmenu = false;
         string previous = LeaveScene();
+        InitFromGameSlotForTutorial(previous);
         GUIManager.Instance.GoToDungeonLoadingPanel(true, dungeonPrefab);
         StartCoroutine(LoadDungeon(previous, true, onGenerated, afterGenerated));
     }
@@ -752,6 +799,13 @@ public class GameManager : MonoBehaviour
         }
         DungeonGenerator.OnGeneratedDungeon -= onDungeonGenerated;
         NotLoadingScene = true;
+
+        if (isTutorial)
+        {
+            // A floor made by hand (the tutorial's) closes its loading panel here, where a generated floor's
+            // panel closes itself as the floor stands.
+            GUIManager.Instance.DisableCurrentPanel();
+        }
 
         if (onGenerated != null)
         {

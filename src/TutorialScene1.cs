@@ -397,6 +397,7 @@ public class TutorialScene1 : TutorialScene
 
     void Scene4()
     {
+        GameManager.Instance.UnpauseGame();
         CameraManager.Instance.RewindPixelatedEffect();
         HeroMerchant.Instance.heroMerchantController.DisableHeroMerchantArt();
         // Moves the hero far out of view while the dungeon is torn down.
@@ -408,7 +409,6 @@ public class TutorialScene1 : TutorialScene
 
     void Scene4_1()
     {
-        GameManager.Instance.UnpauseGame();
         PlaylistManager.Instance.PauseAllPlaylists();
         AmbientSoundManager.StopCurrentAmbient();
 

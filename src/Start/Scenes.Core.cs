@@ -120,7 +120,10 @@ namespace Start
             hero.tag = "Player";
             hero.AddComponent<Rigidbody2D>();
             hero.AddComponent<BoxCollider2D>();
-            hero.AddComponent<Animator>();
+            // With no clips nor transitions he stays in the state his controller starts in, where moving is allowed.
+            Animator animator = hero.AddComponent<Animator>();
+            animator.defaultState = "Idle";
+            animator.SetStateTag("Idle", "Idle");
             SMAnimatorHandler states = hero.AddComponent<SMAnimatorHandler>();
             states.names = HeroStates();
             states.nameHashes = states.names.ConvertAll(Animator.StringToHash);

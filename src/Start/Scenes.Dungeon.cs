@@ -252,6 +252,7 @@ namespace Start
             typeof(GUIManager).GetField("dungeonWelcomeScroll", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gui, scroll);
 
             BuildDungeonResultsPanel(gui.gameObject);
+            BuildChestInventoryPanel(gui.gameObject);
         }
 
         /// <summary>
@@ -307,12 +308,7 @@ namespace Start
             panel.dungeonTrailGizmo = trail;
 
             // One slot per bag slot; the slot prefab's parts come from its own GetReferences.
-            InventorySlotGUIData slotData = ScriptableObject.CreateInstance<InventorySlotGUIData>();
-            foreach (FieldInfo field in typeof(InventorySlotGUIData).GetFields(BindingFlags.Public | BindingFlags.Instance))
-            {
-                if (field.FieldType == typeof(Sprite))
-                    field.SetValue(slotData, Resources.Load<Sprite>("GUI/InventorySlot/" + field.Name));
-            }
+            InventorySlotGUIData slotData = SlotData();
             GameObject bag = DungeonPart(content, "Bag", Vector3.zero, typeof(RectTransform));
             panel.slots = new List<InventorySlotGUI>();
             panel.resultSlots = new List<ResultSlotGUI>();
@@ -332,6 +328,69 @@ namespace Start
 
         // The constants' bagSize (they are read when GameManager wakes, after the managers' scene is built).
         const int BagSlots = 20;
+
+        // The look of the inventory slots: placeholders named after the sprites' fields.
+        static InventorySlotGUIData SlotData()
+        {
+            InventorySlotGUIData slotData = ScriptableObject.CreateInstance<InventorySlotGUIData>();
+            foreach (FieldInfo field in typeof(InventorySlotGUIData).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.FieldType == typeof(Sprite))
+                    field.SetValue(slotData, Resources.Load<Sprite>("GUI/InventorySlot/" + field.Name));
+            }
+            return slotData;
+        }
+
+        /// <summary>
+        /// What an opened chest shows (GUIManager.GoToChestPanel finds it among its children): the bag's slots beside
+        /// one page of 7 x 4 chest slots, the page number with the stick marks that turn the pages, and the
+        /// background of each chest type (the last one outside the dungeon). Its animator's "Open" state lets it
+        /// take input; the notebook's part sets its right neighbour.
+        /// </summary>
+        static void BuildChestInventoryPanel(GameObject gui)
+        {
+            GameObject panelObject = new GameObject("ChestInventoryPanel", typeof(RectTransform), typeof(Animator));
+            panelObject.SetActive(false);
+            panelObject.transform.SetParent(gui.transform, false);
+            ChestInventoryPanel panel = panelObject.AddComponent<ChestInventoryPanel>();
+            panel.animator = panelObject.GetComponent<Animator>();
+            panel.animator.AddStateBehaviour<InventroyPanelOpenState>("Open");
+            GameObject content = DungeonPart(panelObject, "Content", Vector3.zero, typeof(RectTransform));
+            panel.chestBackground = ResultsPart<Image>(content, "Background");
+            panel.chestBackgrounds = new List<Sprite>();
+            foreach (Chest.chestType type in System.Enum.GetValues(typeof(Chest.chestType)))
+                panel.chestBackgrounds.Add(Resources.Load<Sprite>("GUI/Chest/" + type));
+            panel.textPage = ResultsPart<Text>(content, "Page");
+            panel.gameObjectStickUp = ResultsPart<Image>(content, "StickUp").gameObject;
+            panel.gameObjectStickDown = ResultsPart<Image>(content, "StickDown").gameObject;
+            // The selected item's name; the panel shows and hides its box (the label's grandparent).
+            panel.labelSelectedItem = ResultsPart<Text>(ResultsPart<Image>(ResultsPart<Image>(content, "NameBox").gameObject, "Name").gameObject, "Label");
+
+            InventorySlotGUIData slotData = SlotData();
+            GameObject bag = DungeonPart(content, "Bag", Vector3.zero, typeof(RectTransform));
+            panel.slots = new List<InventorySlotGUI>();
+            for (int i = 0; i < BagSlots; i++)
+                panel.slots.Add(PanelSlot<BagInventorySlotGUI>(bag, "Slot" + i, slotData));
+            panel.utilitySlots = new List<UtilityInventorySlot>();
+            panel.firstSelectedGameObject = panel.slots[0].gameObject;
+            GameObject chest = DungeonPart(content, "Chest", Vector3.zero, typeof(RectTransform));
+            panel.chestSlots = new List<ChestSlotGUI>();
+            for (int i = 0; i < 28; i++)
+                panel.chestSlots.Add(PanelSlot<ChestSlotGUI>(chest, "Slot" + i, slotData));
+
+            panelObject.SetActive(true);
+        }
+
+        // A slot the panel's navigation moves between; its parts come from its own GetReferences.
+        static T PanelSlot<T>(GameObject parent, string name, InventorySlotGUIData data) where T : InventorySlotGUI
+        {
+            GameObject go = DungeonPart(parent, name, Vector3.zero, typeof(RectTransform), typeof(Button));
+            go.GetComponent<RectTransform>().sizeDelta = Vector2.one * 32;
+            T slot = go.AddComponent<T>();
+            slot.data = data;
+            slot.GetReferences();
+            return slot;
+        }
 
         static T ResultsPart<T>(GameObject parent, string name) where T : Component
         {
@@ -499,6 +558,32 @@ namespace Start
             boss.pushAttack.forceSparklesParticles = DungeonPart(boss.pushAttack.gameObject, "Sparkles", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             boss.pushAttack.forceSparklesParticlesContinuous = DungeonPart(boss.pushAttack.gameObject, "SparklesLoop", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             boss.pushAttack.lightsAnimator = DungeonPart(boss.pushAttack.gameObject, "Lights", Vector3.zero, typeof(Animator)).GetComponent<Animator>();
+            boss.rocksParticles = DungeonPart(boss.gameObject, "RocksParticles", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+
+            // The slime he throws (and drops among his rocks): it lands and melts into the floor.
+            boss.slimeArmProb = 0.3f;
+            boss.slimeSpawnPoint = DungeonPart(boss.gameObject, "SlimeSpawnPoint", Vector3.up * RoomTileSize).transform;
+            boss.slimeTrapPrefab = BossAttack("GolemKingSlimeTrap", go =>
+            {
+                GolemKingSlimeTrap trap = go.AddComponent<GolemKingSlimeTrap>();
+                trap.animator = go.GetComponent<Animator>();
+                trap.render = go.AddComponent<SpriteRenderer>();
+                trap.myCollider = go.AddComponent<CircleCollider2D>();
+                trap.duration = 1f;
+                trap.XVariation = new Vector2(-RoomFloorWidth, RoomFloorWidth) * 0.3f;
+                trap.YVariation = new Vector2(-RoomFloorHeight * 0.6f, 0f);
+            }).GetComponent<GolemKingSlimeTrap>();
+
+            // The rocket fist: its holder follows the hero until the fist falls and cracks the floor.
+            boss.rockPunchReference = DungeonPart(room.BossHolder.gameObject, "RockPunch", Vector3.zero);
+            GameObject fist = DungeonPart(boss.rockPunchReference, "Punch", Vector3.zero, typeof(Animator));
+            GolemKingPunchBehaviour punch = fist.AddComponent<GolemKingPunchBehaviour>();
+            punch.spaceCollider = fist.AddComponent<BoxCollider2D>();
+            punch.punchShadow = DungeonPart(fist, "Shadow", Vector3.zero, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            DungeonPart(fist, "Sprite", Vector3.zero, typeof(SpriteRenderer), typeof(SpriteDepthOrderRender));
+            punch.dustExplosion = DungeonPart(fist, "Dust", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            punch.punchCrack = BossAttack("GolemKingPunchCrack", go => go.AddComponent<SpriteRenderer>());
+            boss.rockPunchReference.SetActive(false);
             return boss;
         }
 
@@ -514,6 +599,15 @@ namespace Start
             boss.rootsRadius = RoomTileSize * 3;
             boss.spawnEffect = DungeonPart(boss.gameObject, "SpawnEffect", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             boss.CarnivorousMutaeSpawnProjectile = Resources.Load<GameObject>("DungeonGeneration/BossRooms/CarnivorousMutaeSeed");
+            boss.CarnivorousMutaeSporeProjectile = Shot<CarnivorousMutaeBossSporeProjectile>("CarnivorousMutaeSpore");
+            // The roots that break out under the hero; they hurt him through the boss.
+            boss.CarnivorousMutaeRoots = BossAttack("CarnivorousMutaeRoots", go =>
+            {
+                go.AddComponent<BoxCollider2D>().isTrigger = true;
+                go.AddComponent<EnemyAttackCollisionDetection>();
+                go.AddComponent<CarnivorousMutaeBossRoots>().animator = go.GetComponent<Animator>();
+            });
+            boss.CarnivorousMutaeRootHoles = BossAttack("CarnivorousMutaeRootHoles", go => go.AddComponent<SpriteRenderer>());
             return boss;
         }
 
@@ -551,6 +645,17 @@ namespace Start
             boss.piecesOutEffect = DungeonPart(boss.gameObject, "PiecesOutEffect", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             boss.beams = new List<BeamSet> { new BeamSet { beams = new List<DynamicWaterBeam>() } };
             boss.LavaAttackPosition = boss.FireAttackPosition = boss.ElementalAttackPosition = boss.LavaCanonPosition = boss.head.transform;
+            // Its fire, the lava that burns where it lands, and the fire spirits that burst into fire.
+            boss.desertBossProjectile = Shot<DesertBossFireProyectile>("NajaFire");
+            boss.areaEffect = BossAttack("NajaLava", go =>
+            {
+                go.AddComponent<SpriteRenderer>();
+                go.AddComponent<CircleCollider2D>().isTrigger = true;
+                go.AddComponent<AreaEffect>();
+            });
+            GameObject spiritFire = Shot<DesertBossElementalFireProyectile>("DesertBossElementalFire");
+            boss.elementalPrefab = Prefab.Make(DungeonGenerator.BossRoomsPath + "DesertBossElemental", go =>
+                BuildEnemy(go, null).AddComponent<DesertBossElementalBehaviour>().desertBossElementalProjectile = spiritFire);
             // The points of the room it wanders between, with the headings it may take from each.
             boss.refPoints = new List<DesertBossRefPoint>();
             foreach (Vector2 corner in new[] { new Vector2(-1, -1), new Vector2(1, -1), new Vector2(-1, 1), new Vector2(1, 1) })
@@ -605,6 +710,26 @@ namespace Start
                 boss.fixedMovePositions.Add(DungeonPart(room.gameObject, "FixedPoint", Vector2.Scale(point, new Vector2(RoomFloorWidth, RoomFloorHeight))).transform);
             boss.dashAdvisor = DungeonPart(boss.gameObject, "DashAdvisor", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             boss.electricBallContainer = DungeonPart(boss.gameObject, "Balls", Vector3.zero).transform;
+            // The balls that circle it, each tied to it by a lightning ray.
+            boss.numberOfBalls = 6;
+            boss.ballRadius = RoomTileSize * 6;
+            boss.halfCircleAttackLights = DungeonPart(boss.gameObject, "HalfCircleLights", Vector3.zero).transform;
+            boss.halfCircleAttackBeamStart = DungeonPart(boss.gameObject, "HalfCircleBeamStart", Vector3.zero).transform;
+            boss.electricBallPrefab = BossAttack("TeslaElectricBall", go =>
+            {
+                go.AddComponent<SpriteRenderer>();
+                go.AddComponent<CircleCollider2D>().isTrigger = true;
+                go.AddComponent<EnemyAttackCollisionDetection>();
+            });
+            boss.electricBallRayPrefab = BossAttack("TeslaElectricRay", go =>
+            {
+                go.AddComponent<MeshFilter>();
+                go.AddComponent<MeshRenderer>();
+                go.AddComponent<PolygonCollider2D>();
+                LightningBeamMesh ray = go.AddComponent<LightningBeamMesh>();
+                ray.Begin = DungeonPart(go, "Begin", Vector3.zero).transform;
+                ray.End = DungeonPart(go, "End", Vector3.zero).transform;
+            });
             return boss;
         }
 
@@ -628,6 +753,11 @@ namespace Start
             gizmo.headAnimator = DungeonPart(gizmo.gameObject, "Head", Vector3.zero, typeof(Animator)).GetComponent<Animator>();
             gizmo.deadBoss = DungeonPart(room.gameObject, "DeadGizmo", Vector3.zero, typeof(SpriteRenderer));
             gizmo.deadBoss.SetActive(false);
+            gizmo.projectilePrefab = Shot<PirateBossProjectile>("GizmoShot", shot =>
+            {
+                shot.GetComponent<BoxCollider2D>().isTrigger = true;
+                shot.finalBossProjectileExplosion = DungeonPart(shot.gameObject, "Explosion", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            });
 
             GizmoPhase2Boss phase2 = Boss<GizmoPhase2Boss>(room, "GizmoPhase2");
             // The room wires only the first phase to itself; the second knows its room from the start.
@@ -639,6 +769,14 @@ namespace Start
             phase2.waveEffects = new List<ParticleSystem>();
             phase2.deathBlobAnimation = DungeonPart(phase2.gameObject, "DeathBlob", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             phase2.deathCorruptionAnimation = DungeonPart(phase2.gameObject, "DeathCorruption", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            // The portals that open under the hero one after another.
+            phase2.numberOfPortals = 3;
+            phase2.portalAttackPrefab = BossAttack("GizmoPortalAttack", go =>
+            {
+                go.AddComponent<CircleCollider2D>().isTrigger = true;
+                go.AddComponent<EnemyAttackCollisionDetection>();
+                go.AddComponent<GizmoBossPortalAttack>().render = go.AddComponent<SpriteRenderer>();
+            });
             phase2.centerSpawner = WarpSpawner(phase2, "CenterSpawner", Vector3.zero);
             phase2.left1Spawner = WarpSpawner(phase2, "Left1Spawner", new Vector3(-0.3f, 0.1f));
             phase2.left2Spawner = WarpSpawner(phase2, "Left2Spawner", new Vector3(-0.3f, -0.2f));
@@ -654,6 +792,30 @@ namespace Start
             EnemyWarpSpawner spawner = DungeonPart(boss.transform.parent.parent.gameObject, name, Vector3.Scale(place, new Vector3(RoomFloorWidth, RoomFloorHeight)), typeof(Animator)).AddComponent<EnemyWarpSpawner>();
             spawner.isActive = false;
             return spawner;
+        }
+
+        // An attack a boss leaves in its room (a prefab it instantiates), with an animator for its clips.
+        static GameObject BossAttack(string name, System.Action<GameObject> build)
+        {
+            return Prefab.Make(DungeonGenerator.BossRoomsPath + name, go =>
+            {
+                go.AddComponent<Animator>();
+                build(go);
+            });
+        }
+
+        // A shot a boss fires: the body and box the engine's physics would move and hit, and its art.
+        static GameObject Shot<T>(string name, System.Action<T> setup = null) where T : Component
+        {
+            return BossAttack(name, go =>
+            {
+                go.AddComponent<Rigidbody2D>().isKinematic = true;
+                go.AddComponent<BoxCollider2D>().size = Vector2.one * 8;
+                T shot = go.AddComponent<T>();
+                typeof(T).GetField("projectileArt").SetValue(shot, DungeonPart(go, "Art", Vector3.zero, typeof(SpriteRenderer)));
+                if (setup != null)
+                    setup(shot);
+            });
         }
 
         /// <summary>
@@ -678,9 +840,11 @@ namespace Start
             enemy.AddComponent<BoxCollider2D>().size = Vector2.one * 16;
             enemy.AddComponent<Animator>();
             enemy.AddComponent<PolyNavAgent>();
-            DungeonPart(enemy, "Sprite", Vector3.zero, typeof(SpriteRenderer));
+            DungeonPart(enemy, "Sprite", Vector3.zero, typeof(SpriteRenderer), typeof(SpriteDepthOrderRender));
             enemy.AddComponent<EnemyStats>();
-            enemy.AddComponent<Enemy>().itemDrops = new List<ItemDrop> { new ItemDrop { item = loot, dropProbability = 1f, minDropRate = 1, maxDropRate = 1 } };
+            enemy.AddComponent<Enemy>().itemDrops = new List<ItemDrop>();
+            if (loot != null)
+                enemy.GetComponent<Enemy>().itemDrops.Add(new ItemDrop { item = loot, dropProbability = 1f, minDropRate = 1, maxDropRate = 1 });
             return enemy;
         }
 

@@ -213,6 +213,9 @@ namespace Start
             refs.shopHelperStartPoint = Node(go, "ShopHelperStartPoint", new Vector3(-100f, -20f)).transform;
 
             var doorRoot = Node(go, "Shop_Door", new Vector3(0f, -90f));
+            Art(doorRoot, "Door_Sprite");
+            // The door between the shop and its storage, where the camera swaps between the two.
+            Node(go, "StorageDoor", new Vector3(0f, 120f)).AddComponent<DoorToStorageCameraSwap>();
             var doorGo = Node(doorRoot, "LevelDoor _Down");
             var door = doorGo.AddComponent<ShopEntranceDoor>();
             door.doorAnimator = doorGo.AddComponent<Animator>();
@@ -256,14 +259,15 @@ namespace Start
                 refs.interestPoints.Add(Node(interest, "Point" + i, interestPositions[i]).AddComponent<TargetPoint>());
             }
 
-            // Two showcases, one more per level; from level 2 the last one is the noble visitors' cool one.
+            // Two showcases, one more per level; from level 2 the last one is the noble visitors' cool one. The first
+            // is a table of three (the tutorial and the trailer lay out its three places).
             refs.shopShowcases = new List<Showcase>();
             var showcases = Node(go, "Showcases");
             int showcaseCount = 2 + level;
             for (int i = 0; i < showcaseCount; i++)
             {
                 bool cool = level >= 2 && i == showcaseCount - 1;
-                refs.shopShowcases.Add(BuildShowcase(Node(showcases, "Showcase" + i, new Vector3(-60f + 40f * i, 10f)), cool ? Showcase.Type.Slot2x1 : Showcase.Type.Slot1x1, cool));
+                refs.shopShowcases.Add(BuildShowcase(Node(showcases, "Showcase" + i, new Vector3(-60f + 40f * i, 10f)), cool ? Showcase.Type.Slot2x1 : i == 0 ? Showcase.Type.Slot1x3 : Showcase.Type.Slot1x1, cool));
             }
 
             refs.shopChests = new List<Chest>();

@@ -35,6 +35,9 @@ namespace Start
             }
             Prefab.Make("Tutorial/IntroGUI", BuildIntroGui);
             Prefab.Make("Tutorial/Scenes/Scene0", BuildTutorialScene0);
+            RegisterTutorial();
+            Prefab.Make("Citizens/Townsperson", go => BuildCitizen(go, "Villager", "Villager"));
+            RegisterCinematics();
         }
 
         // The intro's screen: child 1 the texts' container, 2 the picture, 3 the "continue" prompt; the lower
@@ -90,6 +93,16 @@ namespace Start
             {
                 heroPanel.notebookPanel = notebook;
                 heroPanel.right = notebook;
+                if (heroPanel.animatorRightHalfBook == null)
+                {
+                    // The book's right half beside the bag (the notebook's side): the item shown on it, its page
+                    // and the prompt of the trigger that turns to it (the tutorial lights those two up).
+                    GameObject half = Child(heroPanel.gameObject, "RightHalfBook", typeof(RectTransform), typeof(Animator));
+                    heroPanel.imageRightHalfBookItem = UiImage(half, "Item");
+                    UiImage(half, "Page");
+                    UiImage(half, "Prompt");
+                    heroPanel.animatorRightHalfBook = half.GetComponent<Animator>();
+                }
             }
             foreach (ChestInventoryPanel chestPanel in canvas.GetComponentsInChildren<ChestInventoryPanel>(true))
             {
@@ -371,10 +384,16 @@ namespace Start
         {
             // The town's cinematics: the worker who builds the shop's upgrades and the new townspeople's houses,
             // and the elder who tells what a beaten boss has opened (his own copy, hidden until then).
+            WorldDungeonDoor lastGate = AddTownOutdoors();
+            // Where the tutorial puts the training sword it hands over, out of the shop's layers.
+            new GameObject("@WorldCanvas");
+
             GameObject go = new GameObject("TownCinematics");
             go.SetActive(false);
             TownCinematics cinematics = go.AddComponent<TownCinematics>();
-            cinematics.agentSystem = Object.FindObjectOfType<AgentSystem>();
+            cinematics.lastLevelDungeonDoor = lastGate;
+            // The town's own agents' system (the tutorial's, among the managers, goes when the tutorial ends).
+            cinematics.agentSystem = GameObject.Find("AgentSystem").GetComponent<AgentSystem>();
             TownBoardInteractive board = Object.FindObjectOfType<TownBoardInteractive>();
             if (board != null)
             {
@@ -417,6 +436,183 @@ namespace Start
             go.SetActive(true);
         }
 
+        // The dungeons' gates, west to east, then the last one, which opens once the others' bosses are beaten.
+        static readonly ItemMaster.Culture[] GateCultures =
+        {
+            ItemMaster.Culture.Golem, ItemMaster.Culture.Forest, ItemMaster.Culture.Desert, ItemMaster.Culture.Tech, ItemMaster.Culture.Unknown
+        };
+
+        /// <summary>
+        /// The town beyond the shop: the village's outdoors, where the townspeople start and walk, with the
+        /// generator that brings them (the elder among them); north of the village the dungeons' gates, each with
+        /// its lock and the points where the hero is absorbed and spat out; the zones that lead from the village to
+        /// the gates and back. Returns the last gate.
+        /// </summary>
+        static WorldDungeonDoor AddTownOutdoors()
+        {
+            GameObject outdoors = Child(new GameObject("Environment"), "VillageOutdoors");
+            GameObject starts = Child(outdoors, "StartCitizenPoints");
+            GameObject walkable = Child(outdoors, "WalkableCitizenPoints");
+            for (int i = 0; i < 4; i++)
+            {
+                Point(starts, "Point" + i, new Vector3(-150f + 100f * i, -60f));
+                Point(walkable, "Point" + i, new Vector3(-150f + 100f * i, -20f));
+            }
+            // The elder lives in the village; the generator brings the others as the day's part changes.
+            CitizenGenerator citizens = Child(outdoors, "CitizenGenerator").AddComponent<CitizenGenerator>();
+            BuildCitizen(Child(citizens.gameObject, "Grandpa - Zenon"), "Zenon", "Grandpa").transform.localPosition = new Vector3(-120f, 260f);
+            GameObject villager = Resources.Load<GameObject>("Citizens/Townsperson");
+            citizens.possibleCitizensLvl1.Add(new CitizenGenerator.WeightedCitizen { citizen = villager, weigth = 1f });
+            citizens.possibleNightCitizensLvl1.Add(new CitizenGenerator.WeightedCitizen { citizen = villager, weigth = 1f });
+
+            GameObject entrances = new GameObject("DungeonEntrances");
+            WorldDungeonDoor gate = null;
+            for (int i = 0; i < GateCultures.Length; i++)
+            {
+                ItemMaster.Culture culture = GateCultures[i];
+                bool last = culture == ItemMaster.Culture.Unknown;
+                GameObject door = DungeonPart(entrances, culture + "Gate", last ? new Vector3(0f, 620f) : new Vector3(-300f + 200f * i, 500f), typeof(Animator), typeof(BoxCollider2D));
+                door.GetComponent<BoxCollider2D>().isTrigger = true;
+                ActionTrigger trigger = door.AddComponent<ActionTrigger>();
+                trigger.actionableHolder = door;
+                gate = door.AddComponent<WorldDungeonDoor>();
+                gate.dungeonType = culture;
+                gate.blockedGameObject = DungeonPart(door, "Blocked", Vector3.zero);
+                gate.blockedGameObject.SetActive(false);
+                gate.pointToAbsorbPlayer = DungeonPart(door, "AbsorbPoint", new Vector3(0f, 8f)).transform;
+                gate.pointToSpawnPlayer = DungeonPart(door, "SpawnPoint", new Vector3(0f, -40f)).transform;
+                gate.warpParticleSystem = DungeonPart(door, "WarpParticles", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                trigger.onExecuteAction.AddListener(gate.AbsorbPlayerAndTeleportPlayerToDungeon);
+                if (!last)
+                {
+                    DungeonPart(door, culture + "Lock", new Vector3(0f, 30f), typeof(SpriteRenderer));
+                }
+                // The last gate opens by the bosses beaten, not as the hero comes near.
+                gate.openByDistance = !last;
+            }
+
+            TravelToDungeonZone toGates = DungeonPart(outdoors, "TravelToDungeonZone", new Vector3(0f, 250f), typeof(BoxCollider2D)).AddComponent<TravelToDungeonZone>();
+            toGates.GetComponent<BoxCollider2D>().isTrigger = true;
+            toGates.reeturnPoint = DungeonPart(outdoors, "ReturnFromDungeonsPoint", new Vector3(0f, 220f));
+            DungeonPart(entrances, "TravelToVillageZone", new Vector3(0f, 360f), typeof(BoxCollider2D)).AddComponent<TravelToVillageZone>()
+                .GetComponent<BoxCollider2D>().isTrigger = true;
+            return gate;
+        }
+
+        static void RegisterCinematics()
+        {
+            Prefab.Make("Cinematics/EndGameAnimation", BuildEndGame);
+            Prefab.Make("TrailerCinematics/Scene_1", BuildTrailerShop);
+            Prefab.Make("TrailerCinematics/Scene_2", BuildTrailerSwords);
+            Prefab.Make("TrailerCinematics/Scene_3", BuildTrailerGates);
+        }
+
+        /// <summary>
+        /// The ending before the last gate: the townspeople and a child gathered there, the elder, the cops' captain
+        /// and his subordinate (each speaks through his conversation: captain, elder, subordinate), the cops before
+        /// and after they clear the square, the walks that move them, and the spots the scene puts them on.
+        /// </summary>
+        static void BuildEndGame(GameObject go)
+        {
+            EndGameCinematic ending = go.AddComponent<EndGameCinematic>();
+            ending.endGamePeople = Child(go, "People");
+            for (int i = 0; i < 2; i++)
+            {
+                ending.endGameVisitors.Add(Actor(ending.endGamePeople, "Villager" + i, "Villager").GetComponent<VisitorAnimations>());
+                ending.endGameVisitors[i].transform.localPosition = new Vector3(-80f + 160f * i, 520f);
+            }
+            ending.childs.Add(Actor(ending.endGamePeople, "Child", "Child").GetComponent<VisitorAnimations>());
+            ending.childs[0].transform.localPosition = new Vector3(30f, 510f);
+
+            ending.granpaMind = Actor(go, "Zenon", "Grandpa");
+            ending.granpaMind.transform.localPosition = new Vector3(-40f, 560f);
+            ending.zenonAnimations = ending.granpaMind.GetComponent<VisitorAnimations>();
+            ending.ultraCopMind = Actor(go, "UltraCop", "UltraCop");
+            ending.ultraCopMind.transform.localPosition = new Vector3(40f, 580f);
+            DummyMind subordinate = Actor(go, "SubordinateCop", "Cop");
+            subordinate.transform.localPosition = new Vector3(70f, 580f);
+            ending.characterConversations = new[]
+            {
+                ending.ultraCopMind.gameObject.AddComponent<I2Conversation>(),
+                ending.granpaMind.gameObject.AddComponent<I2Conversation>(),
+                subordinate.gameObject.AddComponent<I2Conversation>()
+            };
+
+            ending.endGameCops = Child(go, "Cops");
+            ending.Cops1 = Child(ending.endGameCops, "Cops1");
+            ending.Cops2 = Child(ending.endGameCops, "Cops2");
+            ending.Cops2.SetActive(false);
+
+            ending.cameraInitialPos = Point(go, "CameraInitialPos", new Vector3(0f, 500f));
+            ending.willWalkToSpot = Point(go, "WillWalkToSpot", new Vector3(0f, 560f));
+            ending.ultraCopMoveTowards = Point(go, "UltraCopMoveTowards", new Vector3(20f, 560f));
+            ending.willCopSpot = Point(go, "WillCopSpot", new Vector3(-40f, 500f));
+            ending.granpaCopSpot = Point(go, "GranpaCopSpot", new Vector3(-70f, 500f));
+            ending.willEndSpot = Point(go, "WillEndSpot", new Vector3(0f, 300f));
+            ending.granpaEndSpot = Point(go, "GranpaEndSpot", new Vector3(-30f, 300f));
+            ending.initialVillagersAnimation = Child(go, "InitialVillagers").AddComponent<EndSceneVillagerAnimation>();
+            ending.disperseCopsAnimation = Child(go, "DisperseCops").AddComponent<EndSceneVillagerAnimation>();
+            ending.copsDispersingPeopleAnimation = Child(go, "CopsDispersingPeople").AddComponent<EndSceneVillagerAnimation>();
+        }
+
+        /// <summary>
+        /// The shop's trailer shot: the bag the hero walks to (and its animation, which takes his place), the
+        /// visitor who comes in to buy. Its points are offsets from the shop manager (the town's origin).
+        /// </summary>
+        static void BuildTrailerShop(GameObject go)
+        {
+            TrailerScene1 scene = go.AddComponent<TrailerScene1>();
+            scene.bag = Child(go, "Bag", typeof(SpriteRenderer));
+            scene.bagAnimation = Child(go, "BagAnimation", typeof(Animator));
+            scene.bagAnimation.SetActive(false);
+            scene.willReference = Child(go, "WillReference", typeof(Animator)).GetComponent<Animator>();
+            scene.willStartPoint = ShopOrigin + new Vector3(0f, -60f);
+            scene.willPathToBag = new List<Vector3> { ShopOrigin + new Vector3(0f, 120f), ShopOrigin + new Vector3(-60f, 120f) };
+            scene.vine = Resources.Load<Sprite>("Items/VINE");
+            scene.visitor = Resources.Load<GameObject>("Visitors/Villager");
+        }
+
+        /// <summary>
+        /// The swords' trailer shot in the village: the hero's and his companion's figures, the points they walk
+        /// to, the camera's points, the looks they take with their swords, the animation that hands them over.
+        /// </summary>
+        static void BuildTrailerSwords(GameObject go)
+        {
+            TrailerScene2 scene = go.AddComponent<TrailerScene2>();
+            scene.anim = go.AddComponent<Animator>();
+            scene.willMind = Actor(go, "Will", "Will");
+            scene.willMind.transform.localPosition = new Vector3(-200f, -40f);
+            scene.tomoMind = Actor(go, "Tomo", "Tomo");
+            scene.tomoMind.transform.localPosition = new Vector3(-100f, -40f);
+            scene.willPoint1 = Point(go, "WillPoint1", new Vector3(-120f, -40f));
+            scene.willPoint2 = Point(go, "WillPoint2", new Vector3(100f, -40f));
+            scene.tomoPoint2 = Point(go, "TomoPoint2", new Vector3(130f, -40f));
+            scene.cameraPoint = Point(go, "CameraPoint", new Vector3(-100f, 0f));
+            scene.cameraPoint2 = Point(go, "CameraPoint2", new Vector3(100f, 0f));
+            scene.willSword = Resources.Load<RuntimeAnimatorController>("Citizens/WillSword");
+            scene.tomoSword = Resources.Load<RuntimeAnimatorController>("Citizens/TomoSword");
+        }
+
+        // The gates' trailer shot: its animation and the two points the camera pans between.
+        static void BuildTrailerGates(GameObject go)
+        {
+            TrailerScene3 scene = go.AddComponent<TrailerScene3>();
+            scene.animator = go.AddComponent<Animator>();
+            scene.camPos1 = Point(go, "CamPos1", new Vector3(0f, 420f));
+            scene.camPos2 = Point(go, "CamPos2", new Vector3(0f, 560f));
+        }
+
+        // A townsperson, talked to through his trigger. The cinematics copy the elder (same looks) and hide him
+        // while the copy acts.
+        static GameObject BuildCitizen(GameObject go, string name, string controller)
+        {
+            ActorParts(go, name, controller);
+            go.AddComponent<Citizen>();
+            ActionTrigger talk = DungeonPart(go, "Talk", Vector3.zero, typeof(BoxCollider2D)).AddComponent<ActionTrigger>();
+            talk.GetComponent<BoxCollider2D>().isTrigger = true;
+            return go;
+        }
+
         static Transform Point(GameObject parent, string name, Vector3 position)
         {
             Transform point = Child(parent, name).transform;
@@ -431,8 +627,14 @@ namespace Start
         /// </summary>
         static DummyMind Actor(GameObject parent, string name, string controller)
         {
-            GameObject go = Child(parent, name, typeof(DummyAgent), typeof(DummyBody), typeof(Animator));
-            go.GetComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Citizens/" + controller);
+            return ActorParts(Child(parent, name), name, controller);
+        }
+
+        static DummyMind ActorParts(GameObject go, string name, string controller)
+        {
+            go.AddComponent<DummyAgent>();
+            go.AddComponent<DummyBody>();
+            go.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Citizens/" + controller);
             GameObject art = Child(go, "Art");
             Child(art, "Body", typeof(SpriteRenderer), typeof(SpriteDepthOrderRender));
             Child(art, "Shadow", typeof(SpriteRenderer));
@@ -487,6 +689,9 @@ namespace Start
             {
                 GameManager.Instance.currentGameSlot.playedTutorial = scene + 1;
             }
+            // The next scene is made among the managers too, with what it makes before it loads a scene of its
+            // own: the dungeon or the town it goes to replaces the one the last scene ended in.
+            SceneManager.SetActiveScene(gameObject.scene);
         }
 
         void OnDestroy()

@@ -141,6 +141,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NajasSpiralFireHurtsTheHeroItHitsAndTheShotBurnsOut()
+        {
+            DesertBossBehaviour naja = EnterBossRoom<DesertBossBehaviour>(ItemMaster.Culture.Desert);
+            naja.OnEndedBossStartAnimation();
+            // The attack's animation event: a ring of four shots every tenth of a second.
+            naja.StartSpiralFireAttack();
+            EngineLoop.Run(3);
+            List<DesertBossFireProyectile> shots = Object.FindObjectsOfType<DesertBossFireProyectile>().ToList();
+            Assert.Equal(4, shots.Count);
+            Vector3 from = shots[1].transform.position;
+
+            HeroMerchant hero = HeroMerchant.Instance;
+            Stat health = hero.heroMerchantStats.currentHealth;
+            float expected = health.Value - hero.CalcHitDamage(naja.enemy.enemyStats.strength, hero.heroMerchantStats.defense.Value);
+            // A shot flies into the hero (the engine's collision message).
+            shots[0].SendMessage("OnCollisionEnter2D", new Collision2D { collider = hero.GetComponent<Collider2D>() });
+            Assert.Equal(expected, (float)health.Value);
+            Assert.True(health.Value < health.maxValue);
+            EngineLoop.Run(30);
+            Assert.True(shots[0] == null);
+            Assert.True(Vector3.Distance(from, shots[1].transform.position) > 100f);
+        }
+
+        [Fact]
         public void TheTeslaBossNeverRepeatsAMoveAndItsDeathLowersTheRoomsBarriers()
         {
             TeslaBoss tesla = EnterBossRoom<TeslaBoss>(ItemMaster.Culture.Tech);

@@ -94,6 +94,46 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnOpenedChestsPanelTakesItsItemIntoTheBag()
+        {
+            EnterGolemDungeon(30);
+            DungeonRoom room = WalkInto("Golem_Treasure");
+            Chest chest = room.roomChests[0];
+            DefeatEnemies(room);
+            Open(chest);
+            // The end of the chest's opening animation; the engine then plays the panel's "Open" state.
+            chest.OpenChestGUI();
+            ChestInventoryPanel panel = Assert.IsType<ChestInventoryPanel>(GUIManager.Instance.CurrentInventory);
+            Assert.Same(chest, panel.currentOppenedChest);
+            panel.animator.Play("Open");
+            EngineLoop.Run(2);
+
+            int index = chest.ChestContent.FindIndex(s => s != null);
+            ItemStack item = chest.ChestContent[index];
+            Assert.Same(item, panel.chestSlots[index].itemStack);
+            // The stick selects its slot; C (the right bumper) sends it to the bag's first free slot.
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(panel.chestSlots[index].gameObject);
+            Input.PressKey(KeyCode.C);
+            EngineLoop.Run(40);
+            Assert.Null(chest.ChestContent[index]);
+            Assert.Same(item, HeroMerchant.Instance.heroMerchantInventory.GetItem(0));
+            Assert.Same(item, panel.slots[0].itemStack);
+            // And back into the chest from the bag.
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(panel.slots[0].gameObject);
+            Input.PressKey(KeyCode.C);
+            EngineLoop.Run(40);
+            Assert.Null(HeroMerchant.Instance.heroMerchantInventory.GetItem(0));
+            Assert.Contains(item, chest.ChestContent);
+
+            // B closes the panel and the chest; the game goes on.
+            Input.PressKey(KeyCode.L);
+            EngineLoop.Run(30);
+            Assert.Null(GUIManager.Instance.CurrentInventory);
+            Assert.False(chest.isChestOpened);
+            Assert.False(GameManager.Instance.isGamePaused);
+        }
+
+        [Fact]
         public void ABrokenBoxStopsBlockingAndLeavesAtMostOneItemOfTheFloorsTable()
         {
             EnterGolemDungeon(30);

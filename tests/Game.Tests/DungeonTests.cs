@@ -322,6 +322,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DeadTheHeroWakesUpInHisBedAndWalksTheShopAgain()
+        {
+            EnterDungeon(ItemMaster.Culture.Golem, 5);
+            HeroMerchant hero = HeroMerchant.Instance;
+            Die();
+            PressAndWait(KeyCode.Backspace, () => GameManager.Instance.IsTownSceneLoaded());
+
+            Assert.False(hero.heroMerchantStats.isDead);
+            Assert.Equal(hero.heroMerchantStats.currentHealth.maxValue, hero.heroMerchantStats.currentHealth.Value);
+            Assert.Equal(HeroMerchant.HeroMerchantMode.ShopMode, hero.currentMode);
+            Bed bed = ShopManager.Instance.bed;
+            Assert.True(bed.GetComponent<Animator>().GetBool("WakeUp"));
+            Assert.False(hero.heroMerchantController.canMove);
+
+            // The end of the bed's wake-up clip, as its state tells the bed's handler.
+            bed.GetComponent<SMAnimatorHandler>().InternalStateExit(Animator.StringToHash("Bed_WakeUp"));
+            Assert.True(Vector2.Distance(hero.transform.position, ShopManager.Instance.willStartPoint.position) < 1f);
+            // Walking rests on the animator's state tags, which the stand-in has not: the controller lets him.
+            Assert.True(hero.heroMerchantController.canMove && hero.heroMerchantController.IsMoveInputEnabled());
+            Assert.True(GUIManager.Instance.canOpenPause);
+        }
+
+        [Fact]
         public void RetryingAfterDeathStartsTheDungeonAgainAtTheNextDayTime()
         {
             DungeonManager manager = EnterDungeon(ItemMaster.Culture.Forest, 5);

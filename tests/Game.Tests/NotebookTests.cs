@@ -61,9 +61,9 @@ namespace Game.Tests
 
             // The Golem tab, dearest first: only the item the hero has found is named.
             Assert.Equal(ItemMaster.Culture.Golem, notebook.culture);
-            Assert.Equal(new[] { "Crystalized Energy", "Golem Shard", "Iron Ore", "Slime Jelly" },
+            Assert.Equal(new[] { "Golem Core", "Crystalized Energy", "Golem Shard", "Iron Ore" },
                 notebook.notebookSlots.GetRange(0, 4).ConvertAll(s => s.item.name).ToArray());
-            NotebookSlotGUI oreSlot = notebook.notebookSlots[2];
+            NotebookSlotGUI oreSlot = notebook.notebookSlots[3];
             Assert.Equal(ore.displayName, oreSlot.textQuantity.text);
             Assert.Equal("???", notebook.notebookSlots[0].textQuantity.text);
             Assert.Equal("1/1", notebook.labelPage.text);

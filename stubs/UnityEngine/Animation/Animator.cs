@@ -17,7 +17,7 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal int m_Name, m_Path;
+        internal int m_Name, m_Path, m_Tag;
         internal float m_NormalizedTime;
 
         public int shortNameHash { get { return m_Name; } }
@@ -33,8 +33,8 @@ namespace UnityEngine
             return hash == m_Name || hash == m_Path;
         }
 
-        // There is no controller asset to give states tags.
-        public bool IsTag(string tag) { return false; }
+        // A state's tag is what the start gave it (Animator.SetStateTag); none otherwise.
+        public bool IsTag(string tag) { return m_Tag != 0 && Animator.StringToHash(tag) == m_Tag; }
     }
 
     public class RuntimeAnimatorController : Object { }
@@ -66,6 +66,13 @@ namespace UnityEngine
 
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
+
+        // The stand-in's own (not the engine's): what the controller asset would say, set by the start: the state
+        // a layer is in before anything is played, and states' tags ("State=Tag").
+        public string defaultState = "";
+        public List<string> stateTags = new List<string>();
+
+        public void SetStateTag(string stateName, string tag) { stateTags.Add(stateName + "=" + tag); }
         public bool applyRootMotion;
 
         // The engine's string hash (CRC-32 of the name); names seen are remembered so hashes map back.
@@ -131,7 +138,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             State state;
-            if (!_states.TryGetValue(layerIndex, out state)) _states[layerIndex] = state = new State { name = "", start = Time.time };
+            if (!_states.TryGetValue(layerIndex, out state)) _states[layerIndex] = state = new State { name = defaultState ?? "", start = Time.time };
             return Info(state);
         }
 
@@ -141,8 +148,16 @@ namespace UnityEngine
             {
                 m_Name = StringToHash(state.name),
                 m_Path = StringToHash("Base Layer." + state.name),
+                m_Tag = TagOf(state.name),
                 m_NormalizedTime = (Time.time - state.start) * speed,
             };
+        }
+
+        private int TagOf(string stateName)
+        {
+            foreach (var entry in stateTags)
+                if (entry.StartsWith(stateName + "=")) return StringToHash(entry.Substring(stateName.Length + 1));
+            return 0;
         }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { Enter(stateName, layer, normalizedTime); }
