@@ -178,6 +178,15 @@ namespace Start
                 menu.AddComponent<SlotFromStart>().slot = SlotToLoad;
             }
         }
+
+        // What the start asks for once the main menu is up: a coroutine yields this until then.
+        internal static IEnumerator WaitForMainMenu()
+        {
+            while (!GameManager.Instance.NotLoadingScene || SceneManager.GetActiveScene().name != GameManager.MainMenuScene)
+            {
+                yield return null;
+            }
+        }
     }
 
     /// <summary>
@@ -190,10 +199,7 @@ namespace Start
 
         IEnumerator Start()
         {
-            while (!GameManager.Instance.NotLoadingScene || SceneManager.GetActiveScene().name != GameManager.MainMenuScene)
-            {
-                yield return null;
-            }
+            yield return Scenes.WaitForMainMenu();
 
             Debug.Log("Playing slot " + slot);
             GameManager.Instance.SelectGameSlot(slot);

@@ -349,12 +349,8 @@ namespace Start
         /// </summary>
         static void BuildChestInventoryPanel(GameObject gui)
         {
-            GameObject panelObject = new GameObject("ChestInventoryPanel", typeof(RectTransform), typeof(Animator));
-            panelObject.SetActive(false);
-            panelObject.transform.SetParent(gui.transform, false);
-            ChestInventoryPanel panel = panelObject.AddComponent<ChestInventoryPanel>();
-            panel.animator = panelObject.GetComponent<Animator>();
-            panel.animator.AddStateBehaviour<InventroyPanelOpenState>("Open");
+            ChestInventoryPanel panel = InventoryPanelObject<ChestInventoryPanel>(gui, "ChestInventoryPanel");
+            GameObject panelObject = panel.gameObject;
             GameObject content = DungeonPart(panelObject, "Content", Vector3.zero, typeof(RectTransform));
             panel.chestBackground = ResultsPart<Image>(content, "Background");
             panel.chestBackgrounds = new List<Sprite>();

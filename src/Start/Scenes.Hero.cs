@@ -219,6 +219,18 @@ namespace Start
             BuildHeroInventoryPanel(canvas);
         }
 
+        // An inventory panel, inactive until its references are set (its Awake reads them); its animator's "Open"
+        // state lets it take input.
+        static T InventoryPanelObject<T>(GameObject parent, string name) where T : InventoryPanel
+        {
+            GameObject go = Child(parent, name, typeof(RectTransform));
+            go.SetActive(false);
+            T panel = go.AddComponent<T>();
+            panel.animator = go.AddComponent<Animator>();
+            panel.animator.AddStateBehaviour<InventroyPanelOpenState>("Open");
+            return panel;
+        }
+
         /// <summary>
         /// The hero's inventory (GUIManager.GoToHeroInventoryPanel finds it among its children): the bag's slots, the
         /// equipment's slots, the stats, the weapon sets, the boss keys and the hero's preview. Its animator's "Open"
@@ -226,12 +238,8 @@ namespace Start
         /// </summary>
         static void BuildHeroInventoryPanel(GameObject canvas)
         {
-            GameObject panelObject = new GameObject("HeroInventoryPanel", typeof(RectTransform), typeof(Animator));
-            panelObject.SetActive(false);
-            panelObject.transform.SetParent(canvas.transform, false);
-            HeroInventoryPanel panel = panelObject.AddComponent<HeroInventoryPanel>();
-            panel.animator = panelObject.GetComponent<Animator>();
-            panel.animator.AddStateBehaviour<InventroyPanelOpenState>("Open");
+            HeroInventoryPanel panel = InventoryPanelObject<HeroInventoryPanel>(canvas, "HeroInventoryPanel");
+            GameObject panelObject = panel.gameObject;
             panel.spriteCarouselOn = Resources.Load<Sprite>("GUI/HeroInventory/CarouselOn");
             panel.spriteCarouselOff = Resources.Load<Sprite>("GUI/HeroInventory/CarouselOff");
             panel.panelName = "GUI/INVENTORY";

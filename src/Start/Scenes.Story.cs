@@ -119,16 +119,11 @@ namespace Start
             gui.creditsPanel = BuildCreditsPanel(canvas);
         }
 
-        // A notebook section, inactive until its references are set (its Awake reads them).
+        // A notebook section.
         static T SidePanel<T>(GameObject canvas, string name, string title) where T : SideInventoryPanelContainer
         {
-            GameObject go = Child(canvas, name, typeof(RectTransform));
-            go.SetActive(false);
-            Child(go, "Content", typeof(RectTransform));
-            T panel = go.AddComponent<T>();
-            panel.animator = go.AddComponent<Animator>();
-            // Its animator's "Open" state lets it take input.
-            panel.animator.AddStateBehaviour<InventroyPanelOpenState>("Open");
+            T panel = InventoryPanelObject<T>(canvas, name);
+            Child(panel.gameObject, "Content", typeof(RectTransform));
             panel.panelName = title;
             panel.spriteCarouselOn = Resources.Load<Sprite>("GUI/" + name + "/CarouselOn");
             panel.spriteCarouselOff = Resources.Load<Sprite>("GUI/" + name + "/CarouselOff");
@@ -662,10 +657,7 @@ namespace Start
 
         IEnumerator Start()
         {
-            while (!GameManager.Instance.NotLoadingScene || SceneManager.GetActiveScene().name != GameManager.MainMenuScene)
-            {
-                yield return null;
-            }
+            yield return Scenes.WaitForMainMenu();
 
             GameManager.Instance.SelectGameSlot(slot);
             int played = GameManager.Instance.currentGameSlot.playedTutorial;

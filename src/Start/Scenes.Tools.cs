@@ -229,10 +229,7 @@ namespace Start
 
         IEnumerator Start()
         {
-            while (!GameManager.Instance.NotLoadingScene || SceneManager.GetActiveScene().name != GameManager.MainMenuScene)
-            {
-                yield return null;
-            }
+            yield return Scenes.WaitForMainMenu();
 
             Debug.Log("Opening scene " + scene);
             GameManager.Instance.UnloadMainMenuScene();
