@@ -14,9 +14,7 @@ namespace Game.Tests
             // A program has one CultureManager for its whole run; each test's world makes its own, and those of
             // earlier tests would still hear the hero's (static) pick-up event.
             typeof(HeroMerchantInventory).GetField("OnItemAddedToInventory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            global::Start.Program.Setup(TestGame.Start(), 0);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene && HeroMerchant.Instance != null, 900, "the town");
+            TestGame.PlayTown(0, () => HeroMerchant.Instance != null);
         }
 
         static bool Unlocked(string id)
@@ -59,10 +57,7 @@ namespace Game.Tests
         {
             PlayTown();
             WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
-            TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
-                && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf, 900, "the dungeon");
-            EngineLoop.Run(2);
-            DungeonManager manager = DungeonManager.Instance;
+            DungeonManager manager = TestGame.WaitForFloor();
             DungeonDoor door = manager.currentDungeonRoom.roomDoors.First(d => d != null && d.destinationRoom != null && d.destinationRoom != manager.healingDungeonRoom);
             DungeonRoom room = door.destinationRoom;
             door.OnPlayerEnter(HeroMerchant.Instance.gameObject);
@@ -111,8 +106,7 @@ namespace Game.Tests
                 Assert.True(hero.heroMerchantInventory.TryAddItem(ItemStack.Create(ore, ore.maxStack)));
             }
             GameManager.Instance.LoadDungeonScene(ItemMaster.Culture.Golem, 0);
-            TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
-                && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf, 900, "the dungeon");
+            TestGame.WaitForFloor();
 
             // A blow that takes his last health; the death animation's end event tells the game he is dead.
             hero.heroMerchantStats.currentHealth.Value = 0f;

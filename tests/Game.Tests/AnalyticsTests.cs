@@ -36,7 +36,7 @@ namespace Game.Tests
             MoonlighterAnalytics.isEnabled = true;
             try
             {
-                global::Start.Program.Setup(TestGame.Start(), 2);
+                global::Start.Program.Setup(TestGame.NewFolder(), 2);
                 RunToTown();
                 WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
                 List<string> hits = RunUntilHit("event Dungeon/go_to_dungeon_day//0");
@@ -58,11 +58,10 @@ namespace Game.Tests
         [Fact]
         public void NothingIsSentWhileTheAnalyticsAreSwitchedOff()
         {
-            global::Start.Program.Setup(TestGame.Start(), 2);
+            global::Start.Program.Setup(TestGame.NewFolder(), 2);
             RunToTown();
             WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
-            TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
-                && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf, 900, "the dungeon");
+            TestGame.WaitForFloor();
             Assert.DoesNotContain(Pending(), hit => hit.StartsWith("event"));
         }
     }

@@ -9,23 +9,14 @@ namespace Game.Tests
     // animation, the end of a move) are called by hand, as the animator would.
     public class BossTests
     {
-        static BossTests()
-        {
-            EngineLoop.Resetting += () => WorldDungeonDoor.OnDungeonPortalActivate = null;
-        }
-
         // The hero, armed, walks through the last floor's boss door; the area past it wakes the boss.
         static T EnterBossRoom<T>(ItemMaster.Culture culture) where T : BossBehaviour
         {
-            global::Start.Program.Setup(TestGame.Start(), 1);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene, 900, "the town");
+            TestGame.PlayTown(1);
             HeroMerchant hero = HeroMerchant.Instance;
             hero.heroMerchantInventory.SetEquippedItemByType(ItemStack.Create(ItemDatabase.GetItemByName("Training Sword"), 1), HeroMerchantInventory.EquipmentSlot.Weapon1);
             GameManager.Instance.LoadDungeonScene(culture, 2);
-            TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
-                && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf, 900, "the last floor");
-            EngineLoop.Run(2);
+            TestGame.WaitForFloor("the last floor");
 
             DungeonBossRoom room = DungeonManager.Instance.bossRoom;
             hero.TeleportToFloorEnd();

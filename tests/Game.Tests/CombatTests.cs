@@ -16,9 +16,7 @@ namespace Game.Tests
             for (int seed = 1; ; seed++)
             {
                 Assert.True(seed < 20, "no floor with a slime and a tangle behind its first door");
-                global::Start.Program.Setup(TestGame.Start(), 1);
-                TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                    && GameManager.Instance.NotLoadingScene, 900, "the town");
+                TestGame.PlayTown(1);
                 hero = HeroMerchant.Instance;
                 foreach (string item in equipment)
                 {
@@ -27,10 +25,7 @@ namespace Game.Tests
                 }
                 Random.InitState(seed);
                 WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
-                TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
-                    && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf, 900, "the dungeon");
-                EngineLoop.Run(2);
-                DungeonManager manager = DungeonManager.Instance;
+                DungeonManager manager = TestGame.WaitForFloor();
                 DungeonDoor door = manager.currentDungeonRoom.roomDoors.First(d => d != null && d.destinationRoom != null && d.destinationRoom != manager.healingDungeonRoom);
                 door.OnPlayerEnter(hero.gameObject);
                 DungeonRoom room = door.destinationRoom;

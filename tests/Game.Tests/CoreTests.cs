@@ -17,9 +17,7 @@ namespace Game.Tests
         // As the start's --slot N: once the main menu is up, the slot is played in the town.
         static void PlaySlot(string data, int slot)
         {
-            global::Start.Program.Setup(data, slot);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene, 900, "the town");
+            TestGame.PlayTown(slot, folder: data);
         }
 
         static string SlotPath(string data, int slot)
@@ -44,7 +42,7 @@ namespace Game.Tests
         [Fact]
         public void ANewSlotIsPlayedInTheTownWithTheHeroInShopMode()
         {
-            string data = TestGame.Start();
+            string data = TestGame.NewFolder();
             PlaySlot(data, 3);
 
             Assert.Equal(GameManager.TownScene, TestGame.ActiveScene);
@@ -61,7 +59,7 @@ namespace Game.Tests
         [Fact]
         public void ASavedSlotIsReadBackFromDiskWithItsGoldAndItems()
         {
-            string data = TestGame.Start();
+            string data = TestGame.NewFolder();
             PlaySlot(data, 1);
             HeroMerchant hero = HeroMerchant.Instance;
             hero.addGold(1234 - (int)(float)hero.heroMerchantStats.gold.Value);
@@ -85,7 +83,7 @@ namespace Game.Tests
         [Fact]
         public void ComingBackFromTheDungeonWritesTheSlotAndLeavingForTheMenuDropsTheHero()
         {
-            string data = TestGame.Start();
+            string data = TestGame.NewFolder();
             PlaySlot(data, 2);
             WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
             TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene, 900, "the dungeon");

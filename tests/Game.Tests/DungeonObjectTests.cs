@@ -9,18 +9,11 @@ namespace Game.Tests
     // the special rooms. Animation events and trigger messages are called by hand, as the engine would.
     public class DungeonObjectTests
     {
-        static DungeonObjectTests()
-        {
-            EngineLoop.Resetting += () => WorldDungeonDoor.OnDungeonPortalActivate = null;
-        }
-
         // The Golem dungeon's first floor; seed 30 puts a treasure room, a collapsing room and a slime trap's room
         // beside the first one.
         static DungeonManager EnterGolemDungeon(int seed)
         {
-            global::Start.Program.Setup(TestGame.Start(), 1);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene, 900, "the town");
+            TestGame.PlayTown(1);
             Random.InitState(seed);
             HeroMerchant.Instance.LoadDungeonScene(ItemMaster.Culture.Golem);
             TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene

@@ -7,42 +7,13 @@ namespace Game.Tests
 {
     public class DungeonTests
     {
-        // A program plays one game, the tests many in one process: handlers that a finished game's objects left
-        // on static events (the hero skips unsubscribing once the GameManager is gone) would act in the next.
-        static DungeonTests()
-        {
-            EngineLoop.Resetting += () =>
-            {
-                WorldDungeonDoor.OnDungeonPortalActivate = null;
-                typeof(DungeonGenerator).GetField("OnGeneratedDungeon", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            };
-        }
-
-        // As the start's --slot N: the hero in the town.
-        static void PlayInTown()
-        {
-            global::Start.Program.Setup(TestGame.Start(), 1);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene, 900, "the town");
-        }
-
-        // The loading panel closes once the floor stands and puts the hero in its first room.
-        static DungeonManager WaitForFloor()
-        {
-            TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
-                && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf, 900, "the dungeon");
-            // The GUI lets the closed panel go on its next frame.
-            EngineLoop.Run(2);
-            return DungeonManager.Instance;
-        }
-
         // The town's dungeon gate: the hero goes down into the dungeon of that culture.
         static DungeonManager EnterDungeon(ItemMaster.Culture culture, int seed)
         {
-            PlayInTown();
+            TestGame.PlayTown(1);
             Random.InitState(seed);
             WorldDungeonDoor.OnDungeonPortalActivate(culture, false);
-            return WaitForFloor();
+            return TestGame.WaitForFloor();
         }
 
         // The rooms reached from the first one by passing doors.
@@ -173,7 +144,7 @@ namespace Game.Tests
             exit.OnPlayerEnter(HeroMerchant.Instance.gameObject);
             // The end of the door's closing animation.
             exit.OnDoorClosed();
-            manager = WaitForFloor();
+            manager = TestGame.WaitForFloor();
 
             Assert.Equal(1, manager.level);
             Assert.Equal(ItemMaster.Culture.Tech, manager.culture);
@@ -183,11 +154,11 @@ namespace Game.Tests
         [Fact]
         public void TheLastFloorsBossRoomRewardsTheBossDeath()
         {
-            PlayInTown();
+            TestGame.PlayTown(1);
             HeroMerchant hero = HeroMerchant.Instance;
             hero.heroMerchantInventory.SetEquippedItemByType(ItemStack.Create(ItemDatabase.GetItemByName("Training Sword"), 1), HeroMerchantInventory.EquipmentSlot.Weapon1);
             GameManager.Instance.LoadDungeonScene(ItemMaster.Culture.Golem, 2);
-            DungeonManager manager = WaitForFloor();
+            DungeonManager manager = TestGame.WaitForFloor();
             DungeonBossRoom room = manager.bossRoom;
             Assert.True(room.bossRoomEnterDoor.doorRoom.isEnd);
 

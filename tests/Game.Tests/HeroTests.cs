@@ -10,9 +10,7 @@ namespace Game.Tests
         // As the start's --slot N: a new game in the town.
         static HeroMerchant PlayTown()
         {
-            global::Start.Program.Setup(TestGame.Start(), 2);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene, 900, "the town");
+            TestGame.PlayTown(2);
             return HeroMerchant.Instance;
         }
 
@@ -123,9 +121,7 @@ namespace Game.Tests
             Assert.Equal(6 - potion.maxStack, inventory.GetItem(0).Quantity);
 
             GameManager.Instance.LoadDungeonScene(ItemMaster.Culture.Golem, 0);
-            TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
-                && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf, 900, "the dungeon");
-            EngineLoop.Run(2);
+            TestGame.WaitForFloor();
             Stat health = hero.heroMerchantStats.currentHealth;
             // At full health E (the potion button) spends nothing.
             Press(KeyCode.E);
@@ -188,9 +184,7 @@ namespace Game.Tests
         [Fact]
         public void TheEquipmentAndTheWeaponSetComeBackEnchantedFromTheSavedSlot()
         {
-            string data = TestGame.Start();
-            global::Start.Program.Setup(data, 4);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded() && GameManager.Instance.NotLoadingScene, 900, "the town");
+            string data = TestGame.PlayTown(4);
             HeroMerchantInventory inventory = HeroMerchant.Instance.heroMerchantInventory;
             ItemStack sword = Stack("Training Sword");
             sword.Equipment.EnchantWith(RecipeManager.Instance.GetEnchantment("Training Sword", 0));
@@ -201,8 +195,7 @@ namespace Game.Tests
             GameManager.Instance.SaveAll();
 
             // The program started again on the same data folder.
-            global::Start.Program.Setup(data, 4);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded() && GameManager.Instance.NotLoadingScene, 900, "the town again");
+            TestGame.PlayTown(4, folder: data);
             HeroMerchant hero = HeroMerchant.Instance;
             inventory = hero.heroMerchantInventory;
             Assert.Equal(1, inventory.GetEquippedWeaponSet());

@@ -17,9 +17,7 @@ namespace Game.Tests
         // As the start's --slot 1: the slot is played in the town.
         static void RunToTown()
         {
-            global::Start.Program.Setup(TestGame.Start(), 1);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene, 900, "the town");
+            TestGame.PlayTown(1);
         }
 
         static void Frames(int count)

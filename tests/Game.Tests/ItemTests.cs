@@ -9,9 +9,7 @@ namespace Game.Tests
     {
         static void PlayTown(string data, int slot)
         {
-            global::Start.Program.Setup(data, slot);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene && ShopManager.Instance != null && ShopManager.Instance.references != null, 900, "the town");
+            TestGame.PlayTown(slot, () => ShopManager.Instance != null && ShopManager.Instance.references != null, data);
         }
 
         static ItemStack Priced(ItemMaster item, int quantity, int price)
@@ -24,7 +22,7 @@ namespace Game.Tests
         [Fact]
         public void TheCatalogueGivesEachWeaponItsKindsFieldsAndItsArtComesFromTheItemBundle()
         {
-            PlayTown(TestGame.Start(), 0);
+            PlayTown(TestGame.NewFolder(), 0);
             BowWeaponMaster bow = (BowWeaponMaster)ItemDatabase.GetItemByName("Training Bow");
             Assert.Equal("TrainingArrow", bow.arrowPrefabName);
             Assert.Equal(WeaponEquipmentMaster.WeaponType.Bow, bow.weaponType);
@@ -49,7 +47,7 @@ namespace Game.Tests
         [Fact]
         public void AClonedItemCopiesOnlyItsLookAndStackAndATakenNameStillFindsTheFirst()
         {
-            PlayTown(TestGame.Start(), 0);
+            PlayTown(TestGame.NewFolder(), 0);
             ItemMaster sword = ItemDatabase.GetItemByName("Iron Sword");
             int count = ItemDatabase.GetItems().Count;
 
@@ -74,7 +72,7 @@ namespace Game.Tests
         [Fact]
         public void ACraftedItemIsWorthItsRecipesCostOnceDiscovered()
         {
-            PlayTown(TestGame.Start(), 0);
+            PlayTown(TestGame.NewFolder(), 0);
             ItemMaster sword = ItemDatabase.GetItemByName("Iron Sword");
             Assert.Equal(sword.goldValue, ItemPriceManager.Instance.GetCorrectPrice(sword));
 
@@ -90,7 +88,7 @@ namespace Game.Tests
         [Fact]
         public void SalesRememberTheirPricesAndClosingTheShopMovesPopularityBySalesUntilTheSlotIsSaved()
         {
-            string data = TestGame.Start();
+            string data = TestGame.NewFolder();
             PlayTown(data, 0);
             ItemPriceManager prices = ItemPriceManager.Instance;
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore"), jelly = ItemDatabase.GetItemByName("Slime Jelly"), shard = ItemDatabase.GetItemByName("Golem Shard");

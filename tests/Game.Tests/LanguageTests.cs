@@ -32,7 +32,7 @@ namespace Game.Tests
         [Fact]
         public void TheLanguageChosenInTheOptionsTranslatesTheGamesTermsAndIsKeptForTheNextStart()
         {
-            string folder = StartToMainMenu(TestGame.Start());
+            string folder = StartToMainMenu(TestGame.NewFolder());
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             Assert.Equal("English", LocalizationManager.CurrentLanguage);
             Assert.Equal("Spear", Localization.Get("GUI/SELECTOR_SPEAR"));
@@ -61,7 +61,7 @@ namespace Game.Tests
         [Fact]
         public void AJoinedWordLanguageIsSpacedBetweenCharactersWithItsMarkupKeptWhole()
         {
-            StartToMainMenu(TestGame.Start());
+            StartToMainMenu(TestGame.NewFolder());
             Text title = SceneText("Title", typeof(TextLocalization));
             title.GetComponent<TextLocalization>().Key = "GUI/LOADING_PANEL";
             Text authored = SceneText("Authored", typeof(TextLocalization));
@@ -84,7 +84,7 @@ namespace Game.Tests
         [Fact]
         public void ASwitchRefreshesEveryLocalizedTextWithItsOwnSizesOrTheManagersDefaults()
         {
-            StartToMainMenu(TestGame.Start());
+            StartToMainMenu(TestGame.NewFolder());
             Text plain = SceneText("Plain", typeof(Localize));
             plain.GetComponent<Localize>().SetTerm("GUI/LOADING_PANEL");
             Text sized = SceneText("Sized", typeof(FontSizeLocalize));
@@ -114,7 +114,7 @@ namespace Game.Tests
         [Fact]
         public void TheToggleExampleStepsToTheNextLanguageEveryThreeSecondsAndWraps()
         {
-            StartToMainMenu(TestGame.Start());
+            StartToMainMenu(TestGame.NewFolder());
             new GameObject("Toggle").AddComponent<ToggleLanguage>();
             List<string> languages = LocalizationManager.GetAllLanguages();
 
@@ -127,7 +127,7 @@ namespace Game.Tests
         [Fact]
         public void TheMarkupCheckerRunsOverTheDataFileAndReportsTagsMissingFromItsList()
         {
-            StartToMainMenu(TestGame.Start());
+            StartToMainMenu(TestGame.NewFolder());
             var logs = new List<string>();
             Application.LogCallback record = (text, trace, type) => logs.Add(text);
             Application.logMessageReceived += record;

@@ -15,10 +15,7 @@ namespace Game.Tests
             InventorySlotGUI.OnSlotDeselected = null;
             foreach (string field in new[] { "_dialog", "_optionsDialog", "_dialogResource", "_optionsResource" })
                 typeof(ShopkeeperInteractive).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            global::Start.Program.Setup(TestGame.Start(), 0);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene && GUIManager.Instance.canOpenPanels
-                && Object.FindObjectOfType<OptionsDialog>() != null, 900, "the town");
+            TestGame.PlayTown(0, () => GUIManager.Instance.canOpenPanels && Object.FindObjectOfType<OptionsDialog>() != null);
             EngineLoop.Run(2);
         }
 

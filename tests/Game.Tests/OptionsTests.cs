@@ -64,7 +64,7 @@ namespace Game.Tests
         [Fact]
         public void TextSpeedChangedInTheGameTabIsSavedAndReadBackAtTheNextStart()
         {
-            string folder = StartIn(TestGame.Start());
+            string folder = StartIn(TestGame.NewFolder());
             OptionsPanel panel = OpenOptions();
             var game = Object.FindObjectOfType<OptionsGameTabContent>();
             Assert.Equal(1, game.dropdownTextSpeed.Index);
@@ -89,7 +89,7 @@ namespace Game.Tests
         [Fact]
         public void KeyReboundInTheControlsTabDrivesTheHerosActionAndSurvivesARestart()
         {
-            string folder = StartIn(TestGame.Start());
+            string folder = StartIn(TestGame.NewFolder());
             OptionsControlTabContent controls = OpenKeyboardControls();
             HeroMerchantActions actions = InputActionsManager.Instance.actions;
             OptionsControlSelectable mainAttack = controls.keyboardSelectables.mainAttack;
@@ -122,7 +122,7 @@ namespace Game.Tests
         [Fact]
         public void KeyTakenFromAnotherActionGivesItTheReboundActionsOldKey()
         {
-            StartIn(TestGame.Start());
+            StartIn(TestGame.NewFolder());
             OptionsControlTabContent controls = OpenKeyboardControls();
             HeroMerchantActions actions = InputActionsManager.Instance.actions;
 
@@ -138,7 +138,7 @@ namespace Game.Tests
         [Fact]
         public void ResetPutsTheDefaultKeysBack()
         {
-            StartIn(TestGame.Start());
+            StartIn(TestGame.NewFolder());
             OptionsControlTabContent controls = OpenKeyboardControls();
             Rebind(controls.keyboardSelectables.roll, KeyCode.X);
             Assert.True(HasKey(InputActionsManager.Instance.actions.LeftTrigger, Key.X));
@@ -156,7 +156,7 @@ namespace Game.Tests
         [Fact]
         public void ListeningWithoutAKeyStopsAfterFourSecondsAndKeepsTheBinding()
         {
-            StartIn(TestGame.Start());
+            StartIn(TestGame.NewFolder());
             OptionsControlTabContent controls = OpenKeyboardControls();
             PlayerAction attack = InputActionsManager.Instance.actions.Action1;
 
@@ -174,7 +174,7 @@ namespace Game.Tests
         [Fact]
         public void VSyncTurnedOffIsAppliedWhenTheOptionsAreReadAtTheNextStart()
         {
-            string folder = StartIn(TestGame.Start());
+            string folder = StartIn(TestGame.NewFolder());
             OpenOptions();
             Press(KeyCode.C, 20);
             var graphics = Object.FindObjectOfType<OptionsGraphicTabContent>();
@@ -191,7 +191,7 @@ namespace Game.Tests
         [Fact]
         public void TheShopsTwoOptionDialogTypesAtTheChosenTextSpeed()
         {
-            StartIn(TestGame.Start());
+            StartIn(TestGame.NewFolder());
             var dialog = Object.Instantiate(Resources.Load<GameObject>("Dialogs/OptionsDialog")).GetComponent<OptionsDialog>();
             const string text = "Would you like to buy this sword today";
 
@@ -214,7 +214,7 @@ namespace Game.Tests
         [Fact]
         public void FirstStartTakesTheBundledOptionsAndLaterStartsOnlyTheirOwnCopy()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+            string folder = TestGame.NewFolder();
             string bundled = Path.Combine(folder, "StreamingAssets", "options.ini");
             Directory.CreateDirectory(Path.GetDirectoryName(bundled));
             File.WriteAllText(bundled, "[GAME]\nTextSpeed=0\n");
@@ -234,15 +234,13 @@ namespace Game.Tests
         // As the start's --slot N: once the main menu is up, the slot is played in the town.
         static void PlaySlot(string data, int slot)
         {
-            global::Start.Program.Setup(data, slot);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene, 900, "the town");
+            TestGame.PlayTown(slot, folder: data);
         }
 
         [Fact]
         public void AWishlistedRecipeIsKeptInTheSlotAndMarksItsIngredients()
         {
-            string data = TestGame.Start();
+            string data = TestGame.NewFolder();
             PlaySlot(data, 2);
             HeroMerchant.Instance.wishlistManager.AddRecipe(RecipeManager.Instance.GetRecipe("Iron Sword"));
             GameManager.Instance.SaveAll();
@@ -258,7 +256,7 @@ namespace Game.Tests
         [Fact]
         public void SavedNamesFindRecipesThenEnchantmentsAndSkipTheUnknown()
         {
-            PlaySlot(TestGame.Start(), 2);
+            PlaySlot(TestGame.NewFolder(), 2);
             var wishlist = new WishlistManager();
 
             wishlist.LoadFromString("Iron Sword;No Such Thing;Training Sword;Iron Sword");

@@ -9,9 +9,7 @@ namespace Game.Tests
         // A new slot played in the town, as the start's --slot N does.
         static void PlayTown()
         {
-            global::Start.Program.Setup(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")), 0);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene && ShopManager.Instance != null && ShopManager.Instance.references != null, 900, "the town");
+            TestGame.PlayTown(0, () => ShopManager.Instance != null && ShopManager.Instance.references != null);
             Random.InitState(7);
         }
 

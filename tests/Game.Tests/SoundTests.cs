@@ -80,7 +80,7 @@ namespace Game.Tests
         [Fact]
         public void TheDungeonsMusicReplacesTheTownsAndTheTownComesBackWithTheNightsMusic()
         {
-            global::Start.Program.Setup(TestGame.Start(), 1);
+            global::Start.Program.Setup(TestGame.NewFolder(), 1);
             RunToTown();
             WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
             TestGame.RunUntil(() => Music.golemDungeonPlaylistController.PlaylistState == PlaylistController.PlaylistStates.Playing,
@@ -102,7 +102,7 @@ namespace Game.Tests
         [Fact]
         public void WalkingToTheDungeonGateKeepsTheTownsWindUnderTheGatesWindAndStopsTheMusic()
         {
-            global::Start.Program.Setup(TestGame.Start(), 1);
+            global::Start.Program.Setup(TestGame.NewFolder(), 1);
             RunToTown();
             LeaveTheShop();
             Assert.Equal(1, Playing(AmbientSoundManager.townWindAmbientSound));

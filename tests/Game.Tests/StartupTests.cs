@@ -22,7 +22,7 @@ namespace Game.Tests
         [Fact]
         public void AKeyOfTheStartsKeyScriptReachesTheHerosInventoryAction()
         {
-            string data = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+            string data = TestGame.NewFolder();
             Directory.CreateDirectory(data);
             string keys = Path.Combine(data, "keys.txt");
             File.WriteAllText(keys, "# the inventory, once the town is up\n850 I\n");

@@ -1,6 +1,7 @@
 // Sets the game up for a test as the program starts it (Start.Program.Setup), in a data folder of its own.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -11,11 +12,38 @@ namespace Game.Tests
 {
     public static class TestGame
     {
+        // A data folder of the test's own.
+        public static string NewFolder()
+        {
+            return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        }
+
         public static string Start()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            var folder = NewFolder();
             global::Start.Program.Setup(folder);
             return folder;
+        }
+
+        // As the start's --slot N: once the main menu is up, the slot is played; steps until the town stands and
+        // what the test needs of it is ready.
+        public static string PlayTown(int slot, Func<bool> ready = null, string folder = null, bool debug = false)
+        {
+            folder = folder ?? NewFolder();
+            global::Start.Program.Setup(folder, slot, null, debug);
+            RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
+                && GameManager.Instance.NotLoadingScene && (ready == null || ready()), 900, "the town");
+            return folder;
+        }
+
+        // The loading panel closes once the floor stands and puts the hero in its first room; the GUI lets the
+        // closed panel go on its next frame.
+        public static DungeonManager WaitForFloor(string what = "the dungeon")
+        {
+            RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
+                && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf, 900, what);
+            EngineLoop.Run(2);
+            return DungeonManager.Instance;
         }
 
         public static string ActiveScene { get { return SceneManager.GetActiveScene().name; } }
@@ -33,11 +61,16 @@ namespace Game.Tests
 
         // A program runs Platform.Init once; tests start the game many times in one process, so the platform's
         // controllers (destroyed with the world) are dropped at each reset and made again by the next GameManager.
+        // So are the handlers that a finished game's objects left on static events (the hero skips unsubscribing
+        // once the GameManager is gone): they would act in the next.
         static TestGame()
         {
-            EngineLoop.Resetting += () => typeof(EvsaLin.Platforms.Platform)
-                .GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .SetValue(null, null);
+            EngineLoop.Resetting += () =>
+            {
+                typeof(EvsaLin.Platforms.Platform).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                WorldDungeonDoor.OnDungeonPortalActivate = null;
+                typeof(DungeonGenerator).GetField("OnGeneratedDungeon", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            };
         }
     }
 }

@@ -7,10 +7,7 @@ namespace Game.Tests
     {
         static string PlayTown(int slot = 0, string folder = null)
         {
-            folder = folder ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
-            global::Start.Program.Setup(folder, slot);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene && ShopManager.Instance != null && ShopManager.Instance.bed != null, 900, "the town");
+            folder = TestGame.PlayTown(slot, () => ShopManager.Instance != null && ShopManager.Instance.bed != null, folder);
             EngineLoop.Run(2);
             return folder;
         }

@@ -23,7 +23,7 @@ namespace Game.Tests
         // As the start's --scene RoomEditor: the editor in place of the main menu.
         DungeonRoomEditorGUI OpenRoomEditor(string folder = null)
         {
-            global::Start.Program.Setup(folder ?? TestGame.Start(), -1, "RoomEditor");
+            global::Start.Program.Setup(folder ?? TestGame.NewFolder(), -1, "RoomEditor");
             TestGame.RunUntil(() => TestGame.ActiveScene == "RoomEditor", 600, "the room editor");
             EngineLoop.Run(2);
             editors.Add(UnityEngine.Object.FindObjectOfType<DungeonRoomEditorGUI>());
@@ -100,7 +100,7 @@ namespace Game.Tests
         [Fact]
         public void ARoomLaidOutInTheEditorIsSavedToTheRoomsFileAndLoadedBack()
         {
-            string folder = TestGame.Start();
+            string folder = TestGame.NewFolder();
             DungeonRoomEditorGUI editor = OpenRoomEditor(folder);
             DungeonRoomInfo room = Select(editor, "Golem_Open");
             int[] layout = Indexes(room.enemiesSpawnPacks[0]);
@@ -140,7 +140,7 @@ namespace Game.Tests
         [Fact]
         public void ARoomAddedAsACopyKeepsItsOwnLayoutAndADeletedRoomLeavesTheSavedRooms()
         {
-            string folder = TestGame.Start();
+            string folder = TestGame.NewFolder();
             DungeonRoomEditorGUI editor = OpenRoomEditor(folder);
             DungeonRoomInfo source = Select(editor, "Golem_Pits");
             int tiles = source.obstaclesSpawnPacks[0].spawns.Count;
@@ -295,9 +295,7 @@ namespace Game.Tests
         // As the start's --slot 0 --debug: the hero in the town of a developer's game.
         static MoonlighterConsoleDebugPanel PlayTownDebugging()
         {
-            global::Start.Program.Setup(TestGame.Start(), 0, null, true);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene && HeroMerchant.Instance != null, 900, "the town");
+            TestGame.PlayTown(0, () => HeroMerchant.Instance != null, debug: true);
             return GUIManager.Instance.GetComponentInChildren<MoonlighterConsoleDebugPanel>(true);
         }
 
@@ -373,8 +371,7 @@ namespace Game.Tests
             // "Golem" in the teleport list: the dropdown goes back to its placeholder and the hero to the dungeon.
             panel.teleportToSelector.value = 1;
             Assert.Equal(0, panel.teleportToSelector.value);
-            TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
-                && !GUIManager.Instance.dungeonLoadingPanel.animationHolder.activeSelf, 900, "the dungeon");
+            TestGame.WaitForFloor();
             Assert.Equal(ItemMaster.Culture.Golem, DungeonManager.Instance.culture);
 
             // The Forest page's fifth enemy, the forest slime, in the hero's room.

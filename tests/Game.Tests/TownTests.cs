@@ -14,9 +14,7 @@ namespace Game.Tests
             // under the managers' canvas; each test's world is new, so they are made again.
             foreach (string field in new[] { "_dialog", "_optionsDialog", "_dialogResource", "_optionsResource" })
                 typeof(ShopkeeperInteractive).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            global::Start.Program.Setup(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")), 0);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene && ShopManager.Instance != null && ShopManager.Instance.references != null, 900, "the town");
+            TestGame.PlayTown(0, () => ShopManager.Instance != null && ShopManager.Instance.references != null);
             EngineLoop.Run(5);
             Random.InitState(7);
         }

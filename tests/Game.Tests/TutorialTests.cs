@@ -134,7 +134,7 @@ namespace Game.Tests
         // A trailer shot played from the console (--debug) in the town.
         static T PlayTrailer<T>(int index) where T : Component
         {
-            global::Start.Program.Setup(TestGame.Start(), 0, null, true);
+            global::Start.Program.Setup(TestGame.NewFolder(), 0, null, true);
             WaitForTown();
             Press(KeyCode.BackQuote, 3);
             MoonlighterConsoleDebugPanel panel = GUIManager.Instance.GetComponentInChildren<MoonlighterConsoleDebugPanel>(true);
@@ -244,7 +244,7 @@ namespace Game.Tests
         [Fact]
         public void ANewGameOpensOnTheTutorialsIntroWhichShowsItsPicturesAndTextsUntilContinued()
         {
-            global::Start.Program.Setup(TestGame.Start(), tutorial: 1);
+            global::Start.Program.Setup(TestGame.NewFolder(), tutorial: 1);
             TestGame.RunUntil(() => Object.FindObjectOfType<TutorialScene0>() != null, 900, "the intro");
             TutorialScene0 intro = Object.FindObjectOfType<TutorialScene0>();
             TutorialManager manager = Object.FindObjectOfType<TutorialManager>();
@@ -487,7 +487,7 @@ namespace Game.Tests
         // The options' game tab, from the main menu: its credits button.
         static CreditsPanel OpenCredits()
         {
-            global::Start.Program.Setup(TestGame.Start());
+            TestGame.Start();
             TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
                 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == GameManager.MainMenuScene, 900, "the main menu");
             EngineLoop.Run(30);
