@@ -71,9 +71,7 @@ namespace Start
                 var line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
                 var parts = line.Split(new[] { ' ', '\t' }, 2, StringSplitOptions.RemoveEmptyEntries);
-                KeyCode key;
-                if (!Enum.TryParse(parts[1].Trim(), out key)) key = Input.KeyFromName(parts[1]);
-                presses.Add(new KeyValuePair<int, KeyCode>(int.Parse(parts[0]), key));
+                presses.Add(new KeyValuePair<int, KeyCode>(int.Parse(parts[0]), Input.KeyFromName(parts[1])));
             }
             return presses;
         }
