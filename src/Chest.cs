@@ -383,9 +383,6 @@ public class Chest : MonoBehaviour, IActionable
 
     public void GenerateChestContent(ItemMaster.Culture culture)
     {
-        if (_weightItemLists == null)
-            RefreshWeightLists();
-
         // The weight tables must already be built by RefreshWeightLists, and this type and culture
         // must exist there. Only WOOD to PURPLE get entries.
         WeightedList<WeightedList<ItemMaster>> dropList = _weightItemLists[type][culture];

@@ -12,30 +12,29 @@ public class EmblemPortal : MonoBehaviour, IActionable
 
     public float openDuration = 1f;
 
-    private float _openedAt;
     private ActionTrigger _trigger;
 
     void Start()
     {
-        _openedAt = Time.time;
         _trigger = GetComponentInChildren<ActionTrigger>();
         if (_trigger)
         {
             _trigger.onExecuteAction.AddListener(UsePortal);
         }
+        if (spawnWill)
+        {
+            Invoke("StepOut", openDuration);
+        }
     }
 
-    void Update()
+    void StepOut()
     {
-        if (spawnWill && Time.time - _openedAt >= openDuration)
-        {
-            spawnWill = false;
-            HeroMerchantController controller = HeroMerchant.Instance.heroMerchantController;
-            controller.TeleportTo(transform.position);
-            controller.EnableHeroMerchantArt(true);
-            controller.EnableMoveInput();
-            controller.AllowMovement();
-        }
+        spawnWill = false;
+        HeroMerchantController controller = HeroMerchant.Instance.heroMerchantController;
+        controller.TeleportTo(transform.position);
+        controller.EnableHeroMerchantArt(true);
+        controller.EnableMoveInput();
+        controller.AllowMovement();
     }
 
     public void UsePortal()

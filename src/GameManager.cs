@@ -109,6 +109,8 @@ public class GameManager : MonoBehaviour
         Constants.ReadDefaultFile();
         ItemDatabase.Init();
         ItemDatabase.ReadDefaultFile();
+        // The chests' weight tables, from the catalogue and the constants just read.
+        Chest.RefreshWeightLists();
         RecipeManager.Instance.LoadFromFile("recipes");
     }
 
@@ -254,11 +256,6 @@ public class GameManager : MonoBehaviour
             return;
         }
 
-        if (HeroStatistics.Instance)
-        {
-            currentGameSlot.achievements.willDeaths = HeroStatistics.Instance.totalWillDeaths;
-        }
-
         fsData data;
         if (FsJSONManager.Serialize<GameSlot>(currentGameSlot, out data))
         {
@@ -287,6 +284,7 @@ public class GameManager : MonoBehaviour
 
         if (serialize && CanSave)
         {
+            SaveCultureInfo();
             SerializeGameSlot();
         }
     }
@@ -529,7 +527,6 @@ public class GameManager : MonoBehaviour
 
         HeroStatistics.Instance.ResetDungeonThisRunStatistics();
         HeroStatistics.Instance.ResetShopThisRunStatistics();
-        HeroStatistics.Instance.totalWillDeaths = currentGameSlot.achievements.willDeaths;
 
         bossDefeatedCulture = ItemMaster.Culture.Developer;
         CreateHero();
@@ -684,11 +681,12 @@ public class GameManager : MonoBehaviour
             onLoaded();
         }
 
-        if (fromDungeon && !isSceneLoadedFromEmblemPortal && bossDefeatedCulture != ItemMaster.Culture.Developer && bossDefeatedCulture != ItemMaster.Culture.Unknown)
+        bool bossDefeated = fromDungeon && bossDefeatedCulture != ItemMaster.Culture.Developer && bossDefeatedCulture != ItemMaster.Culture.Unknown;
+        if (bossDefeated && !isSceneLoadedFromEmblemPortal)
         {
             PlayUnlockBossAnimationAfterEmblem(HeroMerchant.Instance.heroMerchantStats.isDead);
         }
-        else if (fromDungeon && bossDefeatedCulture != ItemMaster.Culture.Developer && bossDefeatedCulture != ItemMaster.Culture.Unknown)
+        else if (bossDefeated)
         {
             // Through the portal after a boss, the hero comes out of his culture's gate: at the end of its spit
             // (WorldDungeonDoor.OnFinishedSpitAnimation) the gate's unlock cinematic plays.

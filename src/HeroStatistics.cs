@@ -11,9 +11,9 @@ public class HeroStatistics : MonoBehaviour
     public static HeroStatistics Instance;
 
     /// <summary>
-    /// Deaths of the hero in this slot; read from and written to the slot's achievements record.
+    /// Deaths of the hero in this slot, kept in the slot's achievements record.
     /// </summary>
-    public int totalWillDeaths;
+    public int totalWillDeaths { get { return GameManager.Instance.currentGameSlot.achievements.willDeaths; } }
 
     [Header("Dungeon run")]
     public int enemiesKilledThisRun;
@@ -116,7 +116,7 @@ public class HeroStatistics : MonoBehaviour
 
     void RegisterWillDeath()
     {
-        totalWillDeaths++;
+        GameManager.Instance.currentGameSlot.achievements.willDeaths++;
     }
 
     /// <summary>
