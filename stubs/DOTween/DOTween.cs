@@ -179,11 +179,7 @@ namespace DG.Tweening
         internal static T Add<T>(T t) where T : Tween
         {
             if (updater == null)
-            {
-                var go = new GameObject("[DOTween]");
-                updater = go.AddComponent<DOTweenComponent>();
-                UnityEngine.Object.DontDestroyOnLoad(go);
-            }
+                updater = Updaters.Make<DOTweenComponent>("[DOTween]");
             tweens.Add(t);
             return t;
         }

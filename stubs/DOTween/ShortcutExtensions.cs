@@ -256,7 +256,7 @@ namespace DG.Tweening
 
         internal static float Snap(float v, bool snapping)
         {
-            return snapping ? (float)Math.Round(v) : v;
+            return snapping ? Mathf.Round(v) : v;
         }
 
         internal static Vector2 Snap(Vector2 v, bool snapping)

@@ -70,11 +70,23 @@ namespace DG.Tweening
 
         internal virtual void OnKilled() { }
 
+        /// <summary>Clears what the tween keeps of its last shown place, once rewound to its start.</summary>
+        internal virtual void OnRewind() { }
+
         internal void EnsureStartup()
         {
             if (startupDone) return;
             startupDone = true;
             Startup();
+        }
+
+        /// <summary>The first play: reads the start values, then fires OnStart if asked.</summary>
+        internal void StartOnce(bool fireStart)
+        {
+            if (playedOnce) return;
+            playedOnce = true;
+            EnsureStartup();
+            if (fireStart) TweenManager.Fire(onStart);
         }
 
         internal void Update(float dt)
@@ -91,13 +103,8 @@ namespace DG.Tweening
                 }
                 delayComplete = true;
             }
-            if (!playedOnce)
-            {
-                playedOnce = true;
-                EnsureStartup();
-                TweenManager.Fire(onStart);
-                if (!active || !isPlaying) return;
-            }
+            StartOnce(true);
+            if (!active || !isPlaying) return;
             DoGoto(isBackwards ? elapsed - dt : elapsed + dt, true);
             if (active && isBackwards && elapsed <= 0f) isPlaying = false;
         }
@@ -155,24 +162,16 @@ namespace DG.Tweening
         {
             if (!active || loops < 0 || isComplete) return false;
             delayComplete = true;
-            if (!playedOnce)
-            {
-                playedOnce = true;
-                EnsureStartup();
-                TweenManager.Fire(onStart);
-                if (!active) return true;
-            }
+            StartOnce(true);
+            if (!active) return true;
             CompleteTo(withCallbacks);
             return true;
         }
 
         // The tween's own callbacks always fire; withCallbacks is for those inside a sequence.
-        void CompleteTo(bool withCallbacks)
+        internal virtual void CompleteTo(bool withCallbacks)
         {
-            var seq = this as Sequence;
-            if (seq != null) seq.innerCallbacks = withCallbacks;
             DoGoto(FullDuration, true);
-            if (seq != null) seq.innerCallbacks = true;
         }
 
         internal void DoRewind(bool includeDelay)
@@ -180,8 +179,7 @@ namespace DG.Tweening
             if (!active) return;
             if (FullDuration > 0f) DoGoto(0f, false);
             if (!active) return;
-            var seq = this as Sequence;
-            if (seq != null) seq.ResetPlayhead();
+            OnRewind();
             isPlaying = false;
             isBackwards = false;
             isComplete = false;
@@ -298,7 +296,7 @@ namespace DG.Tweening
     {
         internal static readonly ValueOps<float> Float = new ValueOps<float>
         {
-            Lerp = (a, b, p) => a + (b - a) * p,
+            Lerp = Mathf.LerpUnclamped,
             Add = (a, b) => a + b,
             Distance = (a, b) => Math.Abs(b - a)
         };
@@ -312,22 +310,22 @@ namespace DG.Tweening
 
         internal static readonly ValueOps<Vector2> Vector2 = new ValueOps<Vector2>
         {
-            Lerp = (a, b, p) => new UnityEngine.Vector2(a.x + (b.x - a.x) * p, a.y + (b.y - a.y) * p),
-            Add = (a, b) => new UnityEngine.Vector2(a.x + b.x, a.y + b.y),
-            Distance = (a, b) => (float)Math.Sqrt((b.x - a.x) * (b.x - a.x) + (b.y - a.y) * (b.y - a.y))
+            Lerp = UnityEngine.Vector2.LerpUnclamped,
+            Add = (a, b) => a + b,
+            Distance = UnityEngine.Vector2.Distance
         };
 
         internal static readonly ValueOps<Vector3> Vector3 = new ValueOps<Vector3>
         {
-            Lerp = (a, b, p) => new UnityEngine.Vector3(a.x + (b.x - a.x) * p, a.y + (b.y - a.y) * p, a.z + (b.z - a.z) * p),
-            Add = (a, b) => new UnityEngine.Vector3(a.x + b.x, a.y + b.y, a.z + b.z),
-            Distance = (a, b) => (float)Math.Sqrt((b.x - a.x) * (b.x - a.x) + (b.y - a.y) * (b.y - a.y) + (b.z - a.z) * (b.z - a.z))
+            Lerp = UnityEngine.Vector3.LerpUnclamped,
+            Add = (a, b) => a + b,
+            Distance = UnityEngine.Vector3.Distance
         };
 
         internal static readonly ValueOps<Color> Color = new ValueOps<Color>
         {
-            Lerp = (a, b, p) => new UnityEngine.Color(a.r + (b.r - a.r) * p, a.g + (b.g - a.g) * p, a.b + (b.b - a.b) * p, a.a + (b.a - a.a) * p),
-            Add = (a, b) => new UnityEngine.Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a),
+            Lerp = UnityEngine.Color.LerpUnclamped,
+            Add = (a, b) => a + b,
             Distance = (a, b) => Math.Max(Math.Max(Math.Abs(b.r - a.r), Math.Abs(b.g - a.g)), Math.Max(Math.Abs(b.b - a.b), Math.Abs(b.a - a.a)))
         };
 
@@ -407,10 +405,17 @@ namespace DG.Tweening
             duration = Math.Max(duration, atPosition);
         }
 
-        internal void ResetPlayhead()
+        internal override void OnRewind()
         {
             playhead = -1f;
             lastLoop = 0;
+        }
+
+        internal override void CompleteTo(bool withCallbacks)
+        {
+            innerCallbacks = withCallbacks;
+            DoGoto(FullDuration, true);
+            innerCallbacks = true;
         }
 
         internal override void Apply(int loopIndex, float position, bool callbacks)
@@ -424,7 +429,7 @@ namespace DG.Tweening
             }
             lastLoop = loopIndex;
             float t = loopType == LoopType.Yoyo && loopIndex % 2 == 1 ? duration - position : position;
-            if (duration > 0f && ease != Ease.Linear) t = EaseManager.Evaluate(this, t, duration) * duration;
+            if (duration > 0f && (ease != Ease.Linear || easeCurve != null || customEase != null)) t = EaseManager.Evaluate(this, t, duration) * duration;
             Show(t, callbacks);
         }
 
@@ -434,8 +439,9 @@ namespace DG.Tweening
             int move = moves;
             if (time >= playhead)
             {
-                foreach (var item in items.ToArray())
+                for (int i = 0; i < items.Count; i++)
                 {
+                    var item = items[i];
                     if (!active || moves != move) return;
                     if (item.callback != null)
                     {
@@ -446,12 +452,7 @@ namespace DG.Tweening
                     float end = item.time + nested.FullDuration;
                     if (time < item.time || playhead > end || (playhead == end && nested.isComplete)) continue;
                     if (!nested.active || nested.TargetDestroyed()) continue;
-                    if (!nested.playedOnce)
-                    {
-                        nested.playedOnce = true;
-                        nested.EnsureStartup();
-                        if (fire) TweenManager.Fire(nested.onStart);
-                    }
+                    nested.StartOnce(fire);
                     nested.DoGoto(time - item.time, fire);
                 }
             }

@@ -42,17 +42,22 @@ namespace I2.Loc
         {
             if (mInitialized) return;
             mInitialized = true;
-            UpdateSources();
+            LoadSources();
             // The saved choice, else the first language of the data file.
             LanguageData lang = FindLanguage(PlayerPrefs.GetString(LanguagePref, string.Empty), true);
             if (lang == null && mSources.Count > 0 && mSources[0].mLanguages.Count > 0) lang = mSources[0].mLanguages[0];
             if (lang != null) { mCurrentLanguage = lang.Name; mLanguageCode = lang.Code; }
         }
 
-        /// <summary>(Re)reads the language data file.</summary>
+        /// <summary>(Re)reads the language data file; the first time, also chooses the language.</summary>
         public static void UpdateSources()
         {
-            mInitialized = true;
+            if (mInitialized) LoadSources();
+            else InitializeIfNeeded();
+        }
+
+        static void LoadSources()
+        {
             mSources.Clear();
             TextAsset asset = Resources.Load<TextAsset>(DataFile);
             if (asset != null) mSources.Add(LanguageSource.FromCsv(asset.text));

@@ -15,6 +15,7 @@ namespace InControl
             Handle = handle;
             LowerDeadZone = lowerDeadZone;
             UpperDeadZone = upperDeadZone;
+            IsButton = IsButtonType(target);
         }
 
         public InputControlType Target { get; private set; }
@@ -27,15 +28,14 @@ namespace InControl
         public bool WasPressed { get { return Value != 0f && LastValue == 0f; } }
         public bool HasChanged { get { return Value != LastValue; } }
 
+        internal bool IsButton { get; private set; }
+
         // Sticks' directions and the X/Y axes are not buttons.
-        internal bool IsButton
+        static bool IsButtonType(InputControlType target)
         {
-            get
-            {
-                string name = Target.ToString();
-                if (name.EndsWith("X") || name.EndsWith("Y") || name.EndsWith("Axis")) return false;
-                return !(name.StartsWith("LeftStick") || name.StartsWith("RightStick")) || name.EndsWith("Button");
-            }
+            string name = target.ToString();
+            if (name.EndsWith("X") || name.EndsWith("Y") || name.EndsWith("Axis")) return false;
+            return !(name.StartsWith("LeftStick") || name.StartsWith("RightStick")) || name.EndsWith("Button");
         }
 
         // Several updates in one frame keep the strongest value.

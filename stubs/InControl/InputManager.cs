@@ -4,7 +4,6 @@
 // Also Logger. Its static state is cleared on EngineLoop.Resetting.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
 
 namespace InControl
@@ -18,9 +17,7 @@ namespace InControl
         static InControlUpdater updater;
         static int lastFrame = -1;
         static ulong updateTick;
-        static bool isSetup;
 
-        public static event Action<InputDevice> OnDeviceAttached;
         public static event Action<InputDevice> OnDeviceDetached;
         public static event Action<InputDevice> OnActiveDeviceChanged;
 
@@ -34,15 +31,10 @@ namespace InControl
 
         public static InputDevice ActiveDevice { get { Sync(); return activeDevice; } }
 
-        public static ReadOnlyCollection<InputDevice> Devices { get { return devices.AsReadOnly(); } }
-
-        // Makes the updater; false when already set up.
+        // Makes the updater.
         public static bool SetupInternal()
         {
             EnsureUpdater();
-            if (isSetup)
-                return false;
-            isSetup = true;
             return true;
         }
 
@@ -59,8 +51,6 @@ namespace InControl
                 return;
             devices.Add(device);
             devices.Sort((a, b) => a.SortOrder.CompareTo(b.SortOrder));
-            if (OnDeviceAttached != null)
-                OnDeviceAttached(device);
         }
 
         public static void DetachDevice(InputDevice device)
@@ -93,9 +83,7 @@ namespace InControl
         {
             if (updater != null)
                 return;
-            var go = new GameObject("InControl");
-            UnityEngine.Object.DontDestroyOnLoad(go);
-            updater = go.AddComponent<InControlUpdater>();
+            updater = Updaters.Make<InControlUpdater>("InControl");
         }
 
         // Once per frame: device managers, devices, the active device (the first device with new input),
@@ -126,7 +114,6 @@ namespace InControl
             deviceManagers.Clear();
             devices.Clear();
             actionSets.Clear();
-            OnDeviceAttached = null;
             OnDeviceDetached = null;
             OnActiveDeviceChanged = null;
             NullDevice = new InputDevice("None");
@@ -134,7 +121,6 @@ namespace InControl
             updater = null;
             lastFrame = -1;
             updateTick = 0;
-            isSetup = false;
         }
     }
 

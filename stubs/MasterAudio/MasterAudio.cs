@@ -175,11 +175,7 @@ namespace DarkTonic.MasterAudio
             }
             fades.Add(new Fade { Key = key, From = from, To = to, Duration = duration, Set = set, Done = done });
             if (runner == null)
-            {
-                var go = new GameObject("MasterAudio");
-                Object.DontDestroyOnLoad(go);
-                runner = go.AddComponent<Runner>();
-            }
+                runner = Updaters.Make<Runner>("MasterAudio");
         }
 
         internal static void CancelFade(object key)
@@ -225,7 +221,6 @@ namespace DarkTonic.MasterAudio
         internal readonly Transform Source;
         internal float Volume;
 
-        public string SoundGroupName { get { return Group.Name; } }
         public bool IsPlaying { get; private set; }
         public event Action SoundFinished;
 

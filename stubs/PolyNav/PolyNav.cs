@@ -41,6 +41,8 @@ public class PolyNav2D : MonoBehaviour
         if (generateOnUpdate && (regenerateFlag || MasterChanged()))
             GenerateMap(true);
 
+        if (_requests.Count == 0)
+            return;
         var due = _requests.ToArray();
         _requests.Clear();
         foreach (var request in due)
@@ -109,9 +111,7 @@ public class PolyNavAgent : MonoBehaviour
 
     Vector2 position { get { return transform.position; } }
 
-    public bool hasPath { get { return _hasPath; } }
     public Vector2 nextPoint { get { return _hasPath ? _goal : position; } }
-    public float remainingDistance { get { return _hasPath ? Vector2.Distance(position, _goal) : 0f; } }
 
     /// <summary>Path velocity plus any push added this frame; a push moves the agent once, in its next Update.</summary>
     public Vector2 velocity

@@ -57,7 +57,6 @@ namespace Steamworks
     {
         public ulong m_nGameID;
         public EResult m_eResult;
-        public ulong m_steamIDUser;
     }
 
     public struct UserStatsStored_t
@@ -69,7 +68,6 @@ namespace Steamworks
     public struct UserAchievementStored_t
     {
         public ulong m_nGameID;
-        public bool m_bGroupAchievement;
         public string m_rgchAchievementName;
         public uint m_nCurProgress;
         public uint m_nMaxProgress;
@@ -90,13 +88,11 @@ namespace Steamworks
     {
         public SteamAPICall_t m_hFileReadAsync;
         public EResult m_eResult;
-        public uint m_nOffset;
         public uint m_cubRead;
     }
 
     public static class SteamAPI
     {
-        internal const ulong LocalUserId = 76561197960265729UL;
         internal static AppId_t s_AppId = new AppId_t(480);
         internal static bool s_Initialized;
         static ulong s_NextCall;
@@ -124,8 +120,6 @@ namespace Steamworks
                 s_AppId = unOwnAppID;
             return false;
         }
-
-        public static bool IsSteamRunning() { return true; }
 
         public static bool Init()
         {
@@ -269,7 +263,7 @@ namespace Steamworks
         {
             if (!SteamAPI.s_Initialized)
                 return false;
-            SteamAPI.Queue(new UserStatsReceived_t { m_nGameID = GameId, m_eResult = EResult.k_EResultOK, m_steamIDUser = SteamAPI.LocalUserId });
+            SteamAPI.Queue(new UserStatsReceived_t { m_nGameID = GameId, m_eResult = EResult.k_EResultOK });
             return true;
         }
 
@@ -439,7 +433,7 @@ namespace Steamworks
             Array.Copy(bytes, nOffset, data, 0, count);
             var handle = SteamAPI.NewCall();
             s_Reads[handle] = data;
-            return SteamAPI.Queue(handle, new RemoteStorageFileReadAsyncComplete_t { m_hFileReadAsync = handle, m_eResult = EResult.k_EResultOK, m_nOffset = nOffset, m_cubRead = count });
+            return SteamAPI.Queue(handle, new RemoteStorageFileReadAsyncComplete_t { m_hFileReadAsync = handle, m_eResult = EResult.k_EResultOK, m_cubRead = count });
         }
 
         public static bool FileReadAsyncComplete(SteamAPICall_t hReadCall, byte[] pvBuffer, uint cubToRead)
