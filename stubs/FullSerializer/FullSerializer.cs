@@ -45,7 +45,6 @@ namespace FullSerializer
             }
         }
 
-        public bool IsNull { get { return _value == null; } }
         public bool IsDouble { get { return _value is double; } }
         public bool IsInt64 { get { return _value is Int64; } }
         public bool IsBool { get { return _value is bool; } }
@@ -154,12 +153,6 @@ namespace FullSerializer
         public fsResult AssertSuccess()
         {
             if (Failed) throw AsException;
-            return this;
-        }
-
-        public fsResult AssertSuccessWithoutWarnings()
-        {
-            if (Failed || HasWarnings) throw AsException;
             return this;
         }
     }
@@ -285,15 +278,7 @@ namespace FullSerializer
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
-                var levels = new List<Type>();
-                for (var t = objectType; t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
-                    levels.Insert(0, t);
-                var members = new List<MemberInfo>();
-                foreach (var level in levels)
-                    foreach (var field in level.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!field.IsInitOnly && !field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(UnityEngine.SerializeField), true)))
-                            members.Add(field);
-                return members;
+                return new List<MemberInfo>(UnityEngine.FieldDefaults.SerializedFields(objectType, t => t == typeof(ValueType)));
             }
 
             /// <summary>A type without a default constructor is made uninitialized, as FullSerializer does, and then filled.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Application: the data paths lie under the start's data folder
-// (EngineLoop.DataFolder); Quit ends EngineLoop.Run.
+// (EngineLoop.DataFolder); reading one makes no folder; Quit ends EngineLoop.Run.
 using System;
 using System.IO;
 
@@ -50,11 +50,6 @@ namespace UnityEngine
             if (handler != null) handler(condition, stackTrace, type);
         }
 
-        static string Folder(string name)
-        {
-            string path = Path.Combine(EngineLoop.DataFolder, name);
-            Directory.CreateDirectory(path);
-            return path;
-        }
+        static string Folder(string name) { return Path.Combine(EngineLoop.DataFolder, name); }
     }
 }

@@ -65,7 +65,6 @@ namespace UnityEngine
                 World.RemoveRoot(clone);
                 clone.transform.parentTransform = to.transform;
                 to.transform.children.Add(clone.transform);
-                clone.transform.CopyLocal(child);
             }
             return to;
         }
@@ -75,8 +74,7 @@ namespace UnityEngine
             var copy = (Object)World.New(original.GetType());
             CopyFields(original, copy, new Dictionary<object, object> { { original, copy } });
             copy.name = original.name + "(Clone)";
-            if (copy is ScriptableObject) World.madeAssets.Add(copy);
-            if (copy is ScriptableObject) { Messages.Call(copy, "Awake", null, false); Messages.Call(copy, "OnEnable", null, false); }
+            if (copy is ScriptableObject) ScriptableObject.Made((ScriptableObject)copy);
             return copy;
         }
 
@@ -89,8 +87,7 @@ namespace UnityEngine
                 bool engineType = t.Assembly == engine || t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
                 foreach (var f in t.GetFields(Fields))
                 {
-                    if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) continue;
-                    if (!engineType && !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+                    if (engineType ? f.IsInitOnly || f.IsNotSerialized : !FieldDefaults.IsSerialized(f)) continue;
                     var v = CloneValue(f.GetValue(from), map, 0, engineType);
                     if (v != Skip) f.SetValue(to, v);
                 }
@@ -119,7 +116,7 @@ namespace UnityEngine
                 foreach (var item in (IList)v) { var e = CloneValue(item, map, depth + 1, engineType); copy.Add(e == Skip ? null : e); }
                 return copy;
             }
-            if (type.IsDefined(typeof(SerializableAttribute), false) && !(v is IDictionary) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            if (type.IsDefined(typeof(SerializableAttribute), false) && !(v is IDictionary) && FieldDefaults.HasDefaultConstructor(type))
             {
                 var copy = Activator.CreateInstance(type, true);
                 for (var t = type; t != null && t != typeof(object); t = t.BaseType)

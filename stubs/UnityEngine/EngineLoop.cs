@@ -9,11 +9,12 @@ namespace UnityEngine
     {
         static string dataFolder = Path.GetFullPath("data");
 
-        // The start's data folder: Application's data paths and PlayerPrefs lie under it.
+        // The start's data folder: Application's data paths and PlayerPrefs lie under it. Setting it makes the
+        // folder of persistentDataPath, as the engine has it before the game runs (the game writes there as is).
         public static string DataFolder
         {
             get { return dataFolder; }
-            set { dataFolder = Path.GetFullPath(value); }
+            set { dataFolder = Path.GetFullPath(value); Directory.CreateDirectory(Application.persistentDataPath); }
         }
 
         // Fires inside Reset: stand-ins with static state clear it here.
@@ -28,6 +29,7 @@ namespace UnityEngine
             if (Time.timeScale > 0f)
             {
                 World.SendFrameMessage("FixedUpdate");
+                foreach (Rigidbody2D body in World.FindObjectsOfType(typeof(Rigidbody2D), false, false)) body.Step(Time.deltaTime);
                 Scheduler.ResumeFixedUpdate();
             }
             World.SendFrameMessage("Update");

@@ -83,12 +83,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null && !(component is Object && (Object)(object)component == null);
-        }
-
         public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Select(c => (T)(object)c).ToArray(); }
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
@@ -132,7 +126,6 @@ namespace UnityEngine
             foreach (var go in SelfAndAncestors(isAsset)) { var c = go.GetComponent(type); if (c != null) return c; }
             return null;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return SelfAndAncestors(includeInactive || isAsset).SelectMany(go => go.GetComponents<T>()).ToArray(); }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -141,20 +134,6 @@ namespace UnityEngine
         {
             if (!World.SendMessage(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (var go in SelfAndAncestors(true).ToList()) any |= World.SendMessage(go, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (var go in SelfAndDescendants(false).ToList()) any |= World.SendMessage(go, methodName, parameter);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
 
         // Finds an active GameObject by name, or by path from a root ("/Root/Child").

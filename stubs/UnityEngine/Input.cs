@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Input: keys, buttons and axes are held by the stand-in and set by the start's key
-// script (PressKey, HoldKey, SetAxis, SetButton: the stand-in's own members); nothing is pressed otherwise.
+// Stand-in for UnityEngine.Input: keys, mouse buttons and axes are held by the stand-in and set by the start's key
+// script (PressKey, HoldKey, SetAxis: the stand-in's own members); nothing is pressed otherwise.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,14 +15,9 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> toRelease = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> toHold = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static readonly HashSet<string> buttons = new HashSet<string>();
-        static readonly HashSet<string> buttonsDown = new HashSet<string>();
-        static readonly HashSet<string> buttonsUp = new HashSet<string>();
-        static readonly HashSet<string> buttonsPrevious = new HashSet<string>();
 
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
-        public static string inputString { get; private set; }
         public static bool mousePresent { get { return false; } }
         public static int touchCount { get { return 0; } }
 
@@ -30,7 +25,6 @@ namespace UnityEngine
         public static void PressKey(KeyCode key) { toPress.Add(key); }
         public static void HoldKey(KeyCode key, bool isDown) { if (isDown) toHold.Add(key); else toRelease.Add(key); }
         public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
-        public static void SetButton(string buttonName, bool isDown) { if (isDown) buttons.Add(buttonName); else buttons.Remove(buttonName); }
 
         static readonly HashSet<KeyCode> pressedOnce = new HashSet<KeyCode>();
 
@@ -41,23 +35,17 @@ namespace UnityEngine
             pressedOnce.Clear();
             foreach (var k in toRelease) if (held.Remove(k)) up.Add(k);
             toRelease.Clear();
-            var text = new System.Text.StringBuilder();
             foreach (var k in toPress.Concat(toHold))
-                if (held.Add(k)) { down.Add(k); if (k >= KeyCode.A && k <= KeyCode.Z) text.Append((char)('a' + (k - KeyCode.A))); }
+                if (held.Add(k)) down.Add(k);
             pressedOnce.UnionWith(toPress);
             toPress.Clear(); toHold.Clear();
-            inputString = text.ToString();
-            buttonsDown.Clear(); buttonsUp.Clear();
-            foreach (var b in buttons) if (!buttonsPrevious.Contains(b)) buttonsDown.Add(b);
-            foreach (var b in buttonsPrevious) if (!buttons.Contains(b)) buttonsUp.Add(b);
-            buttonsPrevious.Clear(); buttonsPrevious.UnionWith(buttons);
         }
 
         internal static void Reset()
         {
             held.Clear(); down.Clear(); up.Clear(); toPress.Clear(); toRelease.Clear(); toHold.Clear(); pressedOnce.Clear();
-            axes.Clear(); buttons.Clear(); buttonsDown.Clear(); buttonsUp.Clear(); buttonsPrevious.Clear();
-            mousePosition = Vector3.zero; inputString = "";
+            axes.Clear();
+            mousePosition = Vector3.zero;
         }
 
         // Unity's key names ("a", "space", "mouse 0", "left shift", "up").
@@ -89,14 +77,9 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-        public static bool anyKey { get { return held.Count > 0 || buttons.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0 || buttonsDown.Count > 0; } }
 
         public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
         public static float GetAxisRaw(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
-        public static bool GetButton(string buttonName) { return buttons.Contains(buttonName); }
-        public static bool GetButtonDown(string buttonName) { return buttonsDown.Contains(buttonName); }
-        public static bool GetButtonUp(string buttonName) { return buttonsUp.Contains(buttonName); }
         public static string[] GetJoystickNames() { return new string[0]; }
         public static void ResetInputAxes() { axes.Clear(); }
     }

@@ -11,6 +11,7 @@ namespace UnityEngine
     {
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> cache = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();
+        static readonly Dictionary<MethodInfo, ParameterInfo[]> parameters = new Dictionary<MethodInfo, ParameterInfo[]>();
 
         // The methods of that name, most derived first, each type's own overloads together.
         static MethodInfo[] Find(Type type, string name)
@@ -30,7 +31,13 @@ namespace UnityEngine
             return found;
         }
 
-        public static bool Has(object target, string name) { return Find(target.GetType(), name).Length > 0; }
+        // The method's parameters, asked of reflection once (GetParameters makes a new array each time).
+        static ParameterInfo[] Parameters(MethodInfo m)
+        {
+            ParameterInfo[] ps;
+            if (!parameters.TryGetValue(m, out ps)) parameters[m] = ps = m.GetParameters();
+            return ps;
+        }
 
         // Calls the method with no parameter, or with the value as its one parameter; false where there is none.
         public static bool TryCall(object target, string name, object value, out object result)
@@ -38,7 +45,7 @@ namespace UnityEngine
             result = null;
             foreach (var m in Find(target.GetType(), name))
             {
-                var ps = m.GetParameters();
+                var ps = Parameters(m);
                 object[] args;
                 if (ps.Length == 0) args = null;
                 else if (ps.Length == 1 && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))) args = new[] { value };
@@ -56,7 +63,7 @@ namespace UnityEngine
         {
             foreach (var m in Find(target.GetType(), name))
             {
-                var ps = m.GetParameters();
+                var ps = Parameters(m);
                 if (ps.Length == 1 && ps[0].ParameterType.IsInstanceOfType(value)) return true;
             }
             return false;

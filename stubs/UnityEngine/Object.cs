@@ -32,7 +32,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             var o = other as Object;
-            if (other != null && o == null) return false;
+            if (ReferenceEquals(o, null) && other != null) return false;
             return this == o;
         }
 

@@ -7,9 +7,6 @@ namespace UnityEngine
 
         public static void InitState(int seed) { generator = new System.Random(seed); }
 
-        [System.Obsolete("Use InitState")]
-        public static int seed { set { InitState(value); } }
-
         public static float value { get { return (float)generator.NextDouble(); } }
 
         // Inclusive of both ends, as the engine's float Range is.
@@ -29,9 +26,5 @@ namespace UnityEngine
         }
 
         public static Vector3 insideUnitSphere { get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); } }
-
-        public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
-
-        public static Color ColorHSV() { return Color.HSVToRGB(value, value, value); }
     }
 }

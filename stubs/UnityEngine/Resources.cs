@@ -56,21 +56,12 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             string prefix = path.TrimEnd('/');
-            var found = registered.Where(p => prefix.Length == 0 || p.Key == prefix || p.Key.StartsWith(prefix + "/"))
-                .Select(p => Fit(p.Value, systemTypeInstance)).Where(o => o != null).ToList();
-            if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(TextAsset))
-            {
-                var dir = Path.Combine(Folder, path);
-                if (Directory.Exists(dir))
-                    foreach (var f in Directory.GetFiles(dir).OrderBy(f => f))
-                        found.Add(new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) });
-            }
-            return found.ToArray();
+            return registered.Where(p => prefix.Length == 0 || p.Key == prefix || p.Key.StartsWith(prefix + "/"))
+                .Select(p => Fit(p.Value, systemTypeInstance)).Where(o => o != null).ToArray();
         }
 
         public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }

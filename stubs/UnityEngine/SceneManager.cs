@@ -19,12 +19,9 @@ namespace UnityEngine.SceneManagement
         public int handle { get { return data == null ? 0 : data.handle; } }
         public string name { get { return data == null ? null : data.name; } }
         public string path { get { return data == null ? "" : "Assets/Scenes/" + data.name + ".unity"; } }
-        public int buildIndex { get { return data == null ? -1 : data.buildIndex; } }
         public bool isLoaded { get { return data != null && data.isLoaded; } }
-        public int rootCount { get { return data == null ? 0 : data.roots.Count; } }
 
         public bool IsValid() { return data != null; }
-        public GameObject[] GetRootGameObjects() { return data == null ? new GameObject[0] : data.roots.Where(g => !g.destroyed).ToArray(); }
 
         internal SceneData Data { get { return data; } }
 
@@ -37,42 +34,33 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
-        static readonly List<string> buildOrder = new List<string>();
         static readonly List<Action> pending = new List<Action>();
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         // The stand-in's own: what a scene holds, made when it loads.
         public static void RegisterBuilder(string sceneName, Action build)
         {
             builders[sceneName] = build;
-            if (!buildOrder.Contains(sceneName)) buildOrder.Add(sceneName);
         }
 
         internal static void Reset()
         {
-            builders.Clear(); buildOrder.Clear(); pending.Clear();
-            sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
+            builders.Clear(); pending.Clear();
+            sceneLoaded = null; sceneUnloaded = null;
         }
-
-        public static int sceneCount { get { return World.scenes.Count; } }
-        public static int sceneCountInBuildSettings { get { return buildOrder.Count; } }
 
         public static Scene GetActiveScene() { return new Scene(World.activeScene); }
 
         public static bool SetActiveScene(Scene scene)
         {
             if (scene.Data == null || !World.scenes.Contains(scene.Data)) return false;
-            var old = World.activeScene;
             World.activeScene = scene.Data;
-            if (activeSceneChanged != null) activeSceneChanged(new Scene(old), scene);
             return true;
         }
 
         public static Scene GetSceneByName(string name) { return new Scene(World.scenes.FirstOrDefault(s => s.name == name)); }
-        public static Scene GetSceneAt(int index) { return new Scene(World.scenes[index]); }
 
         public static void MoveGameObjectToScene(GameObject go, Scene scene)
         {
@@ -81,8 +69,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(NameOf(sceneBuildIndex), mode); }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
@@ -91,7 +77,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return LoadSceneAsync(NameOf(sceneBuildIndex), mode); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -106,7 +91,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(NameOf(sceneBuildIndex)); }
 
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
@@ -134,8 +118,6 @@ namespace UnityEngine.SceneManagement
             return false;
         }
 
-        static string NameOf(int index) { return index >= 0 && index < buildOrder.Count ? buildOrder[index] : null; }
-
         static void Unload(SceneData scene)
         {
             foreach (var root in scene.roots.ToArray()) World.DestroyNow(root);
@@ -149,7 +131,7 @@ namespace UnityEngine.SceneManagement
         {
             if (mode == LoadSceneMode.Single)
                 foreach (var s in World.scenes.ToArray()) Unload(s);
-            var data = new SceneData { name = sceneName, buildIndex = buildOrder.IndexOf(sceneName) };
+            var data = new SceneData { name = sceneName };
             World.scenes.Add(data);
             var previous = World.activeScene;
             World.activeScene = data;
@@ -161,7 +143,6 @@ namespace UnityEngine.SceneManagement
                 if (mode == LoadSceneMode.Additive && previous != null && World.scenes.Contains(previous)) World.activeScene = previous;
                 World.EndDefer();
             }
-            if (mode == LoadSceneMode.Single) Time.levelLoadTime = Time.time;
             if (sceneLoaded != null) sceneLoaded(new Scene(data), mode);
         }
     }

@@ -12,10 +12,16 @@ namespace UnityEngine
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = "";
             FieldDefaults.FillNulls(so);
+            Made(so);
+            return so;
+        }
+
+        // A data object made while the program runs (here or by Instantiate): kept with the others, then Awake and OnEnable.
+        internal static void Made(ScriptableObject so)
+        {
             World.madeAssets.Add(so);
             Messages.Call(so, "Awake", null, false);
             Messages.Call(so, "OnEnable", null, false);
-            return so;
         }
 
         public static ScriptableObject CreateInstance(string className)

@@ -13,9 +13,7 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static float fixedTime { get { return time; } }
-        public static float fixedDeltaTime { get; set; }
         public static float fixedUnscaledDeltaTime { get { return FrameLength; } }
         public static float smoothDeltaTime { get { return deltaTime; } }
         public static float maximumDeltaTime { get; set; }
@@ -27,14 +25,12 @@ namespace UnityEngine
             set { scale = value < 0f ? 0f : value; }
         }
 
-        internal static float levelLoadTime;
-
         static Time() { Reset(); }
 
         internal static void Reset()
         {
             scale = 1f; time = 0f; deltaTime = 0f; unscaledTime = 0f; unscaledDeltaTime = 0f;
-            fixedDeltaTime = 0.02f; maximumDeltaTime = 1f / 3f; frameCount = 0; levelLoadTime = 0f;
+            maximumDeltaTime = 1f / 3f; frameCount = 0;
         }
 
         internal static void Advance()

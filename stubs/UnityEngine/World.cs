@@ -11,7 +11,6 @@ namespace UnityEngine
         static int lastHandle;
         public readonly int handle = ++lastHandle;
         public string name;
-        public int buildIndex = -1;
         public bool isLoaded = true;
         public readonly List<GameObject> roots = new List<GameObject>();
     }
@@ -46,7 +45,8 @@ namespace UnityEngine
 
         static World() { activeScene = new SceneData { name = "Untitled" }; scenes.Add(activeScene); }
 
-        public static IEnumerable<GameObject> LiveObjects() { return live.ToArray(); }
+        // The live objects themselves, not a copy: for look-ups that change nothing while they go over them.
+        public static IEnumerable<GameObject> LiveObjects() { return live; }
 
         internal static void Register(GameObject go)
         {
@@ -109,7 +109,7 @@ namespace UnityEngine
         // A script without a parameterless constructor is made without running one, as the engine does.
         internal static object New(Type type)
         {
-            return type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+            return FieldDefaults.HasDefaultConstructor(type)
                 ? Activator.CreateInstance(type, true)
                 : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
         }
@@ -207,7 +207,7 @@ namespace UnityEngine
                     {
                         c.destroyed = true;
                         var b = c as Behaviour;
-                        if (b != null) { behaviours.Remove(b); if (b is MonoBehaviour) { Scheduler.StopAll((MonoBehaviour)b); Scheduler.CancelInvoke((MonoBehaviour)b, null); } }
+                        if (b != null) Retire(b);
                     }
                     g.destroyed = true;
                     live.Remove(g);
@@ -223,8 +223,7 @@ namespace UnityEngine
                 {
                     if (b.engineEnabled) { b.engineEnabled = false; Messages.Send(b, "OnDisable"); }
                     if (b.engineAwoken) Messages.Send(b, "OnDestroy");
-                    behaviours.Remove(b);
-                    if (b is MonoBehaviour) { Scheduler.StopAll((MonoBehaviour)b); Scheduler.CancelInvoke((MonoBehaviour)b, null); }
+                    Retire(b);
                 }
                 if (comp.owner != null) comp.owner.components.Remove(comp);
                 comp.destroyed = true;
@@ -236,8 +235,23 @@ namespace UnityEngine
             obj.destroyed = true;
         }
 
-        // The behaviours that get frame messages now: enabled, active, awoken, in load order.
-        internal static List<Behaviour> Running() { return behaviours.Where(b => b.engineEnabled && !b.destroyed).ToList(); }
+        // A destroyed behaviour leaves the loop: no more messages, and its coroutines and invokes stop.
+        static void Retire(Behaviour b)
+        {
+            behaviours.Remove(b);
+            if (b is MonoBehaviour) { Scheduler.StopAll((MonoBehaviour)b); Scheduler.CancelInvoke((MonoBehaviour)b, null); }
+        }
+
+        // The behaviours that get frame messages now: enabled, active, awoken, in load order. The messages may add or
+        // remove behaviours, so each pass goes over this copy; the passes don't nest, so one list serves them all.
+        static readonly List<Behaviour> running = new List<Behaviour>();
+
+        internal static List<Behaviour> Running()
+        {
+            running.Clear();
+            foreach (var b in behaviours) if (b.engineEnabled && !b.destroyed) running.Add(b);
+            return running;
+        }
 
         internal static void RunStarts()
         {
@@ -248,7 +262,7 @@ namespace UnityEngine
         internal static void SendFrameMessage(string name)
         {
             foreach (var b in Running())
-                if (b.engineStarted && b.engineEnabled && !b.destroyed && Messages.Has(b, name)) Messages.Send(b, name);
+                if (b.engineStarted && b.engineEnabled && !b.destroyed) Messages.Send(b, name);
         }
 
         internal static void SendToAll(string name)

@@ -50,10 +50,12 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
+        // A state's hashes and tag are worked out as it is entered (the tag again if SetStateTag adds one).
         private class State
         {
             public string name;
             public float start;
+            public int nameHash, pathHash, tagHash;
         }
 
         private static readonly Dictionary<int, string> HashNames = new Dictionary<int, string>();
@@ -72,7 +74,12 @@ namespace UnityEngine
         public string defaultState = "";
         public List<string> stateTags = new List<string>();
 
-        public void SetStateTag(string stateName, string tag) { stateTags.Add(stateName + "=" + tag); }
+        public void SetStateTag(string stateName, string tag)
+        {
+            stateTags.Add(stateName + "=" + tag);
+            foreach (var state in _states.Values) state.tagHash = TagOf(state.name);
+        }
+
         public bool applyRootMotion;
 
         // The engine's string hash (CRC-32 of the name); names seen are remembered so hashes map back.
@@ -86,14 +93,14 @@ namespace UnityEngine
                 for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
             }
             int hash = (int)~crc;
-            lock (HashNames) HashNames[hash] = name;
+            HashNames[hash] = name;
             return hash;
         }
 
         private static string NameOf(int hash)
         {
             string name;
-            lock (HashNames) return HashNames.TryGetValue(hash, out name) ? name : hash.ToString();
+            return HashNames.TryGetValue(hash, out name) ? name : hash.ToString();
         }
 
         public int parameterCount { get { return _parameters.Count; } }
@@ -138,17 +145,29 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             State state;
-            if (!_states.TryGetValue(layerIndex, out state)) _states[layerIndex] = state = new State { name = defaultState ?? "", start = Time.time };
+            if (!_states.TryGetValue(layerIndex, out state)) _states[layerIndex] = state = NewState(defaultState ?? "", Time.time);
             return Info(state);
+        }
+
+        private State NewState(string stateName, float start)
+        {
+            return new State
+            {
+                name = stateName,
+                start = start,
+                nameHash = StringToHash(stateName),
+                pathHash = StringToHash("Base Layer." + stateName),
+                tagHash = TagOf(stateName),
+            };
         }
 
         private AnimatorStateInfo Info(State state)
         {
             return new AnimatorStateInfo
             {
-                m_Name = StringToHash(state.name),
-                m_Path = StringToHash("Base Layer." + state.name),
-                m_Tag = TagOf(state.name),
+                m_Name = state.nameHash,
+                m_Path = state.pathHash,
+                m_Tag = state.tagHash,
                 m_NormalizedTime = (Time.time - state.start) * speed,
             };
         }
@@ -173,7 +192,7 @@ namespace UnityEngine
             if (_states.TryGetValue(layer, out old))
                 foreach (var b in _behaviours.ToArray())
                     if (b.Key == old.name) b.Value.OnStateExit(this, Info(old), layer);
-            var state = new State { name = stateName, start = Time.time - normalizedTime / (speed != 0f ? speed : 1f) };
+            var state = NewState(stateName, Time.time - normalizedTime / (speed != 0f ? speed : 1f));
             _states[layer] = state;
             foreach (var b in _behaviours.ToArray())
                 if (b.Key == stateName) b.Value.OnStateEnter(this, Info(state), layer);

@@ -63,19 +63,15 @@ namespace UnityEngine
             protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
             {
                 var properties = new List<JsonProperty>();
-                var chain = new List<Type>();
-                for (Type t = type; t != null && t != typeof(object) && t.Assembly != typeof(Object).Assembly; t = t.BaseType) chain.Insert(0, t);
-                if (chain.Count == 0) chain.Add(type);
-                foreach (Type t in chain)
-                    foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        if (field.IsInitOnly || field.IsNotSerialized) continue;
-                        if (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) continue;
-                        if (!Serializable(field.FieldType)) continue;
-                        JsonProperty property = CreateProperty(field, memberSerialization);
-                        property.Readable = property.Writable = true;
-                        properties.Add(property);
-                    }
+                // The type's own fields and its bases' down to the engine's types; an engine type's own fields only.
+                bool engineType = type.Assembly == typeof(Object).Assembly;
+                foreach (FieldInfo field in FieldDefaults.SerializedFields(type, t => t != type && (engineType || t.Assembly == typeof(Object).Assembly)))
+                {
+                    if (!Serializable(field.FieldType)) continue;
+                    JsonProperty property = CreateProperty(field, memberSerialization);
+                    property.Readable = property.Writable = true;
+                    properties.Add(property);
+                }
                 return properties;
             }
 

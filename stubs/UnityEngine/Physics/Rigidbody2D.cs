@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Rigidbody2D: keeps its velocity and moves its transform by it each physics
-// step (a hidden object's FixedUpdate); forces change the velocity; no gravity, collisions or rotation.
+// Stand-in for UnityEngine.Rigidbody2D: keeps its velocity and moves its transform by it each physics step
+// (in EngineLoop.Step, after the FixedUpdate messages); forces change the velocity; no gravity, collisions or rotation.
 namespace UnityEngine
 {
     public enum ForceMode2D { Force = 0, Impulse = 1 }
@@ -20,8 +20,6 @@ namespace UnityEngine
         public float angularVelocity;
         public RigidbodyType2D bodyType;
         public RigidbodyConstraints2D constraints;
-
-        public Rigidbody2D() { Physics2DStepper.Ensure(); }
 
         public Vector2 velocity
         {
@@ -49,7 +47,7 @@ namespace UnityEngine
         {
             if (bodyType != RigidbodyType2D.Dynamic) return;
             float m = mass > 0f ? mass : 1f;
-            velocity = _velocity + (mode == ForceMode2D.Impulse ? force / m : force * Time.fixedDeltaTime / m);
+            velocity = _velocity + (mode == ForceMode2D.Impulse ? force / m : force * Time.deltaTime / m);
         }
 
         // Without torque the point of application does not matter.
@@ -68,27 +66,6 @@ namespace UnityEngine
             if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0f;
             if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0f;
             if (v.x != 0f || v.y != 0f) transform.position += new Vector3(v.x * dt, v.y * dt, 0f);
-        }
-    }
-
-    // The hidden object that steps every live body once per fixed step, made with the first body.
-    internal sealed class Physics2DStepper : MonoBehaviour
-    {
-        private static Physics2DStepper _instance;
-
-        internal static void Ensure()
-        {
-            if (_instance != null || World.assetDepth > 0) return;
-            var go = new GameObject("Physics2DStepper");
-            go.hideFlags = HideFlags.HideAndDontSave;
-            DontDestroyOnLoad(go);
-            _instance = go.AddComponent<Physics2DStepper>();
-        }
-
-        private void FixedUpdate()
-        {
-            foreach (Rigidbody2D body in FindObjectsOfType<Rigidbody2D>())
-                body.Step(Time.deltaTime);
         }
     }
 }

@@ -28,7 +28,8 @@ namespace UnityEngine
         public int pixelHeight { get { return Screen.height; } }
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }
 
-        public Matrix4x4 worldToCameraMatrix { get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * transform.worldToLocalMatrix; } }
+        // Only handed to GL, which draws nothing.
+        public Matrix4x4 worldToCameraMatrix { get { return Matrix4x4.identity; } }
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
