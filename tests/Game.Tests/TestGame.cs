@@ -62,11 +62,13 @@ namespace Game.Tests
         // A program runs Platform.Init once; tests start the game many times in one process, so the platform's
         // controllers (destroyed with the world) are dropped at each reset and made again by the next GameManager.
         // So are the handlers that a finished game's objects left on static events (the hero skips unsubscribing
-        // once the GameManager is gone): they would act in the next.
+        // once the GameManager is gone): they would act in the next. The game's random draws start from the same
+        // seed, so that each run of a test takes the same path.
         static TestGame()
         {
             EngineLoop.Resetting += () =>
             {
+                UnityEngine.Random.InitState(0);
                 typeof(EvsaLin.Platforms.Platform).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 WorldDungeonDoor.OnDungeonPortalActivate = null;
                 typeof(DungeonGenerator).GetField("OnGeneratedDungeon", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
