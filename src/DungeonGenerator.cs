@@ -296,7 +296,7 @@ public static class DungeonGenerator
     /// <summary>
     /// Two facing doors lead into each other: passing one puts the hero at the other's entry point.
     /// </summary>
-    static void Join(DungeonDoor door, DungeonDoor other)
+    internal static void Join(DungeonDoor door, DungeonDoor other)
     {
         if (door == null || other == null)
         {

@@ -89,26 +89,31 @@ namespace Start
                 }
             }
 
-            AddManagersHud();
-            AddManagersDungeon();
-            AddManagersOptions();
-            AddManagersTown();
-            AddManagersStory();
-            AddManagersTools();
+            AddManagersHud(gui);
+            AddManagersDungeon(gui);
+            AddManagersOptions(gui);
+            AddManagersTown(gui);
+            AddManagersStory(gui);
+            AddManagersTools(gameManager, gui);
             AddManagersMisc();
         }
 
         static RectTransform RectChild(GameObject parent, string name)
         {
-            GameObject child = new GameObject(name, typeof(RectTransform));
-            child.transform.SetParent(parent.transform, false);
-            return (RectTransform)child.transform;
+            return (RectTransform)Child(parent, name, typeof(RectTransform)).transform;
         }
 
         static GameObject Child(GameObject parent, string name, params System.Type[] components)
         {
             GameObject child = new GameObject(name, components);
             child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        static GameObject Child(GameObject parent, string name, Vector3 localPosition, params System.Type[] components)
+        {
+            GameObject child = Child(parent, name, components);
+            child.transform.localPosition = localPosition;
             return child;
         }
 
@@ -149,12 +154,8 @@ namespace Start
             // The flash of a shield charge lost to a hit, and its wave.
             merchant.spriteRendererWillShieldLoss = Child(hero, "ShieldLoss", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
             merchant.spriteRendererWillShieldLossWave = Child(hero, "ShieldLossWave", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-            merchant.willShieldLossAnimation = ScriptableObject.CreateInstance<SpriteAnimationData>();
-            merchant.willShieldLossAnimation.sprites.Add(Resources.Load<Sprite>("Hero/ShieldLoss"));
-            merchant.willShieldLossAnimation.fps = 12f;
-            merchant.willShieldLossWaveAnimation = ScriptableObject.CreateInstance<SpriteAnimationData>();
-            merchant.willShieldLossWaveAnimation.sprites.Add(Resources.Load<Sprite>("Hero/ShieldLossWave"));
-            merchant.willShieldLossWaveAnimation.fps = 12f;
+            merchant.willShieldLossAnimation = TownAnimation("Hero/ShieldLoss");
+            merchant.willShieldLossWaveAnimation = TownAnimation("Hero/ShieldLossWave");
             // The items he carries hang from him, so they go with him from scene to scene.
             inventory.weaponParent = Child(hero, "Weapon");
             inventory.headParent = Child(hero, "Head", typeof(SpriteRenderer), typeof(Animator));

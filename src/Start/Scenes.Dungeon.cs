@@ -46,9 +46,7 @@ namespace Start
             {
                 portal.AddComponent<Animator>();
                 portal.AddComponent<EmblemPortal>();
-                GameObject trigger = DungeonPart(portal, "ActionTrigger", Vector3.zero, typeof(BoxCollider2D));
-                trigger.GetComponent<BoxCollider2D>().isTrigger = true;
-                trigger.AddComponent<ActionTrigger>().actionableHolder = portal;
+                Trigger(Child(portal, "ActionTrigger"), ActionTrigger.ActionTriggerType.instantActionTrigger, portal);
             });
 
             Prefab.Make("Enemies/HealthBar", BuildEnemyHealthBar);
@@ -58,7 +56,7 @@ namespace Start
                 string loot = EnemyLoot[i];
                 Prefab.Make("Enemies/" + EnemyFolders[i] + "/" + culture + "Slime", enemy =>
                 {
-                    DungeonPart(enemy, "WillAbsorbedPoint", Vector3.zero);
+                    Child(enemy, "WillAbsorbedPoint");
                     BuildEnemy(enemy, loot).AddComponent<Slime2_0Behaviour>().slimeCulture = culture;
                 });
                 Prefab.Make("Enemies/" + EnemyFolders[i] + "/" + culture + "Tangle", enemy =>
@@ -79,7 +77,7 @@ namespace Start
             Prefab.Make("DungeonGeneration/BossKey", key =>
             {
                 key.AddComponent<SpriteRenderer>();
-                DungeonPart(key, "Trail", Vector3.zero, typeof(TrailRenderer));
+                Child(key, "Trail", typeof(TrailRenderer));
             });
             GameObject kingRock = Prefab.Make("DungeonGeneration/BossRooms/GolemKingRock", BuildGolemKingRock);
             Prefab.Make(DungeonGenerator.BossRoomsPath + ItemMaster.Culture.Golem, room => BuildBossRoom<DungeonBossRoom>(room, ItemMaster.Culture.Golem, r => BuildGolemKing(r, kingRock)));
@@ -122,7 +120,7 @@ namespace Start
             {
                 go.AddComponent<Animator>();
                 Art(go, "Art");
-                Calls(Trigger(Node(go, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger, go), go.AddComponent<Shrine>(), "OnButtonPressed");
+                Calls(Trigger(Child(go, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger, go), go.AddComponent<Shrine>(), "OnButtonPressed");
             });
             foreach (string culture in new[] { "Golem", "Forest", "Desert", "Tech" })
             {
@@ -130,7 +128,7 @@ namespace Start
                 {
                     go.AddComponent<Animator>();
                     go.AddComponent<BoxCollider2D>().isTrigger = true;
-                    DungeonPart(go, "Art", Vector3.zero, typeof(SpriteRenderer), typeof(Animator));
+                    Child(go, "Art", typeof(SpriteRenderer), typeof(Animator));
                     go.AddComponent<FallingFloor>();
                 });
             }
@@ -140,8 +138,8 @@ namespace Start
             {
                 TimedChestSlime slime = go.AddComponent<TimedChestSlime>();
                 slime.chestMaterial = Resources.Load<Material>("DungeonGeneration/TimedChestSlime");
-                DungeonPart(go, "Slime", Vector3.zero, typeof(SpriteRenderer));
-                GameObject chest = DungeonPart(go, "Chest", Vector3.zero);
+                Child(go, "Slime", typeof(SpriteRenderer));
+                GameObject chest = Child(go, "Chest");
                 slime.chest = DungeonChest(chest.AddComponent<Chest>(), Chest.chestType.GOLD);
                 slime.chest.generateRandomContentOnInit = true;
             });
@@ -159,7 +157,7 @@ namespace Start
             {
                 go.tag = "HardEnemy";
                 go.AddComponent<Animator>();
-                DungeonPart(go, "Art", Vector3.zero, typeof(SpriteRenderer));
+                Child(go, "Art", typeof(SpriteRenderer));
                 go.AddComponent<SlimeTrapScissorsBehaviour>();
             });
             Prefab.Make("Enemies/Golem/SlimeTrap", go =>
@@ -177,11 +175,11 @@ namespace Start
             go.AddComponent<Animator>();
             go.AddComponent<BoxCollider2D>().size = Vector2.one * RoomTileSize;
             Art(go, "Art");
-            Calls(Trigger(Node(go, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger, go), chest, "OpenChest");
+            Calls(Trigger(Child(go, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger, go), chest, "OpenChest");
             chest.type = type;
             chest.capacity = 8;
             chest.fixedDrop = new List<Chest.ChestDrop>();
-            chest.particleEffect = DungeonPart(go, "Particles", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            chest.particleEffect = Child(go, "Particles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             return chest;
         }
 
@@ -193,8 +191,8 @@ namespace Start
             box.AddComponent<BoxCollider2D>().size = Vector2.one * RoomTileSize;
             box.AddComponent<Animator>();
             box.AddComponent<PolyNavAgent>();
-            DungeonPart(box, "Sprite", Vector3.zero, typeof(SpriteRenderer));
-            DungeonPart(box, "Obstacle", Vector3.zero, typeof(BoxCollider2D), typeof(PolyNavObstacle));
+            Child(box, "Sprite", typeof(SpriteRenderer));
+            Child(box, "Obstacle", typeof(BoxCollider2D), typeof(PolyNavObstacle));
             box.AddComponent<EnemyStats>();
             box.AddComponent<BreakableObject>().prefabName = "Box";
             BreakableBoxBehaviour behaviour = box.AddComponent<BreakableBoxBehaviour>();
@@ -210,38 +208,34 @@ namespace Start
         }
 
         // The dungeon's panels among the managers' GUI; BuildManagers calls it.
-        static partial void AddManagersDungeon();
+        static partial void AddManagersDungeon(GUIManager gui);
 
         /// <summary>
         /// The dungeon's panels in the GUI, which live with the managers: the loading screen of the trips between
         /// the town and the dungeon (GUIManager.dungeonLoadingPanel) and the scroll that names a floor on arrival.
         /// </summary>
-        static partial void AddManagersDungeon()
+        static partial void AddManagersDungeon(GUIManager gui)
         {
-            GUIManager gui = Object.FindObjectOfType<GUIManager>();
-            if (!gui)
-                return;
-
-            GameObject loadingObject = DungeonPart(gui.gameObject, "DungeonLoadingPanel", Vector3.zero, typeof(RectTransform));
+            GameObject loadingObject = Child(gui.gameObject, "DungeonLoadingPanel", typeof(RectTransform));
             DungeonLoadingPanel loading = loadingObject.AddComponent<DungeonLoadingPanel>();
-            DungeonPart(loadingObject, "Content", Vector3.zero, typeof(RectTransform));
-            loading.animationHolder = DungeonPart(loadingObject, "Animation", Vector3.zero, typeof(RectTransform));
+            Child(loadingObject, "Content", typeof(RectTransform));
+            loading.animationHolder = Child(loadingObject, "Animation", typeof(RectTransform));
             loading.animationHolder.SetActive(false);
-            loading.text = DungeonPart(loading.animationHolder, "Text", Vector3.zero, typeof(Text)).GetComponent<Text>();
+            loading.text = Child(loading.animationHolder, "Text", typeof(Text)).GetComponent<Text>();
             loading.animator = loadingObject.AddComponent<Animator>();
             gui.dungeonLoadingPanel = loading;
 
-            GameObject scrollObject = DungeonPart(gui.gameObject, "DungeonWelcomeScroll", Vector3.zero, typeof(RectTransform));
+            GameObject scrollObject = Child(gui.gameObject, "DungeonWelcomeScroll", typeof(RectTransform));
             DungeonWelcomeScroll scroll = scrollObject.AddComponent<DungeonWelcomeScroll>();
-            DungeonPart(scrollObject, "Content", Vector3.zero, typeof(RectTransform));
+            Child(scrollObject, "Content", typeof(RectTransform));
             scroll.appearLength = 1f;
             scroll.idleLength = 2f;
-            scroll.imageFade = DungeonPart(scrollObject, "Fade", Vector3.zero, typeof(Image)).GetComponent<Image>();
-            scroll.imageScroll = DungeonPart(scrollObject, "Scroll", Vector3.zero, typeof(Image)).GetComponent<Image>();
-            scroll.imagePointLeft = DungeonPart(scrollObject, "PointLeft", Vector3.zero, typeof(Image)).GetComponent<Image>();
-            scroll.imagePointRight = DungeonPart(scrollObject, "PointRight", Vector3.zero, typeof(Image)).GetComponent<Image>();
-            scroll.textDungeon = DungeonPart(scrollObject, "Dungeon", Vector3.zero, typeof(Text)).GetComponent<Text>();
-            scroll.textFloor = DungeonPart(scrollObject, "Floor", Vector3.zero, typeof(Text)).GetComponent<Text>();
+            scroll.imageFade = Child(scrollObject, "Fade", typeof(Image)).GetComponent<Image>();
+            scroll.imageScroll = Child(scrollObject, "Scroll", typeof(Image)).GetComponent<Image>();
+            scroll.imagePointLeft = Child(scrollObject, "PointLeft", typeof(Image)).GetComponent<Image>();
+            scroll.imagePointRight = Child(scrollObject, "PointRight", typeof(Image)).GetComponent<Image>();
+            scroll.textDungeon = Child(scrollObject, "Dungeon", typeof(Text)).GetComponent<Text>();
+            scroll.textFloor = Child(scrollObject, "Floor", typeof(Text)).GetComponent<Text>();
             scroll.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
             scroll.reverseCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
             foreach (FieldInfo field in typeof(DungeonWelcomeScroll).GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -262,12 +256,9 @@ namespace Start
         /// </summary>
         static void BuildDungeonResultsPanel(GameObject gui)
         {
-            GameObject panelObject = new GameObject("DungeonResultsPanel", typeof(RectTransform), typeof(Animator));
-            panelObject.SetActive(false);
-            panelObject.transform.SetParent(gui.transform, false);
-            panelObject.GetComponent<Animator>().AddStateBehaviour<InventroyPanelOpenState>("Open");
-            DungeonResultsPanel panel = panelObject.AddComponent<DungeonResultsPanel>();
-            GameObject content = DungeonPart(panelObject, "Content", Vector3.zero, typeof(RectTransform));
+            DungeonResultsPanel panel = InventoryPanelObject<DungeonResultsPanel>(gui, "DungeonResultsPanel");
+            GameObject panelObject = panel.gameObject;
+            GameObject content = Child(panelObject, "Content", typeof(RectTransform));
 
             panel.willDeathAnimation = SpriteAnimation("GUI/Results/WillDeath");
             panel.dungeonPortalAnimation = SpriteAnimation("GUI/Results/Portal");
@@ -279,43 +270,44 @@ namespace Start
             panel.chestOpenDuration = 1f;
             panel.enemiesDuration = 1f;
 
-            panel.textReason = ResultsPart<Text>(content, "Reason");
-            panel.imageResult = ResultsPart<Image>(content, "Result");
-            panel.imageHow = ResultsPart<Image>(content, "How");
-            panel.imageReason = ResultsPart<Image>(content, "ReasonBase");
-            panel.imageChest = ResultsPart<Image>(content, "Chests");
-            panel.imageEnemies = ResultsPart<Image>(content, "Enemies");
-            panel.textChestsCount = ResultsPart<Text>(panel.imageChest.gameObject, "Count");
-            panel.textEnemiesCount = ResultsPart<Text>(panel.imageEnemies.gameObject, "Count");
-            panel.rectTransformChestsBackground = (RectTransform)ResultsPart<FlexibleGridLayout>(panel.imageChest.gameObject, "Background").transform;
-            panel.rectTransformEnemiesBackground = (RectTransform)ResultsPart<FlexibleGridLayout>(panel.imageEnemies.gameObject, "Background").transform;
-            panel.replayButton = ResultsPart<Image>(content, "ReplayButton").gameObject;
-            panel.replayText = ResultsPart<Text>(content, "ReplayText").gameObject;
-            panel.returnButton = ResultsPart<Image>(content, "ReturnButton").gameObject;
-            panel.returnText = ResultsPart<Text>(content, "ReturnText").gameObject;
+            panel.textReason = Part<Text>(content, "Reason");
+            panel.imageResult = Part<Image>(content, "Result");
+            panel.imageHow = Part<Image>(content, "How");
+            panel.imageReason = Part<Image>(content, "ReasonBase");
+            panel.imageChest = Part<Image>(content, "Chests");
+            panel.imageEnemies = Part<Image>(content, "Enemies");
+            panel.textChestsCount = Part<Text>(panel.imageChest.gameObject, "Count");
+            panel.textEnemiesCount = Part<Text>(panel.imageEnemies.gameObject, "Count");
+            panel.rectTransformChestsBackground = (RectTransform)Part<FlexibleGridLayout>(panel.imageChest.gameObject, "Background").transform;
+            panel.rectTransformEnemiesBackground = (RectTransform)Part<FlexibleGridLayout>(panel.imageEnemies.gameObject, "Background").transform;
+            panel.replayButton = Part<Image>(content, "ReplayButton").gameObject;
+            panel.replayText = Part<Text>(content, "ReplayText").gameObject;
+            panel.returnButton = Part<Image>(content, "ReturnButton").gameObject;
+            panel.returnText = Part<Text>(content, "ReturnText").gameObject;
 
             // The trail: a gradient and three circles, each with its half and full images.
-            DungeonTrailGizmo trail = ResultsPart<DungeonTrailGizmo>(content, "Trail");
-            trail.imageProgress = ResultsPart<Image>(trail.gameObject, "Progress");
+            DungeonTrailGizmo trail = Part<DungeonTrailGizmo>(content, "Trail");
+            trail.imageProgress = Part<Image>(trail.gameObject, "Progress");
             trail.transformCircles = new List<Transform>();
             for (int i = 0; i < 3; i++)
             {
-                GameObject circle = DungeonPart(trail.gameObject, "Circle" + i, Vector3.zero, typeof(RectTransform));
-                ResultsPart<Image>(circle, "Image - HalfCircle");
-                ResultsPart<Image>(circle, "Image - FullCircle");
+                GameObject circle = Child(trail.gameObject, "Circle" + i, typeof(RectTransform));
+                Part<Image>(circle, "Image - HalfCircle");
+                Part<Image>(circle, "Image - FullCircle");
                 trail.transformCircles.Add(circle.transform);
             }
             panel.dungeonTrailGizmo = trail;
 
-            // One slot per bag slot; the slot prefab's parts come from its own GetReferences.
+            // One slot per bag slot (the bag's grid: the constants are not read yet while the managers are built); the
+            // slot prefab's parts come from its own GetReferences.
             InventorySlotGUIData slotData = SlotData();
-            GameObject bag = DungeonPart(content, "Bag", Vector3.zero, typeof(RectTransform));
+            GameObject bag = Child(content, "Bag", typeof(RectTransform));
             panel.slots = new List<InventorySlotGUI>();
             panel.resultSlots = new List<ResultSlotGUI>();
             panel.utilitySlots = new List<UtilityInventorySlot>();
-            for (int i = 0; i < BagSlots; i++)
+            for (int i = 0; i < HeroMerchantInventory.width * HeroMerchantInventory.height; i++)
             {
-                ResultSlotGUI slot = ResultsPart<ResultSlotGUI>(bag, "Slot" + i);
+                ResultSlotGUI slot = Part<ResultSlotGUI>(bag, "Slot" + i);
                 slot.GetComponent<RectTransform>().sizeDelta = Vector2.one * 32;
                 slot.data = slotData;
                 slot.GetReferences();
@@ -326,19 +318,22 @@ namespace Start
             panelObject.SetActive(true);
         }
 
-        // The constants' bagSize (they are read when GameManager wakes, after the managers' scene is built).
-        const int BagSlots = 20;
-
         // The look of the inventory slots: placeholders named after the sprites' fields.
         static InventorySlotGUIData SlotData()
         {
             InventorySlotGUIData slotData = ScriptableObject.CreateInstance<InventorySlotGUIData>();
-            foreach (FieldInfo field in typeof(InventorySlotGUIData).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            FillSprites(slotData, "GUI/InventorySlot/");
+            return slotData;
+        }
+
+        // Each public sprite field of the object gets the placeholder named after the field, in the folder given.
+        static void FillSprites(Object target, string folder)
+        {
+            foreach (FieldInfo field in target.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (field.FieldType == typeof(Sprite))
-                    field.SetValue(slotData, Resources.Load<Sprite>("GUI/InventorySlot/" + field.Name));
+                    field.SetValue(target, Resources.Load<Sprite>(folder + field.Name));
             }
-            return slotData;
         }
 
         /// <summary>
@@ -351,46 +346,30 @@ namespace Start
         {
             ChestInventoryPanel panel = InventoryPanelObject<ChestInventoryPanel>(gui, "ChestInventoryPanel");
             GameObject panelObject = panel.gameObject;
-            GameObject content = DungeonPart(panelObject, "Content", Vector3.zero, typeof(RectTransform));
-            panel.chestBackground = ResultsPart<Image>(content, "Background");
+            GameObject content = Child(panelObject, "Content", typeof(RectTransform));
+            panel.chestBackground = Part<Image>(content, "Background");
             panel.chestBackgrounds = new List<Sprite>();
             foreach (Chest.chestType type in System.Enum.GetValues(typeof(Chest.chestType)))
                 panel.chestBackgrounds.Add(Resources.Load<Sprite>("GUI/Chest/" + type));
-            panel.textPage = ResultsPart<Text>(content, "Page");
-            panel.gameObjectStickUp = ResultsPart<Image>(content, "StickUp").gameObject;
-            panel.gameObjectStickDown = ResultsPart<Image>(content, "StickDown").gameObject;
+            panel.textPage = Part<Text>(content, "Page");
+            panel.gameObjectStickUp = Part<Image>(content, "StickUp").gameObject;
+            panel.gameObjectStickDown = Part<Image>(content, "StickDown").gameObject;
             // The selected item's name; the panel shows and hides its box (the label's grandparent).
-            panel.labelSelectedItem = ResultsPart<Text>(ResultsPart<Image>(ResultsPart<Image>(content, "NameBox").gameObject, "Name").gameObject, "Label");
+            panel.labelSelectedItem = Part<Text>(Part<Image>(Part<Image>(content, "NameBox").gameObject, "Name").gameObject, "Label");
 
             InventorySlotGUIData slotData = SlotData();
-            GameObject bag = DungeonPart(content, "Bag", Vector3.zero, typeof(RectTransform));
+            GameObject bag = Child(content, "Bag", typeof(RectTransform));
             panel.slots = new List<InventorySlotGUI>();
-            for (int i = 0; i < BagSlots; i++)
-                panel.slots.Add(PanelSlot<BagInventorySlotGUI>(bag, "Slot" + i, slotData));
+            for (int i = 0; i < HeroMerchantInventory.width * HeroMerchantInventory.height; i++)
+                panel.slots.Add(Slot<BagInventorySlotGUI>(bag, "Slot" + i, slotData, null));
             panel.utilitySlots = new List<UtilityInventorySlot>();
             panel.firstSelectedGameObject = panel.slots[0].gameObject;
-            GameObject chest = DungeonPart(content, "Chest", Vector3.zero, typeof(RectTransform));
+            GameObject chest = Child(content, "Chest", typeof(RectTransform));
             panel.chestSlots = new List<ChestSlotGUI>();
             for (int i = 0; i < 28; i++)
-                panel.chestSlots.Add(PanelSlot<ChestSlotGUI>(chest, "Slot" + i, slotData));
+                panel.chestSlots.Add(Slot<ChestSlotGUI>(chest, "Slot" + i, slotData, null));
 
             panelObject.SetActive(true);
-        }
-
-        // A slot the panel's navigation moves between; its parts come from its own GetReferences.
-        static T PanelSlot<T>(GameObject parent, string name, InventorySlotGUIData data) where T : InventorySlotGUI
-        {
-            GameObject go = DungeonPart(parent, name, Vector3.zero, typeof(RectTransform), typeof(Button));
-            go.GetComponent<RectTransform>().sizeDelta = Vector2.one * 32;
-            T slot = go.AddComponent<T>();
-            slot.data = data;
-            slot.GetReferences();
-            return slot;
-        }
-
-        static T ResultsPart<T>(GameObject parent, string name) where T : Component
-        {
-            return DungeonPart(parent, name, Vector3.zero, typeof(RectTransform), typeof(T)).GetComponent<T>();
         }
 
         static SpriteAnimationData SpriteAnimation(string name)
@@ -423,9 +402,6 @@ namespace Start
 
             // Where dropped items lie (ItemStack.Show/Drop parent them to the tagged object).
             new GameObject("ItemCanvas").tag = "ItemCanvas";
-
-            AddDungeonHud();
-            AddDungeonStory();
         }
 
         /// <summary>
@@ -435,11 +411,16 @@ namespace Start
         /// </summary>
         static void BuildDungeonRoom(GameObject roomObject)
         {
-            BuildRoomParts(roomObject, roomObject.AddComponent<DungeonRoom>(), side => DungeonPart(roomObject.transform.Find("Doors").gameObject,
-                DoorSides[side] + "Door", Vector3.zero, typeof(BoxCollider2D), typeof(Animator)).AddComponent<DungeonDoor>());
+            BuildRoomParts(roomObject, roomObject.AddComponent<DungeonRoom>(), side => RoomDoor<DungeonDoor>(roomObject, side));
         }
 
         static readonly string[] DoorSides = { "North", "South", "West", "East" };
+
+        // The door of a side, among the room's doors (BuildRoomParts places it).
+        static T RoomDoor<T>(GameObject roomObject, int side) where T : DungeonDoor
+        {
+            return Child(roomObject.transform.Find("Doors").gameObject, DoorSides[side] + "Door", typeof(BoxCollider2D), typeof(Animator)).AddComponent<T>();
+        }
 
         /// <summary>
         /// The parts every room has; makeDoor gives the door of a side (null for none), placed in the wall's gap.
@@ -452,14 +433,14 @@ namespace Start
             room.gridSlicesY = RoomFloorHeight / RoomTileSize;
             room.size = new Vector2(RoomFloorWidth, RoomFloorHeight);
 
-            room.cameraObjective = DungeonPart(roomObject, "CameraObjective", Vector3.zero).transform;
-            GameObject background = DungeonPart(roomObject, "Background", Vector3.zero);
-            DungeonPart(background, "Floor", Vector3.zero, typeof(SpriteRenderer));
-            DungeonPart(background, "Walls", Vector3.zero, typeof(SpriteRenderer));
-            room.lights = DungeonPart(roomObject, "Lights", Vector3.zero, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-            room.shadows = DungeonPart(roomObject, "Shadows", Vector3.zero, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            room.cameraObjective = Child(roomObject, "CameraObjective").transform;
+            GameObject background = Child(roomObject, "Background");
+            Child(background, "Floor", typeof(SpriteRenderer));
+            Child(background, "Walls", typeof(SpriteRenderer));
+            room.lights = Child(roomObject, "Lights", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            room.shadows = Child(roomObject, "Shadows", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 
-            GameObject doors = DungeonPart(roomObject, "Doors", Vector3.zero);
+            GameObject doors = Child(roomObject, "Doors");
             Vector2[] outward = { Vector2.up, Vector2.down, Vector2.left, Vector2.right };
             room.roomDoors = new List<DungeonDoor>();
             room.roomDoorsBoundaries = new List<GameObject>();
@@ -472,11 +453,11 @@ namespace Start
                 {
                     door.transform.localPosition = position;
                     door.doorRoom = room;
-                    DungeonPart(door.gameObject, "EnterPoint", -outward[side] * RoomTileSize * 2);
+                    Child(door.gameObject, "EnterPoint", -outward[side] * RoomTileSize * 2);
                 }
                 room.roomDoors.Add(door);
 
-                GameObject boundary = DungeonPart(doors, DoorSides[side] + "Wall", position, typeof(BoxCollider2D));
+                GameObject boundary = Child(doors, DoorSides[side] + "Wall", position, typeof(BoxCollider2D));
                 boundary.tag = "LevelBoundary";
                 boundary.SetActive(door == null);
                 room.roomDoorsBoundaries.Add(boundary);
@@ -498,26 +479,25 @@ namespace Start
             {
                 if (side != DungeonLevelBlueprint.South)
                     return null;
-                GameObject exit = DungeonPart(roomObject.transform.Find("Doors").gameObject, "SouthDoor", Vector3.zero, typeof(BoxCollider2D), typeof(Animator));
-                return room.southDoor = exit.AddComponent<DungeonBossRoomExitDoor>();
+                return room.southDoor = RoomDoor<DungeonBossRoomExitDoor>(roomObject, side);
             });
 
-            GameObject enter = DungeonPart(roomObject, "BossRoomEnterDoor", Vector3.zero, typeof(BoxCollider2D), typeof(Animator));
+            GameObject enter = Child(roomObject, "BossRoomEnterDoor", typeof(BoxCollider2D), typeof(Animator));
             room.bossRoomEnterDoor = enter.AddComponent<DungeonBossRoomEnterDoor>();
-            DungeonPart(enter, "EnterPoint", Vector3.up * RoomTileSize * 2);
-            room.playerBossRoomDestinyPoint = DungeonPart(roomObject, "PlayerDestinyPoint", new Vector3(0f, -RoomFloorHeight * 0.5f + RoomTileSize * 2)).transform;
-            GameObject alert = DungeonPart(roomObject, "BossAlertArea", room.playerBossRoomDestinyPoint.localPosition + Vector3.up * RoomTileSize * 2, typeof(BoxCollider2D));
+            Child(enter, "EnterPoint", Vector3.up * RoomTileSize * 2);
+            room.playerBossRoomDestinyPoint = Child(roomObject, "PlayerDestinyPoint", new Vector3(0f, -RoomFloorHeight * 0.5f + RoomTileSize * 2)).transform;
+            GameObject alert = Child(roomObject, "BossAlertArea", room.playerBossRoomDestinyPoint.localPosition + Vector3.up * RoomTileSize * 2, typeof(BoxCollider2D));
             alert.GetComponent<BoxCollider2D>().isTrigger = true;
             alert.AddComponent<DungeonRoomBossAlertArea>().bossRoom = room;
-            room.portalDoor = DungeonPart(roomObject, "PortalDoor", new Vector3(0f, RoomFloorHeight * 0.25f)).transform;
-            room.BossHolder = DungeonPart(roomObject, "BossHolder", new Vector3(0f, RoomTileSize * 3)).transform;
+            room.portalDoor = Child(roomObject, "PortalDoor", new Vector3(0f, RoomFloorHeight * 0.25f)).transform;
+            room.BossHolder = Child(roomObject, "BossHolder", new Vector3(0f, RoomTileSize * 3)).transform;
             room.bossKeyPrefab = Resources.Load<GameObject>("DungeonGeneration/BossKey");
             room.darkLayer = Resources.Load<Sprite>("DungeonGeneration/BossDarkLayer");
             room.rocksToChest = new List<GolemKingRockBehaviour>();
 
-            GameObject chestObject = DungeonPart(roomObject, "BossChest", new Vector3(0f, RoomTileSize * 4), typeof(Animator), typeof(BoxCollider2D));
-            DungeonPart(chestObject, "Art", Vector3.zero, typeof(SpriteRenderer));
-            GameObject chestTrigger = DungeonPart(chestObject, "Trigger", Vector3.zero, typeof(BoxCollider2D));
+            GameObject chestObject = Child(roomObject, "BossChest", new Vector3(0f, RoomTileSize * 4), typeof(Animator), typeof(BoxCollider2D));
+            Child(chestObject, "Art", typeof(SpriteRenderer));
+            GameObject chestTrigger = Child(chestObject, "Trigger", typeof(BoxCollider2D));
             chestTrigger.AddComponent<ActionTrigger>().actionableHolder = chestObject;
             room.bossChest = chestObject.AddComponent<Chest>();
             room.bossChest.type = Chest.chestType.BLUE;
@@ -533,9 +513,9 @@ namespace Start
         // A boss under the room's holder: its stats are those of its name (EnemyStats).
         static T Boss<T>(DungeonBossRoom room, string name) where T : BossBehaviour
         {
-            GameObject body = DungeonPart(room.BossHolder.gameObject, name, Vector3.zero, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Animator), typeof(PolyNavAgent));
+            GameObject body = Child(room.BossHolder.gameObject, name, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Animator), typeof(PolyNavAgent));
             body.tag = "HardEnemy";
-            DungeonPart(body, "Sprite", Vector3.zero, typeof(SpriteRenderer));
+            Child(body, "Sprite", typeof(SpriteRenderer));
             body.AddComponent<EnemyStats>();
             Enemy enemy = body.AddComponent<Enemy>();
             enemy.initAtStart = true;
@@ -548,17 +528,17 @@ namespace Start
             GolemKingBoss boss = Boss<GolemKingBoss>(room, "GolemKing");
             boss.rockMovemments = new List<RockMovement> { new RockMovement { numOfLineRocks = 1, numOfRocksPerLine = 1 } };
             boss.attackRockPrefabs = new List<GameObject> { kingRock };
-            boss.pushAttack = DungeonPart(boss.gameObject, "ForcePush", Vector3.zero).AddComponent<GolemKingForcePushAttack>();
+            boss.pushAttack = Child(boss.gameObject, "ForcePush").AddComponent<GolemKingForcePushAttack>();
             boss.pushAttack.boss = boss;
-            boss.pushAttack.forcePushParticles = DungeonPart(boss.pushAttack.gameObject, "Push", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-            boss.pushAttack.forceSparklesParticles = DungeonPart(boss.pushAttack.gameObject, "Sparkles", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-            boss.pushAttack.forceSparklesParticlesContinuous = DungeonPart(boss.pushAttack.gameObject, "SparklesLoop", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-            boss.pushAttack.lightsAnimator = DungeonPart(boss.pushAttack.gameObject, "Lights", Vector3.zero, typeof(Animator)).GetComponent<Animator>();
-            boss.rocksParticles = DungeonPart(boss.gameObject, "RocksParticles", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.pushAttack.forcePushParticles = Child(boss.pushAttack.gameObject, "Push", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.pushAttack.forceSparklesParticles = Child(boss.pushAttack.gameObject, "Sparkles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.pushAttack.forceSparklesParticlesContinuous = Child(boss.pushAttack.gameObject, "SparklesLoop", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.pushAttack.lightsAnimator = Child(boss.pushAttack.gameObject, "Lights", typeof(Animator)).GetComponent<Animator>();
+            boss.rocksParticles = Child(boss.gameObject, "RocksParticles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 
             // The slime he throws (and drops among his rocks): it lands and melts into the floor.
             boss.slimeArmProb = 0.3f;
-            boss.slimeSpawnPoint = DungeonPart(boss.gameObject, "SlimeSpawnPoint", Vector3.up * RoomTileSize).transform;
+            boss.slimeSpawnPoint = Child(boss.gameObject, "SlimeSpawnPoint", Vector3.up * RoomTileSize).transform;
             boss.slimeTrapPrefab = BossAttack("GolemKingSlimeTrap", go =>
             {
                 GolemKingSlimeTrap trap = go.AddComponent<GolemKingSlimeTrap>();
@@ -571,13 +551,13 @@ namespace Start
             }).GetComponent<GolemKingSlimeTrap>();
 
             // The rocket fist: its holder follows the hero until the fist falls and cracks the floor.
-            boss.rockPunchReference = DungeonPart(room.BossHolder.gameObject, "RockPunch", Vector3.zero);
-            GameObject fist = DungeonPart(boss.rockPunchReference, "Punch", Vector3.zero, typeof(Animator));
+            boss.rockPunchReference = Child(room.BossHolder.gameObject, "RockPunch");
+            GameObject fist = Child(boss.rockPunchReference, "Punch", typeof(Animator));
             GolemKingPunchBehaviour punch = fist.AddComponent<GolemKingPunchBehaviour>();
             punch.spaceCollider = fist.AddComponent<BoxCollider2D>();
-            punch.punchShadow = DungeonPart(fist, "Shadow", Vector3.zero, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-            DungeonPart(fist, "Sprite", Vector3.zero, typeof(SpriteRenderer), typeof(SpriteDepthOrderRender));
-            punch.dustExplosion = DungeonPart(fist, "Dust", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            punch.punchShadow = Child(fist, "Shadow", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            Child(fist, "Sprite", typeof(SpriteRenderer), typeof(SpriteDepthOrderRender));
+            punch.dustExplosion = Child(fist, "Dust", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             punch.punchCrack = BossAttack("GolemKingPunchCrack", go => go.AddComponent<SpriteRenderer>());
             boss.rockPunchReference.SetActive(false);
             return boss;
@@ -593,7 +573,7 @@ namespace Start
             boss.maxSpawnedEnemies = 3;
             boss.ySpawnpointOffset = RoomTileSize;
             boss.rootsRadius = RoomTileSize * 3;
-            boss.spawnEffect = DungeonPart(boss.gameObject, "SpawnEffect", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.spawnEffect = Child(boss.gameObject, "SpawnEffect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             boss.CarnivorousMutaeSpawnProjectile = Resources.Load<GameObject>("DungeonGeneration/BossRooms/CarnivorousMutaeSeed");
             boss.CarnivorousMutaeSporeProjectile = Shot<CarnivorousMutaeBossSporeProjectile>("CarnivorousMutaeSpore");
             // The roots that break out under the hero; they hurt him through the boss.
@@ -611,7 +591,7 @@ namespace Start
         static void BuildCarnivorousMutaeSeed(GameObject seed)
         {
             CarnivorousMutaeBossSpawnProjectile projectile = seed.AddComponent<CarnivorousMutaeBossSpawnProjectile>();
-            projectile.projectileArt = DungeonPart(seed, "Art", Vector3.zero, typeof(SpriteRenderer));
+            projectile.projectileArt = Child(seed, "Art", typeof(SpriteRenderer));
             projectile.height = RoomTileSize * 3;
             GameObject cutting = Prefab.Make("DungeonGeneration/BossRooms/Cutting", minion =>
             {
@@ -620,10 +600,10 @@ namespace Start
                 minion.AddComponent<BoxCollider2D>().size = Vector2.one * 16;
                 minion.AddComponent<Animator>();
                 minion.AddComponent<PolyNavAgent>();
-                DungeonPart(minion, "Sprite", Vector3.zero, typeof(SpriteRenderer));
+                Child(minion, "Sprite", typeof(SpriteRenderer));
                 minion.AddComponent<EnemyStats>();
                 minion.AddComponent<Enemy>().itemDrops = new List<ItemDrop>();
-                minion.AddComponent<CuttingBehaviour>().head = DungeonPart(minion, "Head", Vector3.zero).transform;
+                minion.AddComponent<CuttingBehaviour>().head = Child(minion, "Head").transform;
             });
             projectile.enemyPrefab = cutting;
         }
@@ -632,13 +612,13 @@ namespace Start
         static BossBehaviour BuildNaja(DungeonBossRoom room)
         {
             DesertBossBehaviour boss = Boss<DesertBossBehaviour>(room, "Naja");
-            boss.head = DungeonPart(boss.gameObject, "Head", Vector3.zero, typeof(Rigidbody2D), typeof(CircleCollider2D));
+            boss.head = Child(boss.gameObject, "Head", typeof(Rigidbody2D), typeof(CircleCollider2D));
             boss.headBodyCollider = boss.head.GetComponent<CircleCollider2D>();
             boss.headBodyCollider.enabled = false;
             boss.cameraTarget = boss.head.transform;
             boss.engage = boss.head.transform;
-            boss.moodyEffect = DungeonPart(boss.head, "MoodyEffect", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-            boss.piecesOutEffect = DungeonPart(boss.gameObject, "PiecesOutEffect", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.moodyEffect = Child(boss.head, "MoodyEffect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.piecesOutEffect = Child(boss.gameObject, "PiecesOutEffect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             boss.beams = new List<BeamSet> { new BeamSet { beams = new List<DynamicWaterBeam>() } };
             boss.LavaAttackPosition = boss.FireAttackPosition = boss.ElementalAttackPosition = boss.LavaCanonPosition = boss.head.transform;
             // Its fire, the lava that burns where it lands, and the fire spirits that burst into fire.
@@ -670,10 +650,10 @@ namespace Start
             foreach (DesertBossBehaviour.DesertBossAttacks attack in new[] { DesertBossBehaviour.DesertBossAttacks.Rombus, DesertBossBehaviour.DesertBossAttacks.Square,
                 DesertBossBehaviour.DesertBossAttacks.Triangle, DesertBossBehaviour.DesertBossAttacks.Circle })
             {
-                GameObject pieceObject = DungeonPart(room.BossHolder.gameObject, "NajaPiece", Vector3.down * RoomTileSize * (boss.pieces.Count + 1),
+                GameObject pieceObject = Child(room.BossHolder.gameObject, "NajaPiece", Vector3.down * RoomTileSize * (boss.pieces.Count + 1),
                     typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(Animator), typeof(PolyNavAgent));
                 pieceObject.tag = "HardEnemy";
-                DungeonPart(pieceObject, "Sprite", Vector3.zero, typeof(SpriteRenderer), typeof(SpriteDepthOrderRender));
+                Child(pieceObject, "Sprite", typeof(SpriteRenderer), typeof(SpriteDepthOrderRender));
                 pieceObject.AddComponent<EnemyStats>();
                 Enemy enemy = pieceObject.AddComponent<Enemy>();
                 enemy.initAtStart = true;
@@ -682,8 +662,8 @@ namespace Start
                 piece.attack = attack;
                 piece.boss = boss;
                 piece.body = pieceObject.GetComponent<Rigidbody2D>();
-                piece.embers = DungeonPart(pieceObject, "Embers", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-                piece.bounce = DungeonPart(pieceObject, "Bounce", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                piece.embers = Child(pieceObject, "Embers", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                piece.bounce = Child(pieceObject, "Bounce", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
                 piece.engage = pieceObject.transform;
                 piece.target = previous;
                 piece.targetTransform = follow;
@@ -697,20 +677,20 @@ namespace Start
         // The tech dungeon's boss: it jumps between fixed points of its room, behind the room's barriers.
         static BossBehaviour BuildTeslaBoss(DungeonBossRoom room)
         {
-            room.upperBarrier = DungeonPart(room.gameObject, "UpperBarrier", Vector3.up * RoomFloorHeight * 0.5f, typeof(Animator)).GetComponent<Animator>();
-            room.lowerBarrier = DungeonPart(room.gameObject, "LowerBarrier", Vector3.down * RoomFloorHeight * 0.5f, typeof(Animator)).GetComponent<Animator>();
+            room.upperBarrier = Child(room.gameObject, "UpperBarrier", Vector3.up * RoomFloorHeight * 0.5f, typeof(Animator)).GetComponent<Animator>();
+            room.lowerBarrier = Child(room.gameObject, "LowerBarrier", Vector3.down * RoomFloorHeight * 0.5f, typeof(Animator)).GetComponent<Animator>();
             TeslaBoss boss = Boss<TeslaBoss>(room, "TeslaBoss");
-            boss.fade = DungeonPart(boss.gameObject, "Fade", Vector3.zero, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            boss.fade = Child(boss.gameObject, "Fade", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
             boss.fixedMovePositions = new List<Transform>();
             foreach (Vector2 point in new[] { new Vector2(-0.3f, 0.2f), new Vector2(0.3f, 0.2f), new Vector2(0f, 0.35f) })
-                boss.fixedMovePositions.Add(DungeonPart(room.gameObject, "FixedPoint", Vector2.Scale(point, new Vector2(RoomFloorWidth, RoomFloorHeight))).transform);
-            boss.dashAdvisor = DungeonPart(boss.gameObject, "DashAdvisor", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-            boss.electricBallContainer = DungeonPart(boss.gameObject, "Balls", Vector3.zero).transform;
+                boss.fixedMovePositions.Add(Child(room.gameObject, "FixedPoint", Vector2.Scale(point, new Vector2(RoomFloorWidth, RoomFloorHeight))).transform);
+            boss.dashAdvisor = Child(boss.gameObject, "DashAdvisor", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.electricBallContainer = Child(boss.gameObject, "Balls").transform;
             // The balls that circle it, each tied to it by a lightning ray.
             boss.numberOfBalls = 6;
             boss.ballRadius = RoomTileSize * 6;
-            boss.halfCircleAttackLights = DungeonPart(boss.gameObject, "HalfCircleLights", Vector3.zero).transform;
-            boss.halfCircleAttackBeamStart = DungeonPart(boss.gameObject, "HalfCircleBeamStart", Vector3.zero).transform;
+            boss.halfCircleAttackLights = Child(boss.gameObject, "HalfCircleLights").transform;
+            boss.halfCircleAttackBeamStart = Child(boss.gameObject, "HalfCircleBeamStart").transform;
             boss.electricBallPrefab = BossAttack("TeslaElectricBall", go =>
             {
                 go.AddComponent<SpriteRenderer>();
@@ -723,8 +703,8 @@ namespace Start
                 go.AddComponent<MeshRenderer>();
                 go.AddComponent<PolygonCollider2D>();
                 LightningBeamMesh ray = go.AddComponent<LightningBeamMesh>();
-                ray.Begin = DungeonPart(go, "Begin", Vector3.zero).transform;
-                ray.End = DungeonPart(go, "End", Vector3.zero).transform;
+                ray.Begin = Child(go, "Begin").transform;
+                ray.End = Child(go, "End").transform;
             });
             return boss;
         }
@@ -736,35 +716,35 @@ namespace Start
         static BossBehaviour BuildGizmo(DungeonBossRoom bossRoom)
         {
             DungeonFinalBossRoom room = (DungeonFinalBossRoom)bossRoom;
-            room.firstPhaseRoom = DungeonPart(room.gameObject, "FirstPhase", Vector3.zero, typeof(SpriteRenderer));
-            room.secondPhaseRoom = DungeonPart(room.gameObject, "SecondPhase", Vector3.zero, typeof(SpriteRenderer));
+            room.firstPhaseRoom = Child(room.gameObject, "FirstPhase", typeof(SpriteRenderer));
+            room.secondPhaseRoom = Child(room.gameObject, "SecondPhase", typeof(SpriteRenderer));
             room.secondPhaseRoom.SetActive(false);
 
             GizmoBoss gizmo = Boss<GizmoBoss>(room, "Gizmo");
-            gizmo.machine = DungeonPart(room.gameObject, "Machine", new Vector3(0f, RoomFloorHeight * 0.3f), typeof(Animator)).transform;
+            gizmo.machine = Child(room.gameObject, "Machine", new Vector3(0f, RoomFloorHeight * 0.3f), typeof(Animator)).transform;
             gizmo.machineAnimator = gizmo.machine.GetComponent<Animator>();
             gizmo.machineCameraTarget = gizmo.machine;
-            gizmo.machineDestruction = DungeonPart(gizmo.machine.gameObject, "Destruction", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-            gizmo.conversation = DungeonPart(gizmo.gameObject, "Conversation", Vector3.zero, typeof(I2Conversation)).GetComponent<I2Conversation>();
-            gizmo.headAnimator = DungeonPart(gizmo.gameObject, "Head", Vector3.zero, typeof(Animator)).GetComponent<Animator>();
-            gizmo.deadBoss = DungeonPart(room.gameObject, "DeadGizmo", Vector3.zero, typeof(SpriteRenderer));
+            gizmo.machineDestruction = Child(gizmo.machine.gameObject, "Destruction", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            gizmo.conversation = Child(gizmo.gameObject, "Conversation", typeof(I2Conversation)).GetComponent<I2Conversation>();
+            gizmo.headAnimator = Child(gizmo.gameObject, "Head", typeof(Animator)).GetComponent<Animator>();
+            gizmo.deadBoss = Child(room.gameObject, "DeadGizmo", typeof(SpriteRenderer));
             gizmo.deadBoss.SetActive(false);
             gizmo.projectilePrefab = Shot<PirateBossProjectile>("GizmoShot", shot =>
             {
                 shot.GetComponent<BoxCollider2D>().isTrigger = true;
-                shot.finalBossProjectileExplosion = DungeonPart(shot.gameObject, "Explosion", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                shot.finalBossProjectileExplosion = Child(shot.gameObject, "Explosion", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             });
 
             GizmoPhase2Boss phase2 = Boss<GizmoPhase2Boss>(room, "GizmoPhase2");
             // The room wires only the first phase to itself; the second knows its room from the start.
             phase2.GetComponent<Enemy>().enemyRoom = room;
-            phase2.willExpectatorPosition = DungeonPart(room.gameObject, "WillExpectatorPosition", room.playerBossRoomDestinyPoint.localPosition).transform;
-            phase2.leftTentacle = DungeonPart(phase2.gameObject, "LeftTentacle", Vector3.left * RoomTileSize * 3, typeof(Animator)).GetComponent<Animator>();
-            phase2.rightTentacle = DungeonPart(phase2.gameObject, "RightTentacle", Vector3.right * RoomTileSize * 3, typeof(Animator)).GetComponent<Animator>();
-            phase2.waveCircle = DungeonPart(phase2.gameObject, "WaveCircle", Vector3.zero, typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
+            phase2.willExpectatorPosition = Child(room.gameObject, "WillExpectatorPosition", room.playerBossRoomDestinyPoint.localPosition).transform;
+            phase2.leftTentacle = Child(phase2.gameObject, "LeftTentacle", Vector3.left * RoomTileSize * 3, typeof(Animator)).GetComponent<Animator>();
+            phase2.rightTentacle = Child(phase2.gameObject, "RightTentacle", Vector3.right * RoomTileSize * 3, typeof(Animator)).GetComponent<Animator>();
+            phase2.waveCircle = Child(phase2.gameObject, "WaveCircle", typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
             phase2.waveEffects = new List<ParticleSystem>();
-            phase2.deathBlobAnimation = DungeonPart(phase2.gameObject, "DeathBlob", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-            phase2.deathCorruptionAnimation = DungeonPart(phase2.gameObject, "DeathCorruption", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            phase2.deathBlobAnimation = Child(phase2.gameObject, "DeathBlob", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            phase2.deathCorruptionAnimation = Child(phase2.gameObject, "DeathCorruption", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             // The portals that open under the hero one after another.
             phase2.numberOfPortals = 3;
             phase2.portalAttackPrefab = BossAttack("GizmoPortalAttack", go =>
@@ -785,7 +765,7 @@ namespace Start
 
         static EnemyWarpSpawner WarpSpawner(GizmoPhase2Boss boss, string name, Vector3 place)
         {
-            EnemyWarpSpawner spawner = DungeonPart(boss.transform.parent.parent.gameObject, name, Vector3.Scale(place, new Vector3(RoomFloorWidth, RoomFloorHeight)), typeof(Animator)).AddComponent<EnemyWarpSpawner>();
+            EnemyWarpSpawner spawner = Child(boss.transform.parent.parent.gameObject, name, Vector3.Scale(place, new Vector3(RoomFloorWidth, RoomFloorHeight)), typeof(Animator)).AddComponent<EnemyWarpSpawner>();
             spawner.isActive = false;
             return spawner;
         }
@@ -808,7 +788,7 @@ namespace Start
                 go.AddComponent<Rigidbody2D>().isKinematic = true;
                 go.AddComponent<BoxCollider2D>().size = Vector2.one * 8;
                 T shot = go.AddComponent<T>();
-                typeof(T).GetField("projectileArt").SetValue(shot, DungeonPart(go, "Art", Vector3.zero, typeof(SpriteRenderer)));
+                typeof(T).GetField("projectileArt").SetValue(shot, Child(go, "Art", typeof(SpriteRenderer)));
                 if (setup != null)
                     setup(shot);
             });
@@ -819,11 +799,11 @@ namespace Start
         /// </summary>
         static void BuildGolemKingRock(GameObject holder)
         {
-            GameObject rockObject = DungeonPart(holder, "Rock", Vector3.zero, typeof(Animator));
+            GameObject rockObject = Child(holder, "Rock", typeof(Animator));
             GolemKingRockBehaviour rock = rockObject.AddComponent<GolemKingRockBehaviour>();
             rock.spaceCollider = rockObject.AddComponent<CircleCollider2D>();
-            rock.rock = DungeonPart(rockObject, "Sprite", Vector3.zero, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-            rock.RockShadow = DungeonPart(rockObject, "Shadow", Vector3.zero, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            rock.rock = Child(rockObject, "Sprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            rock.RockShadow = Child(rockObject, "Shadow", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
             rock.RandomRockSprites = new List<Sprite> { Resources.Load<Sprite>("DungeonGeneration/GolemKingRock") };
             rock.RandomEnemyPrefabs = new List<Enemy>();
         }
@@ -836,7 +816,7 @@ namespace Start
             enemy.AddComponent<BoxCollider2D>().size = Vector2.one * 16;
             enemy.AddComponent<Animator>();
             enemy.AddComponent<PolyNavAgent>();
-            DungeonPart(enemy, "Sprite", Vector3.zero, typeof(SpriteRenderer), typeof(SpriteDepthOrderRender));
+            Child(enemy, "Sprite", typeof(SpriteRenderer), typeof(SpriteDepthOrderRender));
             enemy.AddComponent<EnemyStats>();
             enemy.AddComponent<Enemy>().itemDrops = new List<ItemDrop>();
             if (loot != null)
@@ -851,16 +831,16 @@ namespace Start
         {
             EnemyHealthBar healthBar = bar.AddComponent<EnemyHealthBar>();
             healthBar.group = bar.AddComponent<CanvasGroup>();
-            healthBar.slider = DungeonPart(bar, "Slider", Vector3.zero, typeof(Slider)).GetComponent<Slider>();
-            healthBar.sliderImage = DungeonPart(bar, "Fill", Vector3.zero, typeof(Image)).GetComponent<Image>();
-            healthBar.sliderDamage = DungeonPart(bar, "Damage", Vector3.zero, typeof(Image)).GetComponent<Image>();
-            healthBar.image = DungeonPart(bar, "Frame", Vector3.zero, typeof(Image)).GetComponent<Image>();
+            healthBar.slider = Child(bar, "Slider", typeof(Slider)).GetComponent<Slider>();
+            healthBar.sliderImage = Child(bar, "Fill", typeof(Image)).GetComponent<Image>();
+            healthBar.sliderDamage = Child(bar, "Damage", typeof(Image)).GetComponent<Image>();
+            healthBar.image = Child(bar, "Frame", typeof(Image)).GetComponent<Image>();
             healthBar.levelDots = new List<Image>();
             healthBar.normalEnemySprites = new List<Sprite>();
             healthBar.championEnemySprites = new List<Sprite>();
             for (int level = 0; level < 3; level++)
             {
-                healthBar.levelDots.Add(DungeonPart(bar, "Dot" + level, Vector3.zero, typeof(Image)).GetComponent<Image>());
+                healthBar.levelDots.Add(Child(bar, "Dot" + level, typeof(Image)).GetComponent<Image>());
                 healthBar.normalEnemySprites.Add(Resources.Load<Sprite>("Enemies/HealthBar/Normal" + level));
                 healthBar.championEnemySprites.Add(Resources.Load<Sprite>("Enemies/HealthBar/Champion" + level));
             }
@@ -891,14 +871,6 @@ namespace Start
                     field.SetValue(generator, sprites);
                 }
             }
-        }
-
-        static GameObject DungeonPart(GameObject parent, string name, Vector3 localPosition, params System.Type[] components)
-        {
-            GameObject part = new GameObject(name, components);
-            part.transform.SetParent(parent.transform, false);
-            part.transform.localPosition = localPosition;
-            return part;
         }
     }
 }

@@ -55,29 +55,6 @@ namespace Start
         }
 
         /// <summary>
-        /// Last of the registrations: what the hero's items and combat need on prefabs that other parts make (asked for
-        /// in SCENES.md, added here unless their part has made it): the item stack's "Logic" part, under which an
-        /// equipment's in-game art hangs (Equipment.Init), and a depth orderer on the enemies' sprites (a slime that
-        /// holds the hero draws itself over him).
-        /// </summary>
-        static partial void RegisterHero()
-        {
-            GameObject stack = Resources.Load<GameObject>("ItemStack");
-            if (stack != null && stack.transform.Find("Logic") == null)
-            {
-                Prefab.Make("ItemStack/Logic", logic => { }).transform.SetParent(stack.transform, false);
-            }
-            foreach (GameObject enemy in Resources.LoadAll<GameObject>("Enemies"))
-            {
-                Transform sprite = enemy.transform.Find("Sprite");
-                if (sprite != null && sprite.GetComponent<SpriteRenderer>() != null && sprite.GetComponent<SpriteDepthOrderRender>() == null)
-                {
-                    sprite.gameObject.AddComponent<SpriteDepthOrderRender>();
-                }
-            }
-        }
-
-        /// <summary>
         /// An item's in-game art: its animator and, under "InGameArt", the sprite drawn over the hero (the inventory's
         /// preview reads InGameArt's first child). A weapon's art holds the hitboxes of its two attacks.
         /// </summary>
@@ -245,14 +222,7 @@ namespace Start
             panel.panelName = "GUI/INVENTORY";
             GameObject content = RectChild(panelObject, "Content").gameObject;
 
-            InventorySlotGUIData data = ScriptableObject.CreateInstance<InventorySlotGUIData>();
-            foreach (System.Reflection.FieldInfo field in typeof(InventorySlotGUIData).GetFields())
-            {
-                if (field.FieldType == typeof(Sprite))
-                {
-                    field.SetValue(data, Resources.Load<Sprite>("GUI/InventorySlot/" + field.Name));
-                }
-            }
+            InventorySlotGUIData data = SlotData();
             data.colorEffect = Color.magenta;
 
             GameObject bag = RectChild(content, "Bag").gameObject;
@@ -306,6 +276,14 @@ namespace Start
             panel.techKey = Part<Image>(content, "TechKey");
             // The selected item's name; the panel shows and hides its box (the label's grandparent).
             panel.labelSelectedItem = Part<Text>(Part<Image>(Part<Image>(content, "NameBox").gameObject, "Name").gameObject, "Label");
+
+            // The book's right half beside the bag (the notebook's side): the item shown on it, its page and the
+            // prompt of the trigger that turns to it (the tutorial lights those two up).
+            GameObject half = Child(panelObject, "RightHalfBook", typeof(RectTransform), typeof(Animator));
+            panel.imageRightHalfBookItem = UiImage(half, "Item");
+            UiImage(half, "Page");
+            UiImage(half, "Prompt");
+            panel.animatorRightHalfBook = half.GetComponent<Animator>();
 
             panelObject.SetActive(true);
         }

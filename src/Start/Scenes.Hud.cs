@@ -1,7 +1,6 @@
 // The HUD's and the camera's part of the scenes: the camera rig (CameraManager), the HUD (HUDManager, under the
 // GUI canvas) and the image pop-up that hides it live with the managers; the town gives the camera its areas. Also the dialog prefabs that the code
 // instantiates by path: "Citizen/CitizenDialog" and "Dialogs/InteractiveDialog".
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using DigitalRuby.SimpleLUT;
@@ -16,10 +15,10 @@ namespace Start
             Prefab.Make("Dialogs/InteractiveDialog", BuildInteractiveDialog);
         }
 
-        static partial void AddManagersHud()
+        static partial void AddManagersHud(GUIManager gui)
         {
             BuildCameraRig();
-            BuildHud();
+            BuildHud(gui);
         }
 
         /// <summary>
@@ -71,17 +70,13 @@ namespace Start
         /// button), Consumable, Attack, Boss, the minimap panel, the pendant shortcut, the wanderer warning and the
         /// holder of the flying items.
         /// </summary>
-        static void BuildHud()
+        static void BuildHud(GUIManager gui)
         {
             GameObject hud = new GameObject("HUD", typeof(RectTransform));
             hud.SetActive(false);
             HUDManager manager = hud.AddComponent<HUDManager>();
-            GUIManager gui = Object.FindObjectOfType<GUIManager>();
-            if (gui)
-            {
-                hud.transform.SetParent(gui.transform, false);
-                gui.HUDSPanel = manager;
-            }
+            hud.transform.SetParent(gui.transform, false);
+            gui.HUDSPanel = manager;
 
             manager.moneyGroup = HudChild(hud, "Money", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
             manager.textGold = HudChild(manager.moneyGroup.gameObject, "Gold", typeof(Text)).GetComponent<Text>();
@@ -111,10 +106,7 @@ namespace Start
 
             hud.SetActive(true);
 
-            if (gui)
-            {
-                gui.imageConfirmationPanel = BuildImageConfirmation(gui.gameObject);
-            }
+            gui.imageConfirmationPanel = BuildImageConfirmation(gui.gameObject);
         }
 
         /// <summary>
@@ -152,13 +144,7 @@ namespace Start
             minimap.minimapDetailLabel = HudChild(content, "DetailLabel", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 
             // The room, door and icon sprites are art: placeholders named by their field.
-            foreach (FieldInfo field in typeof(MinimapPanel).GetFields(BindingFlags.Public | BindingFlags.Instance))
-            {
-                if (field.FieldType == typeof(Sprite))
-                {
-                    field.SetValue(minimap, Resources.Load<Sprite>("HUD/Minimap/" + field.Name));
-                }
-            }
+            FillSprites(minimap, "HUD/Minimap/");
             return minimap;
         }
 

@@ -16,10 +16,8 @@ namespace Start
             Prefab.Make("Dialogs/OptionsDialog", BuildOptionsDialog);
         }
 
-        static partial void AddManagersOptions()
+        static partial void AddManagersOptions(GUIManager gui)
         {
-            GUIManager gui = Object.FindObjectOfType<GUIManager>();
-
             if (!gui.GetComponent<ButtonPlatformIconManager>())
             {
                 ButtonPlatformIconManager icons = gui.gameObject.AddComponent<ButtonPlatformIconManager>();
@@ -49,6 +47,8 @@ namespace Start
         {
             OptionsGameTabContent tab = OptionsUi("Game", parent).AddComponent<OptionsGameTabContent>();
             tab.dropdownLanguages = OptionsSelector(tab.transform, "Language", 0);
+            // The language selector shows each language's name as a term, in the language being shown.
+            tab.dropdownLanguages.label.gameObject.AddComponent<I2.Loc.Localize>();
             tab.dropdownTextSpeed = OptionsSelector(tab.transform, "TextSpeed", 1, "Slow", "Normal", "Fast");
 
             GameObject slider = OptionsUi("Screenshake", tab.transform, 2);

@@ -57,10 +57,10 @@ namespace Start
             // Built inactive so that the triggers wake with their interactives set.
             var village = new GameObject("Village");
             village.SetActive(false);
-            var shopDoor = Node(village, "ShopDoor", new Vector3(0f, 60f));
+            var shopDoor = Child(village, "ShopDoor", new Vector3(0f, 60f));
             var villageEntranceDoor = Trigger(shopDoor, ActionTrigger.ActionTriggerType.instantActionTrigger);
             var shopObject = new GameObject("ShopManager");
-            var generator = Node(shopObject, "VisitorGenerator").AddComponent<VisitorGenerator>();
+            var generator = Child(shopObject, "VisitorGenerator").AddComponent<VisitorGenerator>();
             generator.questVisitorPrefab = Resources.Load<Agent>("Visitors/QuestVisitor");
             generator.visitorGeneration = new List<VisitorGenerator.VisitorGenerationParams>
             {
@@ -80,10 +80,10 @@ namespace Start
             shop.shopHelperPrefab = Resources.Load<GameObject>("Shop/ShopHelper");
 
             var manager = village.AddComponent<VillageManager>();
-            manager.willShopOutdoorEntrancePoint = Node(village, "WillShopOutdoorEntrancePoint", new Vector3(0f, 40f));
-            manager.dungeonEntrancePoint = Node(village, "DungeonEntrancePoint", new Vector3(0f, 400f));
-            manager.villageEntrancePointEast = Node(village, "VillageEntrancePointEast", new Vector3(400f, 0f));
-            manager.lastVillageEntrancePoint = Node(village, "LastVillageEntrancePoint", new Vector3(0f, -300f));
+            manager.willShopOutdoorEntrancePoint = Child(village, "WillShopOutdoorEntrancePoint", new Vector3(0f, 40f));
+            manager.dungeonEntrancePoint = Child(village, "DungeonEntrancePoint", new Vector3(0f, 400f));
+            manager.villageEntrancePointEast = Child(village, "VillageEntrancePointEast", new Vector3(400f, 0f));
+            manager.lastVillageEntrancePoint = Child(village, "LastVillageEntrancePoint", new Vector3(0f, -300f));
             village.AddComponent<NightTownInstanceHandler>();
             manager.Blacksmith = Shopkeeper<BlackSmithInteractive>(village, "Blacksmith", new Vector3(-200f, 100f));
             manager.Witch = Shopkeeper<WitchInteractive>(village, "Witch", new Vector3(200f, 100f));
@@ -98,7 +98,7 @@ namespace Start
             var hawker = Shopkeeper<HawkerInteractive>(village, "Hawker", new Vector3(-200f, -100f));
             hawker.GetComponent<HawkerInteractive>().initTrigger = hawker.GetComponent<ActionTrigger>();
             manager.Hawker = hawker;
-            manager.Banker = Node(village, "Banker", new Vector3(100f, -200f));
+            manager.Banker = Child(village, "Banker", new Vector3(100f, -200f));
             Trigger(manager.Banker, ActionTrigger.ActionTriggerType.instantActionTrigger, manager.Banker);
             var banker = manager.Banker.AddComponent<BankerInteractive>();
             banker.citizenName = "Banker";
@@ -111,20 +111,12 @@ namespace Start
             board.I2SelectionKey = "GUI/TOWNBOARD_SELECTION";
             board.I2SelectionFirstOptionKey = "GUI/TOWNBOARD_OPTION_STAFF";
             board.I2SelectionSecondOptionKey = "GUI/TOWNBOARD_OPTION_SHOP";
-            manager.BlockedBlacksmith = Node(village, "BlockedBlacksmith", new Vector3(-200f, 100f));
-            manager.BlockedWitch = Node(village, "BlockedWitch", new Vector3(200f, 100f));
-            manager.BlockedRival = Node(village, "BlockedRival", new Vector3(200f, -100f));
-            manager.BlockedHawker = Node(village, "BlockedHawker", new Vector3(-200f, -100f));
-            manager.BlockedBanker = Node(village, "BlockedBanker", new Vector3(100f, -200f));
+            manager.BlockedBlacksmith = Child(village, "BlockedBlacksmith", new Vector3(-200f, 100f));
+            manager.BlockedWitch = Child(village, "BlockedWitch", new Vector3(200f, 100f));
+            manager.BlockedRival = Child(village, "BlockedRival", new Vector3(200f, -100f));
+            manager.BlockedHawker = Child(village, "BlockedHawker", new Vector3(-200f, -100f));
+            manager.BlockedBanker = Child(village, "BlockedBanker", new Vector3(100f, -200f));
             village.SetActive(true);
-        }
-
-        static GameObject Node(GameObject parent, string name, Vector3 localPosition = default(Vector3))
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.transform.localPosition = localPosition;
-            return go;
         }
 
         static ActionTrigger Trigger(GameObject go, ActionTrigger.ActionTriggerType type, GameObject actionable = null)
@@ -146,14 +138,14 @@ namespace Start
         // A sprite and its depth orderer on one object, as every orderer reads the SpriteRenderer beside it.
         static SpriteDepthOrderRender Art(GameObject parent, string name, Vector3 localPosition = default(Vector3))
         {
-            var go = Node(parent, name, localPosition);
+            var go = Child(parent, name, localPosition);
             go.AddComponent<SpriteRenderer>();
             return go.AddComponent<SpriteDepthOrderRender>();
         }
 
         static GameObject Shopkeeper<T>(GameObject village, string name, Vector3 position) where T : ShopkeeperInteractive
         {
-            var go = Node(village, name, position);
+            var go = Child(village, name, position);
             var stand = Trigger(go, ActionTrigger.ActionTriggerType.instantActionTrigger, go);
             var keeper = go.AddComponent<T>();
             keeper.stand = stand;
@@ -165,7 +157,7 @@ namespace Start
                 keeper.I2UnlockGreetingPrefix = key + "_UNLOCK";
                 keeper.I2GreetingPrefix = key + "_GREETING_1";
             }
-            keeper.gameObjectWarningSignal = Node(go, "WarningSignal", new Vector3(0f, 30f));
+            keeper.gameObjectWarningSignal = Child(go, "WarningSignal", new Vector3(0f, 30f));
             return go;
         }
 
@@ -187,12 +179,14 @@ namespace Start
         {
             var stack = go.AddComponent<ItemStack>();
             stack.pickOnWalk = go.AddComponent<PickOnWalk>();
-            stack.itemArt = Node(go, "Art");
+            stack.itemArt = Child(go, "Art");
             var image = Art(stack.itemArt, "Image");
             stack.itemImage = image.GetComponent<SpriteRenderer>();
             stack.depthOrderer = image;
             stack.itemShadow = Art(go, "Shadow").GetComponent<SpriteRenderer>();
-            stack.itemQuantityLabel = Node(stack.itemArt, "Quantity").AddComponent<Text>();
+            stack.itemQuantityLabel = Child(stack.itemArt, "Quantity").AddComponent<Text>();
+            // Where an equipment's in-game art hangs (Equipment.Init).
+            Child(go, "Logic");
         }
 
         // The shop of a level: more showcases and chests as it grows. Slots, queues and points are laid out
@@ -204,19 +198,19 @@ namespace Start
             floor.sprite = UnityEngine.Sprite.Create(new Texture2D(320, 360), new Rect(0f, 0f, 320f, 360f), new Vector2(0.5f, 0.5f), 1f);
             var refs = go.AddComponent<ShopReferences>();
 
-            var cameraPoints = Node(go, "CameraPoints");
-            refs.shopCameraPoint = Node(cameraPoints, "Shop").transform;
-            refs.storageCameraPoint = Node(cameraPoints, "Storage", new Vector3(0f, 150f)).transform;
-            refs.shopEntrancePoint = Node(go, "ShopEntrancePoint", new Vector3(0f, -70f)).transform;
-            refs.shopExit = Node(go, "VisitorSpawnPoint", new Vector3(0f, -95f)).transform;
-            refs.bedSpawnPoint = Node(go, "BedSpawnPoint", new Vector3(90f, 150f)).transform;
-            refs.shopHelperStartPoint = Node(go, "ShopHelperStartPoint", new Vector3(-100f, -20f)).transform;
+            var cameraPoints = Child(go, "CameraPoints");
+            refs.shopCameraPoint = Child(cameraPoints, "Shop").transform;
+            refs.storageCameraPoint = Child(cameraPoints, "Storage", new Vector3(0f, 150f)).transform;
+            refs.shopEntrancePoint = Child(go, "ShopEntrancePoint", new Vector3(0f, -70f)).transform;
+            refs.shopExit = Child(go, "VisitorSpawnPoint", new Vector3(0f, -95f)).transform;
+            refs.bedSpawnPoint = Child(go, "BedSpawnPoint", new Vector3(90f, 150f)).transform;
+            refs.shopHelperStartPoint = Child(go, "ShopHelperStartPoint", new Vector3(-100f, -20f)).transform;
 
-            var doorRoot = Node(go, "Shop_Door", new Vector3(0f, -90f));
+            var doorRoot = Child(go, "Shop_Door", new Vector3(0f, -90f));
             Art(doorRoot, "Door_Sprite");
             // The door between the shop and its storage, where the camera swaps between the two.
-            Node(go, "StorageDoor", new Vector3(0f, 120f)).AddComponent<DoorToStorageCameraSwap>();
-            var doorGo = Node(doorRoot, "LevelDoor _Down");
+            Child(go, "StorageDoor", new Vector3(0f, 120f)).AddComponent<DoorToStorageCameraSwap>();
+            var doorGo = Child(doorRoot, "LevelDoor _Down");
             var door = doorGo.AddComponent<ShopEntranceDoor>();
             door.doorAnimator = doorGo.AddComponent<Animator>();
             Calls(Trigger(doorGo, ActionTrigger.ActionTriggerType.instantActionTrigger, doorGo), door, "ExitShop");
@@ -224,76 +218,76 @@ namespace Start
             refs.shopEntranceDoor = door;
 
             // The cash counter: the point visitors pay at is the first place of the queue.
-            var cashRoot = Node(go, "CashPoint", new Vector3(70f, -30f));
-            var logic = Node(cashRoot, "Logic");
+            var cashRoot = Child(go, "CashPoint", new Vector3(70f, -30f));
+            var logic = Child(cashRoot, "Logic");
             var table = Art(logic, "Table");
             refs.cashTableOrderer = table;
-            var cashGo = Node(logic, "Cash", new Vector3(0f, -12f));
+            var cashGo = Child(logic, "Cash", new Vector3(0f, -12f));
             refs.shopCash = cashGo.AddComponent<CashPoint>();
             Calls(Trigger(cashGo, ActionTrigger.ActionTriggerType.instantActionTrigger, cashGo), refs.shopCash, "TryToSellItem");
-            Node(logic, "Item_Cash_Point", new Vector3(0f, 6f));
-            refs.cashMachineSpawnPoint = Node(cashRoot, "CashMachineSpawnPoint", new Vector3(10f, 4f)).transform;
+            Child(logic, "Item_Cash_Point", new Vector3(0f, 6f));
+            refs.cashMachineSpawnPoint = Child(cashRoot, "CashMachineSpawnPoint", new Vector3(10f, 4f)).transform;
             refs.queuePoints = new List<TargetPoint> { refs.shopCash };
-            var queue = Node(go, "QueuePoints");
+            var queue = Child(go, "QueuePoints");
             for (int i = 1; i < 5; i++)
             {
-                refs.queuePoints.Add(Node(queue, "Queue" + i, new Vector3(70f, -42f - 14f * i)).AddComponent<TargetPoint>());
+                refs.queuePoints.Add(Child(queue, "Queue" + i, new Vector3(70f, -42f - 14f * i)).AddComponent<TargetPoint>());
             }
 
-            var questRoot = Node(go, "QuestPoint", new Vector3(-90f, 30f));
-            var stool = Node(questRoot, "Stool");
+            var questRoot = Child(go, "QuestPoint", new Vector3(-90f, 30f));
+            var stool = Child(questRoot, "Stool");
             refs.shopQuest = stool.AddComponent<QuestPoint>();
             Trigger(stool, ActionTrigger.ActionTriggerType.instantActionTrigger, stool);
             refs.queueQuestPoints = new List<TargetPoint> { refs.shopQuest };
-            var questQueue = Node(go, "QuestQueuePoints");
+            var questQueue = Child(go, "QuestQueuePoints");
             for (int i = 1; i < 3; i++)
             {
-                refs.queueQuestPoints.Add(Node(questQueue, "QuestQueue" + i, new Vector3(-90f, 30f - 14f * i)).AddComponent<TargetPoint>());
+                refs.queueQuestPoints.Add(Child(questQueue, "QuestQueue" + i, new Vector3(-90f, 30f - 14f * i)).AddComponent<TargetPoint>());
             }
 
             refs.interestPoints = new List<TargetPoint>();
-            var interest = Node(go, "InterestPoints");
+            var interest = Child(go, "InterestPoints");
             Vector3[] interestPositions = { new Vector3(-60f, -40f), new Vector3(-20f, 60f), new Vector3(40f, 50f), new Vector3(20f, -50f) };
             for (int i = 0; i < interestPositions.Length; i++)
             {
-                refs.interestPoints.Add(Node(interest, "Point" + i, interestPositions[i]).AddComponent<TargetPoint>());
+                refs.interestPoints.Add(Child(interest, "Point" + i, interestPositions[i]).AddComponent<TargetPoint>());
             }
 
             // Two showcases, one more per level; from level 2 the last one is the noble visitors' cool one. The first
             // is a table of three (the tutorial and the trailer lay out its three places).
             refs.shopShowcases = new List<Showcase>();
-            var showcases = Node(go, "Showcases");
+            var showcases = Child(go, "Showcases");
             int showcaseCount = 2 + level;
             for (int i = 0; i < showcaseCount; i++)
             {
                 bool cool = level >= 2 && i == showcaseCount - 1;
-                refs.shopShowcases.Add(BuildShowcase(Node(showcases, "Showcase" + i, new Vector3(-60f + 40f * i, 10f)), cool ? Showcase.Type.Slot2x1 : i == 0 ? Showcase.Type.Slot1x3 : Showcase.Type.Slot1x1, cool));
+                refs.shopShowcases.Add(BuildShowcase(Child(showcases, "Showcase" + i, new Vector3(-60f + 40f * i, 10f)), cool ? Showcase.Type.Slot2x1 : i == 0 ? Showcase.Type.Slot1x3 : Showcase.Type.Slot1x1, cool));
             }
 
             refs.shopChests = new List<Chest>();
-            var storage = Node(go, "Storage", new Vector3(0f, 150f));
+            var storage = Child(go, "Storage", new Vector3(0f, 150f));
             for (int i = 0; i < 1 + level; i++)
             {
-                var chestGo = Node(storage, "Chest" + i, new Vector3(-60f + 30f * i, 0f));
+                var chestGo = Child(storage, "Chest" + i, new Vector3(-60f + 30f * i, 0f));
                 BuildChest(chestGo, Chest.chestType.SHOP);
                 refs.shopChests.Add(chestGo.GetComponent<Chest>());
             }
 
-            var helperChest = Node(storage, "HelperChest", new Vector3(90f, 0f));
+            var helperChest = Child(storage, "HelperChest", new Vector3(90f, 0f));
             BuildChest(helperChest, Chest.chestType.SHOP);
             refs.shopHelperChest = helperChest.GetComponent<Chest>();
 
-            var salesBoxRoot = Node(go, "SalesBox", new Vector3(-90f, -60f));
-            var salesBoxGo = Node(salesBoxRoot, "Box");
+            var salesBoxRoot = Child(go, "SalesBox", new Vector3(-90f, -60f));
+            var salesBoxGo = Child(salesBoxRoot, "Box");
             BuildChest(salesBoxGo, Chest.chestType.WOOD);
             refs.salesBox = salesBoxGo.GetComponent<Chest>();
-            Node(salesBoxGo, "VisitorPoint", new Vector3(0f, -14f)).AddComponent<TargetPoint>();
+            Child(salesBoxGo, "VisitorPoint", new Vector3(0f, -14f)).AddComponent<TargetPoint>();
 
             refs.shopDecorativeSlots = new List<DecorativeSlot>();
-            var decorations = Node(go, "DecorativeSlots");
+            var decorations = Child(go, "DecorativeSlots");
             for (int i = 0; i < 2; i++)
             {
-                var slotGo = Node(decorations, "Slot" + i, new Vector3(-100f + 200f * i, 80f));
+                var slotGo = Child(decorations, "Slot" + i, new Vector3(-100f + 200f * i, 80f));
                 var slot = slotGo.AddComponent<DecorativeSlot>();
                 slot.place = i == 0 ? DecorativeItemMaster.DecorationPlace.Table : DecorativeItemMaster.DecorationPlace.Wall;
                 slot.trigger = Trigger(slotGo, ActionTrigger.ActionTriggerType.instantActionTrigger, slotGo);
@@ -317,19 +311,19 @@ namespace Start
             showcase.itemPositions = new List<ShowcaseSlot>();
             for (int i = 0; i < (int)type; i++)
             {
-                var slotRoot = Node(go, "Slot" + i, new Vector3(12f * i, 0f));
+                var slotRoot = Child(go, "Slot" + i, new Vector3(12f * i, 0f));
                 var slot = new ShowcaseSlot { isCool = cool, canPick = true, spriteDepthOrder = stand };
-                slot.itemPosition = Node(slotRoot, "ItemPosition", new Vector3(0f, 8f)).transform;
-                slot.point = Node(slotRoot, "VisitorPoint", new Vector3(0f, -16f)).AddComponent<TargetPoint>();
-                var labels = Node(slotRoot, "PriceLabels", new Vector3(0f, 20f));
+                slot.itemPosition = Child(slotRoot, "ItemPosition", new Vector3(0f, 8f)).transform;
+                slot.point = Child(slotRoot, "VisitorPoint", new Vector3(0f, -16f)).AddComponent<TargetPoint>();
+                var labels = Child(slotRoot, "PriceLabels", new Vector3(0f, 20f));
                 slot.priceLabelsParent = labels.transform;
-                var rect = Node(labels, "Labels");
+                var rect = Child(labels, "Labels");
                 slot.priceLabelsRectParent = rect.AddComponent<RectTransform>();
                 for (int digits = 1; digits <= 5; digits++)
                 {
                     Art(rect, "Label" + digits).gameObject.SetActive(false);
                 }
-                slot.textPrice = Node(rect, "Price").AddComponent<Text>();
+                slot.textPrice = Child(rect, "Price").AddComponent<Text>();
                 showcase.itemPositions.Add(slot);
             }
             return showcase;
@@ -340,7 +334,7 @@ namespace Start
             go.AddComponent<Animator>();
             go.AddComponent<BoxCollider2D>();
             Art(go, "Art");
-            var trigger = Trigger(Node(go, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger, go);
+            var trigger = Trigger(Child(go, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger, go);
             var chest = go.AddComponent<Chest>();
             Calls(trigger, chest, "OpenChest");
             chest.type = type;
@@ -357,10 +351,10 @@ namespace Start
             go.AddComponent<SMAnimatorHandler>().names = new List<string> { "Bed_WakeUp" };
             go.GetComponent<SMAnimatorHandler>().nameHashes = new List<int> { Animator.StringToHash("Bed_WakeUp") };
             Art(go, "Art");
-            var trigger = Trigger(Node(go, "Trigger"), ActionTrigger.ActionTriggerType.longPressedActionTrigger, go);
+            var trigger = Trigger(Child(go, "Trigger"), ActionTrigger.ActionTriggerType.longPressedActionTrigger, go);
             Calls(trigger, go.AddComponent<Bed>(), "SleepInBed");
-            Node(go, "WillStartPoint", new Vector3(0f, -30f));
-            Node(go, "BedChestStartPoint", new Vector3(-30f, 0f));
+            Child(go, "WillStartPoint", new Vector3(0f, -30f));
+            Child(go, "BedChestStartPoint", new Vector3(-30f, 0f));
         }
 
         static void BuildCashMachine(GameObject go)
@@ -375,10 +369,10 @@ namespace Start
         {
             go.AddComponent<RectTransform>();
             go.AddComponent<CanvasGroup>();
-            var icon = Node(go, "Icon");
+            var icon = Child(go, "Icon");
             icon.AddComponent<RectTransform>();
             icon.AddComponent<Image>();
-            var text = Node(go, "Text");
+            var text = Child(go, "Text");
             text.AddComponent<RectTransform>();
             text.AddComponent<Text>();
         }
@@ -390,30 +384,23 @@ namespace Start
             go.AddComponent<RectTransform>();
             if (layoutIndex == 1)
             {
-                UiChild(go, "Background").AddComponent<Image>();
+                RectChild(go, "Background").gameObject.AddComponent<Image>();
             }
-            var layout = UiChild(go, "Layout");
+            var layout = RectChild(go, "Layout").gameObject;
             layout.AddComponent<HorizontalLayoutGroup>();
-            var text = UiChild(layout, "Text");
+            var text = RectChild(layout, "Text").gameObject;
             text.AddComponent<Text>();
             text.AddComponent<AutomaticTyper>();
-            UiChild(go, "Button").AddComponent<Image>();
+            RectChild(go, "Button").gameObject.AddComponent<Image>();
         }
 
         // The fill shown while an action is held: its third child is the filling image.
         static void BuildChargeFill(GameObject go)
         {
             go.AddComponent<RectTransform>();
-            UiChild(go, "Background").AddComponent<Image>();
-            UiChild(go, "Frame").AddComponent<Image>();
-            UiChild(go, "Fill").AddComponent<Image>();
-        }
-
-        static GameObject UiChild(GameObject parent, string name)
-        {
-            var go = Node(parent, name);
-            go.AddComponent<RectTransform>();
-            return go;
+            RectChild(go, "Background").gameObject.AddComponent<Image>();
+            RectChild(go, "Frame").gameObject.AddComponent<Image>();
+            RectChild(go, "Fill").gameObject.AddComponent<Image>();
         }
 
         // A visitor as VisitorAnimations lays it out: art (child 0) with the body sprite (0), the shadow (1)
@@ -424,17 +411,17 @@ namespace Start
             go.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Visitors/" + controller);
             go.GetComponent<PolyNavAgent>().maxSpeed = 60f;
             go.GetComponent<PolyNavAgent>().stoppingDistance = 1f;
-            var art = Node(go, "Art");
+            var art = Child(go, "Art");
             Art(art, "Body");
             Art(art, "Shadow");
-            var bubble = Node(art, "Bubble", new Vector3(0f, 30f));
+            var bubble = Child(art, "Bubble", new Vector3(0f, 30f));
             bubble.AddComponent<Animator>();
             var handler = bubble.AddComponent<SMAnimatorHandler>();
             handler.names = new List<string> { "TalkThinking", "TalkTooCheap", "TalkCheap", "TalkExpensive", "TalkTooExpensive", "TalkAngry", "Warning", "Waiting" };
             handler.nameHashes = handler.names.ConvertAll(Animator.StringToHash);
-            var bubbleArt = Node(bubble, "BubbleArt");
-            Node(bubbleArt, "Frame").AddComponent<SpriteRenderer>();
-            Node(bubbleArt, "Content").AddComponent<SpriteRenderer>();
+            var bubbleArt = Child(bubble, "BubbleArt");
+            Child(bubbleArt, "Frame").AddComponent<SpriteRenderer>();
+            Child(bubbleArt, "Content").AddComponent<SpriteRenderer>();
             go.AddComponent<VisitorAnimations>();
             go.SendMessage("Reset", SendMessageOptions.DontRequireReceiver);
         }
@@ -458,17 +445,17 @@ namespace Start
         {
             go.AddComponent<Thief>();
             BuildVisitorBody(go, "Thief");
-            var catcher = Node(go, "CaughtTrigger");
+            var catcher = Child(go, "CaughtTrigger");
             catcher.AddComponent<CircleCollider2D>().isTrigger = true;
             catcher.AddComponent<ThiefCatcher>();
             var mind = go.GetComponent<ThiefVisitorMind>();
             mind.adviseRadius = 80f;
             mind.robRadius = 12f;
             mind.stealShowcase = true;
-            mind.CaughtHUD = Node(go, "CaughtHUD", new Vector3(0f, 40f));
-            Node(mind.CaughtHUD, "Text").AddComponent<MeshRenderer>();
+            mind.CaughtHUD = Child(go, "CaughtHUD", new Vector3(0f, 40f));
+            Child(mind.CaughtHUD, "Text").AddComponent<MeshRenderer>();
             mind.CaughtHUD.SetActive(false);
-            mind.caughtParticles = Node(go, "CaughtParticles");
+            mind.caughtParticles = Child(go, "CaughtParticles");
             mind.caughtParticles.AddComponent<ParticleSystem>();
         }
 
@@ -478,11 +465,11 @@ namespace Start
         {
             go.AddComponent<ShopHelper>();
             BuildVisitorBody(go, "ShopHelper");
-            var employerGo = Node(go, "Employer");
+            var employerGo = Child(go, "Employer");
             var talk = Trigger(employerGo, ActionTrigger.ActionTriggerType.instantActionTrigger, employerGo);
             var employer = employerGo.AddComponent<ShopHelperEmployer>();
             Calls(talk, employer, "OnWillInteract");
-            employer.gameObjectWarningSignal = Node(employerGo, "WarningSignal", new Vector3(0f, 30f));
+            employer.gameObjectWarningSignal = Child(employerGo, "WarningSignal", new Vector3(0f, 30f));
         }
 
         static void BuildQuestVisitor(GameObject go)
@@ -506,11 +493,11 @@ namespace Start
             // The rows of the day's results: an item sold (its image first), an item of the sales box or the
             // helper, an item whose popularity changed (its image, then the arrow).
             Prefab.Make("GUI/ShopResults/ItemSold", go => TownFill(go.AddComponent<ShopResultItemSold>(), go));
-            Prefab.Make("GUI/ShopResults/SalesBoxItemSold", go => UiChild(go, "Image").AddComponent<Image>());
+            Prefab.Make("GUI/ShopResults/SalesBoxItemSold", go => RectChild(go, "Image").gameObject.AddComponent<Image>());
             Prefab.Make("GUI/ShopResults/PopularityChanged", go =>
             {
-                UiChild(go, "Image").AddComponent<Image>();
-                UiChild(go, "Arrow").AddComponent<Image>();
+                RectChild(go, "Image").gameObject.AddComponent<Image>();
+                RectChild(go, "Arrow").gameObject.AddComponent<Image>();
             });
             // Shared with other parts: made here only where no part has made them yet.
             if (Resources.Load<GameObject>("Tutorial/TutorialDialog") == null)
@@ -519,11 +506,8 @@ namespace Start
                 Prefab.Make("Dialogs/DialogGUIWithButton", go => BuildBubble(go, go.AddComponent<DialogGUIWithButton>(), true));
         }
 
-        static partial void AddManagersTown()
+        static partial void AddManagersTown(GUIManager gui)
         {
-            GUIManager gui = Object.FindObjectOfType<GUIManager>();
-            if (!gui)
-                return;
             townSlotData = ScriptableObject.CreateInstance<InventorySlotGUIData>();
             GameObject canvas = gui.gameObject;
             TownPanelField(gui, "blacksmithPanel", BuildBlacksmithPanel(canvas));
@@ -550,9 +534,9 @@ namespace Start
         // A panel with its "Content"; an inventory panel takes input while its animator is in the "Open" state.
         static T TownPanel<T>(GameObject canvas, out GameObject content) where T : Panel
         {
-            GameObject go = UiChild(canvas, typeof(T).Name);
+            GameObject go = RectChild(canvas, typeof(T).Name).gameObject;
             go.SetActive(false);
-            content = UiChild(go, "Content");
+            content = RectChild(go, "Content").gameObject;
             Animator animator = null;
             if (typeof(InventoryPanel).IsAssignableFrom(typeof(T)))
             {
@@ -586,7 +570,7 @@ namespace Start
                     else if (f.Name == "shoperConfirmationPanelInitialPos")
                         f.SetValue(part, new Vector2(0f, -150f));
                     else if (type == typeof(GameObject) && !f.Name.EndsWith("Prefab") && !f.Name.StartsWith("prefab"))
-                        f.SetValue(part, UiChild(parent, f.Name));
+                        f.SetValue(part, RectChild(parent, f.Name).gameObject);
                     else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !typeof(Panel).IsAssignableFrom(type))
                         f.SetValue(part, TownPart(parent, f.Name, type));
                     else if (type == typeof(Sprite))
@@ -605,7 +589,7 @@ namespace Start
         {
             if (typeof(InventorySlotGUI).IsAssignableFrom(type))
                 return TownSlot(parent, name, type);
-            GameObject go = UiChild(parent, name);
+            GameObject go = RectChild(parent, name).gameObject;
             if (type == typeof(I2.Loc.Localize))
             {
                 var localize = go.AddComponent<I2.Loc.Localize>();
@@ -625,7 +609,7 @@ namespace Start
         // A slot with the children its GetReferences lays out; the selectable that the selectors select.
         static InventorySlotGUI TownSlot(GameObject parent, string name, System.Type type)
         {
-            GameObject go = UiChild(parent, name);
+            GameObject go = RectChild(parent, name).gameObject;
             // The selectors move the selection between their slots themselves.
             go.AddComponent<Button>().navigation = new Navigation { mode = Navigation.Mode.None };
             var slot = (InventorySlotGUI)go.AddComponent(type);
@@ -661,16 +645,16 @@ namespace Start
         // Tabs for the selectors: each tab's first child is the part that rises when it is selected.
         static Transform TownTabs(GameObject parent, int count)
         {
-            GameObject tabs = UiChild(parent, "Tabs");
+            GameObject tabs = RectChild(parent, "Tabs").gameObject;
             for (int i = 0; i < count; i++)
-                UiChild(UiChild(tabs, "Tab" + i), "Image").AddComponent<Image>();
+                RectChild(RectChild(tabs, "Tab" + i).gameObject, "Image").gameObject.AddComponent<Image>();
             return tabs.transform;
         }
 
         // A grid of item slots (rows of four), its tabs, the selected tab's name and the scroll bar.
         static ItemSelector TownItemSelector(GameObject parent, int tabs, int slots)
         {
-            GameObject go = UiChild(parent, "ItemSelector");
+            GameObject go = RectChild(parent, "ItemSelector").gameObject;
             var selector = go.AddComponent<ItemSelector>();
             selector.tabsParent = TownTabs(go, tabs);
             selector.slots = TownSlots(go, slots, typeof(InventorySlotGUI));
@@ -681,7 +665,7 @@ namespace Start
         // A recipe's or an offer's details: the item, its price and the rows of ingredients.
         static BuyDetailsPanel TownBuyDetails(GameObject parent)
         {
-            GameObject go = UiChild(parent, "BuyDetails");
+            GameObject go = RectChild(parent, "BuyDetails").gameObject;
             var details = go.AddComponent<BuyDetailsPanel>();
             for (int i = 0; i < 4; i++)
                 details.ingredientSlots.Add((RequiredIngredientSlotGUI)TownPart(go, "Ingredient" + i, typeof(RequiredIngredientSlotGUI)));
@@ -695,7 +679,7 @@ namespace Start
             go.AddComponent<RectTransform>();
             go.AddComponent<Canvas>();
             var panel = go.AddComponent<ShoperConfirmationPanel>();
-            GameObject text = UiChild(go, "Text");
+            GameObject text = RectChild(go, "Text").gameObject;
             panel.text = text.AddComponent<Text>();
             text.AddComponent<I2.Loc.Localize>().mTarget = panel.text;
             text.AddComponent<I2.Loc.LocalizationParamsManager>();
@@ -710,12 +694,12 @@ namespace Start
 
         static Button TownAnswerButton(GameObject parent, string name, float x, out Image animation, out Text text)
         {
-            GameObject go = UiChild(parent, name);
+            GameObject go = RectChild(parent, name).gameObject;
             go.transform.localPosition = new Vector3(x, -20f);
             Button button = go.AddComponent<Button>();
             button.targetGraphic = go.AddComponent<Image>();
-            animation = UiChild(go, "Animation").AddComponent<Image>();
-            text = UiChild(go, "Text").AddComponent<Text>();
+            animation = RectChild(go, "Animation").gameObject.AddComponent<Image>();
+            text = RectChild(go, "Text").gameObject.AddComponent<Text>();
             return button;
         }
 
@@ -732,12 +716,12 @@ namespace Start
         {
             go.AddComponent<RectTransform>();
             go.AddComponent<CanvasGroup>();
-            UiChild(go, "Tail").AddComponent<Image>();
-            GameObject background = UiChild(go, "Background");
+            RectChild(go, "Tail").gameObject.AddComponent<Image>();
+            GameObject background = RectChild(go, "Background").gameObject;
             background.AddComponent<Image>();
             if (withButton)
-                UiChild(background, "Button").AddComponent<Text>();
-            GameObject text = UiChild(background, "Text");
+                RectChild(background, "Button").gameObject.AddComponent<Text>();
+            GameObject text = RectChild(background, "Text").gameObject;
             text.AddComponent<Text>();
             text.AddComponent<CanvasGroup>();
         }
@@ -747,7 +731,7 @@ namespace Start
             GameObject content;
             var panel = TownPanel<BlacksmithPanel>(canvas, out content);
             // Six tabs (armour, short sword, big sword, spear, gloves, bow) over a common slot and two rows.
-            GameObject selectorObject = UiChild(content, "ItemSelector");
+            GameObject selectorObject = RectChild(content, "ItemSelector").gameObject;
             var selector = selectorObject.AddComponent<TreeItemSelector>();
             selector.tabsParent = TownTabs(selectorObject, 6);
             selector.slots = TownSlots(selectorObject, 9, typeof(BlacksmithSlotGUI));
@@ -764,7 +748,7 @@ namespace Start
             var panel = TownPanel<WitchPanel>(canvas, out content);
 
             // The two views side by side.
-            GameObject potionsObject = UiChild(content, "Potions");
+            GameObject potionsObject = RectChild(content, "Potions").gameObject;
             potionsObject.transform.localPosition = new Vector3(-200f, 0f);
             var potions = potionsObject.AddComponent<WitchPotionsPanel>();
             potions.itemSelector = TownItemSelector(potionsObject, 0, 8);
@@ -773,7 +757,7 @@ namespace Start
             TownFill(potions, potionsObject);
             panel.panelWitchPotions = potions;
 
-            GameObject enchantmentsObject = UiChild(content, "Enchantments");
+            GameObject enchantmentsObject = RectChild(content, "Enchantments").gameObject;
             enchantmentsObject.transform.localPosition = new Vector3(200f, 0f);
             var enchantments = enchantmentsObject.AddComponent<WitchEnchantmentsPanel>();
             enchantments.itemSelector = TownItemSelector(enchantmentsObject, 6, 8);
@@ -816,13 +800,13 @@ namespace Start
             panel.I2KeyGatherCancel = "GUI/BANKER_GATHER_CANCEL";
             // The eight days shown from the investment's day, as GetDayReferences reads them: the first and
             // the last have no rate.
-            GameObject days = UiChild(content, "Days");
+            GameObject days = RectChild(content, "Days").gameObject;
             for (int i = 0; i < 8; i++)
                 TownBankerDay(days, "Day" + i, i > 0 && i < 7);
             panel.daysParent = (RectTransform)days.transform;
             panel.currentDayTransform = TownBankerDay(content, "CurrentDay", true).transform;
             // One button for each digit of the sum, from the highest; up adds its amount, down takes it.
-            GameObject prizes = UiChild(content, "Prizes");
+            GameObject prizes = RectChild(content, "Prizes").gameObject;
             for (int digit = 4; digit >= 0; digit--)
             {
                 var handler = (ButtonPrizeHandler)TownPart(prizes, "Digit" + digit, typeof(ButtonPrizeHandler));
@@ -837,18 +821,18 @@ namespace Start
 
         static GameObject TownBankerDay(GameObject parent, string name, bool withRate)
         {
-            GameObject day = UiChild(parent, name);
-            UiChild(day, "Text - Month").AddComponent<Text>();
-            GameObject dayBase = UiChild(day, "Image - BankerDayBase");
+            GameObject day = RectChild(parent, name).gameObject;
+            RectChild(day, "Text - Month").gameObject.AddComponent<Text>();
+            GameObject dayBase = RectChild(day, "Image - BankerDayBase").gameObject;
             dayBase.AddComponent<Image>();
-            UiChild(dayBase, "Text - Day").AddComponent<Text>();
+            RectChild(dayBase, "Text - Day").gameObject.AddComponent<Text>();
             if (withRate)
             {
-                UiChild(dayBase, "Image - BankerDay").AddComponent<Image>();
-                GameObject percentage = UiChild(dayBase, "Percentage");
-                UiChild(percentage, "Image - PercentageArrow").AddComponent<Image>();
-                UiChild(percentage, "Text - Percentage").AddComponent<Text>();
-                UiChild(dayBase, "Image - QuestionMark").AddComponent<Image>();
+                RectChild(dayBase, "Image - BankerDay").gameObject.AddComponent<Image>();
+                GameObject percentage = RectChild(dayBase, "Percentage").gameObject;
+                RectChild(percentage, "Image - PercentageArrow").gameObject.AddComponent<Image>();
+                RectChild(percentage, "Text - Percentage").gameObject.AddComponent<Text>();
+                RectChild(dayBase, "Image - QuestionMark").gameObject.AddComponent<Image>();
             }
             return day;
         }
@@ -859,7 +843,7 @@ namespace Start
             var panel = TownPanel<TownBoardPanel>(canvas, out content);
 
             // The two pages side by side.
-            GameObject staffObject = UiChild(content, "Staff");
+            GameObject staffObject = RectChild(content, "Staff").gameObject;
             staffObject.transform.localPosition = new Vector3(-400f, 0f);
             var staff = staffObject.AddComponent<TownBoardStaffPanel>();
             var types = (TownBoardStaffPanel.TownBoardStaffEntry.Type[])System.Enum.GetValues(typeof(TownBoardStaffPanel.TownBoardStaffEntry.Type));
@@ -878,7 +862,7 @@ namespace Start
             TownFill(staff, staffObject);
             panel.staffPanel = staff;
 
-            GameObject shopObject = UiChild(content, "Shop");
+            GameObject shopObject = RectChild(content, "Shop").gameObject;
             shopObject.transform.localPosition = new Vector3(400f, 0f);
             var shop = shopObject.AddComponent<TownBoardShopPanel>();
             shop.shopEntries = TownBoardEntries(shopObject, TownBoardShopPanel.TownBoardShopEntry.Type.Shop, 3);
@@ -906,7 +890,7 @@ namespace Start
                 entries.Add(new TownBoardShopPanel.TownBoardShopEntry
                 {
                     type = type, data = data, slot = slot,
-                    imagePurchased = UiChild(slot.gameObject, "Purchased").AddComponent<Image>()
+                    imagePurchased = RectChild(slot.gameObject, "Purchased").gameObject.AddComponent<Image>()
                 });
             }
             return entries;
@@ -925,13 +909,13 @@ namespace Start
         // children "Animation", "Selector" and "Text" that the panels find by name.
         static GameObject TownYesNo(GameObject parent, string name, float x)
         {
-            GameObject go = UiChild(parent, name);
+            GameObject go = RectChild(parent, name).gameObject;
             go.transform.localPosition = new Vector3(x, -300f);
             go.AddComponent<Image>();
             go.AddComponent<Button>();
-            UiChild(go, "Animation").AddComponent<Image>();
-            UiChild(go, "Selector").AddComponent<Image>();
-            UiChild(go, "Text").AddComponent<Text>();
+            RectChild(go, "Animation").gameObject.AddComponent<Image>();
+            RectChild(go, "Selector").gameObject.AddComponent<Image>();
+            RectChild(go, "Text").gameObject.AddComponent<Text>();
             return go;
         }
 
@@ -941,19 +925,19 @@ namespace Start
             var panel = TownPanel<DecorativePanel>(canvas, out content);
             // Each slot marks whether its decoration stands in the shop ("Equipped").
             panel.decorativeSlots = TownSlots(content, 6, typeof(InventorySlotGUI));
-            panel.decorativeSlots.ForEach(slot => UiChild(slot.gameObject, "Equipped"));
+            panel.decorativeSlots.ForEach(slot => RectChild(slot.gameObject, "Equipped"));
             // Each stat's total: its icon ("Image"), its value ("Text") and the change a choice would make
             // ("Text - Modified", with its "Image - Arrow").
             foreach (FieldInfo f in typeof(DecorativePanel).GetFields())
             {
                 if (f.FieldType == typeof(GameObject) && f.Name.EndsWith("TotalEffect"))
                 {
-                    GameObject stat = UiChild(content, f.Name);
-                    UiChild(stat, "Image").AddComponent<Image>();
-                    UiChild(stat, "Text").AddComponent<Text>();
-                    GameObject modified = UiChild(stat, "Text - Modified");
+                    GameObject stat = RectChild(content, f.Name).gameObject;
+                    RectChild(stat, "Image").gameObject.AddComponent<Image>();
+                    RectChild(stat, "Text").gameObject.AddComponent<Text>();
+                    GameObject modified = RectChild(stat, "Text - Modified").gameObject;
                     modified.AddComponent<Text>();
-                    UiChild(modified, "Image - Arrow").AddComponent<Image>();
+                    RectChild(modified, "Image - Arrow").gameObject.AddComponent<Image>();
                     f.SetValue(panel, stat);
                 }
             }
@@ -981,25 +965,25 @@ namespace Start
         // A tab's sections each hold their icon, their canvas, the gold text and the rows added to them.
         static T TownResultsTab<T>(GameObject parent, string name, int sections) where T : ShopResultsTab
         {
-            GameObject go = UiChild(parent, name);
+            GameObject go = RectChild(parent, name).gameObject;
             var tab = go.AddComponent<T>();
             tab.canvasGroup = go.AddComponent<CanvasGroup>();
             tab.tabs = new ShopResultsTab.ShopResultTabSection[sections];
             for (int i = 0; i < sections; i++)
             {
-                GameObject section = UiChild(go, "Section" + i);
+                GameObject section = RectChild(go, "Section" + i).gameObject;
                 tab.tabs[i] = new ShopResultsTab.ShopResultTabSection
                 {
                     tabCanvas = section.AddComponent<Canvas>(),
                     tabContent = (RectTransform)section.transform,
-                    tabIcon = UiChild(section, "Icon").AddComponent<Image>()
+                    tabIcon = RectChild(section, "Icon").gameObject.AddComponent<Image>()
                 };
-                UiChild(section, "Gold").AddComponent<Text>();
-                tab.tabs[i].tabInternalContent = (RectTransform)UiChild(section, "Items").transform;
+                RectChild(section, "Gold").gameObject.AddComponent<Text>();
+                tab.tabs[i].tabInternalContent = RectChild(section, "Items");
             }
-            GameObject scroll = UiChild(go, "Scroll");
+            GameObject scroll = RectChild(go, "Scroll").gameObject;
             tab.scroll = scroll.AddComponent<ScrollRect>();
-            tab.scroll.content = (RectTransform)UiChild(scroll, "Content").transform;
+            tab.scroll.content = RectChild(scroll, "Content");
             tab.content = tab.scroll.content;
             TownFill(tab, go);
             return tab;

@@ -1,6 +1,6 @@
 // The start's parts for the calendar, the notebook, the wishlist and the credits among the managers' GUI, the
 // tutorial's scenes, and the town's cinematics. The notebook's sections are side panels chained left to right:
-// (hero inventory, showcase or chest) -> NotebookPanel -> WishlistPanel -> CalendarPanel.
+// (hero inventory or chest) -> NotebookPanel -> WishlistPanel -> CalendarPanel.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -71,9 +71,8 @@ namespace Start
             }
         }
 
-        static partial void AddManagersStory()
+        static partial void AddManagersStory(GUIManager gui)
         {
-            GUIManager gui = Object.FindObjectOfType<GUIManager>();
             GameObject canvas = gui.gameObject;
 
             if (TutorialSlot >= 0)
@@ -93,24 +92,10 @@ namespace Start
             {
                 heroPanel.notebookPanel = notebook;
                 heroPanel.right = notebook;
-                if (heroPanel.animatorRightHalfBook == null)
-                {
-                    // The book's right half beside the bag (the notebook's side): the item shown on it, its page
-                    // and the prompt of the trigger that turns to it (the tutorial lights those two up).
-                    GameObject half = Child(heroPanel.gameObject, "RightHalfBook", typeof(RectTransform), typeof(Animator));
-                    heroPanel.imageRightHalfBookItem = UiImage(half, "Item");
-                    UiImage(half, "Page");
-                    UiImage(half, "Prompt");
-                    heroPanel.animatorRightHalfBook = half.GetComponent<Animator>();
-                }
             }
             foreach (ChestInventoryPanel chestPanel in canvas.GetComponentsInChildren<ChestInventoryPanel>(true))
             {
                 chestPanel.right = notebook;
-            }
-            foreach (ShowcaseInventoryPanel showcasePanel in canvas.GetComponentsInChildren<ShowcaseInventoryPanel>(true))
-            {
-                showcasePanel.right = notebook;
             }
             notebook.gameObject.SetActive(true);
             wishlist.gameObject.SetActive(true);
@@ -398,10 +383,7 @@ namespace Start
             cinematics.workerMind = Actor(go, "Worker", "Worker");
             cinematics.worker = cinematics.workerMind.gameObject.AddComponent<WorkerCinematicActionable>();
             cinematics.worker.townCinematics = cinematics;
-            cinematics.workerMind.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-            cinematics.workerTrigger = cinematics.workerMind.gameObject.AddComponent<ActionTrigger>();
-            cinematics.workerTrigger.type = ActionTrigger.ActionTriggerType.instantActionTrigger;
-            cinematics.workerTrigger.actionableHolder = cinematics.workerMind.gameObject;
+            cinematics.workerTrigger = Trigger(cinematics.workerMind.gameObject, ActionTrigger.ActionTriggerType.instantActionTrigger, cinematics.workerMind.gameObject);
             cinematics.workerTrigger.onExecuteAction.AddListener(cinematics.worker.OnWillInteract);
             cinematics.workerMind.gameObject.SetActive(false);
 
@@ -410,12 +392,12 @@ namespace Start
             cinematics.unlockBossZenonMind.gameObject.SetActive(false);
 
             // Where they walk: by the shop, by the dungeons' gates and the houses of the staff the board hires.
-            cinematics.ShopAnimationOuterPoint = Point(go, "ShopOuterPoint", new Vector3(0f, -160f));
-            cinematics.ShopAnimationShopPoint = Point(go, "ShopPoint", new Vector3(0f, -80f));
-            cinematics.ShopAnimationShopCameraPoint = Point(go, "ShopCameraPoint", new Vector3(0f, -40f));
-            cinematics.unlockBossGranpaBegin = Point(go, "GranpaBegin", new Vector3(-200f, 300f));
-            cinematics.unlockBossGranpaEnd = Point(go, "GranpaEnd", new Vector3(-120f, 300f));
-            cinematics.willSpot = Point(go, "WillSpot", new Vector3(-80f, 300f));
+            cinematics.ShopAnimationOuterPoint = Child(go, "ShopOuterPoint", new Vector3(0f, -160f)).transform;
+            cinematics.ShopAnimationShopPoint = Child(go, "ShopPoint", new Vector3(0f, -80f)).transform;
+            cinematics.ShopAnimationShopCameraPoint = Child(go, "ShopCameraPoint", new Vector3(0f, -40f)).transform;
+            cinematics.unlockBossGranpaBegin = Child(go, "GranpaBegin", new Vector3(-200f, 300f)).transform;
+            cinematics.unlockBossGranpaEnd = Child(go, "GranpaEnd", new Vector3(-120f, 300f)).transform;
+            cinematics.willSpot = Child(go, "WillSpot", new Vector3(-80f, 300f)).transform;
             cinematics.willOffsetDoor = new Vector2(0f, -60f);
             cinematics.willOffsetDoor2 = new Vector2(0f, -120f);
             cinematics.updgradeShopPath = new List<Vector2> { new Vector2(0f, -160f), new Vector2(0f, -80f) };
@@ -450,8 +432,8 @@ namespace Start
             GameObject walkable = Child(outdoors, "WalkableCitizenPoints");
             for (int i = 0; i < 4; i++)
             {
-                Point(starts, "Point" + i, new Vector3(-150f + 100f * i, -60f));
-                Point(walkable, "Point" + i, new Vector3(-150f + 100f * i, -20f));
+                Child(starts, "Point" + i, new Vector3(-150f + 100f * i, -60f));
+                Child(walkable, "Point" + i, new Vector3(-150f + 100f * i, -20f));
             }
             // The elder lives in the village; the generator brings the others as the day's part changes.
             CitizenGenerator citizens = Child(outdoors, "CitizenGenerator").AddComponent<CitizenGenerator>();
@@ -466,30 +448,28 @@ namespace Start
             {
                 ItemMaster.Culture culture = GateCultures[i];
                 bool last = culture == ItemMaster.Culture.Unknown;
-                GameObject door = DungeonPart(entrances, culture + "Gate", last ? new Vector3(0f, 620f) : new Vector3(-300f + 200f * i, 500f), typeof(Animator), typeof(BoxCollider2D));
-                door.GetComponent<BoxCollider2D>().isTrigger = true;
-                ActionTrigger trigger = door.AddComponent<ActionTrigger>();
-                trigger.actionableHolder = door;
+                GameObject door = Child(entrances, culture + "Gate", last ? new Vector3(0f, 620f) : new Vector3(-300f + 200f * i, 500f), typeof(Animator));
+                ActionTrigger trigger = Trigger(door, ActionTrigger.ActionTriggerType.instantActionTrigger, door);
                 gate = door.AddComponent<WorldDungeonDoor>();
                 gate.dungeonType = culture;
-                gate.blockedGameObject = DungeonPart(door, "Blocked", Vector3.zero);
+                gate.blockedGameObject = Child(door, "Blocked");
                 gate.blockedGameObject.SetActive(false);
-                gate.pointToAbsorbPlayer = DungeonPart(door, "AbsorbPoint", new Vector3(0f, 8f)).transform;
-                gate.pointToSpawnPlayer = DungeonPart(door, "SpawnPoint", new Vector3(0f, -40f)).transform;
-                gate.warpParticleSystem = DungeonPart(door, "WarpParticles", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                gate.pointToAbsorbPlayer = Child(door, "AbsorbPoint", new Vector3(0f, 8f)).transform;
+                gate.pointToSpawnPlayer = Child(door, "SpawnPoint", new Vector3(0f, -40f)).transform;
+                gate.warpParticleSystem = Child(door, "WarpParticles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
                 trigger.onExecuteAction.AddListener(gate.AbsorbPlayerAndTeleportPlayerToDungeon);
                 if (!last)
                 {
-                    DungeonPart(door, culture + "Lock", new Vector3(0f, 30f), typeof(SpriteRenderer));
+                    Child(door, culture + "Lock", new Vector3(0f, 30f), typeof(SpriteRenderer));
                 }
                 // The last gate opens by the bosses beaten, not as the hero comes near.
                 gate.openByDistance = !last;
             }
 
-            TravelToDungeonZone toGates = DungeonPart(outdoors, "TravelToDungeonZone", new Vector3(0f, 250f), typeof(BoxCollider2D)).AddComponent<TravelToDungeonZone>();
+            TravelToDungeonZone toGates = Child(outdoors, "TravelToDungeonZone", new Vector3(0f, 250f), typeof(BoxCollider2D)).AddComponent<TravelToDungeonZone>();
             toGates.GetComponent<BoxCollider2D>().isTrigger = true;
-            toGates.reeturnPoint = DungeonPart(outdoors, "ReturnFromDungeonsPoint", new Vector3(0f, 220f));
-            DungeonPart(entrances, "TravelToVillageZone", new Vector3(0f, 360f), typeof(BoxCollider2D)).AddComponent<TravelToVillageZone>()
+            toGates.reeturnPoint = Child(outdoors, "ReturnFromDungeonsPoint", new Vector3(0f, 220f));
+            Child(entrances, "TravelToVillageZone", new Vector3(0f, 360f), typeof(BoxCollider2D)).AddComponent<TravelToVillageZone>()
                 .GetComponent<BoxCollider2D>().isTrigger = true;
             return gate;
         }
@@ -538,13 +518,13 @@ namespace Start
             ending.Cops2 = Child(ending.endGameCops, "Cops2");
             ending.Cops2.SetActive(false);
 
-            ending.cameraInitialPos = Point(go, "CameraInitialPos", new Vector3(0f, 500f));
-            ending.willWalkToSpot = Point(go, "WillWalkToSpot", new Vector3(0f, 560f));
-            ending.ultraCopMoveTowards = Point(go, "UltraCopMoveTowards", new Vector3(20f, 560f));
-            ending.willCopSpot = Point(go, "WillCopSpot", new Vector3(-40f, 500f));
-            ending.granpaCopSpot = Point(go, "GranpaCopSpot", new Vector3(-70f, 500f));
-            ending.willEndSpot = Point(go, "WillEndSpot", new Vector3(0f, 300f));
-            ending.granpaEndSpot = Point(go, "GranpaEndSpot", new Vector3(-30f, 300f));
+            ending.cameraInitialPos = Child(go, "CameraInitialPos", new Vector3(0f, 500f)).transform;
+            ending.willWalkToSpot = Child(go, "WillWalkToSpot", new Vector3(0f, 560f)).transform;
+            ending.ultraCopMoveTowards = Child(go, "UltraCopMoveTowards", new Vector3(20f, 560f)).transform;
+            ending.willCopSpot = Child(go, "WillCopSpot", new Vector3(-40f, 500f)).transform;
+            ending.granpaCopSpot = Child(go, "GranpaCopSpot", new Vector3(-70f, 500f)).transform;
+            ending.willEndSpot = Child(go, "WillEndSpot", new Vector3(0f, 300f)).transform;
+            ending.granpaEndSpot = Child(go, "GranpaEndSpot", new Vector3(-30f, 300f)).transform;
             ending.initialVillagersAnimation = Child(go, "InitialVillagers").AddComponent<EndSceneVillagerAnimation>();
             ending.disperseCopsAnimation = Child(go, "DisperseCops").AddComponent<EndSceneVillagerAnimation>();
             ending.copsDispersingPeopleAnimation = Child(go, "CopsDispersingPeople").AddComponent<EndSceneVillagerAnimation>();
@@ -579,11 +559,11 @@ namespace Start
             scene.willMind.transform.localPosition = new Vector3(-200f, -40f);
             scene.tomoMind = Actor(go, "Tomo", "Tomo");
             scene.tomoMind.transform.localPosition = new Vector3(-100f, -40f);
-            scene.willPoint1 = Point(go, "WillPoint1", new Vector3(-120f, -40f));
-            scene.willPoint2 = Point(go, "WillPoint2", new Vector3(100f, -40f));
-            scene.tomoPoint2 = Point(go, "TomoPoint2", new Vector3(130f, -40f));
-            scene.cameraPoint = Point(go, "CameraPoint", new Vector3(-100f, 0f));
-            scene.cameraPoint2 = Point(go, "CameraPoint2", new Vector3(100f, 0f));
+            scene.willPoint1 = Child(go, "WillPoint1", new Vector3(-120f, -40f)).transform;
+            scene.willPoint2 = Child(go, "WillPoint2", new Vector3(100f, -40f)).transform;
+            scene.tomoPoint2 = Child(go, "TomoPoint2", new Vector3(130f, -40f)).transform;
+            scene.cameraPoint = Child(go, "CameraPoint", new Vector3(-100f, 0f)).transform;
+            scene.cameraPoint2 = Child(go, "CameraPoint2", new Vector3(100f, 0f)).transform;
             scene.willSword = Resources.Load<RuntimeAnimatorController>("Citizens/WillSword");
             scene.tomoSword = Resources.Load<RuntimeAnimatorController>("Citizens/TomoSword");
         }
@@ -593,8 +573,8 @@ namespace Start
         {
             TrailerScene3 scene = go.AddComponent<TrailerScene3>();
             scene.animator = go.AddComponent<Animator>();
-            scene.camPos1 = Point(go, "CamPos1", new Vector3(0f, 420f));
-            scene.camPos2 = Point(go, "CamPos2", new Vector3(0f, 560f));
+            scene.camPos1 = Child(go, "CamPos1", new Vector3(0f, 420f)).transform;
+            scene.camPos2 = Child(go, "CamPos2", new Vector3(0f, 560f)).transform;
         }
 
         // A townsperson, talked to through his trigger. The cinematics copy the elder (same looks) and hide him
@@ -603,16 +583,8 @@ namespace Start
         {
             ActorParts(go, name, controller);
             go.AddComponent<Citizen>();
-            ActionTrigger talk = DungeonPart(go, "Talk", Vector3.zero, typeof(BoxCollider2D)).AddComponent<ActionTrigger>();
-            talk.GetComponent<BoxCollider2D>().isTrigger = true;
+            Trigger(Child(go, "Talk"), ActionTrigger.ActionTriggerType.instantActionTrigger);
             return go;
-        }
-
-        static Transform Point(GameObject parent, string name, Vector3 position)
-        {
-            Transform point = Child(parent, name).transform;
-            point.localPosition = position;
-            return point;
         }
 
         /// <summary>

@@ -23,9 +23,6 @@ namespace Start
         /// </summary>
         public static bool DebugTools;
 
-        // The editor's grid: a pixel of the tile view is a unit of the room (20 x 11 tiles of 24).
-        const int EditorTilesX = 20, EditorTilesY = 11, EditorTileSize = 24;
-
         static partial void RegisterTools()
         {
             SceneManager.RegisterBuilder(RoomEditorScene, BuildRoomEditor);
@@ -44,7 +41,7 @@ namespace Start
                 go.AddComponent<RectTransform>();
                 go.AddComponent<Image>();
                 go.AddComponent<Button>();
-                go.AddComponent<DungeonRoomEditorButton>().textHolder = ToolPart(go, "Text", typeof(Text)).GetComponent<Text>();
+                go.AddComponent<DungeonRoomEditorButton>().textHolder = Child(go, "Text", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
             });
             Prefab.Make("RoomEditor/EnemyButton", go => go.AddComponent<RoomEditorEnemyButton>().image = ToolImage(go));
             Prefab.Make("RoomEditor/ObstacleButton", go => go.AddComponent<RoomEditorObstacleButton>().image = ToolImage(go));
@@ -55,19 +52,19 @@ namespace Start
                 RoomEditorPrefabInRoom prefab = go.AddComponent<RoomEditorPrefabInRoom>();
                 prefab.image = ToolImage(go);
                 prefab.button = go.AddComponent<Button>();
-                GameObject info = ToolPart(go, "Info");
+                GameObject info = Child(go, "Info", typeof(RectTransform));
                 info.SetActive(false);
                 prefab.infoHolder = (RectTransform)info.transform;
-                prefab.X = ToolPart(info, "X", typeof(InputField)).GetComponent<InputField>();
-                prefab.Y = ToolPart(info, "Y", typeof(InputField)).GetComponent<InputField>();
+                prefab.X = Child(info, "X", typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
+                prefab.Y = Child(info, "Y", typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
             });
             Prefab.Make("RoomEditor/Tile", go =>
             {
                 go.AddComponent<RectTransform>();
                 go.AddComponent<Canvas>();
                 RoomEditorTileButton tile = go.AddComponent<RoomEditorTileButton>();
-                tile.obstacleImage = ToolPart(go, "Obstacle", typeof(Image)).GetComponent<Image>();
-                tile.enemyImage = ToolPart(go, "Enemy", typeof(Image)).GetComponent<Image>();
+                tile.obstacleImage = Child(go, "Obstacle", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+                tile.enemyImage = Child(go, "Enemy", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
             });
         }
 
@@ -75,23 +72,22 @@ namespace Start
         /// HUDDebug (the debug overlay and shortcuts) and the console debug panel it opens and closes as
         /// GameManager.consoleDebug says, under the GUI canvas, closed until then.
         /// </summary>
-        static partial void AddManagersTools()
+        static partial void AddManagersTools(GameManager gameManager, GUIManager gui)
         {
-            Object.FindObjectOfType<GameManager>().debug = DebugTools;
-            GUIManager gui = Object.FindObjectOfType<GUIManager>();
+            gameManager.debug = DebugTools;
 
-            GameObject panelObject = ToolPart(gui.gameObject, "ConsoleDebugPanel");
+            GameObject panelObject = Child(gui.gameObject, "ConsoleDebugPanel", typeof(RectTransform));
             panelObject.SetActive(false);
             MoonlighterConsoleDebugPanel panel = panelObject.AddComponent<MoonlighterConsoleDebugPanel>();
-            panel.shopSelector = ToolPart(panelObject, "Shop", typeof(Dropdown)).GetComponent<Dropdown>();
-            panel.starterPackSelector = ToolPart(panelObject, "StarterPack", typeof(Dropdown)).GetComponent<Dropdown>();
-            panel.teleportToSelector = ToolPart(panelObject, "TeleportTo", typeof(Dropdown)).GetComponent<Dropdown>();
-            panel.itemGiverPageSelector = ToolPart(panelObject, "ItemPage", typeof(Dropdown)).GetComponent<Dropdown>();
-            panel.itemGiverFullStackCheck = ToolPart(panelObject, "FullStack", typeof(Toggle)).GetComponent<Toggle>();
-            panel.enemySpawnerPageSelector = ToolPart(panelObject, "EnemyPage", typeof(Dropdown)).GetComponent<Dropdown>();
-            panel.itemGiverHolder = ToolPart(panelObject, "ItemGiver").transform;
+            panel.shopSelector = Child(panelObject, "Shop", typeof(RectTransform), typeof(Dropdown)).GetComponent<Dropdown>();
+            panel.starterPackSelector = Child(panelObject, "StarterPack", typeof(RectTransform), typeof(Dropdown)).GetComponent<Dropdown>();
+            panel.teleportToSelector = Child(panelObject, "TeleportTo", typeof(RectTransform), typeof(Dropdown)).GetComponent<Dropdown>();
+            panel.itemGiverPageSelector = Child(panelObject, "ItemPage", typeof(RectTransform), typeof(Dropdown)).GetComponent<Dropdown>();
+            panel.itemGiverFullStackCheck = Child(panelObject, "FullStack", typeof(RectTransform), typeof(Toggle)).GetComponent<Toggle>();
+            panel.enemySpawnerPageSelector = Child(panelObject, "EnemyPage", typeof(RectTransform), typeof(Dropdown)).GetComponent<Dropdown>();
+            panel.itemGiverHolder = Child(panelObject, "ItemGiver", typeof(RectTransform)).transform;
             panel.itemGiverButtons = GridButtons(panel.itemGiverHolder, 4, 5);
-            panel.enemySpawnerHolder = ToolPart(panelObject, "EnemySpawner").transform;
+            panel.enemySpawnerHolder = Child(panelObject, "EnemySpawner", typeof(RectTransform)).transform;
             panel.enemySpawnerButtons = GridButtons(panel.enemySpawnerHolder, 3, 4);
             panel.firstSelectedGameObject = panel.itemGiverButtons[0].button.gameObject;
 
@@ -107,15 +103,15 @@ namespace Start
             var buttons = new List<MoonlighterConsoleDebugPanel.GridButtonReferences>();
             for (int i = 0; i < rows; i++)
             {
-                GameObject row = ToolPart(holder.gameObject, "Row" + i);
+                GameObject row = Child(holder.gameObject, "Row" + i, typeof(RectTransform));
                 for (int j = 0; j < columns; j++)
                 {
-                    GameObject button = ToolPart(row, "Button" + j, typeof(Button));
+                    GameObject button = Child(row, "Button" + j, typeof(RectTransform), typeof(Button));
                     buttons.Add(new MoonlighterConsoleDebugPanel.GridButtonReferences
                     {
                         button = button.GetComponent<Button>(),
-                        image = ToolPart(button, "Icon", typeof(Image)).GetComponent<Image>(),
-                        text = ToolPart(button, "Label", typeof(Text)).GetComponent<Text>()
+                        image = Child(button, "Icon", typeof(RectTransform), typeof(Image)).GetComponent<Image>(),
+                        text = Child(button, "Label", typeof(RectTransform), typeof(Text)).GetComponent<Text>()
                     });
                 }
             }
@@ -134,7 +130,7 @@ namespace Start
 
             // The test play's navigation area, which the dungeon manager moves from room to room.
             GameObject polyNav = new GameObject("PolyNav");
-            polyNav.AddComponent<BoxCollider2D>().size = new Vector2(EditorTilesX * EditorTileSize, EditorTilesY * EditorTileSize);
+            polyNav.AddComponent<BoxCollider2D>().size = new Vector2(RoomFloorWidth, RoomFloorHeight);
             polyNav.AddComponent<PolyNav2D>();
 
             GameObject root = new GameObject("DungeonRoomEditor", typeof(RectTransform));
@@ -150,30 +146,31 @@ namespace Start
             editor.enemyInRoomPrefab = Resources.Load<GameObject>("RoomEditor/EnemyInRoom");
             editor.tilePrefab = Resources.Load<GameObject>("RoomEditor/Tile");
 
-            editor.RoomsHolder = ToolRect(root, "Rooms");
-            editor.enemiesHolder = ToolRect(root, "Enemies");
-            editor.obstaclesHolder = ToolRect(root, "Obstacles");
-            editor.PrefabsHolder = ToolRect(root, "Prefabs");
+            editor.RoomsHolder = RectChild(root, "Rooms");
+            editor.enemiesHolder = RectChild(root, "Enemies");
+            editor.obstaclesHolder = RectChild(root, "Obstacles");
+            editor.PrefabsHolder = RectChild(root, "Prefabs");
             foreach (RectTransform menu in new[] { editor.enemiesHolder, editor.obstaclesHolder, editor.PrefabsHolder })
             {
-                ToolRect(menu.gameObject, "Content");
+                RectChild(menu.gameObject, "Content");
                 menu.gameObject.SetActive(false);
             }
-            GameObject cultures = ToolPart(root, "Cultures");
+            GameObject cultures = Child(root, "Cultures", typeof(RectTransform));
             foreach (ItemMaster.Culture culture in new[] { ItemMaster.Culture.Golem, ItemMaster.Culture.Forest, ItemMaster.Culture.Desert, ItemMaster.Culture.Tech })
             {
-                RoomEditorCultureButton button = ToolPart(cultures, culture.ToString(), typeof(Button)).AddComponent<RoomEditorCultureButton>();
+                RoomEditorCultureButton button = Child(cultures, culture.ToString(), typeof(RectTransform), typeof(Button)).AddComponent<RoomEditorCultureButton>();
                 button.culture = culture;
                 button.roomEditor = editor;
             }
-            editor.tilesHolder = ToolRect(root, "Tiles");
+            editor.tilesHolder = RectChild(root, "Tiles");
             editor.tilesHolder.gameObject.AddComponent<GridLayoutGroup>();
-            editor.tilesHolder.sizeDelta = new Vector2(EditorTilesX * EditorTileSize, EditorTilesY * EditorTileSize);
-            editor.prefabsInRoomHolder = ToolRect(root, "PrefabsInRoom");
+            // A pixel of the tile view is a unit of the room.
+            editor.tilesHolder.sizeDelta = new Vector2(RoomFloorWidth, RoomFloorHeight);
+            editor.prefabsInRoomHolder = RectChild(root, "PrefabsInRoom");
 
-            editor.inputRoomName = ToolPart(root, "RoomName", typeof(InputField)).GetComponent<InputField>();
-            editor.inputWeight = ToolPart(root, "Weight", typeof(InputField)).GetComponent<InputField>();
-            editor.packSlider = ToolPart(root, "Pack", typeof(Slider)).GetComponent<Slider>();
+            editor.inputRoomName = Child(root, "RoomName", typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
+            editor.inputWeight = Child(root, "Weight", typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
+            editor.packSlider = Child(root, "Pack", typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();
             editor.level1 = ToolToggle(root, "Level1");
             editor.level2 = ToolToggle(root, "Level2");
             editor.level3 = ToolToggle(root, "Level3");
@@ -193,23 +190,9 @@ namespace Start
             editor.chestSprite = Resources.Load<Sprite>("RoomEditor/Chest");
         }
 
-        static GameObject ToolPart(GameObject parent, string name, params System.Type[] components)
-        {
-            GameObject part = new GameObject(name, typeof(RectTransform));
-            foreach (System.Type component in components)
-                part.AddComponent(component);
-            part.transform.SetParent(parent.transform, false);
-            return part;
-        }
-
-        static RectTransform ToolRect(GameObject parent, string name)
-        {
-            return (RectTransform)ToolPart(parent, name).transform;
-        }
-
         static Toggle ToolToggle(GameObject parent, string name)
         {
-            return ToolPart(parent, name, typeof(Toggle)).GetComponent<Toggle>();
+            return Child(parent, name, typeof(RectTransform), typeof(Toggle)).GetComponent<Toggle>();
         }
 
         static Image ToolImage(GameObject go)

@@ -10,8 +10,6 @@ namespace Start
 {
     public static partial class Scenes
     {
-        const int TutorialRoomTiles = 20;
-
         static void RegisterTutorial()
         {
             GameObject willInDungeon = Prefab.Make("Tutorial/WillStartAnimation", go => BuildTutorialAnimation(go, "Scene2", "Scene5"));
@@ -19,10 +17,10 @@ namespace Start
             GameObject entrance = Prefab.Make("Tutorial/DungeonEntrance", go =>
             {
                 // Where the hero lies (child 0) and where the old man comes from, with the two points he walks to.
-                DungeonPart(go, "WillSpot", new Vector3(0f, 200f));
-                GameObject oldManSpot = DungeonPart(go, "OldManSpot", new Vector3(120f, 120f));
-                DungeonPart(oldManSpot, "Near", new Vector3(-60f, 60f));
-                DungeonPart(oldManSpot, "Beside", new Vector3(-100f, 80f));
+                Child(go, "WillSpot", new Vector3(0f, 200f));
+                GameObject oldManSpot = Child(go, "OldManSpot", new Vector3(120f, 120f));
+                Child(oldManSpot, "Near", new Vector3(-60f, 60f));
+                Child(oldManSpot, "Beside", new Vector3(-100f, 80f));
             });
             Prefab.Make("Tutorial/Scenes/Scene1", go =>
             {
@@ -42,7 +40,7 @@ namespace Start
                 {
                     BuildTutorialAnimation(bed, "Scene_9_3");
                     // Where the hero gets up, in front of the bed.
-                    DungeonPart(bed, "WillStartPoint", new Vector3(0f, -30f));
+                    Child(bed, "WillStartPoint", new Vector3(0f, -30f));
                 });
                 scene.greenOldManPrefab = oldMan;
                 scene.greenOldManReferencePrefab = Prefab.Make("Tutorial/GreenOldManSitting", sitting => BuildTutorialAnimation(sitting, "StandFromBed"));
@@ -76,15 +74,14 @@ namespace Start
             SMAnimatorHandler handler = go.AddComponent<SMAnimatorHandler>();
             handler.names = new List<string>(states);
             handler.nameHashes = handler.names.ConvertAll(Animator.StringToHash);
-            DungeonPart(go, "Art", Vector3.zero, typeof(SpriteRenderer));
+            Child(go, "Art", typeof(SpriteRenderer));
         }
 
         // The old man who guides the tutorial: a scripted figure the hero talks to through his trigger.
         static void BuildGreenOldMan(GameObject go)
         {
             ActorParts(go, "GreenGrandpa", "GreenGrandpa");
-            go.AddComponent<BoxCollider2D>().isTrigger = true;
-            go.AddComponent<ActionTrigger>();
+            Trigger(go, ActionTrigger.ActionTriggerType.instantActionTrigger);
         }
 
         /// <summary>
@@ -96,23 +93,23 @@ namespace Start
         static void BuildFirstTutorialDungeon(GameObject go)
         {
             List<DungeonRoom> rooms = BuildTutorialRooms(go, 0, 1, 2, 3, 5, 4, 6, 7);
-            GameObject scroll = DungeonPart(rooms[0].transform.GetChild(1).gameObject, "Scroll", new Vector3(0f, 40f), typeof(Animator));
-            DungeonPart(scroll, "Particles", Vector3.zero, typeof(ParticleSystem));
+            GameObject scroll = Child(rooms[0].transform.GetChild(1).gameObject, "Scroll", new Vector3(0f, 40f), typeof(Animator));
+            Child(scroll, "Particles", typeof(ParticleSystem));
 
             DungeonRoomInfo.EnemyPack slime = new DungeonRoomInfo.EnemyPack();
-            slime.spawns.Add(new DungeonRoomInfo.EnemySpawn { index = 5 * TutorialRoomTiles + 14, enemy = new PrefabSpawnInfo { name = "GolemSlime" } });
+            slime.spawns.Add(new DungeonRoomInfo.EnemySpawn { index = 5 * (RoomFloorWidth / RoomTileSize) + 14, enemy = new PrefabSpawnInfo { name = "GolemSlime" } });
             rooms[4].roomInfo.enemiesSpawnPacks = new List<DungeonRoomInfo.EnemyPack> { slime };
 
-            DungeonPart(rooms[5].transform.GetChild(4).gameObject, "PotionSpot", new Vector3(40f, 0f));
+            Child(rooms[5].transform.GetChild(4).gameObject, "PotionSpot", new Vector3(40f, 0f));
 
             for (int i = 0; i < 2; i++)
             {
-                GameObject warp = DungeonPart(rooms[7].transform.GetChild(3).gameObject, "Warp" + i, new Vector3(-120f + 240f * i, 40f), typeof(Animator));
+                GameObject warp = Child(rooms[7].transform.GetChild(3).gameObject, "Warp" + i, new Vector3(-120f + 240f * i, 40f), typeof(Animator));
                 EnemyWarpSpawner spawner = warp.AddComponent<EnemyWarpSpawner>();
                 spawner.golemSpawnNamesPack = new List<string> { "GolemSlime" };
                 spawner.enemiesToSpawn = -1;
                 spawner.maxConcurrentEnemies = 2;
-                spawner.spawnEffect = DungeonPart(warp, "Effect", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                spawner.spawnEffect = Child(warp, "Effect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             }
         }
 
@@ -124,27 +121,24 @@ namespace Start
         {
             List<DungeonRoom> rooms = BuildTutorialRooms(go, 0, 1, 2, 3, 4, 5, 6);
             DungeonRoomInfo.EnemyPack slimes = new DungeonRoomInfo.EnemyPack();
-            slimes.spawns.Add(new DungeonRoomInfo.EnemySpawn { index = 4 * TutorialRoomTiles + 6, enemy = new PrefabSpawnInfo { name = "GolemSlime" } });
+            slimes.spawns.Add(new DungeonRoomInfo.EnemySpawn { index = 4 * (RoomFloorWidth / RoomTileSize) + 6, enemy = new PrefabSpawnInfo { name = "GolemSlime" } });
             rooms[2].roomInfo.enemiesSpawnPacks = new List<DungeonRoomInfo.EnemyPack> { slimes };
 
             GameObject camp = rooms[6].transform.GetChild(3).gameObject;
-            GameObject characters = DungeonPart(camp, "Characters", new Vector3(0f, 40f));
+            GameObject characters = Child(camp, "Characters", new Vector3(0f, 40f));
             CampFigure<CrazyPeteChecker>(characters, "Pete", new Vector3(-30f, 0f), "SendOnClickPete");
             CampFigure<CrazyPeteChecker>(characters, "Minion", new Vector3(30f, 0f), "SendOnClickMinion");
-            DungeonPart(camp, "Campfire", new Vector3(0f, 0f), typeof(SpriteRenderer));
-            DungeonPart(camp, "VineSpot", new Vector3(-80f, -40f));
-            DungeonPart(camp, "RootSpot", new Vector3(0f, -60f));
-            DungeonPart(camp, "TeethstoneSpot", new Vector3(80f, -40f));
+            Child(camp, "Campfire", new Vector3(0f, 0f), typeof(SpriteRenderer));
+            Child(camp, "VineSpot", new Vector3(-80f, -40f));
+            Child(camp, "RootSpot", new Vector3(0f, -60f));
+            Child(camp, "TeethstoneSpot", new Vector3(80f, -40f));
         }
 
         static void CampFigure<T>(GameObject parent, string name, Vector3 position, string onAction) where T : Component
         {
-            GameObject figure = DungeonPart(parent, name, position, typeof(SpriteRenderer), typeof(BoxCollider2D));
-            figure.GetComponent<BoxCollider2D>().isTrigger = true;
+            GameObject figure = Child(parent, name, position, typeof(SpriteRenderer));
             T checker = figure.AddComponent<T>();
-            ActionTrigger trigger = figure.AddComponent<ActionTrigger>();
-            trigger.actionableHolder = figure;
-            Calls(trigger, checker, onAction);
+            Calls(Trigger(figure, ActionTrigger.ActionTriggerType.instantActionTrigger, figure), checker, onAction);
         }
 
         /// <summary>
@@ -159,7 +153,7 @@ namespace Start
             for (int i = 0; i < count; i++)
             {
                 int index = System.Array.IndexOf(path, i);
-                GameObject roomObject = DungeonPart(go, "Room" + i, new Vector3(RoomFloorWidth * 1.5f * index, 0f));
+                GameObject roomObject = Child(go, "Room" + i, new Vector3(RoomFloorWidth * 1.5f * index, 0f));
                 DungeonRoom room = roomObject.AddComponent<DungeonRoom>();
                 room.roomInfo = new DungeonRoomInfo { culture = ItemMaster.Culture.Golem, name = "Tutorial_" + i, canContainChampion = false };
                 room.isInit = index == 0;
@@ -167,22 +161,16 @@ namespace Start
                 BuildRoomParts(roomObject, room, side =>
                 {
                     bool joined = side == DungeonLevelBlueprint.West && index > 0 || side == DungeonLevelBlueprint.East && index < count - 1;
-                    return joined ? DungeonPart(roomObject.transform.Find("Doors").gameObject, DoorSides[side] + "Door", Vector3.zero,
-                        typeof(BoxCollider2D), typeof(Animator)).AddComponent<DungeonDoor>() : null;
+                    return joined ? RoomDoor<DungeonDoor>(roomObject, side) : null;
                 });
-                DungeonPart(roomObject, "Props", Vector3.zero).transform.SetSiblingIndex(3);
-                DungeonPart(roomObject, "Spots", Vector3.zero).transform.SetSiblingIndex(4);
+                Child(roomObject, "Props").transform.SetSiblingIndex(3);
+                Child(roomObject, "Spots").transform.SetSiblingIndex(4);
                 rooms.Add(room);
             }
 
             for (int i = 0; i + 1 < count; i++)
             {
-                DungeonDoor east = rooms[path[i]].roomDoors[DungeonLevelBlueprint.East];
-                DungeonDoor west = rooms[path[i + 1]].roomDoors[DungeonLevelBlueprint.West];
-                east.destinationRoom = west.doorRoom;
-                east.playerEnterDestinyRoomPoint = west.transform.Find("EnterPoint");
-                west.destinationRoom = east.doorRoom;
-                west.playerEnterDestinyRoomPoint = east.transform.Find("EnterPoint");
+                DungeonGenerator.Join(rooms[path[i]].roomDoors[DungeonLevelBlueprint.East], rooms[path[i + 1]].roomDoors[DungeonLevelBlueprint.West]);
             }
             return rooms;
         }

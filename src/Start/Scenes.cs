@@ -20,8 +20,6 @@ namespace Start
             RegisterOptions();
             RegisterStory();
             RegisterTools();
-            RegisterMisc();
-            RegisterHero();
         }
 
         static void BuildReviewScreen()
@@ -44,27 +42,23 @@ namespace Start
         // The options screens' prefabs (Scenes.Options.cs).
         static partial void RegisterOptions();
 
-        // Parts that other builders put into a scene: the HUD and camera objects that live with the managers, in
-        // the town and in the dungeon (Scenes.Hud.cs); the shop and the village in the town (Scenes.Shop.cs);
+        // Parts that other builders put into a scene: the HUD and camera objects that live with the managers and
+        // the camera's areas in the town (Scenes.Hud.cs); the shop and the village in the town (Scenes.Shop.cs);
         // the options screens among the managers' GUI (Scenes.Options.cs).
-        static partial void AddManagersHud();
+        static partial void AddManagersHud(GUIManager gui);
         static partial void AddTownHud();
-        static partial void AddDungeonHud();
         static partial void AddShop();
-        static partial void AddManagersOptions();
+        static partial void AddManagersOptions(GUIManager gui);
 
         // The town's people and their panels (Scenes.Shop.cs), the calendar, tutorials, cinematics, notebook and
         // achievements (Scenes.Story.cs), the room editor and the debug tools (Scenes.Tools.cs), languages,
         // sound, analytics and bundles (Scenes.Misc.cs).
         static partial void RegisterStory();
         static partial void RegisterTools();
-        static partial void RegisterMisc();
-        static partial void RegisterHero();
-        static partial void AddManagersTown();
-        static partial void AddManagersStory();
-        static partial void AddManagersTools();
+        static partial void AddManagersTown(GUIManager gui);
+        static partial void AddManagersStory(GUIManager gui);
+        static partial void AddManagersTools(GameManager gameManager, GUIManager gui);
         static partial void AddManagersMisc();
         static partial void AddTownStory();
-        static partial void AddDungeonStory();
     }
 }
