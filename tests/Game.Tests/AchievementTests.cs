@@ -11,9 +11,6 @@ namespace Game.Tests
     {
         static void PlayTown()
         {
-            // A program has one CultureManager for its whole run; each test's world makes its own, and those of
-            // earlier tests would still hear the hero's (static) pick-up event.
-            typeof(HeroMerchantInventory).GetField("OnItemAddedToInventory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             TestGame.PlayTown(0, () => HeroMerchant.Instance != null);
         }
 

@@ -8,13 +8,6 @@ namespace Game.Tests
     {
         internal static void PlayTown()
         {
-            // A program has one world; each test makes its own, so what earlier worlds left in static places goes:
-            // the panels still listening to the slots' (static) selection, and the shopkeepers' shared dialogs
-            // (made once a program; their first Start hides them, which clears the selection), as TownTests does.
-            InventorySlotGUI.OnSlotSelected = null;
-            InventorySlotGUI.OnSlotDeselected = null;
-            foreach (string field in new[] { "_dialog", "_optionsDialog", "_dialogResource", "_optionsResource" })
-                typeof(ShopkeeperInteractive).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             TestGame.PlayTown(0, () => GUIManager.Instance.canOpenPanels && Object.FindObjectOfType<OptionsDialog>() != null);
             EngineLoop.Run(2);
         }

@@ -61,17 +61,31 @@ namespace Game.Tests
 
         // A program runs Platform.Init once; tests start the game many times in one process, so the platform's
         // controllers (destroyed with the world) are dropped at each reset and made again by the next GameManager.
-        // So are the handlers that a finished game's objects left on static events (the hero skips unsubscribing
-        // once the GameManager is gone): they would act in the next. The game's random draws start from the same
-        // seed, so that each run of a test takes the same path.
+        // So are the handlers that a finished game's objects left on the game's static events (the hero skips
+        // unsubscribing once the GameManager is gone): they would act in the next world, or fail before its own
+        // handlers are called; so are the dialogs the shopkeepers share through static fields (kept for a program's
+        // whole run under the managers' canvas). The game's random draws start from the same seed, so that each run
+        // of a test takes the same path.
         static TestGame()
         {
+            var staticEvents = new System.Collections.Generic.List<FieldInfo>();
+            foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+            {
+                if (type.ContainsGenericParameters) continue;
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly
+                        && (field.Name.StartsWith("On") || type.GetEvent(field.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic) != null))
+                        staticEvents.Add(field);
+                }
+            }
             EngineLoop.Resetting += () =>
             {
                 UnityEngine.Random.InitState(0);
                 typeof(EvsaLin.Platforms.Platform).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-                WorldDungeonDoor.OnDungeonPortalActivate = null;
-                typeof(DungeonGenerator).GetField("OnGeneratedDungeon", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                foreach (FieldInfo field in staticEvents) field.SetValue(null, null);
+                foreach (string field in new[] { "_dialog", "_optionsDialog", "_dialogResource", "_optionsResource" })
+                    typeof(ShopkeeperInteractive).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             };
         }
     }

@@ -10,10 +10,6 @@ namespace Game.Tests
         // A new slot played in the town, as the start's --slot N does.
         internal static void PlayTown()
         {
-            // The shopkeepers share their dialogs through static fields, kept for the program's whole run
-            // under the managers' canvas; each test's world is new, so they are made again.
-            foreach (string field in new[] { "_dialog", "_optionsDialog", "_dialogResource", "_optionsResource" })
-                typeof(ShopkeeperInteractive).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             TestGame.PlayTown(0, () => ShopManager.Instance != null && ShopManager.Instance.references != null);
             EngineLoop.Run(5);
             Random.InitState(7);

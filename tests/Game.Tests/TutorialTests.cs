@@ -36,11 +36,9 @@ namespace Game.Tests
             EngineLoop.Run(2);
         }
 
-        // A data folder whose slot 0 is a new game changed by hand, saved from the main menu (what earlier worlds
-        // left listening to the hero's death goes first: a program has one world).
+        // A data folder whose slot 0 is a new game changed by hand, saved from the main menu.
         static string SavedSlot(System.Action<GameSlot> change)
         {
-            typeof(HeroMerchant).GetField("OnDie", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             string folder = TestGame.Start();
             TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
                 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == GameManager.MainMenuScene, 900, "the main menu");
