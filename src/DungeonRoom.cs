@@ -514,9 +514,10 @@ public class DungeonRoom : MonoBehaviour
         UpdateMinimapRoom();
     }
 
+    // Doors open and close while the floor is built, before the minimap has drawn it (LoadDungeonGraphics).
     void UpdateMinimapRoom()
     {
-        if (HUDManager.Instance && HUDManager.Instance.minimap)
+        if (HUDManager.Instance && HUDManager.Instance.minimap && HUDManager.Instance.minimap.minimapGraphics != null)
             HUDManager.Instance.minimap.UpdateRoom(this);
     }
 

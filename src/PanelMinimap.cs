@@ -167,7 +167,7 @@ public class MinimapPanel : Panel
 
     public void UpdateRoom(DungeonRoom room)
     {
-        if (minimapGraphics != null && minimapGraphics.ContainsKey(room))
+        if (minimapGraphics.ContainsKey(room))
         {
             MinimapRoom iconTarget = minimapGraphics[room];
             // Assigning the property also updates or hides the icon image.
