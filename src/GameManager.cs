@@ -671,8 +671,14 @@ public class GameManager : MonoBehaviour
             OnTownLoaded();
         }
 
+        // Behind the loading panel, the loading ends with the panel's fade (DungeonLoadingPanel.Disable): until
+        // then the panel holds the GUI, and a trip started sooner would find no loading panel to generate its floor.
+        bool behindLoadingPanel = GUIManager.Instance.currentInventory == GUIManager.Instance.dungeonLoadingPanel;
         GUIManager.Instance.DisableCurrentPanel();
-        NotLoadingScene = true;
+        if (!behindLoadingPanel)
+        {
+            NotLoadingScene = true;
+        }
 
         if (onLoaded != null)
         {

@@ -232,12 +232,17 @@ namespace Game.Tests
             DungeonResultsPanel panel = OpenResults(false, "PENDANT");
             Assert.Equal(loot, panel.resultSlots[12].itemStack);
 
-            PressAndWait(KeyCode.Backspace, () => GameManager.Instance.IsTownSceneLoaded());
+            Input.PressKey(KeyCode.Backspace);
+            TestGame.RunUntil(() => GameManager.Instance.IsTownSceneLoaded() && GameManager.Instance.NotLoadingScene, 900, "the town");
             Assert.Equal("Town", TestGame.ActiveScene);
             Assert.Equal(loot, hero.heroMerchantInventory.GetItem(12));
             Assert.Equal(3, loot.Quantity);
             Assert.Equal(1f, Time.timeScale);
             Assert.False(panel.IsActive());
+
+            // Straight back through the gate, as soon as the town is there: the next trip has its floor.
+            WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
+            Assert.NotEmpty(TestGame.WaitForFloor("the second trip").dungeonRooms);
         }
 
         [Fact]
