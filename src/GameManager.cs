@@ -704,6 +704,16 @@ public class GameManager : MonoBehaviour
                 }
             }
         }
+        else if (fromDungeon && bossDefeatedCulture == ItemMaster.Culture.Unknown && cinematics)
+        {
+            // The final boss beaten, the ending is set up behind the loading panel and plays once the town is shown.
+            cinematics.PrepareEndGameAnimation();
+            while (!NotLoadingScene)
+            {
+                yield return null;
+            }
+            cinematics.PlayEndGameAnimation(bossDefeatedCulture);
+        }
         else if (fromDungeon && HeroMerchant.Instance.heroMerchantStats.isDead)
         {
             // Dead in the dungeon, the hero wakes up in his bed in the shop (ChangeToShopMode revives him).

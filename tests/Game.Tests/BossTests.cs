@@ -224,7 +224,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GizmosSecondPhaseDeathEndsTheDungeonsInTheTown()
+        public void GizmosSecondPhaseDeathLeadsIntoTheEndingInTheTown()
         {
             GizmoBoss gizmo = EnterBossRoom<GizmoBoss>(ItemMaster.Culture.Unknown);
             DungeonFinalBossRoom room = (DungeonFinalBossRoom)DungeonManager.Instance.bossRoom;
@@ -242,6 +242,11 @@ namespace Game.Tests
             // The corruption grows for ten seconds; then the screen fades and the hero is back in the town.
             TestGame.RunUntil(() => GameManager.Instance.IsTownSceneLoaded() && GameManager.Instance.NotLoadingScene, 1200, "the town");
             Assert.Equal("Town", TestGame.ActiveScene);
+            // There the ending plays.
+            bool finished = false;
+            TestGame.RunUntil(() => Steamworks.SteamUserStats.GetAchievement("FINISH_GAME", out finished) && finished, 60, "the ending");
+            Assert.NotNull(Object.FindObjectOfType<EndGameCinematic>());
+            Assert.False(HeroMerchant.Instance.heroMerchantController.IsMoveInputEnabled());
         }
     }
 }
