@@ -495,13 +495,10 @@ namespace Start
             room.darkLayer = Resources.Load<Sprite>("DungeonGeneration/BossDarkLayer");
             room.rocksToChest = new List<GolemKingRockBehaviour>();
 
-            GameObject chestObject = Child(roomObject, "BossChest", new Vector3(0f, RoomTileSize * 4), typeof(Animator), typeof(BoxCollider2D));
-            Child(chestObject, "Art", typeof(SpriteRenderer));
-            GameObject chestTrigger = Child(chestObject, "Trigger", typeof(BoxCollider2D));
-            chestTrigger.AddComponent<ActionTrigger>().actionableHolder = chestObject;
-            room.bossChest = chestObject.AddComponent<Chest>();
-            room.bossChest.type = Chest.chestType.BLUE;
-            room.bossChest.capacity = 8;
+            // The boss's chest opens as the others do; it draws its reward from the boss chests' table when it shows.
+            GameObject chestObject = Child(roomObject, "BossChest", new Vector3(0f, RoomTileSize * 4));
+            room.bossChest = DungeonChest(chestObject.AddComponent<Chest>(), Chest.chestType.BLUE);
+            room.bossChest.generateRandomContentOnInit = true;
             chestObject.SetActive(false);
 
             BossBehaviour boss = makeBoss(room);

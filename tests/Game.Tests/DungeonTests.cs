@@ -152,11 +152,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheLastFloorsBossRoomRewardsTheBossDeath()
+        public void TheLastFloorsBossBeatenByTheHerosHitsLeavesHisChestAndAWayHome()
         {
             TestGame.PlayTown(1);
             HeroMerchant hero = HeroMerchant.Instance;
-            hero.heroMerchantInventory.SetEquippedItemByType(ItemStack.Create(ItemDatabase.GetItemByName("Training Sword"), 1), HeroMerchantInventory.EquipmentSlot.Weapon1);
+            ItemStack sword = ItemStack.Create(ItemDatabase.GetItemByName("Iron Sword"), 1);
+            hero.heroMerchantInventory.SetEquippedItemByType(sword, HeroMerchantInventory.EquipmentSlot.Weapon1);
             GameManager.Instance.LoadDungeonScene(ItemMaster.Culture.Golem, 2);
             DungeonManager manager = TestGame.WaitForFloor();
             DungeonBossRoom room = manager.bossRoom;
@@ -174,13 +175,43 @@ namespace Game.Tests
             room.StartBossAwakeAnimation();
             room.Boss.EndedBossStartAnimation();
             Assert.Equal(EnemyBehaviour.EnemyState.PursuingPlayer, room.Boss.enemyState);
-            room.Boss.enemy.enemyStats.CurrentHealth = 0;
+            // J swings the sword, whose hitbox lies on the boss (the engine's trigger message) and hits him again
+            // every tick until he falls.
+            Input.PressKey(KeyCode.J);
+            EngineLoop.Run(2);
+            hero.GetComponent<SMAnimatorHandler>().InternalStateEnter(Animator.StringToHash("ShortSwordMainFirstDown"));
+            sword.GetComponentsInChildren<WeaponCollisionDetection>(true).First(x => x.weaponAttackType == WeaponCollisionDetection.WeaponAttackType.MAINATTACK)
+                .SendMessage("OnTriggerEnter2D", room.Boss.GetComponent<Collider2D>());
+            TestGame.RunUntil(() => !room.Boss.enemy.enemyStats.isAlive, 3000, "the boss's death");
             Assert.NotEqual(ItemMaster.Culture.Golem, GameManager.Instance.bossDefeatedCulture);
             room.Boss.EndedBossDieAnimation();
-
             Assert.Equal(ItemMaster.Culture.Golem, GameManager.Instance.bossDefeatedCulture);
-            Assert.True(room.bossChest.gameObject.activeSelf);
             Assert.False(hero.IsInCombat);
+
+            // His key flies to the hero; then the chest, filled from the boss chests' table, opens to him.
+            Chest chest = room.bossChest;
+            Assert.True(chest.gameObject.activeSelf);
+            Assert.NotEmpty(chest.ChestContent.Where(s => s != null));
+            TestGame.RunUntil(() => !chest.isLocked, 900, "the chest's unlocking");
+            chest.GetComponent<Animator>().Play("Closed");
+            chest.GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
+            Assert.True(chest.isChestOpened);
+            Assert.Equal(1, HeroStatistics.Instance.bossChestsOpenedThisRun);
+            // The end of its opening animation shows its panel; B closes it, and the portal home opens.
+            chest.OpenChestGUI();
+            GUIManager.Instance.CurrentInventory.animator.Play("Open");
+            EngineLoop.Run(2);
+            Input.PressKey(KeyCode.L);
+            EngineLoop.Run(30);
+            Assert.False(chest.isChestOpened);
+            EmblemPortal portal = room.portal;
+            Assert.NotNull(portal);
+            TestGame.RunUntil(() => GUIManager.Instance.canOpenPanels, 600, "the camera back on the hero");
+
+            portal.GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
+            OpenResults(false, "PORTAL");
+            PressAndWait(KeyCode.Backspace, () => GameManager.Instance.IsTownSceneLoaded());
+            Assert.Equal("Town", TestGame.ActiveScene);
         }
 
         // The results screen takes input once its animator is in the open state (the controller's move on "Opened").
