@@ -103,9 +103,14 @@ namespace Start
             return (RectTransform)Child(parent, name, typeof(RectTransform)).transform;
         }
 
+        // A child object; under a UI object it is a UI object too, as the editor makes it.
         static GameObject Child(GameObject parent, string name, params System.Type[] components)
         {
             GameObject child = new GameObject(name, components);
+            if (parent.transform is RectTransform)
+            {
+                child.AddComponent<RectTransform>();
+            }
             child.transform.SetParent(parent.transform, false);
             return child;
         }
@@ -115,6 +120,23 @@ namespace Start
             GameObject child = Child(parent, name, components);
             child.transform.localPosition = localPosition;
             return child;
+        }
+
+        static T Part<T>(GameObject parent, string name) where T : Component
+        {
+            return RectChild(parent, name).gameObject.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// A one-frame animation of a placeholder sprite, at 12 frames a second, named by its path.
+        /// </summary>
+        static SpriteAnimationData SpriteAnimation(string spritePath)
+        {
+            SpriteAnimationData data = ScriptableObject.CreateInstance<SpriteAnimationData>();
+            data.name = spritePath;
+            data.fps = 12;
+            data.sprites.Add(Resources.Load<Sprite>(spritePath));
+            return data;
         }
 
         /// <summary>
@@ -154,8 +176,8 @@ namespace Start
             // The flash of a shield charge lost to a hit, and its wave.
             merchant.spriteRendererWillShieldLoss = Child(hero, "ShieldLoss", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
             merchant.spriteRendererWillShieldLossWave = Child(hero, "ShieldLossWave", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-            merchant.willShieldLossAnimation = TownAnimation("Hero/ShieldLoss");
-            merchant.willShieldLossWaveAnimation = TownAnimation("Hero/ShieldLossWave");
+            merchant.willShieldLossAnimation = SpriteAnimation("Hero/ShieldLoss");
+            merchant.willShieldLossWaveAnimation = SpriteAnimation("Hero/ShieldLossWave");
             // The items he carries hang from him, so they go with him from scene to scene.
             inventory.weaponParent = Child(hero, "Weapon");
             inventory.headParent = Child(hero, "Head", typeof(SpriteRenderer), typeof(Animator));

@@ -372,14 +372,6 @@ namespace Start
             panelObject.SetActive(true);
         }
 
-        static SpriteAnimationData SpriteAnimation(string name)
-        {
-            SpriteAnimationData animation = ScriptableObject.CreateInstance<SpriteAnimationData>();
-            animation.name = name;
-            animation.sprites.Add(Resources.Load<Sprite>(name));
-            return animation;
-        }
-
         /// <summary>
         /// The dungeon manager (rooms become its children) and the navigation area. The manager starts disabled:
         /// the floor generator enables it once the rooms stand, since its Start needs a room.

@@ -280,9 +280,9 @@ namespace Start
             // The book's right half beside the bag (the notebook's side): the item shown on it, its page and the
             // prompt of the trigger that turns to it (the tutorial lights those two up).
             GameObject half = Child(panelObject, "RightHalfBook", typeof(RectTransform), typeof(Animator));
-            panel.imageRightHalfBookItem = UiImage(half, "Item");
-            UiImage(half, "Page");
-            UiImage(half, "Prompt");
+            panel.imageRightHalfBookItem = Part<Image>(half, "Item");
+            Part<Image>(half, "Page");
+            Part<Image>(half, "Prompt");
             panel.animatorRightHalfBook = half.GetComponent<Animator>();
 
             panelObject.SetActive(true);
@@ -307,11 +307,6 @@ namespace Start
             }
             slot.GetReferences();
             return slot;
-        }
-
-        static T Part<T>(GameObject parent, string name) where T : Component
-        {
-            return RectChild(parent, name).gameObject.AddComponent<T>();
         }
     }
 }

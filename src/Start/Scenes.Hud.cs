@@ -39,7 +39,7 @@ namespace Start
             CameraManager manager = rig.AddComponent<CameraManager>();
 
             // A room is 20 x 11 tiles of 24 units: a view 270 units high and 16:9 wide shows one.
-            Camera main = HudChild(rig, "Main Camera", typeof(Camera)).GetComponent<Camera>();
+            Camera main = Child(rig, "Main Camera", typeof(Camera)).GetComponent<Camera>();
             main.tag = "MainCamera";
             main.orthographicSize = 135f;
             main.transform.localPosition = new Vector3(0f, 0f, -10f);
@@ -51,10 +51,10 @@ namespace Start
             filter.shopNightFilter = Resources.Load<Texture2D>("Camera/ShopNightFilter");
             filter.pirateDungeonFilter = Resources.Load<Texture2D>("Camera/PirateDungeonFilter");
 
-            Camera antiNight = HudChild(rig, "AntiNight Camera", typeof(Camera)).GetComponent<Camera>();
+            Camera antiNight = Child(rig, "AntiNight Camera", typeof(Camera)).GetComponent<Camera>();
             antiNight.orthographicSize = main.orthographicSize;
             antiNight.transform.localPosition = main.transform.localPosition;
-            Camera gui = HudChild(rig, "GUI Camera", typeof(Camera)).GetComponent<Camera>();
+            Camera gui = Child(rig, "GUI Camera", typeof(Camera)).GetComponent<Camera>();
             gui.orthographicSize = main.orthographicSize;
             gui.transform.localPosition = main.transform.localPosition;
 
@@ -78,31 +78,31 @@ namespace Start
             hud.transform.SetParent(gui.transform, false);
             gui.HUDSPanel = manager;
 
-            manager.moneyGroup = HudChild(hud, "Money", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-            manager.textGold = HudChild(manager.moneyGroup.gameObject, "Gold", typeof(Text)).GetComponent<Text>();
+            manager.moneyGroup = Child(hud, "Money", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            manager.textGold = Child(manager.moneyGroup.gameObject, "Gold", typeof(Text)).GetComponent<Text>();
 
-            manager.BagInfo = HudChild(hud, "BagInfo", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-            manager.imageBackgroundBag = HudChild(manager.BagInfo.gameObject, "Background", typeof(Image)).GetComponent<Image>();
-            HudChild(manager.BagInfo.gameObject, "Icon", typeof(Image));
-            manager.imageButtonBag = HudChild(manager.BagInfo.gameObject, "Button", typeof(Image)).GetComponent<Image>();
+            manager.BagInfo = Child(hud, "BagInfo", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            manager.imageBackgroundBag = Child(manager.BagInfo.gameObject, "Background", typeof(Image)).GetComponent<Image>();
+            Child(manager.BagInfo.gameObject, "Icon", typeof(Image));
+            manager.imageButtonBag = Child(manager.BagInfo.gameObject, "Button", typeof(Image)).GetComponent<Image>();
 
-            manager.consumableGroup = HudChild(hud, "Consumable", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-            manager.imageConsumable = HudChild(manager.consumableGroup.gameObject, "Icon", typeof(Image)).GetComponent<Image>();
-            manager.textConsumableQuantity = HudChild(manager.consumableGroup.gameObject, "Quantity", typeof(Text)).GetComponent<Text>();
+            manager.consumableGroup = Child(hud, "Consumable", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            manager.imageConsumable = Child(manager.consumableGroup.gameObject, "Icon", typeof(Image)).GetComponent<Image>();
+            manager.textConsumableQuantity = Child(manager.consumableGroup.gameObject, "Quantity", typeof(Text)).GetComponent<Text>();
             manager.spriteEmptyConsumable = Resources.Load<Sprite>("HUD/EmptyConsumable");
 
-            manager.attackGroup = HudChild(hud, "Attack", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-            manager.imageWeaponSet = HudChild(manager.attackGroup.gameObject, "WeaponSet", typeof(Image)).GetComponent<Image>();
+            manager.attackGroup = Child(hud, "Attack", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            manager.imageWeaponSet = Child(manager.attackGroup.gameObject, "WeaponSet", typeof(Image)).GetComponent<Image>();
 
-            manager.bossGroup = HudChild(hud, "Boss", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-            manager.imageBossHealth = HudChild(manager.bossGroup.gameObject, "Health", typeof(Image)).GetComponent<Image>();
+            manager.bossGroup = Child(hud, "Boss", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            manager.imageBossHealth = Child(manager.bossGroup.gameObject, "Health", typeof(Image)).GetComponent<Image>();
             manager.imageBossHealth.type = Image.Type.Filled;
-            manager.textBossName = HudChild(manager.bossGroup.gameObject, "Name", typeof(Text)).GetComponent<Text>();
+            manager.textBossName = Child(manager.bossGroup.gameObject, "Name", typeof(Text)).GetComponent<Text>();
 
             manager.minimap = BuildMinimap(hud);
             manager.pendantShortcutHUD = BuildPendantShortcut(hud);
             manager.wandererFeedback = BuildWandererFeedback(hud);
-            manager.itemAnimationsParent = (RectTransform)HudChild(hud, "ItemAnimations").transform;
+            manager.itemAnimationsParent = (RectTransform)Child(hud, "ItemAnimations").transform;
 
             hud.SetActive(true);
 
@@ -114,13 +114,13 @@ namespace Start
         /// </summary>
         static ImageConfirmationPanel BuildImageConfirmation(GameObject canvas)
         {
-            GameObject go = HudChild(canvas, "ImageConfirmationPanel", typeof(CanvasGroup));
+            GameObject go = Child(canvas, "ImageConfirmationPanel", typeof(CanvasGroup));
             ImageConfirmationPanel panel = go.AddComponent<ImageConfirmationPanel>();
             panel.canvasGroup = go.GetComponent<CanvasGroup>();
-            GameObject content = HudChild(go, "Content");
-            panel.fade = HudChild(content, "Fade", typeof(Image)).GetComponent<Image>();
-            panel.image = HudChild(content, "Image", typeof(Image)).GetComponent<Image>();
-            panel.coonfirmationButton = HudChild(content, "Confirm", typeof(CanvasGroup), typeof(Image)).GetComponent<CanvasGroup>();
+            GameObject content = Child(go, "Content");
+            panel.fade = Child(content, "Fade", typeof(Image)).GetComponent<Image>();
+            panel.image = Child(content, "Image", typeof(Image)).GetComponent<Image>();
+            panel.coonfirmationButton = Child(content, "Confirm", typeof(CanvasGroup), typeof(Image)).GetComponent<CanvasGroup>();
             return panel;
         }
 
@@ -129,19 +129,19 @@ namespace Start
         /// </summary>
         static MinimapPanel BuildMinimap(GameObject hud)
         {
-            GameObject go = HudChild(hud, "Minimap");
-            GameObject content = HudChild(go, "Content");
+            GameObject go = Child(hud, "Minimap");
+            GameObject content = Child(go, "Content");
             MinimapPanel minimap = go.AddComponent<MinimapPanel>();
             minimap.roomWidth = 32;
             minimap.roomHeight = 32;
             minimap.currentRoomColor = Color.white;
             minimap.defaultRoomColor = new Color(0.6f, 0.6f, 0.6f, 1f);
-            GameObject scroll = HudChild(content, "Scroll", typeof(ScrollRect));
+            GameObject scroll = Child(content, "Scroll", typeof(ScrollRect));
             minimap.rect = scroll.GetComponent<ScrollRect>();
-            minimap.contentBackground = (RectTransform)HudChild(scroll, "Background").transform;
-            minimap.contentTopLayer = (RectTransform)HudChild(scroll, "TopLayer").transform;
+            minimap.contentBackground = (RectTransform)Child(scroll, "Background").transform;
+            minimap.contentTopLayer = (RectTransform)Child(scroll, "TopLayer").transform;
             minimap.rect.content = minimap.contentBackground;
-            minimap.minimapDetailLabel = HudChild(content, "DetailLabel", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            minimap.minimapDetailLabel = Child(content, "DetailLabel", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 
             // The room, door and icon sprites are art: placeholders named by their field.
             FillSprites(minimap, "HUD/Minimap/");
@@ -150,45 +150,33 @@ namespace Start
 
         static PendantShortcutHUD BuildPendantShortcut(GameObject hud)
         {
-            GameObject go = HudChild(hud, "PendantShortcut");
+            GameObject go = Child(hud, "PendantShortcut");
             PendantShortcutHUD pendant = go.AddComponent<PendantShortcutHUD>();
-            pendant.imagePendant = HudChild(go, "Pendant", typeof(Image)).GetComponent<Image>();
-            pendant.imagePendantFill = HudChild(pendant.imagePendant.gameObject, "Fill", typeof(Image)).GetComponent<Image>();
-            pendant.imagePendantWave = HudChild(pendant.imagePendant.gameObject, "Wave", typeof(Image)).GetComponent<Image>();
-            pendant.imageMirror = HudChild(go, "Mirror", typeof(Image), typeof(MirrorSounds)).GetComponent<Image>();
-            HudChild(pendant.imageMirror.gameObject, "Items");
-            pendant.imageMirrorGradient = HudChild(pendant.imageMirror.gameObject, "Gradient", typeof(Image)).GetComponent<Image>();
+            pendant.imagePendant = Child(go, "Pendant", typeof(Image)).GetComponent<Image>();
+            pendant.imagePendantFill = Child(pendant.imagePendant.gameObject, "Fill", typeof(Image)).GetComponent<Image>();
+            pendant.imagePendantWave = Child(pendant.imagePendant.gameObject, "Wave", typeof(Image)).GetComponent<Image>();
+            pendant.imageMirror = Child(go, "Mirror", typeof(Image), typeof(MirrorSounds)).GetComponent<Image>();
+            Child(pendant.imageMirror.gameObject, "Items");
+            pendant.imageMirrorGradient = Child(pendant.imageMirror.gameObject, "Gradient", typeof(Image)).GetComponent<Image>();
 
             pendant.mirrorAnimations = ScriptableObject.CreateInstance<SpriteAnimationDataCollection>();
-            pendant.mirrorAnimations.Add(SpriteAnimation("MirrorOpen", "HUD/Mirror/Open"));
-            pendant.mirrorAnimations.Add(SpriteAnimation("MirrorClose", "HUD/Mirror/Close"));
+            pendant.mirrorAnimations.Add(SpriteAnimation("HUD/Mirror/Open"));
+            pendant.mirrorAnimations.Add(SpriteAnimation("HUD/Mirror/Close"));
             return pendant;
         }
 
         static WandererFeedback BuildWandererFeedback(GameObject hud)
         {
-            GameObject go = HudChild(hud, "WandererFeedback", typeof(Image));
+            GameObject go = Child(hud, "WandererFeedback", typeof(Image));
             WandererFeedback feedback = go.AddComponent<WandererFeedback>();
             feedback.image = go.GetComponent<Image>();
             feedback.wandererIdleAnimations = new System.Collections.Generic.List<SpriteAnimationData>
             {
-                SpriteAnimation("WandererIdle", "HUD/Wanderer/Idle")
+                SpriteAnimation("HUD/Wanderer/Idle")
             };
-            feedback.wandererSpot = SpriteAnimation("WandererSpot", "HUD/Wanderer/Spot");
-            feedback.wandererAngry = SpriteAnimation("WandererAngry", "HUD/Wanderer/Angry");
+            feedback.wandererSpot = SpriteAnimation("HUD/Wanderer/Spot");
+            feedback.wandererAngry = SpriteAnimation("HUD/Wanderer/Angry");
             return feedback;
-        }
-
-        /// <summary>
-        /// A one-frame animation of a placeholder sprite, at 12 frames a second.
-        /// </summary>
-        static SpriteAnimationData SpriteAnimation(string name, string spritePath)
-        {
-            SpriteAnimationData data = ScriptableObject.CreateInstance<SpriteAnimationData>();
-            data.name = name;
-            data.fps = 12;
-            data.sprites.Add(Resources.Load<Sprite>(spritePath));
-            return data;
         }
 
         /// <summary>
@@ -200,11 +188,11 @@ namespace Start
             root.AddComponent<RectTransform>();
             root.AddComponent<CanvasGroup>();
             root.AddComponent<CitizenDialog>();
-            HudChild(root, "Tail", typeof(Image));
-            GameObject background = HudChild(root, "Background", typeof(Image));
-            HudChild(background, "Portrait", typeof(Image));
-            HudChild(background, "Text", typeof(Text), typeof(CanvasGroup));
-            HudChild(background, "Next", typeof(Image));
+            Child(root, "Tail", typeof(Image));
+            GameObject background = Child(root, "Background", typeof(Image));
+            Child(background, "Portrait", typeof(Image));
+            Child(background, "Text", typeof(Text), typeof(CanvasGroup));
+            Child(background, "Next", typeof(Image));
         }
 
         /// <summary>
@@ -215,19 +203,8 @@ namespace Start
             root.AddComponent<RectTransform>();
             root.AddComponent<CanvasGroup>();
             root.AddComponent<InteractiveDialog>();
-            HudChild(root, "Accept", typeof(Image), typeof(Button));
-            HudChild(root, "Cancel", typeof(Image), typeof(Button));
-        }
-
-        static GameObject HudChild(GameObject parent, string name, params System.Type[] components)
-        {
-            GameObject child = new GameObject(name, components);
-            if (child.GetComponent<RectTransform>() == null && parent.GetComponent<RectTransform>() != null)
-            {
-                child.AddComponent<RectTransform>();
-            }
-            child.transform.SetParent(parent.transform, false);
-            return child;
+            Child(root, "Accept", typeof(Image), typeof(Button));
+            Child(root, "Cancel", typeof(Image), typeof(Button));
         }
     }
 }

@@ -28,134 +28,131 @@ namespace Start
             if (!Object.FindObjectOfType<EventSystem>())
                 new GameObject("EventSystem", typeof(EventSystem), typeof(InControlInputModule));
 
-            GameObject panelObject = OptionsUi("OptionsPanel", gui.transform);
+            GameObject panelObject = Child(gui.gameObject, "OptionsPanel", typeof(RectTransform));
             OptionsPanel panel = panelObject.AddComponent<OptionsPanel>();
             // The tabs wake when the panel first opens.
-            GameObject content = OptionsUi("Content", panelObject.transform);
+            GameObject content = Child(panelObject, "Content", typeof(RectTransform));
             content.SetActive(false);
 
             panel.tabs = new List<OptionsTabContent>
             {
-                BuildOptionsGameTab(content.transform),
-                BuildOptionsGraphicTab(content.transform),
-                BuildOptionsControlTab(content.transform)
+                BuildOptionsGameTab(content),
+                BuildOptionsGraphicTab(content),
+                BuildOptionsControlTab(content)
             };
             gui.optionsPanel = panel;
         }
 
-        static OptionsTabContent BuildOptionsGameTab(Transform parent)
+        static OptionsTabContent BuildOptionsGameTab(GameObject parent)
         {
-            OptionsGameTabContent tab = OptionsUi("Game", parent).AddComponent<OptionsGameTabContent>();
-            tab.dropdownLanguages = OptionsSelector(tab.transform, "Language", 0);
+            OptionsGameTabContent tab = Child(parent, "Game", typeof(RectTransform)).AddComponent<OptionsGameTabContent>();
+            tab.dropdownLanguages = OptionsSelector(tab.gameObject, "Language", 0);
             // The language selector shows each language's name as a term, in the language being shown.
             tab.dropdownLanguages.label.gameObject.AddComponent<I2.Loc.Localize>();
-            tab.dropdownTextSpeed = OptionsSelector(tab.transform, "TextSpeed", 1, "Slow", "Normal", "Fast");
+            tab.dropdownTextSpeed = OptionsSelector(tab.gameObject, "TextSpeed", 1, "Slow", "Normal", "Fast");
 
-            GameObject slider = OptionsUi("Screenshake", tab.transform, 2);
+            GameObject slider = Child(tab.gameObject, "Screenshake", Row(2), typeof(RectTransform));
             tab.stepSliderScreenshake = slider.AddComponent<StepSlider>();
             tab.stepSliderScreenshake.stepCount = 4;
-            tab.stepSliderScreenshake.stepParent = OptionsUi("Steps", slider.transform).GetComponent<RectTransform>();
+            tab.stepSliderScreenshake.stepParent = RectChild(slider, "Steps");
             tab.stepSliderScreenshake.activationCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 
-            tab.dropdownRumble = OptionsSelector(tab.transform, "Rumble", 3, "Off", "On");
-            tab.dropdownDifficulty = OptionsSelector(tab.transform, "Difficulty", 4, "Easy", "Normal", "Hard");
-            tab.buttonCredits = OptionsButton(tab.transform, "Credits", 5);
+            tab.dropdownRumble = OptionsSelector(tab.gameObject, "Rumble", 3, "Off", "On");
+            tab.dropdownDifficulty = OptionsSelector(tab.gameObject, "Difficulty", 4, "Easy", "Normal", "Hard");
+            tab.buttonCredits = OptionsButton(tab.gameObject, "Credits", 5);
             return tab;
         }
 
-        static OptionsTabContent BuildOptionsGraphicTab(Transform parent)
+        static OptionsTabContent BuildOptionsGraphicTab(GameObject parent)
         {
-            OptionsGraphicTabContent tab = OptionsUi("Graphics", parent).AddComponent<OptionsGraphicTabContent>();
-            tab.dropdownResolution = OptionsSelector(tab.transform, "Resolution", 0);
-            tab.dropdownFullscreen = OptionsSelector(tab.transform, "Fullscreen", 1, "Windowed", "Fullscreen");
-            tab.dropdownVSync = OptionsSelector(tab.transform, "VSync", 2, "Off", "On");
+            OptionsGraphicTabContent tab = Child(parent, "Graphics", typeof(RectTransform)).AddComponent<OptionsGraphicTabContent>();
+            tab.dropdownResolution = OptionsSelector(tab.gameObject, "Resolution", 0);
+            tab.dropdownFullscreen = OptionsSelector(tab.gameObject, "Fullscreen", 1, "Windowed", "Fullscreen");
+            tab.dropdownVSync = OptionsSelector(tab.gameObject, "VSync", 2, "Off", "On");
             return tab;
         }
 
-        static OptionsTabContent BuildOptionsControlTab(Transform parent)
+        static OptionsTabContent BuildOptionsControlTab(GameObject parent)
         {
-            OptionsControlTabContent tab = OptionsUi("Controls", parent).AddComponent<OptionsControlTabContent>();
+            OptionsControlTabContent tab = Child(parent, "Controls", typeof(RectTransform)).AddComponent<OptionsControlTabContent>();
             tab.gamepadButtons = new List<OptionsControlGamePadButton>();
-            tab.buttonReset = OptionsButton(tab.transform, "Reset", 0);
-            tab.dropdownDevice = OptionsSelector(tab.transform, "Device", 1, "Gamepad", "Keyboard");
-            tab.gamePadSelectables = OptionsBindingRows(tab.transform, "Gamepad", true);
-            tab.keyboardSelectables = OptionsBindingRows(tab.transform, "Keyboard", false);
+            tab.buttonReset = OptionsButton(tab.gameObject, "Reset", 0);
+            tab.dropdownDevice = OptionsSelector(tab.gameObject, "Device", 1, "Gamepad", "Keyboard");
+            tab.gamePadSelectables = OptionsBindingRows(tab.gameObject, "Gamepad", true);
+            tab.keyboardSelectables = OptionsBindingRows(tab.gameObject, "Keyboard", false);
             return tab;
         }
 
         // One row per action, in the order the player moves through them; rows from interact onward edit the GUI's
         // actions.
-        static OptionsControlTabContent.BindingSelectables OptionsBindingRows(Transform parent, string name, bool forceDevice)
+        static OptionsControlTabContent.BindingSelectables OptionsBindingRows(GameObject parent, string name, bool forceDevice)
         {
-            GameObject rows = OptionsUi(name, parent, 2);
+            GameObject rows = Child(parent, name, Row(2), typeof(RectTransform));
             var s = new OptionsControlTabContent.BindingSelectables();
             s.parent = rows;
-            s.imageArrowUp = OptionsUi("ArrowUp", rows.transform).AddComponent<Image>();
-            s.imageArrowDown = OptionsUi("ArrowDown", rows.transform).AddComponent<Image>();
+            s.imageArrowUp = Part<Image>(rows, "ArrowUp");
+            s.imageArrowDown = Part<Image>(rows, "ArrowDown");
             int i = 0;
-            s.movementUp = OptionsBindingRow(rows.transform, "MovementUp", forceDevice, false, i++);
-            s.movementDown = OptionsBindingRow(rows.transform, "MovementDown", forceDevice, false, i++);
-            s.movementLeft = OptionsBindingRow(rows.transform, "MovementLeft", forceDevice, false, i++);
-            s.movementRight = OptionsBindingRow(rows.transform, "MovementRight", forceDevice, false, i++);
-            s.mainAttack = OptionsBindingRow(rows.transform, "MainAttack", forceDevice, false, i++);
-            s.secondaryAttack = OptionsBindingRow(rows.transform, "SecondaryAttack", forceDevice, false, i++);
-            s.roll = OptionsBindingRow(rows.transform, "Roll", forceDevice, false, i++);
-            s.inventory = OptionsBindingRow(rows.transform, "Inventory", forceDevice, false, i++);
-            s.usePotion = OptionsBindingRow(rows.transform, "UsePotion", forceDevice, false, i++);
-            s.changeWeapon = OptionsBindingRow(rows.transform, "ChangeWeapon", forceDevice, false, i++);
-            s.pendantShortcut = OptionsBindingRow(rows.transform, "PendantShortcut", forceDevice, false, i++);
-            s.map = OptionsBindingRow(rows.transform, "Map", forceDevice, false, i++);
-            s.interact = OptionsBindingRow(rows.transform, "Interact", forceDevice, true, i++);
-            s.back = OptionsBindingRow(rows.transform, "Back", forceDevice, true, i++);
-            s.close = OptionsBindingRow(rows.transform, "Close", forceDevice, true, i++);
-            s.wishlist = OptionsBindingRow(rows.transform, "Wishlist", forceDevice, true, i++);
-            s.movePanelLeft = OptionsBindingRow(rows.transform, "MovePanelLeft", forceDevice, true, i++);
-            s.movePanelRight = OptionsBindingRow(rows.transform, "MovePanelRight", forceDevice, true, i++);
-            s.moveTabLeft = OptionsBindingRow(rows.transform, "MoveTabLeft", forceDevice, true, i++);
-            s.moveTabRight = OptionsBindingRow(rows.transform, "MoveTabRight", forceDevice, true, i++);
-            s.movePageUp = OptionsBindingRow(rows.transform, "MovePageUp", forceDevice, true, i++);
-            s.movePageDown = OptionsBindingRow(rows.transform, "MovePageDown", forceDevice, true, i++);
+            s.movementUp = OptionsBindingRow(rows, "MovementUp", forceDevice, false, i++);
+            s.movementDown = OptionsBindingRow(rows, "MovementDown", forceDevice, false, i++);
+            s.movementLeft = OptionsBindingRow(rows, "MovementLeft", forceDevice, false, i++);
+            s.movementRight = OptionsBindingRow(rows, "MovementRight", forceDevice, false, i++);
+            s.mainAttack = OptionsBindingRow(rows, "MainAttack", forceDevice, false, i++);
+            s.secondaryAttack = OptionsBindingRow(rows, "SecondaryAttack", forceDevice, false, i++);
+            s.roll = OptionsBindingRow(rows, "Roll", forceDevice, false, i++);
+            s.inventory = OptionsBindingRow(rows, "Inventory", forceDevice, false, i++);
+            s.usePotion = OptionsBindingRow(rows, "UsePotion", forceDevice, false, i++);
+            s.changeWeapon = OptionsBindingRow(rows, "ChangeWeapon", forceDevice, false, i++);
+            s.pendantShortcut = OptionsBindingRow(rows, "PendantShortcut", forceDevice, false, i++);
+            s.map = OptionsBindingRow(rows, "Map", forceDevice, false, i++);
+            s.interact = OptionsBindingRow(rows, "Interact", forceDevice, true, i++);
+            s.back = OptionsBindingRow(rows, "Back", forceDevice, true, i++);
+            s.close = OptionsBindingRow(rows, "Close", forceDevice, true, i++);
+            s.wishlist = OptionsBindingRow(rows, "Wishlist", forceDevice, true, i++);
+            s.movePanelLeft = OptionsBindingRow(rows, "MovePanelLeft", forceDevice, true, i++);
+            s.movePanelRight = OptionsBindingRow(rows, "MovePanelRight", forceDevice, true, i++);
+            s.moveTabLeft = OptionsBindingRow(rows, "MoveTabLeft", forceDevice, true, i++);
+            s.moveTabRight = OptionsBindingRow(rows, "MoveTabRight", forceDevice, true, i++);
+            s.movePageUp = OptionsBindingRow(rows, "MovePageUp", forceDevice, true, i++);
+            s.movePageDown = OptionsBindingRow(rows, "MovePageDown", forceDevice, true, i++);
             return s;
         }
 
-        static OptionsControlSelectable OptionsBindingRow(Transform parent, string name, bool forceDevice, bool isGUI, int row)
+        static OptionsControlSelectable OptionsBindingRow(GameObject parent, string name, bool forceDevice, bool isGUI, int row)
         {
-            GameObject go = OptionsUi(name, parent, row);
+            GameObject go = Child(parent, name, Row(row), typeof(RectTransform));
             go.AddComponent<Button>();
             OptionsControlSelectable selectable = go.AddComponent<OptionsControlSelectable>();
             selectable.forceDevice = forceDevice;
             selectable.isGUI = isGUI;
-            selectable.imageButtonPreview = OptionsUi("Preview", go.transform).AddComponent<Image>();
-            selectable.textButtonPreview = OptionsUi("PreviewText", go.transform).AddComponent<Text>();
-            selectable.imageFill = OptionsUi("Fill", go.transform).AddComponent<Image>();
+            selectable.imageButtonPreview = Part<Image>(go, "Preview");
+            selectable.textButtonPreview = Part<Text>(go, "PreviewText");
+            selectable.imageFill = Part<Image>(go, "Fill");
             return selectable;
         }
 
-        static HorizontalOptionSelector OptionsSelector(Transform parent, string name, int row, params string[] options)
+        static HorizontalOptionSelector OptionsSelector(GameObject parent, string name, int row, params string[] options)
         {
-            GameObject go = OptionsUi(name, parent, row);
+            GameObject go = Child(parent, name, Row(row), typeof(RectTransform));
             HorizontalOptionSelector selector = go.AddComponent<HorizontalOptionSelector>();
-            selector.label = OptionsUi("Label", go.transform).AddComponent<Text>();
-            selector.leftArrow = OptionsUi("ArrowLeft", go.transform).GetComponent<RectTransform>();
-            selector.rightArrow = OptionsUi("ArrowRight", go.transform).GetComponent<RectTransform>();
+            selector.label = Part<Text>(go, "Label");
+            selector.leftArrow = RectChild(go, "ArrowLeft");
+            selector.rightArrow = RectChild(go, "ArrowRight");
             selector.options = new List<string>(options);
             return selector;
         }
 
-        static SelectableEvents OptionsButton(Transform parent, string name, int row)
+        static SelectableEvents OptionsButton(GameObject parent, string name, int row)
         {
-            GameObject go = OptionsUi(name, parent, row);
+            GameObject go = Child(parent, name, Row(row), typeof(RectTransform));
             go.AddComponent<Button>();
             return go.AddComponent<SelectableEvents>();
         }
 
-        // A UI object; rows stand one under another, so the UI's automatic navigation moves between them.
-        static GameObject OptionsUi(string name, Transform parent, int row = 0)
+        // Rows stand one under another, so the UI's automatic navigation moves between them.
+        static Vector3 Row(int row)
         {
-            GameObject go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent, false);
-            go.transform.localPosition = new Vector3(0f, -24f * row, 0f);
-            return go;
+            return new Vector3(0f, -24f * row, 0f);
         }
 
         // The dialog's layout as OptionsDialog.Awake reads it: child 0 is flipped, child 1 is the box holding the
@@ -168,24 +165,24 @@ namespace Start
             dialog.spriteSelector = Resources.Load<Sprite>("GUI/Dialogs/Selector");
             dialog.optionsFakeWidth = 120f;
 
-            OptionsUi("Arrow", root.transform);
-            GameObject box = OptionsUi("Box", root.transform);
+            Child(root, "Arrow", typeof(RectTransform));
+            GameObject box = Child(root, "Box", typeof(RectTransform));
             box.AddComponent<Image>();
-            OptionsUi("Portrait", box.transform).AddComponent<Image>();
-            GameObject text = OptionsUi("Text", box.transform);
+            Part<Image>(box, "Portrait");
+            GameObject text = Child(box, "Text", typeof(RectTransform));
             text.AddComponent<Text>();
             text.AddComponent<CanvasGroup>();
-            GameObject buttons = OptionsUi("Buttons", box.transform);
+            GameObject buttons = Child(box, "Buttons", typeof(RectTransform));
             buttons.AddComponent<CanvasGroup>();
             for (int i = 0; i < 2; i++)
             {
-                GameObject option = OptionsUi("Option" + (i + 1), buttons.transform, i);
+                GameObject option = Child(buttons, "Option" + (i + 1), Row(i), typeof(RectTransform));
                 option.AddComponent<Image>();
-                GameObject optionText = OptionsUi("Text", option.transform);
+                GameObject optionText = Child(option, "Text", typeof(RectTransform));
                 optionText.AddComponent<Text>();
                 optionText.AddComponent<Button>();
                 optionText.AddComponent<SelectableEvents>();
-                OptionsUi("Selector", option.transform).AddComponent<Image>();
+                Part<Image>(option, "Selector");
             }
         }
     }

@@ -576,7 +576,7 @@ namespace Start
                     else if (type == typeof(Sprite))
                         f.SetValue(part, Resources.Load<Sprite>("GUI/" + f.Name));
                     else if (type == typeof(SpriteAnimationData))
-                        f.SetValue(part, TownAnimation("GUI/" + f.Name));
+                        f.SetValue(part, SpriteAnimation("GUI/" + f.Name));
                     else if (type == typeof(RichTextColorTable))
                         f.SetValue(part, ScriptableObject.CreateInstance<RichTextColorTable>());
                     else if (type == typeof(List<Sprite>) && (value == null || ((List<Sprite>)value).Count == 0))
@@ -634,14 +634,6 @@ namespace Start
             return ingredients;
         }
 
-        static SpriteAnimationData TownAnimation(string spritePath)
-        {
-            var data = ScriptableObject.CreateInstance<SpriteAnimationData>();
-            data.fps = 12;
-            data.sprites.Add(Resources.Load<Sprite>(spritePath));
-            return data;
-        }
-
         // Tabs for the selectors: each tab's first child is the part that rises when it is selected.
         static Transform TownTabs(GameObject parent, int count)
         {
@@ -688,8 +680,8 @@ namespace Start
             panel.buttonCancel = TownAnswerButton(go, "Cancel", 30f, out panel.imageCancel, out panel.textNo);
             Calls(panel.buttonAccept, panel, "OnAccept");
             Calls(panel.buttonCancel, panel, "OnCancel");
-            panel.animationYes = TownAnimation("GUI/Yes");
-            panel.animationNo = TownAnimation("GUI/No");
+            panel.animationYes = SpriteAnimation("GUI/Yes");
+            panel.animationNo = SpriteAnimation("GUI/No");
         }
 
         static Button TownAnswerButton(GameObject parent, string name, float x, out Image animation, out Text text)

@@ -46,11 +46,11 @@ namespace Start
         {
             go.AddComponent<RectTransform>();
             go.AddComponent<Canvas>();
-            UiImage(go, "Fade");
+            Part<Image>(go, "Fade");
             GameObject container = Child(go, "Container", typeof(RectTransform), typeof(CanvasGroup));
-            UiText(container, "CenterText");
-            UiText(UiImage(container, "TextBox").gameObject, "LowerText");
-            UiImage(go, "Background");
+            Part<Text>(container, "CenterText");
+            Part<Text>(Part<Image>(container, "TextBox").gameObject, "LowerText");
+            Part<Image>(go, "Background");
             Child(go, "Continue", typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>().alpha = 0f;
         }
 
@@ -115,30 +115,20 @@ namespace Start
             return panel;
         }
 
-        static Text UiText(GameObject parent, string name)
-        {
-            return Child(parent, name, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
-        }
-
-        static Image UiImage(GameObject parent, string name)
-        {
-            return Child(parent, name, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-        }
-
         // A list entry of the notebook and the wishlist: its icon, name and number.
         static NotebookSlotGUI NotebookSlot(GameObject parent, string name, InventorySlotGUIData data)
         {
             GameObject go = Child(parent, name, typeof(RectTransform), typeof(Button));
             NotebookSlotGUI slot = go.AddComponent<NotebookSlotGUI>();
             slot.data = data;
-            slot.imageBackground = UiImage(go, "Background");
-            slot.imageItem = UiImage(go, "Item");
-            slot.textQuantity = UiText(go, "Quantity");
-            slot.imageOutline = UiImage(go, "Outline");
-            slot.imageSelector = UiImage(go, "Selector");
-            slot.imageWishlisted = UiImage(go, "Wishlishted");
-            slot.imageExclamation = UiImage(go, "Exclamation");
-            slot.textSlotNumber = UiText(go, "SlotNumber");
+            slot.imageBackground = Part<Image>(go, "Background");
+            slot.imageItem = Part<Image>(go, "Item");
+            slot.textQuantity = Part<Text>(go, "Quantity");
+            slot.imageOutline = Part<Image>(go, "Outline");
+            slot.imageSelector = Part<Image>(go, "Selector");
+            slot.imageWishlisted = Part<Image>(go, "Wishlishted");
+            slot.imageExclamation = Part<Image>(go, "Exclamation");
+            slot.textSlotNumber = Part<Text>(go, "SlotNumber");
             return slot;
         }
 
@@ -171,54 +161,54 @@ namespace Start
             }
 
             panel.topHint = Child(content, "TopHint", typeof(RectTransform));
-            panel.textTopHint = UiText(panel.topHint, "Text");
+            panel.textTopHint = Part<Text>(panel.topHint, "Text");
             panel.botHint = Child(content, "BotHint", typeof(RectTransform));
-            panel.textBotHint = UiText(panel.botHint, "Text");
+            panel.textBotHint = Part<Text>(panel.botHint, "Text");
             panel.middleHint = Child(content, "MiddleHint", typeof(RectTransform));
-            panel.textMiddleHint = UiText(panel.middleHint, "Text");
+            panel.textMiddleHint = Part<Text>(panel.middleHint, "Text");
             panel.rectMiddleHintLine = RectChild(panel.middleHint, "Line");
             panel.rectMiddleHintCoin = RectChild(panel.middleHint, "Coin");
 
             // The sort button: its arrows are its second and third children.
             GameObject filter = Child(content, "Filter", typeof(RectTransform), typeof(Button));
-            UiImage(filter, "Label");
-            UiImage(filter, "Up").color = Color.white;
-            UiImage(filter, "Down").color = Color.gray;
+            Part<Image>(filter, "Label");
+            Part<Image>(filter, "Up").color = Color.white;
+            Part<Image>(filter, "Down").color = Color.gray;
             panel.gameObjectFilter = filter;
 
-            panel.imageLBButton = UiImage(content, "LB");
-            panel.textLBButton = UiText(content, "LBText");
-            panel.imageRBButton = UiImage(content, "RB");
-            panel.textRBButton = UiText(content, "RBText");
-            panel.imageDescription = UiImage(content, "Description");
-            panel.labelPage = UiText(content, "Page");
-            panel.labelCultureName = UiText(content, "CultureName");
-            panel.imageOrnament1Left = UiImage(content, "Ornament1Left");
-            panel.imageOrnament2Left = UiImage(content, "Ornament2Left");
-            panel.imageOrnament1Right = UiImage(content, "Ornament1Right");
-            panel.imageOrnament2Right = UiImage(content, "Ornament2Right");
-            panel.imageBaseColor = UiImage(content, "BaseColor");
+            panel.imageLBButton = Part<Image>(content, "LB");
+            panel.textLBButton = Part<Text>(content, "LBText");
+            panel.imageRBButton = Part<Image>(content, "RB");
+            panel.textRBButton = Part<Text>(content, "RBText");
+            panel.imageDescription = Part<Image>(content, "Description");
+            panel.labelPage = Part<Text>(content, "Page");
+            panel.labelCultureName = Part<Text>(content, "CultureName");
+            panel.imageOrnament1Left = Part<Image>(content, "Ornament1Left");
+            panel.imageOrnament2Left = Part<Image>(content, "Ornament2Left");
+            panel.imageOrnament1Right = Part<Image>(content, "Ornament1Right");
+            panel.imageOrnament2Right = Part<Image>(content, "Ornament2Right");
+            panel.imageBaseColor = Part<Image>(content, "BaseColor");
 
             ScrollRect scroll = Child(content, "DescriptionScroll", typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
             scroll.viewport = RectChild(scroll.gameObject, "Viewport");
             scroll.content = RectChild(scroll.viewport.gameObject, "Content");
             panel.scrollRectDescription = scroll;
-            panel.labelDescription = UiText(scroll.content.gameObject, "Text");
+            panel.labelDescription = Part<Text>(scroll.content.gameObject, "Text");
 
             panel.statsGO = Child(content, "Stats", typeof(RectTransform));
-            panel.textHealth = UiText(panel.statsGO, "Health");
-            panel.textStrength = UiText(panel.statsGO, "Strength");
-            panel.textArmor = UiText(panel.statsGO, "Armor");
-            panel.textSpeed = UiText(panel.statsGO, "Speed");
-            panel.textInt = UiText(panel.statsGO, "Intelligence");
-            panel.imageCombatEffect = UiImage(panel.statsGO, "CombatEffect");
+            panel.textHealth = Part<Text>(panel.statsGO, "Health");
+            panel.textStrength = Part<Text>(panel.statsGO, "Strength");
+            panel.textArmor = Part<Text>(panel.statsGO, "Armor");
+            panel.textSpeed = Part<Text>(panel.statsGO, "Speed");
+            panel.textInt = Part<Text>(panel.statsGO, "Intelligence");
+            panel.imageCombatEffect = Part<Image>(panel.statsGO, "CombatEffect");
 
             // The last prices paid, each label two levels under an image (the tutorial lights it up).
             GameObject prices = Child(content, "Prices", typeof(RectTransform), typeof(Image));
-            panel.textLastTooCheap = UiText(Child(prices, "TooCheap", typeof(RectTransform)), "Text");
-            panel.textLastCheap = UiText(Child(prices, "Cheap", typeof(RectTransform)), "Text");
-            panel.textLastExpensive = UiText(Child(prices, "Expensive", typeof(RectTransform)), "Text");
-            panel.textLastTooExpensive = UiText(Child(prices, "TooExpensive", typeof(RectTransform)), "Text");
+            panel.textLastTooCheap = Part<Text>(Child(prices, "TooCheap", typeof(RectTransform)), "Text");
+            panel.textLastCheap = Part<Text>(Child(prices, "Cheap", typeof(RectTransform)), "Text");
+            panel.textLastExpensive = Part<Text>(Child(prices, "Expensive", typeof(RectTransform)), "Text");
+            panel.textLastTooExpensive = Part<Text>(Child(prices, "TooExpensive", typeof(RectTransform)), "Text");
 
             GameObject popularity = Child(content, "Popularity", typeof(RectTransform), typeof(Image));
             panel.lowPopularityGO = Child(popularity, "Low", typeof(RectTransform));
@@ -253,22 +243,22 @@ namespace Start
                 panel.ingredientDetails.Add(new WishlistPanel.IngredientDetail
                 {
                     gameObjectIngredient = ingredient,
-                    imageItem = UiImage(ingredient, "Item"),
-                    textRequired = UiText(ingredient, "Required"),
-                    textOwned = UiText(ingredient, "Owned"),
-                    imageStatus = UiImage(ingredient, "Status")
+                    imageItem = Part<Image>(ingredient, "Item"),
+                    textRequired = Part<Text>(ingredient, "Required"),
+                    textOwned = Part<Text>(ingredient, "Owned"),
+                    imageStatus = Part<Image>(ingredient, "Status")
                 });
             }
 
-            panel.labelPage = UiText(content, "Page");
-            panel.localizeIngredientTitle = UiText(content, "IngredientTitle").gameObject.AddComponent<I2.Loc.Localize>();
-            panel.imageItemDescription = UiImage(content, "ItemDescription");
+            panel.labelPage = Part<Text>(content, "Page");
+            panel.localizeIngredientTitle = Part<Text>(content, "IngredientTitle").gameObject.AddComponent<I2.Loc.Localize>();
+            panel.imageItemDescription = Part<Image>(content, "ItemDescription");
             panel.upStick = Child(content, "UpStick", typeof(RectTransform), typeof(Image), typeof(SpriteAnimation)).GetComponent<SpriteAnimation>();
             panel.downStick = Child(content, "DownStick", typeof(RectTransform), typeof(Image), typeof(SpriteAnimation)).GetComponent<SpriteAnimation>();
             panel.spriteTick = Resources.Load<Sprite>("GUI/Wishlist/Tick");
             panel.spriteCross = Resources.Load<Sprite>("GUI/Wishlist/Cross");
-            panel.buttonWishlist = UiImage(content, "ButtonWishlist");
-            panel.textWishlist = UiText(content, "TextWishlist");
+            panel.buttonWishlist = Part<Image>(content, "ButtonWishlist");
+            panel.textWishlist = Part<Text>(content, "TextWishlist");
             return panel;
         }
 
@@ -279,7 +269,7 @@ namespace Start
 
             // The month: a grid of 28 days (four 7-day weeks).
             MonthPanel month = Child(content, "Month", typeof(RectTransform)).AddComponent<MonthPanel>();
-            month.textMonthName = UiText(month.gameObject, "MonthName");
+            month.textMonthName = Part<Text>(month.gameObject, "MonthName");
             DaySpriteReferences daySprites = ScriptableObject.CreateInstance<DaySpriteReferences>();
             daySprites.spriteSelector = Resources.Load<Sprite>("GUI/Calendar/Selector");
             daySprites.spriteBaseDay = Resources.Load<Sprite>("GUI/Calendar/Day");
@@ -296,9 +286,9 @@ namespace Start
                 DayInventorySlotGUI day = cell.AddComponent<DayInventorySlotGUI>();
                 day.button = cell.GetComponent<Button>();
                 day.data = daySprites;
-                day.imageBase = UiImage(cell, "Base");
-                day.imageSelector = UiImage(cell, "Selector");
-                day.textTitle = UiText(cell, "Title");
+                day.imageBase = Part<Image>(cell, "Base");
+                day.imageSelector = Part<Image>(cell, "Selector");
+                day.textTitle = Part<Text>(cell, "Title");
                 month.days.Add(day);
             }
             panel.monthPanel = month;
@@ -314,21 +304,21 @@ namespace Start
             giver.name = Resources.Load<RuntimeAnimatorController>("Visitors/QuestMerchant").name;
             giver.sprites.Add(Resources.Load<Sprite>("Visitors/QuestMerchant/Idle"));
             info.questGiverAnimations.Add(giver);
-            info.textTitle = UiText(info.gameObject, "Title");
-            info.imageQuestGiver = UiImage(info.gameObject, "QuestGiver");
-            info.textQuestQuantity = UiText(info.gameObject, "Quantity");
-            info.imageQuestTarget = UiImage(info.gameObject, "Target");
-            info.textQuestTargetName = UiText(info.gameObject, "TargetName");
-            info.textQuestDescription = UiText(info.gameObject, "Description");
-            info.imageStatus = UiImage(info.gameObject, "Status");
-            info.textStatus = UiText(info.gameObject, "StatusText");
-            info.textReward = UiText(info.gameObject, "Reward");
+            info.textTitle = Part<Text>(info.gameObject, "Title");
+            info.imageQuestGiver = Part<Image>(info.gameObject, "QuestGiver");
+            info.textQuestQuantity = Part<Text>(info.gameObject, "Quantity");
+            info.imageQuestTarget = Part<Image>(info.gameObject, "Target");
+            info.textQuestTargetName = Part<Text>(info.gameObject, "TargetName");
+            info.textQuestDescription = Part<Text>(info.gameObject, "Description");
+            info.imageStatus = Part<Image>(info.gameObject, "Status");
+            info.textStatus = Part<Text>(info.gameObject, "StatusText");
+            info.textReward = Part<Text>(info.gameObject, "Reward");
             panel.dayInfoPanel = info;
 
             // The hero's quest slots, lit while free.
             for (int i = 0; i < 4; i++)
             {
-                panel.imageQuest.Add(UiImage(content, "Quest" + i));
+                panel.imageQuest.Add(Part<Image>(content, "Quest" + i));
             }
             return panel;
         }
@@ -348,13 +338,13 @@ namespace Start
             // The roll's height: with the panel's speed it scrolls by in a minute.
             scroll.content.sizeDelta = new Vector2(1920f, 240f);
             panel.scroll = scroll;
-            panel.creditsText = UiText(scroll.content.gameObject, "Credits");
+            panel.creditsText = Part<Text>(scroll.content.gameObject, "Credits");
             for (int i = 0; i < 6; i++)
             {
-                panel.backerColumns.Add(UiText(scroll.content.gameObject, "Backers" + i));
+                panel.backerColumns.Add(Part<Text>(scroll.content.gameObject, "Backers" + i));
             }
             panel.skipGroup = Child(content, "Skip", typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-            panel.chargeSkip = UiImage(panel.skipGroup.gameObject, "Charge");
+            panel.chargeSkip = Part<Image>(panel.skipGroup.gameObject, "Charge");
             panel.fade = Child(content, "Fade", typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>();
             go.SetActive(true);
             return panel;

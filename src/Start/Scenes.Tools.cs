@@ -43,14 +43,14 @@ namespace Start
                 go.AddComponent<Button>();
                 go.AddComponent<DungeonRoomEditorButton>().textHolder = Child(go, "Text", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
             });
-            Prefab.Make("RoomEditor/EnemyButton", go => go.AddComponent<RoomEditorEnemyButton>().image = ToolImage(go));
-            Prefab.Make("RoomEditor/ObstacleButton", go => go.AddComponent<RoomEditorObstacleButton>().image = ToolImage(go));
-            Prefab.Make("RoomEditor/PrefabButton", go => go.AddComponent<RoomEditorPrefabButton>().image = ToolImage(go));
-            Prefab.Make("RoomEditor/EnemyInRoom", go => go.AddComponent<RoomEditorEnemyMoveButton>().image = ToolImage(go));
+            Prefab.Make("RoomEditor/EnemyButton", go => go.AddComponent<RoomEditorEnemyButton>().image = go.AddComponent<Image>());
+            Prefab.Make("RoomEditor/ObstacleButton", go => go.AddComponent<RoomEditorObstacleButton>().image = go.AddComponent<Image>());
+            Prefab.Make("RoomEditor/PrefabButton", go => go.AddComponent<RoomEditorPrefabButton>().image = go.AddComponent<Image>());
+            Prefab.Make("RoomEditor/EnemyInRoom", go => go.AddComponent<RoomEditorEnemyMoveButton>().image = go.AddComponent<Image>());
             Prefab.Make("RoomEditor/PrefabInRoom", go =>
             {
                 RoomEditorPrefabInRoom prefab = go.AddComponent<RoomEditorPrefabInRoom>();
-                prefab.image = ToolImage(go);
+                prefab.image = go.AddComponent<Image>();
                 prefab.button = go.AddComponent<Button>();
                 GameObject info = Child(go, "Info", typeof(RectTransform));
                 info.SetActive(false);
@@ -171,15 +171,15 @@ namespace Start
             editor.inputRoomName = Child(root, "RoomName", typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
             editor.inputWeight = Child(root, "Weight", typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
             editor.packSlider = Child(root, "Pack", typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();
-            editor.level1 = ToolToggle(root, "Level1");
-            editor.level2 = ToolToggle(root, "Level2");
-            editor.level3 = ToolToggle(root, "Level3");
-            editor.isChampion = ToolToggle(root, "Champion");
-            editor.isTimed = ToolToggle(root, "Timed");
-            editor.NorthDoor = ToolToggle(root, "NorthDoor");
-            editor.SouthDoor = ToolToggle(root, "SouthDoor");
-            editor.WestDoor = ToolToggle(root, "WestDoor");
-            editor.EastDoor = ToolToggle(root, "EastDoor");
+            editor.level1 = Part<Toggle>(root, "Level1");
+            editor.level2 = Part<Toggle>(root, "Level2");
+            editor.level3 = Part<Toggle>(root, "Level3");
+            editor.isChampion = Part<Toggle>(root, "Champion");
+            editor.isTimed = Part<Toggle>(root, "Timed");
+            editor.NorthDoor = Part<Toggle>(root, "NorthDoor");
+            editor.SouthDoor = Part<Toggle>(root, "SouthDoor");
+            editor.WestDoor = Part<Toggle>(root, "WestDoor");
+            editor.EastDoor = Part<Toggle>(root, "EastDoor");
 
             editor.holesSprite = Resources.Load<Sprite>("RoomEditor/Holes");
             editor.noneHolesSprite = Resources.Load<Sprite>("RoomEditor/NoneHoles");
@@ -188,17 +188,6 @@ namespace Start
             editor.fallingFloorsSprite = Resources.Load<Sprite>("RoomEditor/FallingFloors");
             editor.slimeSprite = Resources.Load<Sprite>("RoomEditor/Slime");
             editor.chestSprite = Resources.Load<Sprite>("RoomEditor/Chest");
-        }
-
-        static Toggle ToolToggle(GameObject parent, string name)
-        {
-            return Child(parent, name, typeof(RectTransform), typeof(Toggle)).GetComponent<Toggle>();
-        }
-
-        static Image ToolImage(GameObject go)
-        {
-            go.AddComponent<RectTransform>();
-            return go.AddComponent<Image>();
         }
     }
 
