@@ -9,11 +9,6 @@ namespace Game.Tests
 {
     public class AchievementTests
     {
-        static void PlayTown()
-        {
-            TestGame.PlayTown(0, () => HeroMerchant.Instance != null);
-        }
-
         static bool Unlocked(string id)
         {
             bool achieved;
@@ -30,7 +25,7 @@ namespace Game.Tests
         [Fact]
         public void PickingUpTheLastUnknownItemOfTheDungeonsCompletesTheNotebookAchievementOnThePlatform()
         {
-            PlayTown();
+            TestGame.PlayTown();
             List<ItemMaster> dungeonItems = ItemDatabase.GetItems(x => x.culture >= ItemMaster.Culture.Golem && x.culture <= ItemMaster.Culture.Tech
                 && !ItemDatabase.IsGenerated(x) && !(x is AutoConsumableItemMaster));
             Assert.True(dungeonItems.Count > 1);
@@ -52,7 +47,7 @@ namespace Game.Tests
         [Fact]
         public void EnemiesKilledInADungeonCountOnThePlatformsStatsAndTheThousandthGolemUnlocksItsAchievement()
         {
-            PlayTown();
+            TestGame.PlayTown();
             WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
             DungeonManager manager = TestGame.WaitForFloor();
             DungeonDoor door = manager.currentDungeonRoom.roomDoors.First(d => d != null && d.destinationRoom != null && d.destinationRoom != manager.healingDungeonRoom);
@@ -78,7 +73,7 @@ namespace Game.Tests
         [Fact]
         public void AStatSharedByTwoAchievementsUnlocksEachAtItsOwnTarget()
         {
-            PlayTown();
+            TestGame.PlayTown();
             // A tree's coins, as TreeBehaviour counts them.
             Platform.Achievements.AddToStatValue("MONEY_TREE_NUM", 1);
             Assert.True(Unlocked("MONEY_TREE_ONCE"));
@@ -95,7 +90,7 @@ namespace Game.Tests
         [Fact]
         public void TheHerosDeathsAreCountedIntoTheSlotAndDyingWithAFullBagUnlocksItsAchievement()
         {
-            PlayTown();
+            TestGame.PlayTown();
             HeroMerchant hero = HeroMerchant.Instance;
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             for (int i = 0; i < hero.heroMerchantInventory.slots.Length; i++)

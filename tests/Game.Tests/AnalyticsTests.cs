@@ -1,4 +1,4 @@
-// Analytics (job 23): the game's events, raised as it is played, reach the analytics session opened among the
+// Analytics: the game's events, raised as it is played, reach the analytics session opened among the
 // managers, with the analytics switched on as a build would.
 using System.Collections.Generic;
 using System.Reflection;

@@ -8,18 +8,6 @@ namespace Game.Tests
 {
     public class CoreTests
     {
-        static void RunToMainMenu()
-        {
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
-                && TestGame.ActiveScene == GameManager.MainMenuScene, 600, "the main menu");
-        }
-
-        // As the start's --slot N: once the main menu is up, the slot is played in the town.
-        static void PlaySlot(string data, int slot)
-        {
-            TestGame.PlayTown(slot, folder: data);
-        }
-
         static string SlotPath(string data, int slot)
         {
             return Path.Combine(data, "steam_remote", "slot" + slot + ".json");
@@ -29,7 +17,7 @@ namespace Game.Tests
         public void StartUpGoesFromTheSplashThroughTheManagersToTheMainMenu()
         {
             TestGame.Start();
-            RunToMainMenu();
+            TestGame.RunToMainMenu();
 
             Assert.True(SceneManager.GetSceneByName("Managers").isLoaded);
             Assert.True(Platform.IsControllerInitialized);
@@ -43,7 +31,7 @@ namespace Game.Tests
         public void ANewSlotIsPlayedInTheTownWithTheHeroInShopMode()
         {
             string data = TestGame.NewFolder();
-            PlaySlot(data, 3);
+            TestGame.PlayTown(3, data);
 
             Assert.Equal(GameManager.TownScene, TestGame.ActiveScene);
             Assert.False(SceneManager.GetSceneByName(GameManager.MainMenuScene).isLoaded);
@@ -60,7 +48,7 @@ namespace Game.Tests
         public void ASavedSlotIsReadBackFromDiskWithItsGoldAndItems()
         {
             string data = TestGame.NewFolder();
-            PlaySlot(data, 1);
+            TestGame.PlayTown(1, data);
             HeroMerchant hero = HeroMerchant.Instance;
             hero.addGold(1234 - (int)(float)hero.heroMerchantStats.gold.Value);
             ItemMaster master = ItemDatabase.GetItems(null).Find(x => x.maxStack > 1 && !ItemDatabase.IsGenerated(x));
@@ -70,7 +58,7 @@ namespace Game.Tests
             Assert.True(File.Exists(SlotPath(data, 1)));
 
             // The program started again on the same data folder.
-            PlaySlot(data, 1);
+            TestGame.PlayTown(1, data);
             hero = HeroMerchant.Instance;
             Assert.Equal(1234, (int)(float)hero.heroMerchantStats.gold.Value);
             ItemSaveInfo saved = GameManager.Instance.currentGameSlot.willInventory.Find(x => x.name == master.name);
@@ -84,7 +72,7 @@ namespace Game.Tests
         public void ComingBackFromTheDungeonWritesTheSlotAndLeavingForTheMenuDropsTheHero()
         {
             string data = TestGame.NewFolder();
-            PlaySlot(data, 2);
+            TestGame.PlayTown(2, data);
             WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
             TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene, 900, "the dungeon");
             Assert.False(File.Exists(SlotPath(data, 2)));
@@ -99,7 +87,7 @@ namespace Game.Tests
             Assert.False(GameManager.Instance.isTownLoadedFromMainmenu);
 
             GameManager.Instance.ReturnToMainMenu();
-            RunToMainMenu();
+            TestGame.RunToMainMenu();
             Assert.Null(HeroMerchant.Instance);
             Assert.False(SceneManager.GetSceneByName(GameManager.TownScene).isLoaded);
         }
@@ -108,7 +96,7 @@ namespace Game.Tests
         public void TheSlotFileKeepsTheRecordsWithoutDefaultConstructorsAndTheTownBoard()
         {
             TestGame.Start();
-            RunToMainMenu();
+            TestGame.RunToMainMenu();
             GameManager manager = GameManager.Instance;
             manager.SelectGameSlot(4);
             GameSlot slot = manager.currentGameSlot;
@@ -141,7 +129,7 @@ namespace Game.Tests
         public void AnUnreadableSlotFileStartsANewGameInThatSlot()
         {
             string data = TestGame.Start();
-            RunToMainMenu();
+            TestGame.RunToMainMenu();
             Directory.CreateDirectory(Path.GetDirectoryName(SlotPath(data, 5)));
             File.WriteAllText(SlotPath(data, 5), "{ \"willGold\": 500, \"daysPassed\": ");
 
@@ -157,7 +145,7 @@ namespace Game.Tests
         public void PauseAndShortSpeedEffectsGiveTheGameSpeedBack()
         {
             TestGame.Start();
-            RunToMainMenu();
+            TestGame.RunToMainMenu();
             GameManager manager = GameManager.Instance;
             manager.SetGameSpeed(0.8f);
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestGame;
 using static Game.Tests.TownTests;
 
 namespace Game.Tests

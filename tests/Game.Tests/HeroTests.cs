@@ -7,13 +7,6 @@ namespace Game.Tests
 {
     public class HeroTests
     {
-        // As the start's --slot N: a new game in the town.
-        static HeroMerchant PlayTown()
-        {
-            TestGame.PlayTown(2);
-            return HeroMerchant.Instance;
-        }
-
         static ItemStack Stack(string item, int quantity = 1)
         {
             return ItemStack.Create(ItemDatabase.GetItemByName(item), quantity);
@@ -30,16 +23,11 @@ namespace Game.Tests
             return panel;
         }
 
-        static void Press(KeyCode key, int frames = 2)
-        {
-            Input.PressKey(key);
-            EngineLoop.Run(frames);
-        }
-
         [Fact]
         public void AStackPickedUpFromTheGroundIsEquippedFromTheInventoryIntoTheFreeWeaponSet()
         {
-            HeroMerchant hero = PlayTown();
+            TestGame.PlayTown();
+            HeroMerchant hero = HeroMerchant.Instance;
             HeroMerchantInventory inventory = hero.heroMerchantInventory;
             ItemStack sword = Stack("Training Sword");
             sword.Drop(hero.transform.position, 30f);
@@ -53,21 +41,21 @@ namespace Game.Tests
             Assert.Same(sword, panel.slots[0].itemStack);
             // C (the right bumper) moves the selected bag stack to the equipment: with the first set's weapon in
             // hand, a weapon goes to the other set while it is free.
-            Press(KeyCode.C, 40);
+            TestGame.Press(KeyCode.C, 40);
             Assert.Null(inventory.GetItem(0));
             Assert.Same(sword, inventory.GetEquippedItemByType(HeroMerchantInventory.EquipmentSlot.Weapon2));
             Assert.Same(sword, panel.weaponSlot[1].itemStack);
             Assert.Equal(0f, (float)hero.heroMerchantStats.strength.Value);
 
             // Z (the left bumper) swaps the sets: the sword is now in hand and adds its strength.
-            Press(KeyCode.Z);
+            TestGame.Press(KeyCode.Z);
             Assert.Equal(1, inventory.GetEquippedWeaponSet());
             Assert.Same(sword.Weapon, hero.heroMerchantController.currentEquippedWeapon);
             Assert.Equal(10f, (float)hero.heroMerchantStats.strength.Value);
             Assert.Equal("10", panel.labelStrength.text);
 
             // L (B) closes the inventory and the game goes on.
-            Press(KeyCode.L, 30);
+            TestGame.Press(KeyCode.L, 30);
             Assert.Null(GUIManager.Instance.CurrentInventory);
             Assert.False(GameManager.Instance.isGamePaused);
         }
@@ -76,13 +64,14 @@ namespace Game.Tests
         static void Tap(InventorySlotGUI slot)
         {
             UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(slot.gameObject);
-            Press(KeyCode.J);
+            TestGame.Press(KeyCode.J);
         }
 
         [Fact]
         public void CarryingItemsBetweenBagSlotsStacksOntoTheSameItemAndKeepsTheRestInHand()
         {
-            HeroMerchant hero = PlayTown();
+            TestGame.PlayTown();
+            HeroMerchant hero = HeroMerchant.Instance;
             HeroMerchantInventory inventory = hero.heroMerchantInventory;
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             inventory.SetItem(ItemStack.Create(ore, 3), 0);
@@ -108,7 +97,8 @@ namespace Game.Tests
         [Fact]
         public void AnEquippedPotionHealsTheHurtHeroInTheDungeonUntilItRunsOut()
         {
-            HeroMerchant hero = PlayTown();
+            TestGame.PlayTown();
+            HeroMerchant hero = HeroMerchant.Instance;
             HeroMerchantInventory inventory = hero.heroMerchantInventory;
             ItemMaster potion = ItemDatabase.GetItemByName("HP Potion I");
             inventory.SetItem(ItemStack.Create(potion, 2), 0);
@@ -124,18 +114,18 @@ namespace Game.Tests
             TestGame.WaitForFloor();
             Stat health = hero.heroMerchantStats.currentHealth;
             // At full health E (the potion button) spends nothing.
-            Press(KeyCode.E);
+            TestGame.Press(KeyCode.E);
             Assert.Equal(potion.maxStack, equipped.Quantity);
 
             hero.DealDamageToPlayer(70f, "Test");
             Assert.Equal(health.maxValue - 70f, (float)health.Value);
-            Press(KeyCode.E);
+            TestGame.Press(KeyCode.E);
             Assert.Equal(health.maxValue - 30f, (float)health.Value);
             Assert.Equal(potion.maxStack - 1, equipped.Quantity);
 
             // The last potion used empties the slot.
             equipped.Quantity = 1;
-            Press(KeyCode.E);
+            TestGame.Press(KeyCode.E);
             Assert.Equal((float)health.maxValue, (float)health.Value);
             Assert.Null(inventory.GetEquippedItemByType(HeroMerchantInventory.EquipmentSlot.Potion));
         }
@@ -150,7 +140,8 @@ namespace Game.Tests
         [Fact]
         public void AnItemsEffectMarksTheBagSlotsItReachesAndActsOnTheStacksThere()
         {
-            HeroMerchant hero = PlayTown();
+            TestGame.PlayTown();
+            HeroMerchant hero = HeroMerchant.Instance;
             HeroMerchantInventory inventory = hero.heroMerchantInventory;
             // A "break" effect reaches left and right: it strips the effect of the stack beside it.
             ItemStack hidden = WithEffect("Golem Shard", "Unknown");
@@ -195,7 +186,7 @@ namespace Game.Tests
             GameManager.Instance.SaveAll();
 
             // The program started again on the same data folder.
-            TestGame.PlayTown(4, folder: data);
+            TestGame.PlayTown(4, data);
             HeroMerchant hero = HeroMerchant.Instance;
             inventory = hero.heroMerchantInventory;
             Assert.Equal(1, inventory.GetEquippedWeaponSet());
@@ -223,7 +214,7 @@ namespace Game.Tests
         [Fact]
         public void EachKindOfChestDrawsItsItemsEffectsByItsOwnWeights()
         {
-            PlayTown();
+            TestGame.PlayTown();
             Random.InitState(11);
             // A wooden chest's items mostly come plain; a magic chest's mostly carry an effect, good or evil.
             int[] wood = Draw(Chest.chestType.WOOD);

@@ -7,19 +7,6 @@ namespace Game.Tests
 {
     public class HudTests
     {
-        static void RunToMainMenu()
-        {
-            TestGame.Start();
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
-                && TestGame.ActiveScene == GameManager.MainMenuScene, 600, "the main menu");
-        }
-
-        // As the start's --slot 1: the slot is played in the town.
-        static void RunToTown()
-        {
-            TestGame.PlayTown(1);
-        }
-
         static void Frames(int count)
         {
             for (int i = 0; i < count; i++) EngineLoop.Step();
@@ -28,7 +15,7 @@ namespace Game.Tests
         [Fact]
         public void FadingTheScreenOutHidesTheHudAndFadingInShowsItAgain()
         {
-            RunToMainMenu();
+            TestGame.StartToMainMenu();
             HUDManager hud = GUIManager.Instance.HUDSPanel;
             Assert.Same(HUDManager.Instance, hud);
 
@@ -48,7 +35,7 @@ namespace Game.Tests
         [Fact]
         public void AnImagePopUpHidesTheHudUntilItIsConfirmedAndThenGivesItBack()
         {
-            RunToMainMenu();
+            TestGame.StartToMainMenu();
             HUDManager hud = HUDManager.Instance;
             ImageConfirmationPanel panel = GUIManager.Instance.imageConfirmationPanel;
             int confirmed = 0;
@@ -77,7 +64,7 @@ namespace Game.Tests
         [Fact]
         public void AShopPanelKeepsOnlyTheMoneyAndAPartSwitchedOffStaysOffThroughShowAll()
         {
-            RunToMainMenu();
+            TestGame.StartToMainMenu();
             HUDManager hud = HUDManager.Instance;
 
             hud.HideAllHUDSExceptMoney();
@@ -106,7 +93,7 @@ namespace Game.Tests
         [Fact]
         public void FlyingItemsEndedAtOnceRunTheirCompletionAndAreCounted()
         {
-            RunToMainMenu();
+            TestGame.StartToMainMenu();
             HUDManager hud = HUDManager.Instance;
             int landed = 0;
             hud.PlayItemAnimation(null, Vector3.zero, new Vector3(100f, 0f), 0.4f, false).OnComplete(() => landed++);
@@ -124,7 +111,7 @@ namespace Game.Tests
         [Fact]
         public void GoldAddedToTheHeroCountsUpOnTheHud()
         {
-            RunToTown();
+            TestGame.PlayTown(1);
             HeroMerchant hero = HeroMerchant.Instance;
             int gold = (int)(float)hero.heroMerchantStats.gold.Value;
             Assert.Equal(gold.ToString(), HUDManager.Instance.textGold.text);
@@ -139,7 +126,7 @@ namespace Game.Tests
         [Fact]
         public void AScriptedCharacterWalksAndShowsAndHidesItsDialogThroughMessages()
         {
-            RunToTown();
+            TestGame.PlayTown(1);
             GameObject go = new GameObject("OldMan");
             go.AddComponent<DummyBody>().speed = 60f;
             DummyMind mind = go.AddComponent<DummyMind>();
@@ -162,7 +149,7 @@ namespace Game.Tests
         [Fact]
         public void TheCameraKeepsTheHeroInsideTheTownAreaAndAScriptedMoveDropsItsTarget()
         {
-            RunToTown();
+            TestGame.PlayTown(1);
             CameraManager camera = CameraManager.Instance;
             camera.townArea = new Rect(Vector2.zero, new Vector2(1000f, 600f));
             camera.SetTownArea();
@@ -184,7 +171,7 @@ namespace Game.Tests
         [Fact]
         public void AnAcceptCancelDialogIgnoresPressesWhileFadingInAndAnswersOnce()
         {
-            RunToMainMenu();
+            TestGame.StartToMainMenu();
             var dialog = Object.Instantiate(Resources.Load<GameObject>("Dialogs/InteractiveDialog")).GetComponent<InteractiveDialog>();
             int accepted = 0, cancelled = 0;
             dialog.Init(() => cancelled++, () => { accepted++; dialog.HideDialog(); });
@@ -209,7 +196,7 @@ namespace Game.Tests
         [Fact]
         public void ARumbleShakesTheMainCameraAndPutsItBack()
         {
-            RunToMainMenu();
+            TestGame.StartToMainMenu();
             CameraManager camera = CameraManager.Instance;
             Vector3 rest = camera._camera.transform.localPosition;
             Vector3 guiRest = camera._GUICamera.transform.localPosition;

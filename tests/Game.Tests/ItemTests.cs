@@ -7,11 +7,6 @@ namespace Game.Tests
 {
     public class ItemTests
     {
-        static void PlayTown(string data, int slot)
-        {
-            TestGame.PlayTown(slot, () => ShopManager.Instance != null && ShopManager.Instance.references != null, data);
-        }
-
         static ItemStack Priced(ItemMaster item, int quantity, int price)
         {
             ItemStack stack = ItemStack.Create(item, quantity);
@@ -22,7 +17,7 @@ namespace Game.Tests
         [Fact]
         public void TheCatalogueGivesEachWeaponItsKindsFieldsAndItsArtComesFromTheItemBundle()
         {
-            PlayTown(TestGame.NewFolder(), 0);
+            TestGame.PlayTown(0, TestGame.NewFolder());
             BowWeaponMaster bow = (BowWeaponMaster)ItemDatabase.GetItemByName("Training Bow");
             Assert.Equal("TrainingArrow", bow.arrowPrefabName);
             Assert.Equal(WeaponEquipmentMaster.WeaponType.Bow, bow.weaponType);
@@ -47,7 +42,7 @@ namespace Game.Tests
         [Fact]
         public void AClonedItemCopiesOnlyItsLookAndStackAndATakenNameStillFindsTheFirst()
         {
-            PlayTown(TestGame.NewFolder(), 0);
+            TestGame.PlayTown(0, TestGame.NewFolder());
             ItemMaster sword = ItemDatabase.GetItemByName("Iron Sword");
             int count = ItemDatabase.GetItems().Count;
 
@@ -72,7 +67,7 @@ namespace Game.Tests
         [Fact]
         public void ACraftedItemIsWorthItsRecipesCostOnceDiscovered()
         {
-            PlayTown(TestGame.NewFolder(), 0);
+            TestGame.PlayTown(0, TestGame.NewFolder());
             ItemMaster sword = ItemDatabase.GetItemByName("Iron Sword");
             Assert.Equal(sword.goldValue, ItemPriceManager.Instance.GetCorrectPrice(sword));
 
@@ -89,7 +84,7 @@ namespace Game.Tests
         public void SalesRememberTheirPricesAndClosingTheShopMovesPopularityBySalesUntilTheSlotIsSaved()
         {
             string data = TestGame.NewFolder();
-            PlayTown(data, 0);
+            TestGame.PlayTown(0, data);
             ItemPriceManager prices = ItemPriceManager.Instance;
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore"), jelly = ItemDatabase.GetItemByName("Slime Jelly"), shard = ItemDatabase.GetItemByName("Golem Shard");
             // Nothing is recorded for an item not discovered yet.
@@ -119,7 +114,7 @@ namespace Game.Tests
             Assert.Equal(ItemPriceInfo.Popularity.None, prices.GetPopularity(shard));
 
             GameManager.Instance.SaveAll();
-            PlayTown(data, 0);
+            TestGame.PlayTown(0, data);
             Assert.Equal(90, ItemPriceManager.Instance.GetLastPrice(ore, ItemPriceValoration.TooExpensive));
             Assert.Equal(ItemPriceInfo.Popularity.Popular, ItemPriceManager.Instance.GetPopularity(jelly));
         }

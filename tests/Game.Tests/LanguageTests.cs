@@ -1,4 +1,4 @@
-// Languages (job 5): terms looked up in the current language through the game's Localization class, the language
+// Languages: terms looked up in the current language through the game's Localization class, the language
 // chosen in the options and kept, the localized texts refreshed and sized, and the markup checker run over the
 // language data file.
 using System.Collections.Generic;
@@ -13,14 +13,6 @@ namespace Game.Tests
 {
     public class LanguageTests
     {
-        static string StartToMainMenu(string folder)
-        {
-            global::Start.Program.Setup(folder);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
-                && TestGame.ActiveScene == GameManager.MainMenuScene, 600, "the main menu");
-            return folder;
-        }
-
         // A text of a scene: a Text beside the given components.
         static Text SceneText(string name, params System.Type[] components)
         {
@@ -32,7 +24,7 @@ namespace Game.Tests
         [Fact]
         public void TheLanguageChosenInTheOptionsTranslatesTheGamesTermsAndIsKeptForTheNextStart()
         {
-            string folder = StartToMainMenu(TestGame.NewFolder());
+            string folder = TestGame.StartToMainMenu();
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             Assert.Equal("English", LocalizationManager.CurrentLanguage);
             Assert.Equal("Spear", Localization.Get("GUI/SELECTOR_SPEAR"));
@@ -53,7 +45,7 @@ namespace Game.Tests
             Assert.Equal(Object.FindObjectOfType<FontSizeManager>().defaultFontSize, languages.label.fontSize);
             Assert.Equal("Spanish", OptionsManager.Get("GAME", "Language", ""));
 
-            StartToMainMenu(folder);
+            TestGame.StartToMainMenu(folder);
             Assert.Equal("Spanish", LocalizationManager.CurrentLanguage);
             Assert.Equal("Cargando", Localization.Get("GUI/LOADING_PANEL"));
         }
@@ -61,7 +53,7 @@ namespace Game.Tests
         [Fact]
         public void AJoinedWordLanguageIsSpacedBetweenCharactersWithItsMarkupKeptWhole()
         {
-            StartToMainMenu(TestGame.NewFolder());
+            TestGame.StartToMainMenu();
             Text title = SceneText("Title", typeof(TextLocalization));
             title.GetComponent<TextLocalization>().Key = "GUI/LOADING_PANEL";
             Text authored = SceneText("Authored", typeof(TextLocalization));
@@ -84,7 +76,7 @@ namespace Game.Tests
         [Fact]
         public void ASwitchRefreshesEveryLocalizedTextWithItsOwnSizesOrTheManagersDefaults()
         {
-            StartToMainMenu(TestGame.NewFolder());
+            TestGame.StartToMainMenu();
             Text plain = SceneText("Plain", typeof(Localize));
             plain.GetComponent<Localize>().SetTerm("GUI/LOADING_PANEL");
             Text sized = SceneText("Sized", typeof(FontSizeLocalize));
@@ -114,7 +106,7 @@ namespace Game.Tests
         [Fact]
         public void TheToggleExampleStepsToTheNextLanguageEveryThreeSecondsAndWraps()
         {
-            StartToMainMenu(TestGame.NewFolder());
+            TestGame.StartToMainMenu();
             new GameObject("Toggle").AddComponent<ToggleLanguage>();
             List<string> languages = LocalizationManager.GetAllLanguages();
 
@@ -127,7 +119,7 @@ namespace Game.Tests
         [Fact]
         public void TheMarkupCheckerRunsOverTheDataFileAndReportsTagsMissingFromItsList()
         {
-            StartToMainMenu(TestGame.NewFolder());
+            TestGame.StartToMainMenu();
             var logs = new List<string>();
             Application.LogCallback record = (text, trace, type) => logs.Add(text);
             Application.logMessageReceived += record;

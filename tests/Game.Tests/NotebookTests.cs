@@ -6,12 +6,6 @@ namespace Game.Tests
 {
     public class NotebookTests
     {
-        internal static void PlayTown()
-        {
-            TestGame.PlayTown(0, () => GUIManager.Instance.canOpenPanels && Object.FindObjectOfType<OptionsDialog>() != null);
-            EngineLoop.Run(2);
-        }
-
         // A panel of the book takes input once its animator is in the open state (the controller's move on
         // "Opened"); the stand-in runs no transitions, so the test plays the state.
         static void Opened()
@@ -34,16 +28,10 @@ namespace Game.Tests
             return Assert.IsType<T>(GUIManager.Instance.currentInventory);
         }
 
-        static void Press(KeyCode key)
-        {
-            Input.PressKey(key);
-            EngineLoop.Run(2);
-        }
-
         [Fact]
         public void TheRightTriggerOnAnItemOfTheBagOpensTheNotebookOnThatItemsPage()
         {
-            PlayTown();
+            TestGame.PlayTown();
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             Assert.True(HeroMerchant.Instance.heroMerchantInventory.TryAddItem(ItemStack.Create(ore, 2)));
 
@@ -66,14 +54,14 @@ namespace Game.Tests
             Assert.True(GameManager.Instance.isGamePaused);
 
             // The right bumper turns to the next culture's tab, where nothing has been found yet.
-            Press(KeyCode.C);
+            TestGame.Press(KeyCode.C);
             Assert.Equal(ItemMaster.Culture.Forest, notebook.culture);
             Assert.Equal("Amber Resin", notebook.notebookSlots[0].item.name);
             Assert.Equal("???", notebook.notebookSlots[0].textQuantity.text);
             Assert.Null(notebook.notebookSlots[2].item);
 
             // B on the notebook opened from the bag pages back to the bag.
-            Press(KeyCode.L);
+            TestGame.Press(KeyCode.L);
             Assert.IsType<HeroInventoryPanel>(GUIManager.Instance.currentInventory);
             Assert.False(notebook.IsActive());
         }
@@ -81,7 +69,7 @@ namespace Game.Tests
         [Fact]
         public void TheWishlistShowsWhatAWishedRecipeAsksForAndXTakesItOff()
         {
-            PlayTown();
+            TestGame.PlayTown();
             // The blacksmith's X on a recipe puts it on the wishlist.
             HeroMerchant.Instance.wishlistManager.AddRecipe(RecipeManager.Instance.GetRecipe("Iron Sword"));
 
@@ -96,7 +84,7 @@ namespace Game.Tests
             Assert.Equal("0", wishlist.ingredientDetails[1].textOwned.text);
             Assert.Equal(wishlist.spriteCross, wishlist.ingredientDetails[1].imageStatus.overrideSprite);
 
-            Press(KeyCode.K);
+            TestGame.Press(KeyCode.K);
             Assert.Equal(0, HeroMerchant.Instance.wishlistManager.Count);
             Assert.Null(wishlist.wishlistSlots[0].item);
             Assert.False(wishlist.ingredientDetails[0].gameObjectIngredient.activeSelf);

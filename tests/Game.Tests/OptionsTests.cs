@@ -1,5 +1,5 @@
-// Options (job 4): settings changed in the options pop-up, written to the options file and read back at the next
-// start; keys rebound through the controls tab; and the rules those rest on. The wishlist (job 19): kept in the slot.
+// Options: settings changed in the options pop-up, written to the options file and read back at the next
+// start; keys rebound through the controls tab; and the rules those rest on. The wishlist: kept in the slot.
 using System.IO;
 using System.Linq;
 using InControl;
@@ -22,12 +22,6 @@ namespace Game.Tests
             return folder;
         }
 
-        static void Press(KeyCode key, int framesAfter = 12)
-        {
-            Input.PressKey(key);
-            EngineLoop.Run(framesAfter);
-        }
-
         static OptionsPanel OpenOptions()
         {
             GUIManager.Instance.ShowOptionsPopUp();
@@ -39,11 +33,11 @@ namespace Game.Tests
         static OptionsControlTabContent OpenKeyboardControls()
         {
             OpenOptions();
-            Press(KeyCode.C);
-            Press(KeyCode.C, 30);
+            TestGame.Press(KeyCode.C, 12);
+            TestGame.Press(KeyCode.C, 30);
             var controls = Object.FindObjectOfType<OptionsControlTabContent>();
             Assert.Equal(controls.dropdownDevice.gameObject, EventSystem.current.currentSelectedGameObject);
-            Press(KeyCode.D, 30);
+            TestGame.Press(KeyCode.D, 30);
             Assert.True(controls.keyboardSelectables.parent.activeInHierarchy);
             return controls;
         }
@@ -52,8 +46,8 @@ namespace Game.Tests
         static void Rebind(OptionsControlSelectable row, KeyCode newKey)
         {
             EventSystem.current.SetSelectedGameObject(row.gameObject);
-            Press(KeyCode.Return, 5);
-            Press(newKey, 30);
+            TestGame.Press(KeyCode.Return, 5);
+            TestGame.Press(newKey, 30);
         }
 
         static bool HasKey(PlayerAction action, Key key)
@@ -70,10 +64,10 @@ namespace Game.Tests
             Assert.Equal(1, game.dropdownTextSpeed.Index);
 
             EventSystem.current.SetSelectedGameObject(game.dropdownTextSpeed.gameObject);
-            Press(KeyCode.D);
+            TestGame.Press(KeyCode.D, 12);
             Assert.Equal(2, OptionsManager.Get("GAME", "TextSpeed", 1));
 
-            Press(KeyCode.Backspace, 30);
+            TestGame.Press(KeyCode.Backspace, 30);
             Assert.False(panel.IsActive());
             string file = Directory.GetFiles(folder, "options.ini", SearchOption.AllDirectories).Single();
             Assert.Contains("TextSpeed=2", File.ReadAllText(file));
@@ -108,7 +102,7 @@ namespace Game.Tests
             Rebind(controls.keyboardSelectables.back, KeyCode.N);
             Assert.True(HasKey(GUIManager.Instance.input.Action2, Key.N));
 
-            Press(KeyCode.Backspace, 30);
+            TestGame.Press(KeyCode.Backspace, 30);
             Assert.False(GUIManager.Instance.optionsPanel.IsActive());
 
             StartIn(folder);
@@ -144,7 +138,7 @@ namespace Game.Tests
             Assert.True(HasKey(InputActionsManager.Instance.actions.LeftTrigger, Key.X));
 
             EventSystem.current.SetSelectedGameObject(controls.buttonReset.gameObject);
-            Press(KeyCode.Return, 30);
+            TestGame.Press(KeyCode.Return, 30);
 
             PlayerAction roll = InputActionsManager.Instance.actions.LeftTrigger;
             Assert.True(HasKey(roll, Key.Space));
@@ -161,7 +155,7 @@ namespace Game.Tests
             PlayerAction attack = InputActionsManager.Instance.actions.Action1;
 
             EventSystem.current.SetSelectedGameObject(controls.keyboardSelectables.mainAttack.gameObject);
-            Press(KeyCode.Return, 5);
+            TestGame.Press(KeyCode.Return, 5);
             Assert.True(attack.IsListeningForBinding);
             Assert.True(GUIManager.Instance.optionsPanel.blockInput);
 
@@ -176,12 +170,12 @@ namespace Game.Tests
         {
             string folder = StartIn(TestGame.NewFolder());
             OpenOptions();
-            Press(KeyCode.C, 20);
+            TestGame.Press(KeyCode.C, 20);
             var graphics = Object.FindObjectOfType<OptionsGraphicTabContent>();
             EventSystem.current.SetSelectedGameObject(graphics.dropdownVSync.gameObject);
-            Press(KeyCode.A);
+            TestGame.Press(KeyCode.A, 12);
             Assert.Equal(0, QualitySettings.vSyncCount);
-            Press(KeyCode.Backspace, 30);
+            TestGame.Press(KeyCode.Backspace, 30);
 
             OptionsManager.LoadString(string.Empty);
             StartIn(folder);
@@ -231,21 +225,15 @@ namespace Game.Tests
 
     public class WishlistTests
     {
-        // As the start's --slot N: once the main menu is up, the slot is played in the town.
-        static void PlaySlot(string data, int slot)
-        {
-            TestGame.PlayTown(slot, folder: data);
-        }
-
         [Fact]
         public void AWishlistedRecipeIsKeptInTheSlotAndMarksItsIngredients()
         {
             string data = TestGame.NewFolder();
-            PlaySlot(data, 2);
+            TestGame.PlayTown(2, data);
             HeroMerchant.Instance.wishlistManager.AddRecipe(RecipeManager.Instance.GetRecipe("Iron Sword"));
             GameManager.Instance.SaveAll();
 
-            PlaySlot(data, 2);
+            TestGame.PlayTown(2, data);
             WishlistManager wishlist = HeroMerchant.Instance.wishlistManager;
             Assert.Equal(1, wishlist.Count);
             Assert.True(wishlist.ContainsRecipeFor(ItemDatabase.GetItemByName("Iron Sword")));
@@ -256,7 +244,7 @@ namespace Game.Tests
         [Fact]
         public void SavedNamesFindRecipesThenEnchantmentsAndSkipTheUnknown()
         {
-            PlaySlot(TestGame.NewFolder(), 2);
+            TestGame.PlayTown(2, TestGame.NewFolder());
             var wishlist = new WishlistManager();
 
             wishlist.LoadFromString("Iron Sword;No Such Thing;Training Sword;Iron Sword");

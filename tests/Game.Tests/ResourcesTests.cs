@@ -1,4 +1,4 @@
-// Bundles and resources (job 24): bundle handles shared by path and loaded by their own loader object (no bundle
+// Bundles and resources: bundle handles shared by path and loaded by their own loader object (no bundle
 // files here, so each load fails and says so), resources loaded in the background, and I2's bundle managers.
 using System.Collections.Generic;
 using EvsaLin.Resources;
@@ -10,17 +10,10 @@ namespace Game.Tests
 {
     public class ResourcesTests
     {
-        static void RunToMainMenu()
-        {
-            TestGame.Start();
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
-                && TestGame.ActiveScene == GameManager.MainMenuScene, 600, "the main menu");
-        }
-
         [Fact]
         public void AMissingBundleFailsEachTimeItIsLoadedThroughTheOneHandleOfItsPath()
         {
-            RunToMainMenu();
+            TestGame.StartToMainMenu();
             BundleHandle handle = ResourceController.GetBundle("Bundles", "items");
             Assert.Same(handle, ResourceController.GetBundle("Bundles", "items"));
             Assert.NotSame(handle, ResourceController.GetBundle("Bundles", "sprites"));
@@ -50,7 +43,7 @@ namespace Game.Tests
         [Fact]
         public void AResourceLoadedInTheBackgroundIsHandedOverOnlyAsTheTypeAskedFor()
         {
-            RunToMainMenu();
+            TestGame.StartToMainMenu();
             TextAsset items = null;
             GameObject notAPrefab = new GameObject("Marker");
             bool called = false;
@@ -66,7 +59,7 @@ namespace Game.Tests
         [Fact]
         public void ABundleManagerIsListedOnceWhileEnabled()
         {
-            RunToMainMenu();
+            TestGame.StartToMainMenu();
             RegisterBundlesManager manager = new GameObject("Bundles").AddComponent<RegisterBundlesManager>();
             manager.OnEnable();
             Assert.Single(ResourceManager.pInstance.mBundleManagers, manager);

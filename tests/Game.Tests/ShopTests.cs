@@ -6,13 +6,6 @@ namespace Game.Tests
 {
     public class ShopTests
     {
-        // A new slot played in the town, as the start's --slot N does.
-        static void PlayTown()
-        {
-            TestGame.PlayTown(0, () => ShopManager.Instance != null && ShopManager.Instance.references != null);
-            Random.InitState(7);
-        }
-
         static ItemStack PutOnShowcase(string item, int quantity, int unitPrice)
         {
             ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName(item), quantity);
@@ -47,7 +40,7 @@ namespace Game.Tests
         [Fact]
         public void ADaysSaleTakesAFairlyPricedStackFromTheShowcaseToTheCounterForGold()
         {
-            PlayTown();
+            TestGame.PlayTown();
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             CultureManager.Instance.DiscoverItem(ore);
             int price = ItemPriceManager.Instance.GetCorrectPrice(ore);
@@ -76,7 +69,7 @@ namespace Game.Tests
         [Fact]
         public void AStackPricedFarAboveItsValueIsRefusedAndTheRefusalRemembered()
         {
-            PlayTown();
+            TestGame.PlayTown();
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             CultureManager.Instance.DiscoverItem(ore);
             int price = ItemPriceManager.Instance.GetCorrectPrice(ore) * 3;
@@ -104,7 +97,7 @@ namespace Game.Tests
         [Fact]
         public void APriceIsJudgedAgainstTheItemsValueAndTheVisitorsOverprice()
         {
-            PlayTown();
+            TestGame.PlayTown();
             var judge = new GameObject("Judge").AddComponent<Judge>();
             ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName("Golem Shard"), 1);
             int value = ItemPriceManager.Instance.GetCorrectPrice(stack.master);
@@ -137,7 +130,7 @@ namespace Game.Tests
         [Fact]
         public void TheCatalogueGivesEachItemItsKindAndStacksFillUpToTheirMaximum()
         {
-            PlayTown();
+            TestGame.PlayTown();
             Assert.IsType<ConsumableItemMaster>(ItemDatabase.GetItemByName("HP Potion I"));
             Assert.IsType<ShortSwordWeaponMaster>(ItemDatabase.GetItemByName("Training Sword"));
             Assert.Null(ItemDatabase.GetItemByName("No Such Item"));
@@ -163,7 +156,7 @@ namespace Game.Tests
         [Fact]
         public void AQuestAcceptedFromAVisitorComesDueOnADayNoOtherGiverReturns()
         {
-            PlayTown();
+            TestGame.PlayTown();
             ActOn(ShopManager.Instance.references.shopEntranceDoor, ActionTrigger.ActionTriggerType.longPressedActionTrigger);
             VisitorGenerator generator = ShopManager.Instance.visitorGenerator;
             VisitorGenerator.QuestVisitorGenerationParams giver = generator.questVisitors[0];

@@ -1,4 +1,4 @@
-// Sound and music (job 22): the playlists switched as the game goes from the menu to the shop, the town and the
+// Sound and music: the playlists switched as the game goes from the menu to the shop, the town and the
 // dungeon and as the day part changes, the ambient sounds, and the sounds that the game's scripts play.
 using System.Collections;
 using System.Reflection;
@@ -12,12 +12,6 @@ namespace Game.Tests
     public class SoundTests
     {
         static PlaylistManager Music { get { return PlaylistManager.Instance; } }
-
-        static void RunToMainMenu()
-        {
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
-                && TestGame.ActiveScene == GameManager.MainMenuScene, 600, "the main menu");
-        }
 
         static void RunToTown()
         {
@@ -52,7 +46,7 @@ namespace Game.Tests
         public void TheMenuTheShopAndTheTownEachPlayTheirOwnMusic()
         {
             TestGame.Start();
-            RunToMainMenu();
+            TestGame.RunToMainMenu();
             AssertPlays(Music.mainMenuPlaylistController, "MainMenuPlaylist", 1f);
 
             GameManager.Instance.SelectGameSlot(0);
@@ -123,7 +117,7 @@ namespace Game.Tests
         public void AMutedChannelKeepsTheLevelAskedMeanwhileAndThePauseLowersMusicAndEffects()
         {
             TestGame.Start();
-            RunToMainMenu();
+            TestGame.RunToMainMenu();
             AudioMixer mixer = GlobalAudioManager.Instance.masterMixer;
             float level;
 

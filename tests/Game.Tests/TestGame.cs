@@ -18,22 +18,47 @@ namespace Game.Tests
             return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         }
 
-        public static string Start()
+        public static string Start(string folder = null)
         {
-            var folder = NewFolder();
+            folder = folder ?? NewFolder();
             global::Start.Program.Setup(folder);
             return folder;
         }
 
-        // As the start's --slot N: once the main menu is up, the slot is played; steps until the town stands and
-        // what the test needs of it is ready.
-        public static string PlayTown(int slot, Func<bool> ready = null, string folder = null, bool debug = false)
+        // Steps until the main menu is up.
+        public static void RunToMainMenu()
+        {
+            RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
+                && ActiveScene == GameManager.MainMenuScene, 600, "the main menu");
+        }
+
+        public static string StartToMainMenu(string folder = null)
+        {
+            folder = Start(folder);
+            RunToMainMenu();
+            return folder;
+        }
+
+        // As the start's --slot N: once the main menu is up, the slot is played; steps until the town stands with
+        // its shop, the hero and the shopkeepers' dialogs, and the GUI opens panels.
+        public static string PlayTown(int slot = 0, string folder = null, bool debug = false)
         {
             folder = folder ?? NewFolder();
             global::Start.Program.Setup(folder, slot, null, debug);
             RunUntil(() => GameManager.Instance != null && GameManager.Instance.IsTownSceneLoaded()
-                && GameManager.Instance.NotLoadingScene && (ready == null || ready()), 900, "the town");
+                && GameManager.Instance.NotLoadingScene && ShopManager.Instance != null
+                && ShopManager.Instance.references != null && ShopManager.Instance.bed != null
+                && HeroMerchant.Instance != null && GUIManager.Instance.canOpenPanels
+                && UnityEngine.Object.FindObjectOfType<OptionsDialog>() != null, 900, "the town");
+            EngineLoop.Run(5);
             return folder;
+        }
+
+        // A key pressed on the next frame, then the frames given run.
+        public static void Press(KeyCode key, int framesAfter = 3)
+        {
+            Input.PressKey(key);
+            EngineLoop.Run(framesAfter);
         }
 
         // The loading panel closes once the floor stands and puts the hero in its first room; the GUI lets the
@@ -64,8 +89,8 @@ namespace Game.Tests
         // So are the handlers that a finished game's objects left on the game's static events (the hero skips
         // unsubscribing once the GameManager is gone): they would act in the next world, or fail before its own
         // handlers are called; so are the dialogs the shopkeepers share through static fields (kept for a program's
-        // whole run under the managers' canvas). The game's random draws start from the same seed, so that each run
-        // of a test takes the same path.
+        // whole run under the managers' canvas), and the tutorial's lock on the hero's weapon. The game's random draws
+        // start from the same seed, so that each run of a test takes the same path.
         static TestGame()
         {
             var staticEvents = new System.Collections.Generic.List<FieldInfo>();
@@ -82,6 +107,7 @@ namespace Game.Tests
             EngineLoop.Resetting += () =>
             {
                 UnityEngine.Random.InitState(0);
+                TutorialScene1.isWeaponActive = true;
                 typeof(EvsaLin.Platforms.Platform).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 foreach (FieldInfo field in staticEvents) field.SetValue(null, null);
                 foreach (string field in new[] { "_dialog", "_optionsDialog", "_dialogResource", "_optionsResource" })

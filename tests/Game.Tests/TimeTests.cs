@@ -5,13 +5,6 @@ namespace Game.Tests
 {
     public class TimeTests
     {
-        static string PlayTown(int slot = 0, string folder = null)
-        {
-            folder = TestGame.PlayTown(slot, () => ShopManager.Instance != null && ShopManager.Instance.bed != null, folder);
-            EngineLoop.Run(2);
-            return folder;
-        }
-
         // Holding the action on the shop's bed: the hero sleeps until the next part of the day. The engine's
         // animator ends the wake-up clip; the stand-in runs no clips, so the test ends it as the state would.
         static void Sleep()
@@ -29,7 +22,7 @@ namespace Game.Tests
         [Fact]
         public void SleepingTurnsTheDayPartAndTheNextMorningIsANewCalendarDayKeptInTheSlot()
         {
-            string folder = PlayTown();
+            string folder = TestGame.PlayTown();
             Assert.Equal(DayTime.Morning, TimeManagerV2.Instance.CurrrentDayTime);
             Assert.Equal(0, MoonlighterCalendar.TotalDays);
 
@@ -46,7 +39,7 @@ namespace Game.Tests
             Assert.StartsWith("2 ", GUIManager.Instance.dayAfternoonPanel.textDayMonth.text);
 
             // Sleeping saved the slot: played again, the game goes on in the morning of that day.
-            PlayTown(0, folder);
+            TestGame.PlayTown(0, folder);
             Assert.Equal(1, MoonlighterCalendar.TotalDays);
             Assert.Equal(DayTime.Morning, TimeManagerV2.Instance.CurrrentDayTime);
         }
@@ -54,7 +47,7 @@ namespace Game.Tests
         [Fact]
         public void TheCalendarShowsTheMonthWithTodayAndTheDayAQuestGiverComesBack()
         {
-            NotebookTests.PlayTown();
+            TestGame.PlayTown();
             Quest quest = QuestManager.GetQuests(x => x.name == "IronOreForTheForge")[0];
             string giver = Resources.Load<RuntimeAnimatorController>("Visitors/QuestMerchant").name;
             HeroMerchant.Instance.activeQuests.Add(new ActiveQuest(quest, true, giver));
@@ -105,7 +98,7 @@ namespace Game.Tests
         [Fact]
         public void TheCalendarOpenedAgainTurnsOnFromTheCurrentMonth()
         {
-            NotebookTests.PlayTown();
+            TestGame.PlayTown();
             CalendarPanel calendar = NotebookTests.OpenSection<CalendarPanel>();
             Input.PressKey(KeyCode.C);
             EngineLoop.Run(2);

@@ -295,21 +295,15 @@ namespace Game.Tests
         // As the start's --slot 0 --debug: the hero in the town of a developer's game.
         static MoonlighterConsoleDebugPanel PlayTownDebugging()
         {
-            TestGame.PlayTown(0, () => HeroMerchant.Instance != null, debug: true);
+            TestGame.PlayTown(debug: true);
             return GUIManager.Instance.GetComponentInChildren<MoonlighterConsoleDebugPanel>(true);
-        }
-
-        static void Press(KeyCode key)
-        {
-            Input.PressKey(key);
-            EngineLoop.Run(3);
         }
 
         [Fact]
         public void TheConsoleOpensWithItsKeyAndItsFirstButtonGivesTheHeroThatItem()
         {
             MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
-            Press(KeyCode.BackQuote);
+            TestGame.Press(KeyCode.BackQuote);
             Assert.True(panel.gameObject.activeSelf);
             Assert.False(InputActionsManager.Instance.actions.Enabled);
 
@@ -317,11 +311,11 @@ namespace Game.Tests
             ItemMaster first = ItemDatabase.GetItems(null).OrderBy(x => x.culture).First();
             Assert.Equal(first.name, panel.itemGiverButtons[0].text.text);
             int before = HeroMerchant.Instance.heroMerchantInventory.GetBagItemCount(first);
-            Press(KeyCode.J);
+            TestGame.Press(KeyCode.J);
             Assert.Equal(before + 1, HeroMerchant.Instance.heroMerchantInventory.GetBagItemCount(first));
 
             // Escape closes it and gives the game its input back.
-            Press(KeyCode.Escape);
+            TestGame.Press(KeyCode.Escape);
             Assert.False(panel.gameObject.activeSelf);
             Assert.False(GameManager.Instance.consoleDebug);
             Assert.True(InputActionsManager.Instance.actions.Enabled);
@@ -331,7 +325,7 @@ namespace Game.Tests
         public void TheConsolesShopSelectorUpgradesTheShopAndTheTownToThatLevel()
         {
             MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
-            Press(KeyCode.BackQuote);
+            TestGame.Press(KeyCode.BackQuote);
 
             // "ShopLvl3" is the third level above the first, 2; the selector goes back to its placeholder.
             panel.shopSelector.value = 3;
@@ -348,7 +342,7 @@ namespace Game.Tests
         public void EachPageOfTheConsolesEnemySpawnerNamesItsButtonsAfterThatPagesEnemies()
         {
             MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
-            Press(KeyCode.BackQuote);
+            TestGame.Press(KeyCode.BackQuote);
 
             // Tesla's page: ten enemies on a grid of twelve buttons.
             panel.enemySpawnerPageSelector.value = 3;
@@ -361,7 +355,7 @@ namespace Game.Tests
         public void TheConsoleTakesTheHeroToADungeonAndSpawnsTheChosenEnemyInHisRoomThere()
         {
             MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
-            Press(KeyCode.BackQuote);
+            TestGame.Press(KeyCode.BackQuote);
             // No enemy comes out of the spawner in the town.
             panel.enemySpawnerPageSelector.value = 1;
             panel.enemySpawnerButtons[4].button.onClick.Invoke();
@@ -393,12 +387,12 @@ namespace Game.Tests
             int gold = (int)(float)HeroMerchant.Instance.heroMerchantStats.gold.Value;
 
             Hold(KeyCode.LeftShift, true);
-            Press(KeyCode.S);
+            TestGame.Press(KeyCode.S);
             GameSlot saved = null;
             Assert.True(FsJSONManager.Deserialize(File.ReadAllText(file), ref saved));
             Assert.Equal(gold, saved.willGold);
 
-            Press(KeyCode.R);
+            TestGame.Press(KeyCode.R);
             Hold(KeyCode.LeftShift, false);
             saved = null;
             Assert.True(FsJSONManager.Deserialize(File.ReadAllText(file), ref saved));

@@ -7,14 +7,6 @@ namespace Game.Tests
 {
     public class TownTests
     {
-        // A new slot played in the town, as the start's --slot N does.
-        internal static void PlayTown()
-        {
-            TestGame.PlayTown(0, () => ShopManager.Instance != null && ShopManager.Instance.references != null);
-            EngineLoop.Run(5);
-            Random.InitState(7);
-        }
-
         internal static GameSlot Slot { get { return GameManager.Instance.currentGameSlot; } }
         internal static HeroMerchantInventory Bag { get { return HeroMerchant.Instance.heroMerchantInventory; } }
         internal static int Gold { get { return (int)(float)HeroMerchant.Instance.heroMerchantStats.gold.Value; } }
@@ -36,13 +28,7 @@ namespace Game.Tests
         {
             ActOn(person);
             for (int i = 0; i < 40 && System.Array.Exists(Object.FindObjectsOfType<CitizenDialog>(), d => d.Active); i++)
-                Press(KeyCode.J, 10);
-        }
-
-        internal static void Press(KeyCode key, int framesAfter = 3)
-        {
-            Input.PressKey(key);
-            EngineLoop.Run(framesAfter);
+                TestGame.Press(KeyCode.J, 10);
         }
 
         // The townsperson the town board has hired, as the town shows him once hired.
@@ -75,9 +61,9 @@ namespace Game.Tests
         {
             var confirmation = Confirmation(panel);
             TestGame.RunUntil(() => EventSystem.current.currentSelectedGameObject == confirmation.buttonCancel.gameObject, 60, "the pop-up's buttons");
-            Press(KeyCode.A);
+            TestGame.Press(KeyCode.A);
             Assert.Same(confirmation.buttonAccept.gameObject, EventSystem.current.currentSelectedGameObject);
-            Press(KeyCode.Return, 20);
+            TestGame.Press(KeyCode.Return, 20);
         }
 
         // The townsperson's two choices: the first is selected once the question is typed, the second
@@ -88,14 +74,14 @@ namespace Game.Tests
             TestGame.RunUntil(() => (dialog = Object.FindObjectOfType<OptionsDialog>()) != null && dialog.IsWaitingForInput()
                 && EventSystem.current.currentSelectedGameObject != null, 600, "the question");
             if (option == 2)
-                Press(KeyCode.S);
-            Press(KeyCode.Return);
+                TestGame.Press(KeyCode.S);
+            TestGame.Press(KeyCode.Return);
         }
 
         [Fact]
         public void TheBlacksmithForgesAnIronSwordFromTheEquippedTrainingSwordForGoldAndOre()
         {
-            PlayTown();
+            TestGame.PlayTown();
             var blacksmith = Hired<BlackSmithInteractive>(VillageManager.Instance.Blacksmith);
             ItemMaster training = ItemDatabase.GetItemByName("Training Sword");
             Bag.SetEquippedItemByType(ItemStack.Create(training, 1), HeroMerchantInventory.EquipmentSlot.Weapon1);
@@ -106,9 +92,9 @@ namespace Game.Tests
             Talk(blacksmith.stand);
             var panel = Opened<BlacksmithPanel>();
             // The panel opens on the armour; the bumper goes on to the short swords.
-            Press(KeyCode.C);
+            TestGame.Press(KeyCode.C);
             Assert.Equal("Iron Sword", panel.selectedRecipe.craftedItemName);
-            Press(KeyCode.J);
+            TestGame.Press(KeyCode.J);
             AcceptConfirmation(panel);
             EngineLoop.Run(60);
 
@@ -121,7 +107,7 @@ namespace Game.Tests
         [Fact]
         public void TheWitchBrewsAPotionFromJellyAndResinForHerLabourAndTheIngredientsValue()
         {
-            PlayTown();
+            TestGame.PlayTown();
             var witch = Hired<WitchInteractive>(VillageManager.Instance.Witch);
             Give("Slime Jelly", 2);
             Give("Amber Resin", 1);
@@ -131,7 +117,7 @@ namespace Game.Tests
             ChooseOption(1);
             var panel = Opened<WitchPanel>();
             Assert.Equal("HP Potion II", panel.panelWitchPotions.selectedRecipe.craftedItemName);
-            Press(KeyCode.J);
+            TestGame.Press(KeyCode.J);
             AcceptConfirmation(panel.panelWitchPotions);
             EngineLoop.Run(60);
 
@@ -144,7 +130,7 @@ namespace Game.Tests
         [Fact]
         public void TheWitchEnchantsTheEquippedSwordOneLevelUpForHerLabourAndOre()
         {
-            PlayTown();
+            TestGame.PlayTown();
             var witch = Hired<WitchInteractive>(VillageManager.Instance.Witch);
             ItemStack sword = ItemStack.Create(ItemDatabase.GetItemByName("Training Sword"), 1);
             Bag.SetEquippedItemByType(sword, HeroMerchantInventory.EquipmentSlot.Weapon1);
@@ -155,8 +141,8 @@ namespace Game.Tests
             ChooseOption(2);
             var panel = Opened<WitchPanel>();
             // The armour tab is empty; the bumper goes on to the short swords.
-            Press(KeyCode.C);
-            Press(KeyCode.J);
+            TestGame.Press(KeyCode.C);
+            TestGame.Press(KeyCode.J);
             AcceptConfirmation(panel.panelWitchEnchantments);
             EngineLoop.Run(180);
 
@@ -169,7 +155,7 @@ namespace Game.Tests
         [Fact]
         public void TheRivalSellsADiscoveredMaterialAtHalfAgainItsValue()
         {
-            PlayTown();
+            TestGame.PlayTown();
             var rival = Hired<RivalInteractive>(VillageManager.Instance.Rival);
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             CultureManager.Instance.DiscoverItem(ore);
@@ -179,8 +165,8 @@ namespace Game.Tests
             Talk(rival.stand);
             var panel = Opened<RivalPanel>();
             // The merchant's tab first, then the golems' materials.
-            Press(KeyCode.C);
-            Press(KeyCode.J);
+            TestGame.Press(KeyCode.C);
+            TestGame.Press(KeyCode.J);
             AcceptConfirmation(panel);
             EngineLoop.Run(30);
 
@@ -191,7 +177,7 @@ namespace Game.Tests
         [Fact]
         public void TheHawkerSellsADecorationOfADiscoveredCultureOnceAndItGoesToTheShop()
         {
-            PlayTown();
+            TestGame.PlayTown();
             var hawker = Hired<HawkerInteractive>(VillageManager.Instance.Hawker);
             CultureManager.Instance.DiscoverItem(ItemDatabase.GetItemByName("Iron Ore"));
             ItemMaster statue = ItemDatabase.GetItemByName("GolemTableStatue");
@@ -203,14 +189,14 @@ namespace Game.Tests
             // The golems' tab lists their decorations but the boss's, the king not being beaten yet.
             Assert.Equal(statue, panel.itemSelector.slots[0].item);
             Assert.Null(panel.itemSelector.slots[1].item);
-            Press(KeyCode.J);
+            TestGame.Press(KeyCode.J);
             AcceptConfirmation(panel);
             EngineLoop.Run(30);
 
             Assert.Equal(2000 - price, Gold);
             Assert.Contains("GolemTableStatue", Slot.decorativeItemsDiscovered);
             // Bought once, it is not sold again.
-            Press(KeyCode.J, 10);
+            TestGame.Press(KeyCode.J, 10);
             Assert.Equal(2000 - price, Gold);
             Assert.False(Confirmation(panel).IsWaitingForUserInput());
         }
@@ -219,7 +205,7 @@ namespace Game.Tests
         [Fact]
         public void TheBankerTakesASundayInvestmentAndPaysItBackAtTheDaysRate()
         {
-            PlayTown();
+            TestGame.PlayTown();
             Slot.townboardSaveInfo.bankerUnlocked = true;
             var banker = Hired<BankerInteractive>(VillageManager.Instance.Banker);
             MoonlighterCalendar.Instance.Init(6);
@@ -229,13 +215,13 @@ namespace Game.Tests
             Talk(banker);
             var panel = Opened<BankerPanel>();
             // From the units to the thousands, then one up.
-            Press(KeyCode.A, 10);
-            Press(KeyCode.A, 10);
-            Press(KeyCode.A, 10);
-            Press(KeyCode.W, 10);
-            Press(KeyCode.J);
+            TestGame.Press(KeyCode.A, 10);
+            TestGame.Press(KeyCode.A, 10);
+            TestGame.Press(KeyCode.A, 10);
+            TestGame.Press(KeyCode.W, 10);
+            TestGame.Press(KeyCode.J);
             AcceptConfirmation(panel);
-            Press(KeyCode.J, 30);
+            TestGame.Press(KeyCode.J, 30);
             Assert.Null(GUIManager.Instance.currentInventory);
             Assert.Equal(4000, Gold);
             Assert.Equal(1000, Slot.bankerSaveInfo.moneyInvested);
@@ -244,7 +230,7 @@ namespace Game.Tests
             MoonlighterCalendar.Instance.Init(9);
             Talk(banker);
             panel = Opened<BankerPanel>();
-            Press(KeyCode.J);
+            TestGame.Press(KeyCode.J);
             AcceptConfirmation(panel);
             int paid = Gold - 4000;
             Assert.Equal(panel.textTotal.text, paid.ToString("N0"));
@@ -258,15 +244,15 @@ namespace Game.Tests
         // On the town board the action on an entry asks to confirm, "no" selected; "yes" is to its left.
         internal static void BuyOnTheBoard()
         {
-            Press(KeyCode.Return);
-            Press(KeyCode.A);
-            Press(KeyCode.Return);
+            TestGame.Press(KeyCode.Return);
+            TestGame.Press(KeyCode.A);
+            TestGame.Press(KeyCode.Return);
         }
 
         [Fact]
         public void TheTownBoardHiresTheBlacksmithForHisFee()
         {
-            PlayTown();
+            TestGame.PlayTown();
             HeroMerchant.Instance.addGold(1000);
 
             Talk(Board.stand);
@@ -285,7 +271,7 @@ namespace Game.Tests
         [Fact]
         public void TheTownBoardSellsTheShopsUpgradesEachAtItsOwnPrice()
         {
-            PlayTown();
+            TestGame.PlayTown();
             // The first shop upgrade lets the sales box and the cash machine be bought.
             Slot.townboardSaveInfo.UnlockSalesBox(1);
             Slot.townboardSaveInfo.UnlockCashMachine(1);
@@ -295,13 +281,13 @@ namespace Game.Tests
             ChooseOption(2);
             Opened<TownBoardPanel>();
             // Below the shop's row, the sales box's, then the cash machine's.
-            Press(KeyCode.S);
+            TestGame.Press(KeyCode.S);
             BuyOnTheBoard();
             Assert.Equal(1, Slot.townboardSaveInfo.GetSalesBoxLevel());
             Assert.Equal(5000 - Constants.GetIntArray("townboardSalesBoxUpgradeCost")[0], Gold);
             Assert.True(ShopManager.Instance.references.salesBox.gameObject.activeSelf);
 
-            Press(KeyCode.S);
+            TestGame.Press(KeyCode.S);
             BuyOnTheBoard();
             Assert.Equal(1, Slot.townboardSaveInfo.GetCashMachineLevel());
             Assert.Equal(5000 - Constants.GetIntArray("townboardSalesBoxUpgradeCost")[0] - Constants.GetIntArray("townboardCashMachineUpgradeCost")[0], Gold);
@@ -310,7 +296,7 @@ namespace Game.Tests
         [Fact]
         public void ADecorationPlacedOnTheShopsTableAddsItsStatsAndTakingItAwayRemovesThem()
         {
-            PlayTown();
+            TestGame.PlayTown();
             // A decoration is used when picked up and becomes the shop's to place.
             Assert.True(Bag.TryAddItem(ItemStack.Create(ItemDatabase.GetItemByName("MerchantTablePot"), 1)));
             DecorativeSlot table = ShopManager.Instance.references.shopDecorativeSlots.Find(x => x.place == DecorativeItemMaster.DecorationPlace.Table);
@@ -318,15 +304,15 @@ namespace Game.Tests
 
             ActOn(table);
             TestGame.RunUntil(() => GUIManager.Instance.currentInventory is DecorativePanel, 60, "the decorations");
-            Press(KeyCode.Return);
+            TestGame.Press(KeyCode.Return);
             Assert.Equal("MerchantTablePot", table.decorativeMaster.name);
             Assert.Equal(luxury + 0.05f, ShopManager.Instance.shopStats["luxury"], 3);
 
             // The same one again takes it off the table.
-            Press(KeyCode.Return);
+            TestGame.Press(KeyCode.Return);
             Assert.Null(table.decorativeMaster);
             Assert.Equal(luxury, ShopManager.Instance.shopStats["luxury"], 3);
-            Press(KeyCode.L, 30);
+            TestGame.Press(KeyCode.L, 30);
             Assert.Null(GUIManager.Instance.currentInventory);
         }
 
@@ -348,7 +334,7 @@ namespace Game.Tests
         [Fact]
         public void AQuestOfferedAtTheQuestPointIsAcceptedInTheQuestPanel()
         {
-            PlayTown();
+            TestGame.PlayTown();
             ShopManager.Instance.references.shopEntranceDoor.OpenShop();
             QuestVisitor giver = QuestGiver();
             Quest quest = ((QuestVisitorMind)giver.Mind()).selectedQuest;
@@ -359,7 +345,7 @@ namespace Game.Tests
             Assert.Equal(0f, Time.timeScale);
             // The answer's dialog selects "accept" once shown.
             TestGame.RunUntil(() => EventSystem.current.currentSelectedGameObject != null, 60, "the answer");
-            Press(KeyCode.Return, 10);
+            TestGame.Press(KeyCode.Return, 10);
 
             Assert.Equal(1f, Time.timeScale);
             ActiveQuest accepted = HeroMerchant.Instance.activeQuests.Find(x => x.quest == quest);
@@ -371,7 +357,7 @@ namespace Game.Tests
         [Fact]
         public void AQuestGiverBackOnTheDueDayTakesTheItemsFromTheShopAndPaysTheReward()
         {
-            PlayTown();
+            TestGame.PlayTown();
             Quest quest = QuestManager.GetQuests(x => x.name == "IronOreForTheForge")[0];
             var active = new ActiveQuest(quest, true, "QuestMerchant");
             HeroMerchant.Instance.activeQuests.Add(active);
@@ -388,7 +374,7 @@ namespace Game.Tests
             Assert.DoesNotContain(active, HeroMerchant.Instance.activeQuests);
             // After the reward's animation the action closes the panel; the giver leaves with the goods.
             EngineLoop.Run(150);
-            Press(KeyCode.J, 20);
+            TestGame.Press(KeyCode.J, 20);
             Assert.Null(GUIManager.Instance.currentInventory);
         }
 
@@ -397,7 +383,7 @@ namespace Game.Tests
         [Fact]
         public void AThiefCaughtRunningWithAShowcasesStackGivesItBackToTheHero()
         {
-            PlayTown();
+            TestGame.PlayTown();
             ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName("Iron Ore"), 3);
             stack.unitSellingPrice = 40;
             ShopManager.Instance.references.shopShowcases[0].SetItemInPosition(stack, 0);
@@ -423,7 +409,7 @@ namespace Game.Tests
         [Fact]
         public void TheShopHelperSellsWhatIsLeftInHisChestWhileTheHeroIsAwayAndKeepsHisShare()
         {
-            PlayTown();
+            TestGame.PlayTown();
             // The helper waits in the shop in the mornings: the hero steps out to the village and back in.
             ShopManager.Instance.PlacePolynavInEnvironment();
             ShopManager.Instance.PlacePolynavInShop();
@@ -436,7 +422,7 @@ namespace Game.Tests
             // He offers his contract; the answer's dialog selects "accept".
             Talk(helper);
             TestGame.RunUntil(() => EventSystem.current.currentSelectedGameObject != null, 60, "the answer");
-            Press(KeyCode.Return, 20);
+            TestGame.Press(KeyCode.Return, 20);
             Assert.False(ShopManager.Instance.canOpenShop);
             Chest chest = ShopManager.Instance.references.shopHelperChest;
             Assert.True(chest.gameObject.activeSelf);
@@ -454,7 +440,7 @@ namespace Game.Tests
         [Fact]
         public void TheBankerTakesNothingOnAWeekdayNorLessThanTheMinimumOnASunday()
         {
-            PlayTown();
+            TestGame.PlayTown();
             Slot.townboardSaveInfo.bankerUnlocked = true;
             var banker = Hired<BankerInteractive>(VillageManager.Instance.Banker);
             HeroMerchant.Instance.addGold(5000);
@@ -467,10 +453,10 @@ namespace Game.Tests
             MoonlighterCalendar.Instance.Init(6);
             Talk(banker);
             var panel = Opened<BankerPanel>();
-            Press(KeyCode.A, 10);
-            Press(KeyCode.A, 10);
-            Press(KeyCode.W, 10);
-            Press(KeyCode.J, 20);
+            TestGame.Press(KeyCode.A, 10);
+            TestGame.Press(KeyCode.A, 10);
+            TestGame.Press(KeyCode.W, 10);
+            TestGame.Press(KeyCode.J, 20);
             Assert.True(Confirmation(panel).IsActive());
             Assert.False(Confirmation(panel).IsWaitingForUserInput());
             Assert.Equal(5000, Gold);
@@ -480,7 +466,7 @@ namespace Game.Tests
         [Fact]
         public void AQuestGiverBackToAShopWithoutTheItemsPaysNothingAndTheQuestEnds()
         {
-            PlayTown();
+            TestGame.PlayTown();
             Quest quest = QuestManager.GetQuests(x => x.name == "IronOreForTheForge")[0];
             var active = new ActiveQuest(quest, true, "QuestMerchant");
             HeroMerchant.Instance.activeQuests.Add(active);
@@ -509,7 +495,7 @@ namespace Game.Tests
         [Fact]
         public void AThiefThatGetsAwayIsTheDaysRobberyAndOneThatFoundACustomerInTheWayTriesAgain()
         {
-            PlayTown();
+            TestGame.PlayTown();
             ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName("Iron Ore"), 3);
             TargetPoint point = ShopManager.Instance.references.shopShowcases[0].itemPositions[0].point;
             // A customer stands at the showcase for a while.
@@ -531,7 +517,10 @@ namespace Game.Tests
         [Fact]
         public void TheShopHelperGuardingTheOpenShopCatchesTheThiefAndTheStackComesBack()
         {
-            PlayTown();
+            TestGame.PlayTown();
+            // The thief's wandering is drawn at random; on this draw the helper reaches him before the door, where
+            // he could no longer be caught.
+            Random.InitState(7);
             ShopManager.Instance.PlacePolynavInEnvironment();
             ShopManager.Instance.PlacePolynavInShop();
             ShopHelperMind helper = null;
@@ -549,7 +538,7 @@ namespace Game.Tests
         [Fact]
         public void TheTownBoardHiresNoOneNotYetInTownNorTheBankerAtNight()
         {
-            PlayTown();
+            TestGame.PlayTown();
             Slot.townboardSaveInfo.bankerAvailable = true;
             TimeManagerV2.Instance.ChangeToAfternoon();
             HeroMerchant.Instance.addGold(10000);
@@ -558,12 +547,12 @@ namespace Game.Tests
             ChooseOption(1);
             var panel = Opened<TownBoardPanel>();
             // The rival's entry, two to the right of the blacksmith's, then the banker's.
-            Press(KeyCode.D);
-            Press(KeyCode.D);
-            Press(KeyCode.Return);
+            TestGame.Press(KeyCode.D);
+            TestGame.Press(KeyCode.D);
+            TestGame.Press(KeyCode.Return);
             Assert.False(panel.staffPanel.noButtonGameObject.activeSelf);
-            Press(KeyCode.D);
-            Press(KeyCode.Return);
+            TestGame.Press(KeyCode.D);
+            TestGame.Press(KeyCode.Return);
             Assert.False(panel.staffPanel.noButtonGameObject.activeSelf);
             Assert.Equal(10000, Gold);
             Assert.False(Slot.townboardSaveInfo.IsRivalUnlocked());

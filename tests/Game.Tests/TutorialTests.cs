@@ -1,4 +1,4 @@
-// Tutorials and cinematics (job 17): the tutorial's scenes, the town's cinematics, the trailer shots, the credits.
+// Tutorials and cinematics: the tutorial's scenes, the town's cinematics, the trailer shots, the credits.
 // The stand-in runs no clips: the end of an animation state or a clip's event is sent as the animator would.
 using System.Collections.Generic;
 using System.Linq;
@@ -10,17 +10,11 @@ namespace Game.Tests
 {
     public class TutorialTests
     {
-        static void Press(KeyCode key, int framesAfter = 10)
-        {
-            Input.PressKey(key);
-            EngineLoop.Run(framesAfter);
-        }
-
         // Steps the game, pressing the action button now and then (a talk goes on with it), until done.
         static void TalkUntil(System.Func<bool> done, int maxFrames, string what)
         {
             for (int i = 0; i < maxFrames && !done(); i += 10)
-                Press(KeyCode.J);
+                TestGame.Press(KeyCode.J, 10);
             Assert.True(done(), what + " did not happen within " + maxFrames + " frames");
         }
 
@@ -51,7 +45,7 @@ namespace Game.Tests
         [Fact]
         public void ABeatenBossMarksTheLastGateAndTheElderAndWorkerOpenTheNext()
         {
-            NotebookTests.PlayTown();
+            TestGame.PlayTown();
             // The Golem King falls (his room records the culture); home by the pendant.
             HeroMerchant.Instance.LoadDungeonScene(ItemMaster.Culture.Golem);
             TestGame.RunUntil(() => GameManager.Instance.IsDungeonSceneLoaded() && GameManager.Instance.NotLoadingScene, 900, "the dungeon");
@@ -106,7 +100,7 @@ namespace Game.Tests
         [Fact]
         public void TheEndingEndsInTheCreditsWithTheGameFinished()
         {
-            NotebookTests.PlayTown();
+            TestGame.PlayTown();
             // The debug overlay's END GAME: the final boss recorded, the ending played.
             GameManager.Instance.bossDefeatedCulture = ItemMaster.Culture.Unknown;
             Object.FindObjectOfType<TownCinematics>().FakeEndGame();
@@ -134,7 +128,7 @@ namespace Game.Tests
         {
             global::Start.Program.Setup(TestGame.NewFolder(), 0, null, true);
             WaitForTown();
-            Press(KeyCode.BackQuote, 3);
+            TestGame.Press(KeyCode.BackQuote, 3);
             MoonlighterConsoleDebugPanel panel = GUIManager.Instance.GetComponentInChildren<MoonlighterConsoleDebugPanel>(true);
             Assert.True(panel.gameObject.activeSelf);
             panel.PlayTrailerScene(index);
@@ -207,7 +201,7 @@ namespace Game.Tests
         [Fact]
         public void AShopUpgradeBringsTheWorkerWhoBuildsItAndLeavesOnceTalkedTo()
         {
-            NotebookTests.PlayTown();
+            TestGame.PlayTown();
             HeroMerchantController hero = HeroMerchant.Instance.heroMerchantController;
             TownCinematics cinematics = Object.FindObjectOfType<TownCinematics>();
             WorkerCinematicActionable worker = cinematics.worker;
@@ -232,7 +226,7 @@ namespace Game.Tests
             CitizenDialog dialog = cinematics.workerMind.Dialog;
             TestGame.RunUntil(() => dialog.Active, 60, "the worker talking");
             for (int i = 0; i < 10 && dialog.Active; i++)
-                Press(KeyCode.J);
+                TestGame.Press(KeyCode.J, 10);
             TestGame.RunUntil(() => !worker.gameObject.activeSelf, 600, "the worker gone");
             Assert.True(hero.canMove);
             Assert.True(ShopManager.Instance.villageEntranceDoor.IsActive);
@@ -261,7 +255,7 @@ namespace Game.Tests
             CanvasGroup prompt = GameObject.Find("Continue").GetComponent<CanvasGroup>();
             TestGame.RunUntil(() => prompt.alpha > 0.5f, 900, "the prompt to go on");
             Assert.True(intro != null);
-            Press(KeyCode.J);
+            TestGame.Press(KeyCode.J, 10);
             Assert.Equal(1, GameManager.Instance.currentGameSlot.playedTutorial);
             Assert.True(intro == null);
             Assert.True(manager != null);
@@ -406,15 +400,15 @@ namespace Game.Tests
             Assert.Equal(new[] { ItemPriceValoration.Cheap, ItemPriceValoration.TooExpensive }, judged.ConvertAll(v => v.LastItemValoration).ToArray());
 
             // The bag (I), then the notebook (E) with the prices judged; I closes it.
-            Press(KeyCode.I);
-            Press(KeyCode.E, 60);
+            TestGame.Press(KeyCode.I, 10);
+            TestGame.Press(KeyCode.E, 60);
             NotebookPanel notebook = Object.FindObjectOfType<NotebookPanel>();
             Assert.True(notebook.IsActive());
             ItemMaster energy = ItemDatabase.GetItemByName("Crystalized Energy");
             Assert.Equal(new[] { cheap, dear }, new[] { ItemPriceValoration.Cheap, ItemPriceValoration.TooExpensive }.Select(v => ItemPriceManager.Instance.GetLastPrice(energy, v)));
             Assert.NotEqual("????", notebook.textLastCheap.text);
             EngineLoop.Run(240);
-            Press(KeyCode.I);
+            TestGame.Press(KeyCode.I, 10);
 
             // He walks out; the tutorial goes on with its last part.
             TalkUntil(() => Object.FindObjectOfType<TutorialScene3>() != null, 6000, "the tutorial's last part");
@@ -470,7 +464,7 @@ namespace Game.Tests
             hero.GetComponent<SMAnimatorHandler>().InternalStateExit(Animator.StringToHash("UsePendant"));
             EngineLoop.Run(2);
             ((DungeonResultsPanel)GUIManager.Instance.CurrentInventory).animator.Play("Open");
-            Press(KeyCode.Backspace);
+            TestGame.Press(KeyCode.Backspace, 10);
             TestGame.RunUntil(() => GameManager.Instance.IsTownSceneLoaded() && Object.FindObjectOfType<TutorialManager>() == null, 900, "the town");
             Assert.Equal(TutorialTypes.Definitive, GameManager.Instance.currentGameSlot.playedTutorial);
 
@@ -492,7 +486,7 @@ namespace Game.Tests
             GUIManager.Instance.ShowOptionsPopUp();
             EngineLoop.Run(20);
             EventSystem.current.SetSelectedGameObject(Object.FindObjectOfType<OptionsGameTabContent>().buttonCredits.gameObject);
-            Press(KeyCode.Return, 2);
+            TestGame.Press(KeyCode.Return, 2);
             CreditsPanel credits = GUIManager.Instance.creditsPanel;
             Assert.Same(credits, GUIManager.Instance.currentPopUp);
             Assert.True(credits.IsActive() && credits.enabled);
