@@ -671,14 +671,8 @@ public class GameManager : MonoBehaviour
             OnTownLoaded();
         }
 
-        // Behind the loading panel, the loading ends with the panel's fade (DungeonLoadingPanel.Disable): until
-        // then the panel holds the GUI, and a trip started sooner would find no loading panel to generate its floor.
-        bool behindLoadingPanel = GUIManager.Instance.currentInventory == GUIManager.Instance.dungeonLoadingPanel;
         GUIManager.Instance.DisableCurrentPanel();
-        if (!behindLoadingPanel)
-        {
-            NotLoadingScene = true;
-        }
+        EndLoading();
 
         if (onLoaded != null)
         {
@@ -812,7 +806,7 @@ public class GameManager : MonoBehaviour
             yield return null;
         }
         DungeonGenerator.OnGeneratedDungeon -= onDungeonGenerated;
-        NotLoadingScene = true;
+        EndLoading();
 
         if (isTutorial)
         {
@@ -830,6 +824,19 @@ public class GameManager : MonoBehaviour
         {
             yield return null;
             afterGenerated();
+        }
+    }
+
+    /// <summary>
+    /// The scene is in: the loading ends, unless it went on behind the loading panel, whose fade ends it
+    /// (DungeonLoadingPanel.Disable). Until then the panel holds the GUI, and a trip started sooner would find no
+    /// loading panel to open (the one that generates a floor).
+    /// </summary>
+    void EndLoading()
+    {
+        if (GUIManager.Instance.currentInventory != GUIManager.Instance.dungeonLoadingPanel)
+        {
+            NotLoadingScene = true;
         }
     }
 

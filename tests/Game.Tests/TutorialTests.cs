@@ -312,7 +312,7 @@ namespace Game.Tests
         {
             PlayTutorialFrom(1);
             TestGame.RunUntil(() => Object.FindObjectOfType<TutorialScene1>() != null && DungeonManager.Instance != null
-                && GameManager.Instance.NotLoadingScene && Clone("WillStartAnimation") != null, 900, "the first dungeon");
+                && Clone("WillStartAnimation") != null, 900, "the first dungeon");
             // The new hero in the tutorial's floor, hidden until his arrival's animation ends.
             DungeonManager manager = DungeonManager.Instance;
             HeroMerchant hero = HeroMerchant.Instance;
