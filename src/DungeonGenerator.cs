@@ -9,7 +9,8 @@ using UnityEngine;
 /// each cell of the plan gets a room whose layout, taken from the DungeonRoomDatabase, has doors on the sides the
 /// plan joins; joined rooms' doors lead into each other. The first room gets the entrance behind the hero, the
 /// last one the exit to the next floor (or, on the last floor, the door of the culture's boss room when there is
-/// one). OnGeneratedDungeon fires once the floor stands.
+/// one). Other rooms are the database's special rooms (see PickSpecialRooms), and a secret room may lie under one
+/// of the common rooms. OnGeneratedDungeon fires once the floor stands.
 /// </summary>
 public static class DungeonGenerator
 {
@@ -24,6 +25,8 @@ public static class DungeonGenerator
     public const string EntranceDoorPath = "DungeonGeneration/LastLevelDoor";
     public const string ExitDoorPath = "DungeonGeneration/NextLevelDoor";
     public const string BossRoomsPath = "DungeonGeneration/BossRooms/";
+    public const string SecretRopePath = "DungeonGeneration/SecretRope";
+    public const string SecretAdvisorPath = "DungeonGeneration/SecretAdvisor";
 
     const int LastLevel = 2;
     static readonly Vector2 roomSpacing = new Vector2(640f, 400f);
@@ -115,6 +118,10 @@ public static class DungeonGenerator
             minY = Mathf.Min(minY, last.y + DungeonLevelBlueprint.StepY(exitSide));
         }
 
+        Dictionary<DungeonLevelBlueprint.Cell, List<DungeonRoomInfo>> special = isTest ? new Dictionary<DungeonLevelBlueprint.Cell, List<DungeonRoomInfo>>() : PickSpecialRooms(database, plan, culture, level);
+        List<DungeonRoomInfo> corrupted = database.GetCorruptedRooms(culture) ?? new List<DungeonRoomInfo>();
+        var common = new List<DungeonRoom>();
+
         var rooms = new List<DungeonRoom>();
         var roomOf = new Dictionary<DungeonLevelBlueprint.Cell, DungeonRoom>();
         foreach (DungeonLevelBlueprint.Cell cell in plan.cells)
@@ -127,17 +134,23 @@ public static class DungeonGenerator
             }
 
             DungeonRoomInfo info;
+            List<DungeonRoomInfo> specialRooms;
             if (isTest)
                 info = database.testRoomInfo;
             else if (cell == plan.first)
                 info = database.initRoomInfo;
             else if (cell == plan.healing)
                 info = database.healingRoomInfo;
+            else if (special.TryGetValue(cell, out specialRooms))
+                info = PickRoom(specialRooms, sides);
             else
                 info = PickRoom(database.GetRoomsByCulture(culture, level), sides);
 
+            // A corrupted room keeps its own culture: its look and its enemies (the minimap marks it).
+            bool isCorrupted = corrupted.Contains(info);
             info = JsonUtility.FromJson<DungeonRoomInfo>(JsonUtility.ToJson(info));
-            info.culture = culture;
+            if (!isCorrupted)
+                info.culture = culture;
             info.availableDoors = sides;
 
             DungeonRoom room = UnityEngine.Object.Instantiate(database.dungeonRoomPrefab, manager.transform).GetComponent<DungeonRoom>();
@@ -152,6 +165,13 @@ public static class DungeonGenerator
 
             rooms.Add(room);
             roomOf[cell] = room;
+            if (!isTest && cell != plan.first && cell != last && cell != plan.healing && !special.ContainsKey(cell))
+                common.Add(room);
+        }
+
+        if (!isTest)
+        {
+            PlaceSecretRoom(database, manager, common, culture, rooms);
         }
 
         foreach (DungeonLevelBlueprint.Cell cell in plan.cells)
@@ -199,6 +219,8 @@ public static class DungeonGenerator
             if (!(room is DungeonBossRoom))
                 room.RoomPlaced(level, level > 0 && !room.isInit && room != manager.healingDungeonRoom && UnityEngine.Random.value < 0.2f);
         }
+        // The chests of the floor, of which the map tells how many are opened; a secret room's don't count.
+        int chests = rooms.Where(r => !r.isSecret).Sum(r => r.roomChests.Count);
 
         DungeonRoom current = first;
         if (saved != null)
@@ -212,17 +234,17 @@ public static class DungeonGenerator
         current.gameObject.SetActive(true);
 
         Debug.Log("DUNGEON - " + culture + " floor " + level + " generated from seed " + seed + ": " + rooms.Count + " rooms");
-        Finish(manager, rooms, first, current, true);
+        Finish(manager, rooms, first, current, true, chests);
     }
 
-    static void Finish(DungeonManager manager, List<DungeonRoom> rooms, DungeonRoom first, DungeonRoom current, bool deathToResults)
+    static void Finish(DungeonManager manager, List<DungeonRoom> rooms, DungeonRoom first, DungeonRoom current, bool deathToResults, int chests = 0)
     {
         manager.dungeonRooms = rooms;
         manager.initialDungeonRoom = first;
         manager.currentDungeonRoom = current;
         manager.totalDungeonRooms = rooms.Count;
         manager.visitedDungeonRooms = 0;
-        manager.chestCount = 0;
+        manager.chestCount = chests;
         manager.StartCoroutine(Announce(manager, rooms, deathToResults));
     }
 
@@ -250,6 +272,68 @@ public static class DungeonGenerator
 
         if (OnGeneratedDungeon != null)
             OnGeneratedDungeon();
+    }
+
+    /// <summary>
+    /// The special rooms of a floor, each on a cell of its own other than the first, the last and the healing one,
+    /// as many as the floor has room for while one common room is left, in this order: the camp where the hero
+    /// finds the mirror (the Golem dungeon's second floor) and the emblem (its third), the first time he gets there
+    /// (UnlockUtilityCampGenerator); the Forest's special room on its floors that lead further down; one of the
+    /// floor's chest rooms and one of its timed chest rooms, which the common picks leave out (GetRoomsByCulture);
+    /// and one of the culture's corrupted rooms.
+    /// </summary>
+    static Dictionary<DungeonLevelBlueprint.Cell, List<DungeonRoomInfo>> PickSpecialRooms(DungeonRoomDatabase database, DungeonLevelBlueprint plan, ItemMaster.Culture culture, int level)
+    {
+        var kinds = new List<List<DungeonRoomInfo>>();
+        int[] visited = GameManager.Instance.currentGameSlot.maxDungeonLevelVisited;
+        if (culture == ItemMaster.Culture.Golem && level > 0 && visited[(int)culture] < level)
+            kinds.Add(new List<DungeonRoomInfo> { database.campRoomInfo });
+        if (culture == ItemMaster.Culture.Forest && level < LastLevel)
+            kinds.Add(new List<DungeonRoomInfo> { database.specialForestRoomInfo });
+        kinds.Add(database.GetChestRoomsByCulture(culture, level));
+        kinds.Add(database.GetTimedChestRoomsByCulture(culture, level));
+        kinds.Add(database.GetCorruptedRooms(culture) ?? new List<DungeonRoomInfo>());
+        kinds.RemoveAll(k => k.Count == 0);
+        var special = new Dictionary<DungeonLevelBlueprint.Cell, List<DungeonRoomInfo>>();
+        if (kinds.Count == 0)
+            return special;
+
+        List<DungeonLevelBlueprint.Cell> cells = plan.cells.FindAll(c => c != plan.first && c != plan.last && c != plan.healing)
+            .OrderBy(c => UnityEngine.Random.value).ToList();
+        // One cell at least keeps a common room, under which a secret room may lie.
+        for (int i = 0; i < kinds.Count && i < cells.Count - 1; i++)
+            special[cells[i]] = kinds[i];
+        return special;
+    }
+
+    /// <summary>
+    /// One of the database's secret rooms (the waves shrine's, the one that sends home, the wanderer's nest, the
+    /// abandoned items') under one of the floor's common rooms, through a hole on a free tile of it.
+    /// </summary>
+    static void PlaceSecretRoom(DungeonRoomDatabase database, DungeonManager manager, List<DungeonRoom> common, ItemMaster.Culture culture, List<DungeonRoom> rooms)
+    {
+        if (common.Count == 0 || culture == ItemMaster.Culture.Unknown)
+            return;
+        DungeonRoom room = common[UnityEngine.Random.Range(0, common.Count)];
+        var holes = new List<int>();
+        for (int tile = 0; tile < room.obstaclesGrid.Length; tile++)
+        {
+            int tileX = tile % room.gridSlicesX, tileY = tile / room.gridSlicesX;
+            if (room.obstaclesGrid[tile] == (int)DungeonLevelBlueprint.Object.EMPTY && tileX > 1 && tileX < room.gridSlicesX - 2 && tileY > 1 && tileY < room.gridSlicesY - 2)
+                holes.Add(tile);
+        }
+        if (holes.Count == 0)
+            return;
+
+        DungeonRoomInfo[] secrets = { database.waveRoomInfo, database.sendToHomeRoomInfo, database.wandererNestRoomInfo, database.abandonedItemsRoomInfo };
+        DungeonRoomInfo info = JsonUtility.FromJson<DungeonRoomInfo>(JsonUtility.ToJson(secrets[UnityEngine.Random.Range(0, secrets.Length)]));
+        info.culture = culture;
+        DungeonRoom secret = UnityEngine.Object.Instantiate(database.dungeonRoomPrefab, manager.transform).GetComponent<DungeonRoom>();
+        secret.gameObject.SetActive(false);
+        secret.name = "Room_Secret_" + info.name;
+        secret.InitializeRoom(info);
+        secret.PlaceUnder(room, holes[UnityEngine.Random.Range(0, holes.Count)], Resources.Load<GameObject>(SecretRopePath), Resources.Load<GameObject>(SecretAdvisorPath));
+        rooms.Add(secret);
     }
 
     static DungeonManager GetManager()

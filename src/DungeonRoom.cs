@@ -42,6 +42,10 @@ public class DungeonRoom : MonoBehaviour
     public bool hasBeenVisited;
     public DungeonRoom secretRoom;
     /// <summary>
+    /// The tile whose hole leads down into secretRoom, or -1.
+    /// </summary>
+    public int secretHoleTile = -1;
+    /// <summary>
     /// The side that holds the entrance (first room) or exit (last room) door, or -1.
     /// </summary>
     public int specialRoomIndex = -1;
@@ -60,6 +64,7 @@ public class DungeonRoom : MonoBehaviour
     List<DungeonRoomInfo.EnemySpawn> _pendingEnemies;
     readonly Dictionary<Enemy, DungeonRoomInfo.EnemySpawn> _enemySpawns = new Dictionary<Enemy, DungeonRoomInfo.EnemySpawn>();
     readonly List<ItemStack> _dropList = new List<ItemStack>();
+    readonly List<int> _chestTiles = new List<int>();
     bool _withChampion;
 
     public bool isRoomCleared
@@ -81,6 +86,7 @@ public class DungeonRoom : MonoBehaviour
         }
 
         obstaclesGrid = new int[gridSlicesX * gridSlicesY];
+        _chestTiles.Clear();
         if (roomInfo.obstaclesSpawnPacks != null && roomInfo.obstaclesSpawnPacks.Count > 0)
         {
             DungeonRoomInfo.ObstaclePack pack = roomInfo.obstaclesSpawnPacks[UnityEngine.Random.Range(0, roomInfo.obstaclesSpawnPacks.Count)];
@@ -89,6 +95,9 @@ public class DungeonRoom : MonoBehaviour
                 if (spawn.index >= 0 && spawn.index < obstaclesGrid.Length)
                 {
                     obstaclesGrid[spawn.index] = (int)TileToObject(spawn.tile);
+                    // A chest room's chest stands on its chest tile (DungeonRoomDatabase.GetChestRoomsByCulture).
+                    if (spawn.tile == DungeonRoomInfo.DungeonTile.Chest)
+                        _chestTiles.Add(spawn.index);
                 }
             }
         }
@@ -158,6 +167,11 @@ public class DungeonRoom : MonoBehaviour
             }
         }
 
+        // A chest tile holds a chest of the floor's level, among the chests that the waves shrine also raises.
+        string[] chestIDs = Constants.GetStringArray("ChestsIDs");
+        foreach (int tile in _chestTiles)
+            SpawnChest(tile, chestIDs[Mathf.Min(level, chestIDs.Length - 1)]);
+
         // The chests the layout placed belong to the room (the special chests register themselves as they start).
         foreach (Chest chest in GetComponentsInChildren<Chest>(true))
         {
@@ -214,7 +228,8 @@ public class DungeonRoom : MonoBehaviour
 
     /// <summary>
     /// Shows the room and raises OnRoomEnter. With enemies left (or still to appear) the doors close and the hero
-    /// is in combat; the first visit's enemies appear after enemiesAppearDelay.
+    /// is in combat; the first visit's enemies are made at once (what the room holds counts them as it starts, as
+    /// a timed chest its time) and come for him after enemiesAppearDelay.
     /// </summary>
     public virtual void EnterRoom()
     {
@@ -225,9 +240,9 @@ public class DungeonRoom : MonoBehaviour
             CloseAllDoors();
             if (HeroMerchant.Instance)
                 HeroMerchant.Instance.IsInCombat = true;
-            CancelInvoke("SpawnPendingEnemies");
             CancelInvoke("StartEnemies");
-            Invoke(_pendingEnemies != null ? "SpawnPendingEnemies" : "StartEnemies", enemiesAppearDelay);
+            SpawnPendingEnemies();
+            Invoke("StartEnemies", enemiesAppearDelay);
         }
         else
         {
@@ -247,6 +262,9 @@ public class DungeonRoom : MonoBehaviour
     public virtual void ExitRoom()
     {
         hasBeenVisited = true;
+        // A secret room lies in its room's place: it goes when the hero climbs back.
+        if (isSecret)
+            gameObject.SetActive(false);
         CancelInvoke("StartEnemies");
 
         foreach (Enemy enemy in roomEnemies)
@@ -279,7 +297,47 @@ public class DungeonRoom : MonoBehaviour
     /// </summary>
     public virtual bool OnPlayerFallsOnHole()
     {
+        if (secretRoom != null && Vector2.Distance(HeroMerchant.Instance.transform.position, (Vector2)transform.position + TranslateTileToPosition(secretHoleTile)) <= Constants.GetFloat("tileSize"))
+        {
+            // The fall's end (HeroMerchantController.OnSpecialHoleFall) takes him down.
+            HeroMerchantController.OnSpecialHoleFall += FallIntoSecretRoom;
+            return false;
+        }
         return GetComponentInChildren<NextLevelPortal>() == null;
+    }
+
+    void FallIntoSecretRoom()
+    {
+        HeroMerchantController.OnSpecialHoleFall -= FallIntoSecretRoom;
+        DungeonManager.Instance.ChangeRoomToSpecial(secretRoom);
+        gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// Makes this room the secret room under the given one: it lies in that room's place, without doors; the hero
+    /// falls into it through the hole on holeTile, which its advisor shows on his first visit, and climbs back up
+    /// its rope.
+    /// </summary>
+    public void PlaceUnder(DungeonRoom room, int holeTile, GameObject ropePrefab, GameObject advisorPrefab)
+    {
+        isSecret = true;
+        x = room.x;
+        y = room.y;
+        transform.position = room.transform.position;
+        for (int side = 0; side < roomDoors.Count; side++)
+            RemoveDoor(side);
+
+        room.secretRoom = this;
+        room.secretHoleTile = holeTile;
+        room.obstaclesGrid[holeTile] = (int)DungeonLevelBlueprint.Object.HOLE;
+        Instantiate(advisorPrefab, room.transform).GetComponent<DungeonRoomSecretAdvisor>().Init(room, this, holeTile);
+
+        // The rope looks for its trigger among its active children: it is tied while the room shows for a moment
+        // (what it holds starts when the hero first comes down).
+        DungeonRoomSecretRope rope = Instantiate(ropePrefab, transform).GetComponent<DungeonRoomSecretRope>();
+        gameObject.SetActive(true);
+        rope.Init(this, room);
+        gameObject.SetActive(false);
     }
 
     #endregion
@@ -306,7 +364,6 @@ public class DungeonRoom : MonoBehaviour
                     enemy.TransformToChampion();
                     championMade = true;
                 }
-                enemy.enemyBehaviour.StartTargetingPlayer();
             }
         }
 

@@ -730,12 +730,12 @@ public class GameManager : MonoBehaviour
             SaveSlotOnGoToDungeon(saveBeforeLoading);
         }
 
-        RecordDungeonLevel(culture, level);
         isSceneLoadedFromEmblemPortal = false;
         isTownLoadedFromMainmenu = false;
         string previous = LeaveScene();
         GUIManager.Instance.GoToDungeonLoadingPanel(true, culture, level, isTest);
-        StartCoroutine(LoadDungeon(previous, false, null, null));
+        // The floor counts as reached once it stands: its generator tells a first visit by it (the camp's).
+        StartCoroutine(LoadDungeon(previous, false, () => RecordDungeonLevel(culture, level), null));
     }
 
     /// <summary>

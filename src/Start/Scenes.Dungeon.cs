@@ -3,6 +3,7 @@
 // and the enemies the rooms spawn. Room layouts come from Resources "rooms", enemy stats from "EnemyStats".
 using System.Collections.Generic;
 using System.Reflection;
+using FullSerializer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -95,9 +96,14 @@ namespace Start
             Resources.RegisterAsset("DungeonRoomGenerator", generator);
 
             // The special rooms (first, healing, test...) are the database asset's own fields, kept in the same
-            // file as the rooms, which the generator reads through LoadFromJSON.
+            // file as the rooms, which the generator reads through LoadFromJSON (and the room editor writes back).
             DungeonRoomDatabase database = ScriptableObject.CreateInstance<DungeonRoomDatabase>();
-            JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>(database.filename).text, database);
+            Dictionary<string, fsData> file = fsJsonParser.Parse(Resources.Load<TextAsset>(database.filename).text).AsDictionary;
+            foreach (FieldInfo field in typeof(DungeonRoomDatabase).GetFields())
+            {
+                if (field.FieldType == typeof(DungeonRoomInfo) && file.ContainsKey(field.Name))
+                    field.SetValue(database, JsonUtility.FromJson<DungeonRoomInfo>(file[field.Name].ToString()));
+            }
             database.dungeonRoomPrefab = Resources.Load<GameObject>(DungeonRoomPrefab);
             Resources.RegisterAsset(DungeonGenerator.DatabasePath, database);
         }
@@ -113,8 +119,15 @@ namespace Start
         static void RegisterDungeonObjects()
         {
             GameObject breakParticles = Prefab.Make("DungeonGeneration/Obstacles/BreakParticles", go => go.AddComponent<ParticleSystem>());
-            Prefab.Make(CommonObjects + "WoodenChest", go => DungeonChest(go.AddComponent<Chest>(), Chest.chestType.WOOD).generateRandomContentOnInit = true);
-            Prefab.Make(CommonObjects + "IronChest", go => DungeonChest(go.AddComponent<Chest>(), Chest.chestType.IRON).generateRandomContentOnInit = true);
+            // The chests by tier, which rooms also place by name through PrefabRegister (a chest tile's, the waves
+            // shrine's: the constants' ChestsIDs).
+            string[] chests = { "WoodenChest", "IronChest", "GoldChest", "PurpleChest" };
+            Chest.chestType[] types = { Chest.chestType.WOOD, Chest.chestType.IRON, Chest.chestType.GOLD, Chest.chestType.PURPLE };
+            for (int i = 0; i < chests.Length; i++)
+            {
+                Chest.chestType type = types[i];
+                RegisteredPrefabs.Add(Prefab.Make(CommonObjects + chests[i], go => DungeonChest(go.AddComponent<Chest>(), type).generateRandomContentOnInit = true));
+            }
             Prefab.Make(CommonObjects + "Box", go => BuildBreakable(go, breakParticles));
             Prefab.Make(CommonObjects + "Shrine", go =>
             {
@@ -151,6 +164,7 @@ namespace Start
                 chest.portalPrefab = nextLevelPortal;
             });
             Prefab.Make(CommonObjects + "DungeonToHomeChest", go => DungeonChest(go.AddComponent<DungeonToHomeChest>(), Chest.chestType.PEDESTAL).chestOpenAtStart = true);
+            RegisterSpecialRoomObjects();
 
             // The trap is an enemy of the Golem dungeon; its scissors stand beside it in the layout.
             Prefab.Make("DungeonGeneration/Obstacles/Golem/SlimeTrapScissors", go =>
@@ -164,6 +178,68 @@ namespace Start
             {
                 BuildEnemy(go, EnemyLoot[0]).tag = "HardEnemy";
                 go.AddComponent<SlimeTrapBehaviour>().spawnPrefab = Resources.Load<GameObject>("Enemies/Golem/GolemSlime");
+            });
+        }
+
+        /// <summary>
+        /// What the special rooms hold (their layouts place it): the secret rooms' rope and the advisor over the hole
+        /// into them; the waves shrine with the portals it opens at the walls, the wanderer's nest with its chest, the
+        /// cages of the abandoned items; and the camp where the mirror or the emblem lies among papers.
+        /// </summary>
+        static void RegisterSpecialRoomObjects()
+        {
+            Prefab.Make(DungeonGenerator.SecretRopePath, go =>
+            {
+                DungeonRoomSecretRope rope = go.AddComponent<DungeonRoomSecretRope>();
+                rope.ropeTransform = Child(go, "Rope", typeof(SpriteRenderer)).transform;
+                rope.trigger = Trigger(Child(go, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger, go);
+                Calls(rope.trigger, rope, "GoUp");
+            });
+            Prefab.Make(DungeonGenerator.SecretAdvisorPath, go => go.AddComponent<DungeonRoomSecretAdvisor>().particles = Child(go, "Particles", typeof(ParticleSystem)).GetComponent<ParticleSystem>());
+
+            // The portals spawn the culture's slimes, a wave a chest tier.
+            GameObject warp = Prefab.Make("DungeonGeneration/EnemyWarp", go =>
+            {
+                go.AddComponent<Animator>();
+                EnemyWarpSpawner spawner = go.AddComponent<EnemyWarpSpawner>();
+                spawner.golemSpawnNamesPack = new List<string> { "GolemSlime" };
+                spawner.forestSpawnNamesPack = new List<string> { "ForestSlime" };
+                spawner.desertSpawnNamesPack = new List<string> { "DesertSlime" };
+                spawner.techSpawnNamesPack = new List<string> { "TechSlime" };
+                spawner.spawnEffect = Child(go, "Effect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            });
+            Prefab.Make(CommonObjects + "EnemyWavesShrine", go =>
+            {
+                go.AddComponent<Animator>();
+                Art(go, "Art");
+                EnemyWavesShrine shrine = go.AddComponent<EnemyWavesShrine>();
+                Calls(Trigger(Child(go, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger, go), shrine, "OnButtonPressed");
+                shrine.warpPrefab = warp;
+                shrine.effects = new List<ParticleSystem>();
+                for (int i = 0; i < 3; i++)
+                    shrine.effects.Add(Child(go, "Effect" + i, typeof(ParticleSystem)).GetComponent<ParticleSystem>());
+            });
+
+            Prefab.Make(CommonObjects + "WandererNest", go =>
+            {
+                Art(go, "Art");
+                WandererNestPedestal pedestal = go.AddComponent<WandererNestPedestal>();
+                pedestal.chest = DungeonChest(Child(go, "Chest", new Vector3(0f, -RoomTileSize * 2)).AddComponent<Chest>(), Chest.chestType.PEDESTAL);
+            });
+
+            GameObject cage = Prefab.Make("DungeonGeneration/AbandonedCage", go => go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("DungeonGeneration/AbandonedCage"));
+            Prefab.Make(CommonObjects + "AbandonedItems", go => go.AddComponent<AbandonedItemsGenerator>().cagePrefab = cage);
+
+            Prefab.Make(CommonObjects + "UnlockUtilityCamp", go =>
+            {
+                UnlockUtilityCampGenerator camp = go.AddComponent<UnlockUtilityCampGenerator>();
+                camp.papers = new List<Sprite> { Resources.Load<Sprite>("DungeonGeneration/CampPaper") };
+                camp.utilityItem = Child(go, "UtilityItem").transform;
+                camp.utilityItemSprite = camp.utilityItem.gameObject.AddComponent<SpriteRenderer>();
+                camp.trigger = Trigger(Child(camp.utilityItem.gameObject, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger);
+                Calls(camp.trigger, camp, "OnInteract");
+                camp.utilitySprite = Child(go, "UtilitySprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+                FillSprites(camp, "DungeonGeneration/Camp/");
             });
         }
 

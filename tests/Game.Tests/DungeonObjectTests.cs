@@ -9,8 +9,8 @@ namespace Game.Tests
     // the special rooms. Animation events and trigger messages are called by hand, as the engine would.
     public class DungeonObjectTests
     {
-        // The Golem dungeon's first floor; seed 30 puts a treasure room, a collapsing room and a slime trap's room
-        // beside the first one.
+        // The Golem dungeon's first floor; beside the first room, seed 40 puts a treasure room, 6 a timed room and a
+        // collapsing room, 30 a slime trap's room and 4 a shrine's.
         static DungeonManager EnterGolemDungeon(int seed)
         {
             TestGame.PlayTown(1);
@@ -60,7 +60,7 @@ namespace Game.Tests
         [Fact]
         public void ARoomsChestOpensOnlyOnceItsEnemiesAreDefeatedAndCountsForTheRun()
         {
-            EnterGolemDungeon(30);
+            EnterGolemDungeon(40);
             DungeonRoom room = WalkInto("Golem_Treasure");
             Chest chest = Assert.Single(room.roomChests);
             List<ItemStack> content = chest.ChestContent.Where(s => s != null).ToList();
@@ -89,7 +89,7 @@ namespace Game.Tests
         [Fact]
         public void AnOpenedChestsPanelTakesItsItemIntoTheBag()
         {
-            EnterGolemDungeon(30);
+            EnterGolemDungeon(40);
             DungeonRoom room = WalkInto("Golem_Treasure");
             Chest chest = room.roomChests[0];
             DefeatEnemies(room);
@@ -129,7 +129,7 @@ namespace Game.Tests
         [Fact]
         public void ABrokenBoxStopsBlockingAndLeavesAtMostOneItemOfTheFloorsTable()
         {
-            EnterGolemDungeon(30);
+            EnterGolemDungeon(40);
             DungeonRoom room = WalkInto("Golem_Treasure");
             BreakableObject[] boxes = room.GetComponentsInChildren<BreakableObject>();
             Assert.Equal(2, boxes.Length);
@@ -154,7 +154,7 @@ namespace Game.Tests
         [Fact]
         public void AShrinesRoomStaysShutAfterItsFightUntilTheShrineIsUsed()
         {
-            EnterGolemDungeon(28);
+            EnterGolemDungeon(4);
             DungeonRoom room = WalkInto("Golem_Shrine");
             Shrine shrine = room.GetComponentInChildren<Shrine>();
             Assert.True(room.isLocked);
@@ -172,7 +172,7 @@ namespace Game.Tests
         [Fact]
         public void AFallingFloorGivesWayUnderTheHeroAndIsWholeAgainWhenHeComesBack()
         {
-            DungeonManager manager = EnterGolemDungeon(30);
+            DungeonManager manager = EnterGolemDungeon(6);
             DungeonRoom first = manager.currentDungeonRoom;
             DungeonRoom room = WalkInto("Golem_Collapse");
             FallingFloor[] floors = room.GetComponentsInChildren<FallingFloor>();
@@ -223,16 +223,19 @@ namespace Game.Tests
         [Fact]
         public void ATimedChestSinksAwayUnlessItsRoomIsClearedInTime()
         {
-            EnterGolemDungeon(30);
-            DungeonRoom room = WalkInto("Golem_Treasure");
+            // The timed room's own chest sinks for five seconds an enemy, and is lost.
+            EnterGolemDungeon(6);
+            DungeonRoom room = WalkInto("Golem_Timed");
             int enemies = room.roomEnemies.Count;
             Assert.True(enemies > 0);
-
-            TimedChestSlime late = Place<TimedChestSlime>("TimedChest", new Vector2(-96f, 0f));
-            Chest lost = late.chest;
+            Chest lost = room.GetComponentInChildren<TimedChestSlime>().chest;
+            Assert.Contains(lost, room.roomChests);
             Assert.False(lost.GetComponent<Collider2D>().enabled);
-            EngineLoop.Run(enemies * 5 * 60 + 30);
+            EngineLoop.Run(enemies * 5 * 60 - 60);
+            Assert.True(lost != null);
+            EngineLoop.Run(60);
             Assert.True(lost == null);
+            Assert.DoesNotContain(lost, room.roomChests);
 
             TimedChestSlime saved = Place<TimedChestSlime>("TimedChest", new Vector2(96f, 0f));
             Chest chest = saved.chest;

@@ -45,14 +45,14 @@ namespace Game.Tests
 
             Assert.Equal(0, manager.level);
             Assert.Equal(ItemMaster.Culture.Golem, manager.culture);
-            Assert.Equal(7, manager.dungeonRooms.Count);
+            Assert.Equal(8, manager.dungeonRooms.Count);
             Assert.Equal(manager.initialDungeonRoom, manager.currentDungeonRoom);
             Assert.True(manager.initialDungeonRoom.isInit);
             Assert.Equal(HeroMerchant.HeroMerchantMode.DungeonMode, HeroMerchant.Instance.currentMode);
             Assert.True(Vector2.Distance(HeroMerchant.Instance.transform.position, manager.initialDungeonRoom.transform.position) < 100f);
 
-            // Every room is reached through doors, and every door leads back through the facing one.
-            Assert.Equal(manager.dungeonRooms.Count, Reachable(manager.initialDungeonRoom).Count);
+            // Every room but the secret one is reached through doors, and every door leads back through the facing one.
+            Assert.Equal(manager.dungeonRooms.Count - 1, Reachable(manager.initialDungeonRoom).Count);
             foreach (DungeonRoom room in manager.dungeonRooms)
             {
                 foreach (DungeonDoor door in room.roomDoors.Where(d => d != null && d.destinationRoom != null))
@@ -71,6 +71,60 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFloorGeneratedFromASeedHoldsItsSpecialRooms()
+        {
+            // The Golem dungeon's second floor, reached for the first time.
+            TestGame.PlayTown(1);
+            Random.InitState(1);
+            GameManager.Instance.LoadDungeonScene(ItemMaster.Culture.Golem, 1);
+            DungeonManager manager = TestGame.WaitForFloor();
+            List<DungeonRoom> rooms = manager.dungeonRooms;
+
+            // The camp where the mirror lies, a chest room's chest of the floor's tier, a timed room's sinking chest,
+            // and a room of the Forest that corrupts the floor; the map counts the chests.
+            Assert.NotNull(rooms.Single(r => r.roomInfo.name == "Camp").GetComponentInChildren<UnlockUtilityCampGenerator>(true));
+            Assert.Equal(Chest.chestType.IRON, Assert.Single(rooms.Single(r => r.roomInfo.name == "Golem_Chest").roomChests).type);
+            Assert.NotNull(rooms.Single(r => r.roomInfo.name == "Golem_Timed").GetComponentInChildren<TimedChestSlime>(true));
+            Assert.Equal(ItemMaster.Culture.Forest, rooms.Single(r => r.roomInfo.name == "Forest_Pillars").roomInfo.culture);
+            Assert.Equal(rooms.Where(r => !r.isSecret).Sum(r => r.roomChests.Count), manager.chestCount);
+            Assert.Equal(1, GameManager.Instance.currentGameSlot.maxDungeonLevelVisited[(int)ItemMaster.Culture.Golem]);
+
+            // Under the room beside the first one lies the abandoned items' secret room.
+            DungeonRoom secret = rooms.Single(r => r.isSecret);
+            Assert.Equal("AbandonedItems", secret.roomInfo.name);
+            Assert.All(secret.roomDoors, d => Assert.Null(d));
+            HeroMerchant hero = HeroMerchant.Instance;
+            DungeonDoor door = manager.currentDungeonRoom.roomDoors.First(d => d != null && d.destinationRoom == rooms.Single(r => r.secretRoom == secret));
+            DungeonRoom room = door.destinationRoom;
+            door.OnPlayerEnter(hero.gameObject);
+            TestGame.RunUntil(() => room.roomEnemies.Count > 0, 120, "the enemies");
+            foreach (Enemy enemy in new List<Enemy>(room.roomEnemies))
+                enemy.enemyStats.CurrentHealth = 0;
+            TestGame.RunUntil(() => hero.heroMerchantController.canMove, 120, "the hero in the room");
+
+            // He falls into it through the hole that its advisor shows...
+            Assert.Equal((int)DungeonLevelBlueprint.Object.HOLE, room.obstaclesGrid[room.secretHoleTile]);
+            Assert.NotNull(room.GetComponentInChildren<DungeonRoomSecretAdvisor>());
+            hero.heroMerchantController.TeleportTo(room.transform.position + (Vector3)room.TranslateTileToPosition(room.secretHoleTile));
+            hero.heroMerchantController.PlayFallAnimation();
+            TestGame.RunUntil(() => secret.gameObject.activeSelf && hero.heroMerchantController.canMove, 300, "the secret room");
+            Assert.Equal(secret, manager.currentDungeonRoom);
+            Assert.False(room.gameObject.activeSelf);
+            Assert.Equal(hero.heroMerchantStats.currentHealth.maxValue, hero.heroMerchantStats.currentHealth.Value);
+            // What it holds starts there: the abandoned items lie among their cages.
+            EngineLoop.Run(2);
+            Assert.NotEmpty(secret.GetComponentsInChildren<ItemStack>());
+
+            // ... and climbs back up its rope, to the door he came in by.
+            secret.GetComponentInChildren<DungeonRoomSecretRope>().trigger.onExecuteAction.Invoke();
+            TestGame.RunUntil(() => room.gameObject.activeSelf && hero.heroMerchantController.canMove, 300, "the room above");
+            Assert.Equal(room, manager.currentDungeonRoom);
+            Assert.True(room.gameObject.activeSelf);
+            Assert.False(secret.gameObject.activeSelf);
+            Assert.True(Vector2.Distance(hero.transform.position, door.playerEnterDestinyRoomPoint.position) < 1f);
+        }
+
+        [Fact]
         public void TheSameSeedGivesTheSameFloor()
         {
             DungeonManager manager = EnterDungeon(ItemMaster.Culture.Forest, 11);
@@ -81,7 +135,7 @@ namespace Game.Tests
             EngineLoop.Step();
 
             Assert.Equal(layout, Layout(manager));
-            Assert.Equal(7, manager.GetComponentsInChildren<DungeonRoom>(true).Length);
+            Assert.Equal(manager.dungeonRooms.Count, manager.GetComponentsInChildren<DungeonRoom>(true).Length);
         }
 
         [Fact]
@@ -148,7 +202,7 @@ namespace Game.Tests
 
             Assert.Equal(1, manager.level);
             Assert.Equal(ItemMaster.Culture.Tech, manager.culture);
-            Assert.Equal(9, manager.dungeonRooms.Count);
+            Assert.Equal(10, manager.dungeonRooms.Count);
         }
 
         [Fact]
