@@ -76,7 +76,10 @@ namespace Game.Tests
         {
             global::Start.Program.Setup(TestGame.NewFolder(), 1);
             RunToTown();
+            // The shop's music starts a while after the game is handed to the player.
+            TestGame.RunUntil(() => Music.shopPlaylistController.PlaylistState == PlaylistController.PlaylistStates.Playing, 300, "the shop's music");
             WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
+            TestGame.WaitForFloor();
             TestGame.RunUntil(() => Music.golemDungeonPlaylistController.PlaylistState == PlaylistController.PlaylistStates.Playing,
                 1200, "the dungeon's music");
             AssertPlays(Music.golemDungeonPlaylistController, "GolemDungeonPlaylist", 1f);
