@@ -50,7 +50,8 @@ namespace Game.Tests
             TestGame.PlayTown();
             WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
             DungeonManager manager = TestGame.WaitForFloor();
-            DungeonDoor door = manager.currentDungeonRoom.roomDoors.First(d => d != null && d.destinationRoom != null && d.destinationRoom != manager.healingDungeonRoom);
+            DungeonDoor door = manager.currentDungeonRoom.roomDoors.First(d => d != null && d.destinationRoom != null && d.destinationRoom != manager.healingDungeonRoom
+                && d.destinationRoom.roomInfo.culture == ItemMaster.Culture.Golem);
             DungeonRoom room = door.destinationRoom;
             door.OnPlayerEnter(HeroMerchant.Instance.gameObject);
             TestGame.RunUntil(() => room.roomEnemies.Count > 1, 120, "the enemies");
