@@ -133,10 +133,17 @@ public class DungeonRoomDatabase : ScriptableObject
     [ContextMenu("SaveRoomsToJSON")]
     public void SaveRoomsToJSON()
     {
-        // Written back as LoadFromJSON reads it, into the project's Resources folder.
+        // Written back as LoadFromJSON reads it, into the project's Resources folder, with the special rooms (this
+        // asset's own fields, which the start reads from the same file) kept beside the rooms.
         _lastFile = System.IO.Path.Combine(Application.dataPath, "Resources/" + filename + ".json");
         System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_lastFile));
-        System.IO.File.WriteAllText(_lastFile, JsonUtility.ToJson(database, true));
+        FullSerializer.fsData file = FullSerializer.fsJsonParser.Parse(JsonUtility.ToJson(database));
+        foreach (System.Reflection.FieldInfo field in GetType().GetFields())
+        {
+            if (field.FieldType == typeof(DungeonRoomInfo))
+                file.AsDictionary[field.Name] = FullSerializer.fsJsonParser.Parse(JsonUtility.ToJson(field.GetValue(this)));
+        }
+        System.IO.File.WriteAllText(_lastFile, FullSerializer.fsJsonPrinter.PrettyJson(file));
     }
 
     private void RefreshAssets()
