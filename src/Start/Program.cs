@@ -1,7 +1,8 @@
 // The start: what Unity's first scene would have started. It sets the data folder, registers the scene builders
 // and prefabs, makes the first scene (a GameObject with ReviewScreenBehaviour, which loads "Managers") and runs
 // the engine stand-in's loop until Application.Quit, or --frames N.
-// Options: --data DIR (default ./data), --frames N, --keys FILE (lines "FRAME KEY": KEY pressed on that frame),
+// Options: --data DIR (default ./data), --frames N, --keys FILE (lines "FRAME KEY": KEY pressed on that frame, and
+// "FRAME pointer X Y": the pointer moved there, in the screen's units),
 // --slot N (once the main menu is up, slot N is played: loaded into the town, a new game if it was never saved),
 // --scene NAME (once the main menu is up, the developer scene NAME opens in its place, e.g. RoomEditor),
 // --debug (GameManager.debug: the debug shortcuts, and the console panel that BackQuote opens),
@@ -9,6 +10,7 @@
 // played, from the intro; the town once the tutorial has been played).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -38,11 +40,11 @@ namespace Start
                         return 2;
                 }
             }
-            var presses = keys == null ? new List<KeyValuePair<int, KeyCode>>() : ReadKeys(keys);
+            var presses = keys == null ? new List<KeyValuePair<int, Action>>() : ReadKeys(keys);
             Setup(data, slot, scene, debug, tutorial);
             while (!Application.isQuitting && (frames < 0 || Time.frameCount < frames))
             {
-                foreach (var p in presses) if (p.Key == Time.frameCount + 1) Input.PressKey(p.Value);
+                foreach (var p in presses) if (p.Key == Time.frameCount + 1) p.Value();
                 EngineLoop.Step();
             }
             return 0;
@@ -62,16 +64,28 @@ namespace Start
             SceneManager.LoadScene(Scenes.First);
         }
 
-        // The key script: lines "FRAME KEY", KEY a KeyCode name or a key name ("a", "space", "mouse 0").
-        public static List<KeyValuePair<int, KeyCode>> ReadKeys(string path)
+        // The key script: lines "FRAME KEY", KEY a KeyCode name or a key name ("a", "space", "mouse 0"), and
+        // "FRAME pointer X Y", where a screen reads the pointer (the room editor's).
+        public static List<KeyValuePair<int, Action>> ReadKeys(string path)
         {
-            var presses = new List<KeyValuePair<int, KeyCode>>();
+            var presses = new List<KeyValuePair<int, Action>>();
             foreach (var raw in File.ReadAllLines(path))
             {
                 var line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
-                var parts = line.Split(new[] { ' ', '\t' }, 2, StringSplitOptions.RemoveEmptyEntries);
-                presses.Add(new KeyValuePair<int, KeyCode>(int.Parse(parts[0]), Input.KeyFromName(parts[1])));
+                var parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                Action press;
+                if (parts[1] == "pointer")
+                {
+                    var pointer = new Vector3(float.Parse(parts[2], CultureInfo.InvariantCulture), float.Parse(parts[3], CultureInfo.InvariantCulture));
+                    press = () => Input.mousePosition = pointer;
+                }
+                else
+                {
+                    KeyCode key = Input.KeyFromName(string.Join(" ", parts, 1, parts.Length - 1));
+                    press = () => Input.PressKey(key);
+                }
+                presses.Add(new KeyValuePair<int, Action>(int.Parse(parts[0]), press));
             }
             return presses;
         }

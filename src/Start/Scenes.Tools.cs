@@ -4,6 +4,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -36,22 +37,23 @@ namespace Start
                     door.playerEnterDestinyRoomPoint = door.transform.Find("EnterPoint");
             }
 
+            // The buttons of the editor's lists call their scripts, as the scene's buttons do.
             Prefab.Make("RoomEditor/RoomButton", go =>
             {
                 go.AddComponent<RectTransform>();
                 go.AddComponent<Image>();
-                go.AddComponent<Button>();
-                go.AddComponent<DungeonRoomEditorButton>().textHolder = Child(go, "Text", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+                ListButton<DungeonRoomEditorButton>(go, "OnButtonClick").textHolder = Child(go, "Text", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
             });
-            Prefab.Make("RoomEditor/EnemyButton", go => go.AddComponent<RoomEditorEnemyButton>().image = go.AddComponent<Image>());
-            Prefab.Make("RoomEditor/ObstacleButton", go => go.AddComponent<RoomEditorObstacleButton>().image = go.AddComponent<Image>());
-            Prefab.Make("RoomEditor/PrefabButton", go => go.AddComponent<RoomEditorPrefabButton>().image = go.AddComponent<Image>());
+            Prefab.Make("RoomEditor/EnemyButton", go => ListButton<RoomEditorEnemyButton>(go, "OnButtonClick").image = go.AddComponent<Image>());
+            Prefab.Make("RoomEditor/ObstacleButton", go => ListButton<RoomEditorObstacleButton>(go, "OnButtonClick").image = go.AddComponent<Image>());
+            Prefab.Make("RoomEditor/PrefabButton", go => ListButton<RoomEditorPrefabButton>(go, "OnButtonclick").image = go.AddComponent<Image>());
             Prefab.Make("RoomEditor/EnemyInRoom", go => go.AddComponent<RoomEditorEnemyMoveButton>().image = go.AddComponent<Image>());
             Prefab.Make("RoomEditor/PrefabInRoom", go =>
             {
                 RoomEditorPrefabInRoom prefab = go.AddComponent<RoomEditorPrefabInRoom>();
                 prefab.image = go.AddComponent<Image>();
                 prefab.button = go.AddComponent<Button>();
+                Calls(prefab.button, prefab, "OnButtonClick");
                 GameObject info = Child(go, "Info", typeof(RectTransform));
                 info.SetActive(false);
                 prefab.infoHolder = (RectTransform)info.transform;
@@ -118,10 +120,19 @@ namespace Start
             return buttons;
         }
 
+        static T ListButton<T>(GameObject go, string method) where T : Component
+        {
+            T script = go.AddComponent<T>();
+            Calls(go.AddComponent<Button>(), script, method);
+            return script;
+        }
+
         /// <summary>
         /// The dungeon room editor: its culture buttons, menus of rooms, enemies, obstacles and prefabs, the tile view
         /// (a pixel is a unit of the room) and the room's fields. Its test play needs a game: the managers'
-        /// GameManager plays a new slot in test mode (the hero starts in dungeon mode).
+        /// GameManager plays a new slot in test mode (the hero starts in dungeon mode). Its parts lie where the
+        /// pointer finds them (README): the tile view around the centre, two rows of buttons above it, the rooms on
+        /// its left, the chosen menu's choices under it and the room's fields on its right.
         /// </summary>
         static void BuildRoomEditor()
         {
@@ -147,25 +158,38 @@ namespace Start
             editor.tilePrefab = Resources.Load<GameObject>("RoomEditor/Tile");
 
             editor.RoomsHolder = RectChild(root, "Rooms");
+            EditorList.Lay(editor.RoomsHolder, new Vector2(-330f, 120f), new Vector2(0f, -22f), new Vector2(120f, 20f));
             editor.enemiesHolder = RectChild(root, "Enemies");
             editor.obstaclesHolder = RectChild(root, "Obstacles");
             editor.PrefabsHolder = RectChild(root, "Prefabs");
             foreach (RectTransform menu in new[] { editor.enemiesHolder, editor.obstaclesHolder, editor.PrefabsHolder })
             {
-                RectChild(menu.gameObject, "Content");
+                EditorList.Lay(RectChild(menu.gameObject, "Content"), Vector2.zero, new Vector2(44f, 0f), new Vector2(40f, 40f));
+                menu.anchoredPosition = new Vector2(-220f, -168f);
                 menu.gameObject.SetActive(false);
             }
-            GameObject cultures = Child(root, "Cultures", typeof(RectTransform));
-            foreach (ItemMaster.Culture culture in new[] { ItemMaster.Culture.Golem, ItemMaster.Culture.Forest, ItemMaster.Culture.Desert, ItemMaster.Culture.Tech })
+
+            // The buttons: a row of the room's actions, and under it the editing modes and the cultures.
+            UnityEngine.Events.UnityAction[] actions = { editor.SaveAll, editor.AddRoom, editor.Play, editor.DeleteRoom, editor.Clear, editor.FlipX, editor.FlipY, editor.AddPack, editor.DeletePack, editor.RenameRoom };
+            for (int i = 0; i < actions.Length; i++)
+                EditorButton(root, actions[i].Method.Name, i, 156f).onClick.AddListener(actions[i]);
+            foreach (DungeonRoomEditorGUI.RoomEditionMode mode in System.Enum.GetValues(typeof(DungeonRoomEditorGUI.RoomEditionMode)))
+                EditorButton(root, mode.ToString(), (int)mode, 188f).onClick.AddListener(() => editor.ChangeEditionMode((int)mode));
+            ItemMaster.Culture[] cultures = { ItemMaster.Culture.Golem, ItemMaster.Culture.Forest, ItemMaster.Culture.Desert, ItemMaster.Culture.Tech };
+            for (int i = 0; i < cultures.Length; i++)
             {
-                RoomEditorCultureButton button = Child(cultures, culture.ToString(), typeof(RectTransform), typeof(Button)).AddComponent<RoomEditorCultureButton>();
-                button.culture = culture;
-                button.roomEditor = editor;
+                Button button = EditorButton(root, cultures[i].ToString(), 4 + i, 188f);
+                RoomEditorCultureButton culture = button.gameObject.AddComponent<RoomEditorCultureButton>();
+                culture.culture = cultures[i];
+                culture.roomEditor = editor;
+                button.onClick.AddListener(culture.OnButtonClick);
             }
+
             editor.tilesHolder = RectChild(root, "Tiles");
             editor.tilesHolder.gameObject.AddComponent<GridLayoutGroup>();
             // A pixel of the tile view is a unit of the room.
             editor.tilesHolder.sizeDelta = new Vector2(RoomFloorWidth, RoomFloorHeight);
+            editor.tilesHolder.gameObject.AddComponent<TileViewPointer>().editor = editor;
             editor.prefabsInRoomHolder = RectChild(root, "PrefabsInRoom");
 
             editor.inputRoomName = Child(root, "RoomName", typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
@@ -180,6 +204,11 @@ namespace Start
             editor.SouthDoor = Part<Toggle>(root, "SouthDoor");
             editor.WestDoor = Part<Toggle>(root, "WestDoor");
             editor.EastDoor = Part<Toggle>(root, "EastDoor");
+            // The room's fields lie in a column on the tile view's right, 22 units apart from y 120.
+            Component[] fields = { editor.inputRoomName, editor.inputWeight, editor.packSlider, editor.level1, editor.level2, editor.level3,
+                editor.isChampion, editor.isTimed, editor.NorthDoor, editor.SouthDoor, editor.WestDoor, editor.EastDoor };
+            for (int i = 0; i < fields.Length; i++)
+                Place(fields[i], new Vector2(330f, 120f - 22f * i), new Vector2(120f, 20f));
 
             editor.holesSprite = Resources.Load<Sprite>("RoomEditor/Holes");
             editor.noneHolesSprite = Resources.Load<Sprite>("RoomEditor/NoneHoles");
@@ -188,6 +217,63 @@ namespace Start
             editor.fallingFloorsSprite = Resources.Load<Sprite>("RoomEditor/FallingFloors");
             editor.slimeSprite = Resources.Load<Sprite>("RoomEditor/Slime");
             editor.chestSprite = Resources.Load<Sprite>("RoomEditor/Chest");
+        }
+
+        // A button of the editor's rows above the tile view, 60 units apart from x -210.
+        static Button EditorButton(GameObject root, string name, int column, float y)
+        {
+            Button button = Part<Button>(root, name);
+            Place(button, new Vector2(-210f + 60f * column, y), new Vector2(56f, 24f));
+            return button;
+        }
+
+        static void Place(Component part, Vector2 position, Vector2 size)
+        {
+            ((RectTransform)part.transform).anchoredPosition = position;
+            ((RectTransform)part.transform).sizeDelta = size;
+        }
+    }
+
+    /// <summary>
+    /// The scene's layout group under one of the room editor's lists: its children, a cell each, one step apart.
+    /// </summary>
+    public class EditorList : MonoBehaviour
+    {
+        public Vector2 step;
+        public Vector2 cell;
+
+        public static void Lay(RectTransform list, Vector2 position, Vector2 step, Vector2 cell)
+        {
+            list.anchoredPosition = position;
+            EditorList layout = list.gameObject.AddComponent<EditorList>();
+            layout.step = step;
+            layout.cell = cell;
+        }
+
+        void LateUpdate()
+        {
+            int i = 0;
+            foreach (Transform child in transform)
+            {
+                RectTransform rect = (RectTransform)child;
+                rect.sizeDelta = cell;
+                rect.localPosition = step * i++;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The room editor's tile view takes the pointer as the scene's event trigger does: a click picks up the enemy
+    /// under it (with Left Shift) and paints its tile.
+    /// </summary>
+    public class TileViewPointer : MonoBehaviour, IPointerClickHandler
+    {
+        public DungeonRoomEditorGUI editor;
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            editor.OnClickInsideTileView();
+            editor.OnDragInsideTileView();
         }
     }
 

@@ -138,6 +138,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AKeyScriptPlacesAnEnemyInTheEditorAndTheNextFloorIsMadeFromTheSavedRooms()
+        {
+            // The editor opens on its first room (Golem_Chest) by frame 200; the pointer goes to the second enemy of
+            // the menu under the tile view, to the tile of column 3 and row 2, and to Save above it, a click each.
+            string folder = TestGame.NewFolder();
+            Directory.CreateDirectory(folder);
+            string keys = Path.Combine(folder, "keys.txt");
+            File.WriteAllLines(keys, new[] { "200 pointer -176 -168", "201 mouse 0", "210 pointer -156 -72", "211 mouse 0", "220 pointer -210 156", "221 mouse 0" });
+            Assert.Equal(0, global::Start.Program.Main(new[] { "--data", folder, "--scene", "RoomEditor", "--frames", "240", "--keys", keys }));
+            string enemy = EnemiesPrefabRegister.GetEnemiesByCulture(ItemMaster.Culture.Golem)[1].name;
+
+            // The Golem dungeon's next floor: its chest room has the enemy there, and the special rooms are kept.
+            TestGame.PlayTown(1, folder);
+            WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
+            DungeonManager manager = TestGame.WaitForFloor();
+            DungeonRoomInfo room = manager.dungeonRooms.Single(r => r.roomInfo.name == "Golem_Chest").roomInfo;
+            Assert.Equal(enemy, room.enemiesSpawnPacks[0].spawns.Single(x => x.index == 3 + 2 * 20).enemy.name);
+            Assert.NotEmpty(manager.dungeonRooms.Single(r => r.isSecret).roomInfo.prefabSpawnPacks);
+        }
+
+        [Fact]
         public void ARoomAddedAsACopyKeepsItsOwnLayoutAndADeletedRoomLeavesTheSavedRooms()
         {
             string folder = TestGame.NewFolder();
