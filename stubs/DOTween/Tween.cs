@@ -109,8 +109,9 @@ namespace DG.Tweening
             if (active && isBackwards && elapsed <= 0f) isPlaying = false;
         }
 
-        /// <summary>Moves the tween to a time counted over all its loops, firing the callbacks passed on the way.</summary>
-        internal void DoGoto(float to, bool callbacks)
+        /// <summary>Moves the tween to a time counted over all its loops, firing the callbacks passed on the way (the
+        /// step ends only where steps is set too).</summary>
+        internal void DoGoto(float to, bool callbacks, bool steps = true)
         {
             EnsureStartup();
             int move = ++moves;
@@ -138,10 +139,10 @@ namespace DG.Tweening
             if (!active || moves != move) return;
 
             int nowCompleted = atEnd ? loops : (duration > 0f ? (int)Math.Floor(to / duration) : 0);
-            int steps = nowCompleted - completedLoops;
+            int stepsDone = nowCompleted - completedLoops;
             completedLoops = nowCompleted;
             if (callbacks) TweenManager.Fire(onUpdate);
-            for (int i = 0; i < steps && active && callbacks && moves == move; i++) TweenManager.Fire(onStepComplete);
+            for (int i = 0; i < stepsDone && active && callbacks && steps && moves == move; i++) TweenManager.Fire(onStepComplete);
             if (!active || moves != move) return;
 
             if (atEnd && !isComplete)
@@ -162,16 +163,17 @@ namespace DG.Tweening
         {
             if (!active || loops < 0 || isComplete) return false;
             delayComplete = true;
-            StartOnce(true);
+            StartOnce(withCallbacks);
             if (!active) return true;
             CompleteTo(withCallbacks);
             return true;
         }
 
-        // The tween's own callbacks always fire; withCallbacks is for those inside a sequence.
+        // As DOTween's: without withCallbacks only the update and the completion are called, not the start, the
+        // step ends nor the callbacks inside a sequence.
         internal virtual void CompleteTo(bool withCallbacks)
         {
-            DoGoto(FullDuration, true);
+            DoGoto(FullDuration, true, withCallbacks);
         }
 
         internal void DoRewind(bool includeDelay)
@@ -414,7 +416,7 @@ namespace DG.Tweening
         internal override void CompleteTo(bool withCallbacks)
         {
             innerCallbacks = withCallbacks;
-            DoGoto(FullDuration, true);
+            base.CompleteTo(withCallbacks);
             innerCallbacks = true;
         }
 
