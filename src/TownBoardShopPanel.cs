@@ -637,13 +637,13 @@ public class TownBoardShopPanel : MonoBehaviour
 			key = "townboardSalesBoxUpgradeCost";
 			break;
 		case TownBoardShopEntry.Type.CashMachine:
-			key = "townboardCashMachineUpgradeCost";
-			break;
-		case TownBoardShopEntry.Type.Bed:
 			key = "townboardBedUpgradeCost";
 			break;
-		case TownBoardShopEntry.Type.BedChest:
+		case TownBoardShopEntry.Type.Bed:
 			key = "townboardBedChestUpgradeCost";
+			break;
+		case TownBoardShopEntry.Type.BedChest:
+			key = "townboardCashMachineUpgradeCost";
 			break;
 		}
 		return Constants.GetIntArray(key)[index];
@@ -661,13 +661,13 @@ public class TownBoardShopPanel : MonoBehaviour
 			key = "townboardSalesBoxUpgradeCost";
 			break;
 		case TownBoardShopEntry.Type.CashMachine:
-			key = "townboardCashMachineUpgradeCost";
-			break;
-		case TownBoardShopEntry.Type.Bed:
 			key = "townboardBedUpgradeCost";
 			break;
-		case TownBoardShopEntry.Type.BedChest:
+		case TownBoardShopEntry.Type.Bed:
 			key = "townboardBedChestUpgradeCost";
+			break;
+		case TownBoardShopEntry.Type.BedChest:
+			key = "townboardCashMachineUpgradeCost";
 			break;
 		}
 		// The max level is the number of cost entries. It shares its key with GetCost, so both

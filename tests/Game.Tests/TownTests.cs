@@ -304,7 +304,7 @@ namespace Game.Tests
             Press(KeyCode.S);
             BuyOnTheBoard();
             Assert.Equal(1, Slot.townboardSaveInfo.GetCashMachineLevel());
-            Assert.Equal(5000 - Constants.GetIntArray("townboardSalesBoxUpgradeCost")[0] - Constants.GetIntArray("townboardCashMachineUpgradeCost")[0], Gold);
+            Assert.Equal(5000 - Constants.GetIntArray("townboardSalesBoxUpgradeCost")[0] - Constants.GetIntArray("townboardBedUpgradeCost")[0], Gold);
         }
 
         [Fact]
