@@ -103,7 +103,7 @@ public class ShowcaseSlotGUI : InventorySlotGUI
         }
         else
         {
-            // Empty slot shows the NotPopular icon but the Normal tag colour.
+            // Empty slot shows the Low popularity icon but the Neutral tag colour.
             popularityImage.sprite = popularityImages[(int)ItemPriceInfo.Popularity.Low];
             popularityImage.SetNativeSize();
             SetLabelNumber(0, 0);
