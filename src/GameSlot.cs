@@ -159,7 +159,7 @@ public class AchievementsSaveInfo
 public class TownboardSaveInfo
 {
     public int shopLevel;
-    public int shopUnlocked = 1;
+    public int shopUnlocked;
     public int shopSeen;
     public int salesBoxLevel;
     public int salesBoxUnlocked;
@@ -217,9 +217,11 @@ public class TownboardSaveInfo
     public void UnlockBedChest(int count) { bedChestUnlocked = Mathf.Max(bedChestUnlocked, count); }
 
     /// <summary>
-    /// Whether the upgrade at this index (to level index + 1) may be bought.
+    /// Whether the upgrade at this index (to level index + 1) may be bought. The shop grows with the town's
+    /// progress: one level for each dungeon whose boss is beaten (as HUDDebug.UpgradeShopTo lays levels and bosses
+    /// out), or as far as the debug tools unlocked it; the others follow the shop's level when it is bought.
     /// </summary>
-    public bool IsShopAvailable(int index) { return index < shopUnlocked; }
+    public bool IsShopAvailable(int index) { return index < Mathf.Max(shopUnlocked, BossesBeaten()); }
     public bool IsSalesBoxAvailable(int index) { return index < salesBoxUnlocked; }
     public bool IsCashMachineAvailable(int index) { return index < cashMachineUnlocked; }
     public bool IsBedAvailable(int index) { return index < bedUnlocked; }
@@ -258,7 +260,10 @@ public class TownboardSaveInfo
     public bool IsWitchAvailable() { return witchAvailable; }
     public bool IsRivalAvailable() { return rivalAvailable; }
     public bool IsHawkerAvailable() { return hawkerAvailable; }
-    public bool IsBankerAvailable() { return bankerAvailable; }
+    /// <summary>
+    /// The banker comes to town with the shop's second level (HUDDebug.UpgradeShopTo), or as the debug tools set.
+    /// </summary>
+    public bool IsBankerAvailable() { return bankerAvailable || shopLevel >= 2; }
 
     public bool IsBlacksmithUnlocked() { return blacksmithUnlocked; }
     public bool IsWitchUnlocked() { return witchUnlocked; }
@@ -273,11 +278,23 @@ public class TownboardSaveInfo
     public bool HasWitchUnlockToSee() { return witchAvailable && !witchUnlocked && !witchUnlockSeen; }
     public bool HasRivalUnlockToSee() { return rivalAvailable && !rivalUnlocked && !rivalUnlockSeen; }
     public bool HasHawkerUnlockToSee() { return hawkerAvailable && !hawkerUnlocked && !hawkerUnlockSeen; }
-    public bool HasBankerUnlockToSee() { return bankerAvailable && !bankerUnlocked && !bankerUnlockSeen; }
+    public bool HasBankerUnlockToSee() { return IsBankerAvailable() && !bankerUnlocked && !bankerUnlockSeen; }
 
     public void MarkBlacksmithUnlockAsSeen() { blacksmithUnlockSeen = true; }
     public void MarkWitchUnlockAsSeen() { witchUnlockSeen = true; }
     public void MarkRivalUnlockAsSeen() { rivalUnlockSeen = true; }
     public void MarkHawkerUnlockAsSeen() { hawkerUnlockSeen = true; }
     public void MarkBankerUnlockAsSeen() { bankerUnlockSeen = true; }
+
+    // The bosses of the four dungeons (Golem to Tech) that the current slot records as beaten.
+    static int BossesBeaten()
+    {
+        int beaten = 0;
+        for (ItemMaster.Culture culture = ItemMaster.Culture.Golem; culture <= ItemMaster.Culture.Tech; culture++)
+        {
+            if ((GameManager.Instance.currentGameSlot.culturesDefeated & (1 << (int)culture)) != 0)
+                beaten++;
+        }
+        return beaten;
+    }
 }

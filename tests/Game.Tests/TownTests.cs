@@ -86,7 +86,8 @@ namespace Game.Tests
         {
             OptionsDialog dialog = null;
             TestGame.RunUntil(() => (dialog = Object.FindObjectOfType<OptionsDialog>()) != null && dialog.IsWaitingForInput()
-                && EventSystem.current.currentSelectedGameObject != null, 600, "the question");
+                && EventSystem.current.currentSelectedGameObject != null
+                && EventSystem.current.currentSelectedGameObject.transform.IsChildOf(dialog.transform), 600, "the question");
             if (option == 2)
                 Press(KeyCode.S);
             Press(KeyCode.Return);
@@ -282,29 +283,57 @@ namespace Game.Tests
             Assert.Equal(1000 - Constants.GetInt("townboardBlacksmithUnlockCost"), Gold);
         }
 
+        // The slot's progress: its Golem and Forest bosses beaten. Each beaten boss offers the shop's next level,
+        // whose worker builds it; the second level brings the banker to the staff page.
         [Fact]
-        public void TheTownBoardSellsTheShopsUpgradesEachAtItsOwnPrice()
+        public void TheTownBoardOffersAShopLevelForEachBeatenBossAndTheBankerWithTheSecond()
         {
-            PlayTown();
-            // The first shop upgrade lets the sales box and the cash machine be bought.
-            Slot.townboardSaveInfo.UnlockSalesBox(1);
-            Slot.townboardSaveInfo.UnlockCashMachine(1);
-            HeroMerchant.Instance.addGold(5000);
+            TestGame.PlayTown(0, () => ShopManager.Instance != null && ShopManager.Instance.references != null,
+                TutorialTests.SavedSlot(slot => slot.culturesDefeated = 1 << (int)ItemMaster.Culture.Golem | 1 << (int)ItemMaster.Culture.Forest));
+            EngineLoop.Run(5);
+            HeroMerchant.Instance.addGold(40000);
+            WorkerCinematicActionable worker = Object.FindObjectOfType<TownCinematics>().worker;
+            Assert.True(Board.gameObjectWarningSignal.activeSelf);
+            Assert.False(Slot.townboardSaveInfo.IsBankerAvailable());
+            int[] shopCosts = Constants.GetIntArray("townboardShowUpgradeCost");
 
             Talk(Board.stand);
             ChooseOption(2);
             Opened<TownBoardPanel>();
-            // Below the shop's row, the sales box's, then the cash machine's.
+            BuyOnTheBoard();
+            Assert.Equal(1, Slot.townboardSaveInfo.GetShopLevel());
+            TestGame.RunUntil(() => worker.isActive, 1500, "the first level built");
+
+            // The first level lets the sales box and the cash machine be bought, below the shop's row.
+            Talk(Board.stand);
+            ChooseOption(2);
+            Opened<TownBoardPanel>();
             Press(KeyCode.S);
             BuyOnTheBoard();
             Assert.Equal(1, Slot.townboardSaveInfo.GetSalesBoxLevel());
-            Assert.Equal(5000 - Constants.GetIntArray("townboardSalesBoxUpgradeCost")[0], Gold);
             Assert.True(ShopManager.Instance.references.salesBox.gameObject.activeSelf);
-
             Press(KeyCode.S);
             BuyOnTheBoard();
             Assert.Equal(1, Slot.townboardSaveInfo.GetCashMachineLevel());
-            Assert.Equal(5000 - Constants.GetIntArray("townboardSalesBoxUpgradeCost")[0] - Constants.GetIntArray("townboardBedUpgradeCost")[0], Gold);
+            int spent = shopCosts[0] + Constants.GetIntArray("townboardSalesBoxUpgradeCost")[0] + Constants.GetIntArray("townboardBedUpgradeCost")[0];
+            Assert.Equal(40000 - spent, Gold);
+            Press(KeyCode.W);
+            Press(KeyCode.W);
+            Press(KeyCode.D);
+            BuyOnTheBoard();
+            Assert.Equal(2, Slot.townboardSaveInfo.GetShopLevel());
+            Assert.False(Slot.townboardSaveInfo.IsShopAvailable(2));
+            TestGame.RunUntil(() => worker.isActive, 1500, "the second level built");
+
+            // The banker's entry, three to the right of the blacksmith's.
+            Talk(Board.stand);
+            ChooseOption(1);
+            Opened<TownBoardPanel>();
+            for (int i = 0; i < 3; i++)
+                Press(KeyCode.D);
+            BuyOnTheBoard();
+            Assert.True(Slot.townboardSaveInfo.IsBankerUnlocked());
+            Assert.Equal(40000 - spent - shopCosts[1] - Constants.GetInt("townboardBankerUnlockCost"), Gold);
         }
 
         [Fact]
@@ -550,7 +579,8 @@ namespace Game.Tests
         public void TheTownBoardHiresNoOneNotYetInTownNorTheBankerAtNight()
         {
             PlayTown();
-            Slot.townboardSaveInfo.bankerAvailable = true;
+            // A shop of the second level brings the banker.
+            Slot.townboardSaveInfo.UpgradeShop(2);
             TimeManagerV2.Instance.ChangeToAfternoon();
             HeroMerchant.Instance.addGold(10000);
 

@@ -37,7 +37,7 @@ namespace Game.Tests
         }
 
         // A data folder whose slot 0 is a new game changed by hand, saved from the main menu.
-        static string SavedSlot(System.Action<GameSlot> change)
+        internal static string SavedSlot(System.Action<GameSlot> change)
         {
             string folder = TestGame.Start();
             TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
