@@ -344,9 +344,9 @@ namespace Start
         /// </summary>
         static void BuildChestInventoryPanel(GameObject gui)
         {
-            ChestInventoryPanel panel = InventoryPanelObject<ChestInventoryPanel>(gui, "ChestInventoryPanel");
-            GameObject panelObject = panel.gameObject;
-            GameObject content = Child(panelObject, "Content", typeof(RectTransform));
+            InventorySlotGUIData slotData = SlotData();
+            GameObject content;
+            ChestInventoryPanel panel = BagPanel<ChestInventoryPanel>(gui, "ChestInventoryPanel", slotData, out content);
             panel.chestBackground = Part<Image>(content, "Background");
             panel.chestBackgrounds = new List<Sprite>();
             foreach (Chest.chestType type in System.Enum.GetValues(typeof(Chest.chestType)))
@@ -354,22 +354,8 @@ namespace Start
             panel.textPage = Part<Text>(content, "Page");
             panel.gameObjectStickUp = Part<Image>(content, "StickUp").gameObject;
             panel.gameObjectStickDown = Part<Image>(content, "StickDown").gameObject;
-            // The selected item's name; the panel shows and hides its box (the label's grandparent).
-            panel.labelSelectedItem = Part<Text>(Part<Image>(Part<Image>(content, "NameBox").gameObject, "Name").gameObject, "Label");
-
-            InventorySlotGUIData slotData = SlotData();
-            GameObject bag = Child(content, "Bag", typeof(RectTransform));
-            panel.slots = new List<InventorySlotGUI>();
-            for (int i = 0; i < HeroMerchantInventory.width * HeroMerchantInventory.height; i++)
-                panel.slots.Add(Slot<BagInventorySlotGUI>(bag, "Slot" + i, slotData, null));
-            panel.utilitySlots = new List<UtilityInventorySlot>();
-            panel.firstSelectedGameObject = panel.slots[0].gameObject;
-            GameObject chest = Child(content, "Chest", typeof(RectTransform));
-            panel.chestSlots = new List<ChestSlotGUI>();
-            for (int i = 0; i < 28; i++)
-                panel.chestSlots.Add(Slot<ChestSlotGUI>(chest, "Slot" + i, slotData, null));
-
-            panelObject.SetActive(true);
+            panel.chestSlots = ChestSlots(content, slotData);
+            panel.gameObject.SetActive(true);
         }
 
         /// <summary>

@@ -208,6 +208,42 @@ namespace Start
             return panel;
         }
 
+        // An inventory panel beside the bag (the chest's, the sales box's, the showcase's): its "Content" with the
+        // selected item's name box and the bag's slots laid out in rows, the first of them selected first.
+        static T BagPanel<T>(GameObject parent, string name, InventorySlotGUIData data, out GameObject content) where T : InventoryPanel
+        {
+            T panel = InventoryPanelObject<T>(parent, name);
+            content = Child(panel.gameObject, "Content", typeof(RectTransform));
+            // The selected item's name; the panel shows and hides its box (the label's grandparent).
+            panel.labelSelectedItem = Part<Text>(Part<Image>(Part<Image>(content, "NameBox").gameObject, "Name").gameObject, "Label");
+            GameObject bag = Child(content, "Bag", typeof(RectTransform));
+            panel.slots = new List<InventorySlotGUI>();
+            // The bag's grid (the constants are not read yet while the managers are built).
+            for (int i = 0; i < HeroMerchantInventory.width * HeroMerchantInventory.height; i++)
+            {
+                BagInventorySlotGUI slot = Slot<BagInventorySlotGUI>(bag, "Slot" + i, data, null);
+                slot.transform.localPosition = new Vector3(32f * (i % HeroMerchantInventory.width), -32f * (i / HeroMerchantInventory.width));
+                panel.slots.Add(slot);
+            }
+            panel.utilitySlots = new List<UtilityInventorySlot>();
+            panel.firstSelectedGameObject = panel.slots[0].gameObject;
+            return panel;
+        }
+
+        // A chest's page of 7 x 4 slots, to the right of the bag.
+        static List<ChestSlotGUI> ChestSlots(GameObject content, InventorySlotGUIData data)
+        {
+            GameObject chest = Child(content, "Chest", new Vector3(200f, 0f), typeof(RectTransform));
+            List<ChestSlotGUI> slots = new List<ChestSlotGUI>();
+            for (int i = 0; i < 28; i++)
+            {
+                ChestSlotGUI slot = Slot<ChestSlotGUI>(chest, "Slot" + i, data, null);
+                slot.transform.localPosition = new Vector3(32f * (i % 7), -32f * (i / 7));
+                slots.Add(slot);
+            }
+            return slots;
+        }
+
         /// <summary>
         /// The hero's inventory (GUIManager.GoToHeroInventoryPanel finds it among its children): the bag's slots, the
         /// equipment's slots, the stats, the weapon sets, the boss keys and the hero's preview. Its animator's "Open"

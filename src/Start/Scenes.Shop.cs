@@ -3,7 +3,8 @@
 // prefabs RegisterShop makes (the shop of each level with its showcases, cash point, queues, chests and sales
 // box; beds, bed chests and cash machines; the visitors; the item stack). Positions are in the game's units.
 // AddManagersTown puts the town people's panels among the managers' GUI (blacksmith, witch, rival, hawker,
-// banker, town board, decorations, quests, the day's results) with the prefabs those panels instantiate.
+// banker, town board, decorations, quests, the day's results) with the prefabs those panels instantiate, and a
+// showcase's inventory panel.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -519,6 +520,61 @@ namespace Start
             TownPanelField(gui, "decorativePanel", BuildDecorativePanel(canvas));
             TownPanelField(gui, "questPanel", BuildQuestPanel(canvas));
             TownPanelField(gui, "shopResultsPanel", BuildShopResultsPanel(canvas));
+            BuildShowcaseInventoryPanel(canvas);
+        }
+
+        /// <summary>
+        /// A showcase's panel (GUIManager.GoToShowcasePanel finds it among its children): the bag's slots beside the
+        /// showcase's, as many as the largest showcase holds (2 x 2), each with its price label. Its animator's
+        /// "Open" state lets it take input; the notebook's part sets its right neighbour.
+        /// </summary>
+        static void BuildShowcaseInventoryPanel(GameObject gui)
+        {
+            InventorySlotGUIData slotData = SlotData();
+            GameObject content;
+            ShowcaseInventoryPanel panel = BagPanel<ShowcaseInventoryPanel>(gui, "ShowcaseInventoryPanel", slotData, out content);
+            GameObject showcase = Child(content, "Showcase", new Vector3(-120f, 0f), typeof(RectTransform));
+            panel.showcaseSlots = new List<ShowcaseSlotGUI>();
+            for (int i = 0; i < (int)Showcase.Type.Slot2x2; i++)
+            {
+                ShowcaseSlotGUI slot = Slot<ShowcaseSlotGUI>(showcase, "Slot" + i, slotData, ShowcaseSlotParts);
+                slot.transform.localPosition = new Vector3(48f * (i % 2), -64f * (i / 2));
+                panel.showcaseSlots.Add(slot);
+            }
+            panel.gameObject.SetActive(true);
+        }
+
+        // A showcase slot's parts: its popularity, the fancy showcases' crystal and the price label that its
+        // GetReferences reads ("Showcase_Label_Image": the unit price, the coin, the total, the units). The unit
+        // price's children are its six digits, the highest first, each a ButtonPrizeHandler: up adds the digit's
+        // amount, down takes it, left and right go to the next digit; editing starts on the units. The panel
+        // moves the selection between the slots and their labels itself.
+        static void ShowcaseSlotParts(ShowcaseSlotGUI slot)
+        {
+            slot.GetComponent<Button>().navigation = new Navigation { mode = Navigation.Mode.None };
+            slot.popularityImage = Part<Image>(slot.gameObject, "Popularity");
+            foreach (ItemPriceInfo.Popularity popularity in System.Enum.GetValues(typeof(ItemPriceInfo.Popularity)))
+                slot.popularityImages.Add(Resources.Load<Sprite>("GUI/Showcase/" + popularity));
+            slot.fancyCrystalImage = Part<Image>(slot.gameObject, "FancyCrystal");
+            GameObject label = Part<Image>(slot.gameObject, "Showcase_Label_Image").gameObject;
+            label.transform.localPosition = new Vector3(0f, -24f);
+            label.AddComponent<Button>().navigation = new Navigation { mode = Navigation.Mode.None };
+            GameObject unitPrice = Part<Text>(label, "UnitPrice").gameObject;
+            Part<Image>(label, "Coin");
+            Part<Text>(label, "TotalPrice");
+            Part<Text>(label, "Units");
+            Button previous = null;
+            for (int digit = 5; digit >= 0; digit--)
+            {
+                Button button = Child(unitPrice, "Digit" + digit, new Vector3(-8f * digit, 0f), typeof(Button)).GetComponent<Button>();
+                button.gameObject.AddComponent<ButtonPrizeHandler>().moneyToAdd = (int)Mathf.Pow(10, digit);
+                button.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnLeft = previous };
+                if (previous)
+                    previous.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnLeft = previous.navigation.selectOnLeft, selectOnRight = button };
+                previous = button;
+            }
+            // The last digit made is the units'.
+            slot.gameObjectFirstPrizeUnit = previous.gameObject;
         }
 
         // The panel was built inactive, so that each part wakes with its references set: it wakes now, active

@@ -93,9 +93,10 @@ namespace Start
                 heroPanel.notebookPanel = notebook;
                 heroPanel.right = notebook;
             }
-            foreach (ChestInventoryPanel chestPanel in canvas.GetComponentsInChildren<ChestInventoryPanel>(true))
+            foreach (SideInventoryPanelContainer panel in canvas.GetComponentsInChildren<SideInventoryPanelContainer>(true))
             {
-                chestPanel.right = notebook;
+                if (panel is ChestInventoryPanel || panel is ShowcaseInventoryPanel)
+                    panel.right = notebook;
             }
             notebook.gameObject.SetActive(true);
             wishlist.gameObject.SetActive(true);

@@ -6,11 +6,34 @@ namespace Game.Tests
 {
     public class ShopTests
     {
-        static ItemStack PutOnShowcase(string item, int quantity, int unitPrice)
+        // The hero's action on the first showcase opens its panel on the bag's first slot, where the stack lies; the
+        // engine then plays the panel's "Open" state. C (the right bumper) sends the stack to the showcase's first
+        // slot; left twice reaches that slot and down its price label. The action edits the price from its units:
+        // up adds one, left goes to the next digit; the action again keeps it, and B closes the panel.
+        static ItemStack PlaceAndPrice(string item, int quantity, int unitPrice)
         {
             ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName(item), quantity);
-            stack.unitSellingPrice = unitPrice;
-            ShopManager.Instance.references.shopShowcases[0].SetItemInPosition(stack, 0);
+            HeroMerchant.Instance.heroMerchantInventory.SetItem(stack, 0);
+            ActOn(ShopManager.Instance.references.shopShowcases[0], ActionTrigger.ActionTriggerType.instantActionTrigger);
+            var panel = Assert.IsType<ShowcaseInventoryPanel>(GUIManager.Instance.currentInventory);
+            panel.animator.Play("Open");
+            EngineLoop.Run(2);
+            TestGame.Press(KeyCode.C, 40);
+            TestGame.Press(KeyCode.A);
+            TestGame.Press(KeyCode.A);
+            TestGame.Press(KeyCode.S);
+            TestGame.Press(KeyCode.J);
+            for (int amount = unitPrice; amount > 0; amount /= 10)
+            {
+                for (int i = 0; i < amount % 10; i++)
+                    TestGame.Press(KeyCode.W);
+                TestGame.Press(KeyCode.A);
+            }
+            TestGame.Press(KeyCode.J);
+            TestGame.Press(KeyCode.L, 30);
+            Assert.Null(GUIManager.Instance.currentInventory);
+            Assert.Same(stack, ShopManager.Instance.references.shopShowcases[0].itemPositions[0].itemStack);
+            Assert.Equal(unitPrice, stack.unitSellingPrice);
             return stack;
         }
 
@@ -44,7 +67,7 @@ namespace Game.Tests
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             CultureManager.Instance.DiscoverItem(ore);
             int price = ItemPriceManager.Instance.GetCorrectPrice(ore);
-            ItemStack stack = PutOnShowcase("Iron Ore", 3, price);
+            ItemStack stack = PlaceAndPrice("Iron Ore", 3, price);
             int gold = Gold;
 
             // Holding the action on the shop's door opens the shop.
@@ -64,6 +87,17 @@ namespace Game.Tests
             Assert.Equal(gold + price * 3, Gold);
             Assert.Equal(price, ItemPriceManager.Instance.GetLastPrice(ore, ItemPriceValoration.Cheap));
             TestGame.RunUntil(() => cash.visitorBuying == null && visitor == null, 1200, "the visitor leaving");
+
+            // Holding the action on the door again closes the shop: once the others have left, the day's results
+            // show its sale and the visitors who came in.
+            int customers = HeroStatistics.Instance.customersThisRun;
+            Assert.True(customers >= 1);
+            ActOn(ShopManager.Instance.references.shopEntranceDoor, ActionTrigger.ActionTriggerType.longPressedActionTrigger);
+            TestGame.RunUntil(() => GUIManager.Instance.currentInventory is ShopResultsPanel, 1200, "the day's results");
+            EngineLoop.Run(120);
+            ShopResultsShopTab results = ((ShopResultsPanel)GUIManager.Instance.currentInventory).shopTab;
+            Assert.Equal((price * 3).ToString("N0"), results.textTotal.text);
+            Assert.Equal(customers.ToString("N0"), results.textCustomers.text);
         }
 
         [Fact]
@@ -73,7 +107,7 @@ namespace Game.Tests
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             CultureManager.Instance.DiscoverItem(ore);
             int price = ItemPriceManager.Instance.GetCorrectPrice(ore) * 3;
-            ItemStack stack = PutOnShowcase("Iron Ore", 2, price);
+            ItemStack stack = PlaceAndPrice("Iron Ore", 2, price);
             int gold = Gold;
 
             ShopManager.Instance.references.shopEntranceDoor.OpenShop();
