@@ -3,8 +3,8 @@
 // prefabs RegisterShop makes (the shop of each level with its showcases, cash point, queues, chests and sales
 // box; beds, bed chests and cash machines; the visitors; the item stack). Positions are in the game's units.
 // AddManagersTown puts the town people's panels among the managers' GUI (blacksmith, witch, rival, hawker,
-// banker, town board, decorations, quests, the day's results) with the prefabs those panels instantiate, and a
-// showcase's inventory panel.
+// banker, town board, decorations, quests, the day's results) with the prefabs those panels instantiate, and the
+// shop's inventory panels (a showcase's, the sales box's).
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -521,6 +521,7 @@ namespace Start
             TownPanelField(gui, "questPanel", BuildQuestPanel(canvas));
             TownPanelField(gui, "shopResultsPanel", BuildShopResultsPanel(canvas));
             BuildShowcaseInventoryPanel(canvas);
+            BuildSalesBoxInventoryPanel(canvas);
         }
 
         /// <summary>
@@ -575,6 +576,19 @@ namespace Start
             }
             // The last digit made is the units'.
             slot.gameObjectFirstPrizeUnit = previous.gameObject;
+        }
+
+        /// <summary>
+        /// The shop's sales box (GUIManager.GoToSalesBox finds it among its children): the bag's slots beside the
+        /// box's page of slots. Its animator's "Open" state lets it take input.
+        /// </summary>
+        static void BuildSalesBoxInventoryPanel(GameObject gui)
+        {
+            InventorySlotGUIData slotData = SlotData();
+            GameObject content;
+            SalesBoxInventoryPanel panel = BagPanel<SalesBoxInventoryPanel>(gui, "SalesBoxInventoryPanel", slotData, out content);
+            panel.chestSlots = ChestSlots(content, slotData);
+            panel.gameObject.SetActive(true);
         }
 
         // The panel was built inactive, so that each part wakes with its references set: it wakes now, active

@@ -100,6 +100,39 @@ namespace Game.Tests
             Assert.Equal(customers.ToString("N0"), results.textCustomers.text);
         }
 
+        // A slot whose sales box is bought: the hero's action opens the box, and at the end of its opening (the
+        // animation's event, which the stand-in plays no clip for) its panel, on the bag's first slot. C sends that
+        // stack into the box; the shop's close sells what the box holds.
+        [Fact]
+        public void TheSalesBoxTakesAStackFromTheBagAndTheShopsCloseSellsIt()
+        {
+            TestGame.PlayTown(0, TutorialTests.SavedSlot(slot => slot.townboardSaveInfo.UpgradeSalesBox(1)));
+            Chest box = ShopManager.Instance.references.salesBox;
+            Assert.True(box.gameObject.activeSelf);
+            ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName("Iron Ore"), 3);
+            HeroMerchant.Instance.heroMerchantInventory.SetItem(stack, 0);
+            int gold = Gold;
+
+            box.GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
+            box.OpenChestGUI();
+            var panel = Assert.IsType<SalesBoxInventoryPanel>(GUIManager.Instance.currentInventory);
+            panel.animator.Play("Open");
+            EngineLoop.Run(2);
+            TestGame.Press(KeyCode.C, 40);
+            Assert.Null(HeroMerchant.Instance.heroMerchantInventory.GetItem(0));
+            Assert.Same(stack, box.ChestContent[0]);
+            Assert.Same(stack, panel.chestSlots[0].itemStack);
+            TestGame.Press(KeyCode.L, 30);
+            Assert.Null(GUIManager.Instance.currentInventory);
+            Assert.False(box.isChestOpened);
+
+            ActOn(ShopManager.Instance.references.shopEntranceDoor, ActionTrigger.ActionTriggerType.longPressedActionTrigger);
+            ActOn(ShopManager.Instance.references.shopEntranceDoor, ActionTrigger.ActionTriggerType.longPressedActionTrigger);
+            Assert.True(ShopManager.Instance.IsShopClosed);
+            Assert.Null(box.ChestContent[0]);
+            Assert.True(Gold > gold);
+        }
+
         [Fact]
         public void AStackPricedFarAboveItsValueIsRefusedAndTheRefusalRemembered()
         {
