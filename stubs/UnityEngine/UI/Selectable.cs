@@ -1,6 +1,7 @@
 // Stands in for Unity's UI controls (UnityEngine.UI): Selectable with its navigation and the EventSystem
 // selection, Navigation, Button, Toggle, Slider, Dropdown and InputField, holding their values and raising
-// their UnityEvents as the engine does (a submit or click presses a Button and flips a Toggle). Nothing is drawn.
+// their UnityEvents as the engine does (a submit or click presses a Button and flips a Toggle; a submit shows a
+// Dropdown's list, whose items are chosen by Up/Down and picked by a submit). Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -232,8 +233,26 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, ISubmitHandler, ICancelHandler
     {
+        // An option's item in the shown list: a submit picks its option and hides the list, a cancel hides it.
+        public class DropdownItem : Selectable, ISubmitHandler, ICancelHandler
+        {
+            public Dropdown dropdown;
+            public int index;
+
+            public virtual void OnSubmit(BaseEventData eventData)
+            {
+                dropdown.value = index;
+                dropdown.Hide();
+            }
+
+            public virtual void OnCancel(BaseEventData eventData)
+            {
+                dropdown.Hide();
+            }
+        }
+
         [Serializable]
         public class DropdownEvent : UnityEvent<int> { }
 
@@ -276,12 +295,52 @@ namespace UnityEngine.UI
             RefreshShownValue();
         }
 
-        // Closes the list if it is shown: the "Dropdown List" child that exists only while expanded.
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            Show();
+        }
+
+        public virtual void OnCancel(BaseEventData eventData)
+        {
+            Hide();
+        }
+
+        // Shows the list: the "Dropdown List" child, an item for each option, Up and Down leading from one to the
+        // next, the current option's item selected.
+        public void Show()
+        {
+            if (!IsActive() || !IsInteractable() || m_Options.Count == 0 || transform.Find("Dropdown List") != null)
+                return;
+            var list = new GameObject("Dropdown List", typeof(RectTransform));
+            list.transform.SetParent(transform, false);
+            DropdownItem previous = null;
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                var item = new GameObject("Item " + i + ": " + m_Options[i].text, typeof(RectTransform)).AddComponent<DropdownItem>();
+                item.transform.SetParent(list.transform, false);
+                item.dropdown = this;
+                item.index = i;
+                var navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = previous };
+                item.navigation = navigation;
+                if (previous != null)
+                {
+                    navigation = previous.navigation;
+                    navigation.selectOnDown = item;
+                    previous.navigation = navigation;
+                }
+                previous = item;
+            }
+            list.transform.GetChild(Mathf.Clamp(m_Value, 0, m_Options.Count - 1)).GetComponent<DropdownItem>().Select();
+        }
+
+        // Closes the list if it is shown (the "Dropdown List" child that exists only while expanded); the dropdown
+        // is selected again.
         public void Hide()
         {
             var list = transform.Find("Dropdown List");
             if (list != null)
                 Destroy(list.gameObject);
+            Select();
         }
 
         public void RefreshShownValue()
