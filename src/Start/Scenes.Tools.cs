@@ -91,6 +91,13 @@ namespace Start
             panel.enemySpawnerButtons = GridButtons(panel.enemySpawnerHolder, 3, 4);
             panel.firstSelectedGameObject = panel.itemGiverButtons[0].button.gameObject;
 
+            // The trailer shots' buttons.
+            for (int i = 1; i <= 3; i++)
+            {
+                int index = i;
+                Child(panelObject, "Trailer" + index, typeof(RectTransform), typeof(Button)).GetComponent<Button>().onClick.AddListener(() => panel.PlayTrailerScene(index));
+            }
+
             new GameObject("HUDDebug").AddComponent<HUDDebug>().consoleDebugPanel = panel;
 
             if (SceneToOpen != null)
