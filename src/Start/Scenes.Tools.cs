@@ -85,17 +85,51 @@ namespace Start
             panel.itemGiverPageSelector = Child(panelObject, "ItemPage", typeof(RectTransform), typeof(Dropdown)).GetComponent<Dropdown>();
             panel.itemGiverFullStackCheck = Child(panelObject, "FullStack", typeof(RectTransform), typeof(Toggle)).GetComponent<Toggle>();
             panel.enemySpawnerPageSelector = Child(panelObject, "EnemyPage", typeof(RectTransform), typeof(Dropdown)).GetComponent<Dropdown>();
-            panel.itemGiverHolder = Child(panelObject, "ItemGiver", typeof(RectTransform)).transform;
-            panel.itemGiverButtons = GridButtons(panel.itemGiverHolder, 4, 5);
-            panel.enemySpawnerHolder = Child(panelObject, "EnemySpawner", typeof(RectTransform)).transform;
-            panel.enemySpawnerButtons = GridButtons(panel.enemySpawnerHolder, 3, 4);
+            // The grids' references, as the panel's editor command filled them in the scene: it reads the grids'
+            // active parts, so they are made beside the closed panel and put under it once it has read them.
+            panel.itemGiverHolder = Grid(gui.gameObject, "ItemGiver", 4, 5);
+            panel.enemySpawnerHolder = Grid(gui.gameObject, "EnemySpawner", 3, 4);
+            panel.SendMessage("GetButtonReferences");
+            panel.itemGiverHolder.SetParent(panelObject.transform, false);
+            panel.enemySpawnerHolder.SetParent(panelObject.transform, false);
             panel.firstSelectedGameObject = panel.itemGiverButtons[0].button.gameObject;
 
             // The trailer shots' buttons.
-            for (int i = 1; i <= 3; i++)
+            var trailers = new Selectable[3];
+            for (int i = 0; i < trailers.Length; i++)
             {
-                int index = i;
-                Child(panelObject, "Trailer" + index, typeof(RectTransform), typeof(Button)).GetComponent<Button>().onClick.AddListener(() => panel.PlayTrailerScene(index));
+                int index = i + 1;
+                Button button = Child(panelObject, "Trailer" + index, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+                button.onClick.AddListener(() => panel.PlayTrailerScene(index));
+                trailers[i] = button;
+            }
+
+            // The arrows move within the console: its choices, then the item giver's page and grid, then the enemy
+            // spawner's (the grids' rows linked as the panel's command links them).
+            var rows = new List<Selectable[]>
+            {
+                new Selectable[] { panel.shopSelector, panel.starterPackSelector, panel.teleportToSelector },
+                trailers,
+                new Selectable[] { panel.itemGiverPageSelector, panel.itemGiverFullStackCheck }
+            };
+            foreach (Transform row in panel.itemGiverHolder)
+                rows.Add(row.GetComponentsInChildren<Selectable>(true));
+            rows.Add(new Selectable[] { panel.enemySpawnerPageSelector });
+            foreach (Transform row in panel.enemySpawnerHolder)
+                rows.Add(row.GetComponentsInChildren<Selectable>(true));
+            for (int i = 0; i < rows.Count; i++)
+            {
+                for (int j = 0; j < rows[i].Length; j++)
+                {
+                    rows[i][j].navigation = new Navigation
+                    {
+                        mode = Navigation.Mode.Explicit,
+                        selectOnLeft = j > 0 ? rows[i][j - 1] : null,
+                        selectOnRight = j + 1 < rows[i].Length ? rows[i][j + 1] : null,
+                        selectOnUp = i > 0 ? rows[i - 1][Mathf.Min(j, rows[i - 1].Length - 1)] : null,
+                        selectOnDown = i + 1 < rows.Count ? rows[i + 1][Mathf.Min(j, rows[i + 1].Length - 1)] : null
+                    };
+                }
             }
 
             new GameObject("HUDDebug").AddComponent<HUDDebug>().consoleDebugPanel = panel;
@@ -104,25 +138,21 @@ namespace Start
                 new GameObject("SceneFromStart").AddComponent<SceneFromStart>().scene = SceneToOpen;
         }
 
-        // A grid of rows of buttons, each with its icon (child 0) and label, as the panel's references read them.
-        static List<MoonlighterConsoleDebugPanel.GridButtonReferences> GridButtons(Transform holder, int rows, int columns)
+        // A grid of rows of buttons, each with its icon (child 0) and label, as the panel's command reads them.
+        static Transform Grid(GameObject parent, string name, int rows, int columns)
         {
-            var buttons = new List<MoonlighterConsoleDebugPanel.GridButtonReferences>();
+            GameObject holder = Child(parent, name, typeof(RectTransform));
             for (int i = 0; i < rows; i++)
             {
-                GameObject row = Child(holder.gameObject, "Row" + i, typeof(RectTransform));
+                GameObject row = Child(holder, "Row" + i, typeof(RectTransform));
                 for (int j = 0; j < columns; j++)
                 {
                     GameObject button = Child(row, "Button" + j, typeof(RectTransform), typeof(Button));
-                    buttons.Add(new MoonlighterConsoleDebugPanel.GridButtonReferences
-                    {
-                        button = button.GetComponent<Button>(),
-                        image = Child(button, "Icon", typeof(RectTransform), typeof(Image)).GetComponent<Image>(),
-                        text = Child(button, "Label", typeof(RectTransform), typeof(Text)).GetComponent<Text>()
-                    });
+                    Child(button, "Icon", typeof(RectTransform), typeof(Image));
+                    Child(button, "Label", typeof(RectTransform), typeof(Text));
                 }
             }
-            return buttons;
+            return holder.transform;
         }
 
         /// <summary>

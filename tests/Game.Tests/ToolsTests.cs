@@ -293,16 +293,20 @@ namespace Game.Tests
         }
 
         // As the start's --slot 0 --debug: the hero in the town of a developer's game.
-        static MoonlighterConsoleDebugPanel PlayTownDebugging()
+        internal static MoonlighterConsoleDebugPanel PlayTownDebugging()
         {
-            TestGame.PlayTown(0, () => HeroMerchant.Instance != null, debug: true);
+            // The shopkeepers' shared dialog clears the selection as it is hidden once loaded: the console is opened after.
+            TestGame.PlayTown(0, () => UnityEngine.Object.FindObjectOfType<OptionsDialog>() != null, debug: true);
             return GUIManager.Instance.GetComponentInChildren<MoonlighterConsoleDebugPanel>(true);
         }
 
-        static void Press(KeyCode key)
+        internal static void Press(params KeyCode[] keys)
         {
-            Input.PressKey(key);
-            EngineLoop.Run(3);
+            foreach (KeyCode key in keys)
+            {
+                Input.PressKey(key);
+                EngineLoop.Run(3);
+            }
         }
 
         [Fact]
@@ -327,14 +331,22 @@ namespace Game.Tests
             Assert.True(InputActionsManager.Instance.actions.Enabled);
         }
 
+        const KeyCode Up = KeyCode.UpArrow, Down = KeyCode.DownArrow, Right = KeyCode.RightArrow, Submit = KeyCode.Return;
+
         [Fact]
         public void TheConsolesShopSelectorUpgradesTheShopAndTheTownToThatLevel()
         {
             MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
-            Press(KeyCode.BackQuote);
+            // Up from the item grid's first button: its page, the trailers, the shop's level, whose list submit shows.
+            Press(KeyCode.BackQuote, Up, Up, Up, Submit);
+            Assert.NotNull(panel.shopSelector.transform.Find("Dropdown List"));
+            // Escape hides the list and leaves the console open.
+            Press(KeyCode.Escape);
+            Assert.Null(panel.shopSelector.transform.Find("Dropdown List"));
+            Assert.True(panel.gameObject.activeSelf);
 
             // "ShopLvl3" is the third level above the first, 2; the selector goes back to its placeholder.
-            panel.shopSelector.value = 3;
+            Press(Submit, Down, Down, Down, Submit);
             Assert.Equal(0, panel.shopSelector.value);
             GameSlot slot = GameManager.Instance.currentGameSlot;
             Assert.StartsWith("Shop_Lvl2", ShopManager.Instance.references.name);
@@ -344,40 +356,32 @@ namespace Game.Tests
             Assert.Equal(new[] { 2, 2, 0, 0 }, slot.maxDungeonLevelVisited.Take(4));
         }
 
-        [Fact]
-        public void EachPageOfTheConsolesEnemySpawnerNamesItsButtonsAfterThatPagesEnemies()
-        {
-            MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
-            Press(KeyCode.BackQuote);
-
-            // Tesla's page: ten enemies on a grid of twelve buttons.
-            panel.enemySpawnerPageSelector.value = 3;
-            Assert.Equal(new[] { "DeathGenerator", "ElectricPost", "ElectromagneticBall", "GraafGenerator", "Recharger",
-                "RepairDrone", "TechBabySlime", "TechSlime", "TechTurret", "TeslaTangle", "-", "-" },
-                panel.enemySpawnerButtons.Select(x => x.text.text));
-        }
+        // Down from the item grid's first button to the enemy spawner's page: its Forest page, then that page's fifth
+        // enemy (the grid's second row), the forest slime.
+        static readonly KeyCode[] ForestSlime = { Down, Down, Down, Down, Submit, Down, Submit, Down, Down, Submit };
 
         [Fact]
-        public void TheConsoleTakesTheHeroToADungeonAndSpawnsTheChosenEnemyInHisRoomThere()
+        public void TheConsoleTakesTheHeroToADungeonOfTheChosenCultureAndSpawnsTheChosenEnemyInHisRoomThere()
         {
             MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
-            Press(KeyCode.BackQuote);
             // No enemy comes out of the spawner in the town.
-            panel.enemySpawnerPageSelector.value = 1;
-            panel.enemySpawnerButtons[4].button.onClick.Invoke();
-            EngineLoop.Step();
+            Press(KeyCode.BackQuote);
+            Press(ForestSlime);
+            Assert.Equal(new[] { "BladeTreeSprout", "ForestBabySlime", "ForestLandscaper", "ForestSeeder", "ForestSlime", "ForestTangle",
+                "FruitTurret", "SpiningMushroom", "SporeBush", "VenomousTangle", "WindTreeSprout", "-" }, panel.enemySpawnerButtons.Select(x => x.text.text));
             Assert.Null(UnityEngine.Object.FindObjectOfType<Enemy>());
 
-            // "Golem" in the teleport list: the dropdown goes back to its placeholder and the hero to the dungeon.
-            panel.teleportToSelector.value = 1;
+            // "Forest" in the teleport list, right of the shop's level: the dropdown goes back to its placeholder and
+            // the hero to the dungeon.
+            Press(KeyCode.Escape, KeyCode.BackQuote, Up, Up, Up, Right, Right, Submit, Down, Down, Submit);
             Assert.Equal(0, panel.teleportToSelector.value);
             TestGame.WaitForFloor();
-            Assert.Equal(ItemMaster.Culture.Golem, DungeonManager.Instance.culture);
+            Assert.Equal(ItemMaster.Culture.Forest, DungeonManager.Instance.culture);
 
-            // The Forest page's fifth enemy, the forest slime, in the hero's room.
             DungeonRoom room = DungeonManager.Instance.currentDungeonRoom;
             Enemy[] before = room.GetComponentsInChildren<Enemy>();
-            panel.enemySpawnerButtons[4].button.onClick.Invoke();
+            Press(KeyCode.Escape, KeyCode.BackQuote);
+            Press(ForestSlime);
             Enemy slime = room.GetComponentsInChildren<Enemy>().Except(before).Single();
             Assert.StartsWith("ForestSlime", slime.name);
             Assert.Equal(room.transform.position, slime.transform.position);

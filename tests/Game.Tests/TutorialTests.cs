@@ -129,16 +129,15 @@ namespace Game.Tests
             Assert.True(Steamworks.SteamUserStats.GetAchievement("FINISH_GAME", out finished) && finished);
         }
 
-        // A trailer shot played from the console (--debug) in the town.
+        // A trailer shot played by its button in the console (--debug) in the town: up from the item grid's first
+        // button, past its page, to the trailers' row.
         static T PlayTrailer<T>(int index) where T : Component
         {
-            global::Start.Program.Setup(TestGame.NewFolder(), 0, null, true);
-            WaitForTown();
-            Press(KeyCode.BackQuote, 3);
-            MoonlighterConsoleDebugPanel panel = GUIManager.Instance.GetComponentInChildren<MoonlighterConsoleDebugPanel>(true);
-            Assert.True(panel.gameObject.activeSelf);
-            panel.PlayTrailerScene(index);
-            EngineLoop.Run(2);
+            MoonlighterConsoleDebugPanel panel = ToolsTests.PlayTownDebugging();
+            ToolsTests.Press(KeyCode.BackQuote, KeyCode.UpArrow, KeyCode.UpArrow);
+            for (int i = 1; i < index; i++)
+                ToolsTests.Press(KeyCode.RightArrow);
+            ToolsTests.Press(KeyCode.Return);
             Assert.False(panel.gameObject.activeSelf);
             Assert.False(HeroMerchant.Instance.heroMerchantController.canMove);
             return Object.FindObjectOfType<T>();
