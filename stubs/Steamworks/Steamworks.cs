@@ -1,9 +1,11 @@
-// Stand-in for Steamworks.NET: a plain platform on this machine. One local user; stats and
-// achievements kept in memory while the program runs; remote storage files kept under the data
-// folder (EngineLoop.DataFolder/steam_remote). Async results are queued and answered through
+// Stand-in for Steamworks.NET: a plain platform on this machine. One local user; the user's stats
+// and achievements kept under the data folder (EngineLoop.DataFolder/steam_stats.txt: read when
+// they are first asked for in a run, written on StoreStats); remote storage files kept there too
+// (EngineLoop.DataFolder/steam_remote). Async results are queued and answered through
 // CallResult<T> and Callback<T> on the next SteamAPI.RunCallbacks().
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -242,6 +244,7 @@ namespace Steamworks
         static readonly List<string> s_AchievementNames = new List<string>();
         static readonly Dictionary<string, bool> s_Achieved = new Dictionary<string, bool>();
         static readonly List<string> s_UnlockedSinceStore = new List<string>();
+        static bool s_Loaded;
 
         static SteamUserStats()
         {
@@ -254,6 +257,31 @@ namespace Steamworks
             s_AchievementNames.Clear();
             s_Achieved.Clear();
             s_UnlockedSinceStore.Clear();
+            s_Loaded = false;
+        }
+
+        // The file of the user's stats (lines "stat NAME VALUE") and achievements ("achievement NAME 0|1").
+        static string StatsFile { get { return Path.Combine(EngineLoop.DataFolder, "steam_stats.txt"); } }
+
+        // The user's stats and achievements as the platform kept them, read the first time they are asked for in a run.
+        static void Load()
+        {
+            if (s_Loaded)
+                return;
+            s_Loaded = true;
+            if (!File.Exists(StatsFile))
+                return;
+            foreach (var line in File.ReadAllLines(StatsFile))
+            {
+                var parts = line.Split('\t');
+                if (parts[0] == "stat")
+                    s_Stats[parts[1]] = float.Parse(parts[2], CultureInfo.InvariantCulture);
+                else
+                {
+                    s_AchievementNames.Add(parts[1]);
+                    s_Achieved[parts[1]] = parts[2] == "1";
+                }
+            }
         }
 
         static ulong GameId { get { return (ulong)new CGameID(SteamAPI.s_AppId); } }
@@ -263,15 +291,23 @@ namespace Steamworks
         {
             if (!SteamAPI.s_Initialized)
                 return false;
+            Load();
             SteamAPI.Queue(new UserStatsReceived_t { m_nGameID = GameId, m_eResult = EResult.k_EResultOK });
             return true;
         }
 
-        /// <summary>Stores the stats and the achievements set since the last store; answered on the next RunCallbacks.</summary>
+        /// <summary>Stores the user's stats and achievements in the data folder; the store and the achievements set since the last one are answered on the next RunCallbacks.</summary>
         public static bool StoreStats()
         {
             if (!SteamAPI.s_Initialized)
                 return false;
+            Load();
+            var lines = new List<string>();
+            foreach (var stat in s_Stats)
+                lines.Add("stat\t" + stat.Key + "\t" + stat.Value.ToString("R", CultureInfo.InvariantCulture));
+            foreach (var name in s_AchievementNames)
+                lines.Add("achievement\t" + name + "\t" + (s_Achieved[name] ? "1" : "0"));
+            File.WriteAllLines(StatsFile, lines);
             SteamAPI.Queue(new UserStatsStored_t { m_nGameID = GameId, m_eResult = EResult.k_EResultOK });
             foreach (var name in s_UnlockedSinceStore)
                 SteamAPI.Queue(new UserAchievementStored_t { m_nGameID = GameId, m_rgchAchievementName = name });
@@ -283,6 +319,7 @@ namespace Steamworks
         {
             if (string.IsNullOrEmpty(pchName))
                 return false;
+            Load();
             s_Stats[pchName] = fData;
             return true;
         }
@@ -291,6 +328,7 @@ namespace Steamworks
 
         public static bool GetStat(string pchName, out float pData)
         {
+            Load();
             return s_Stats.TryGetValue(pchName ?? string.Empty, out pData);
         }
 
@@ -306,6 +344,7 @@ namespace Steamworks
         {
             if (string.IsNullOrEmpty(pchName))
                 return false;
+            Load();
             if (!s_Achieved.ContainsKey(pchName))
                 s_AchievementNames.Add(pchName);
             bool was;
@@ -319,21 +358,28 @@ namespace Steamworks
         /// <summary>False for an achievement the platform has not heard of.</summary>
         public static bool GetAchievement(string pchName, out bool pbAchieved)
         {
+            Load();
             return s_Achieved.TryGetValue(pchName ?? string.Empty, out pbAchieved);
         }
 
         /// <summary>No display data is known on this machine, so every attribute is empty.</summary>
         public static string GetAchievementDisplayAttribute(string pchName, string pchKey) { return string.Empty; }
 
-        public static uint GetNumAchievements() { return (uint)s_AchievementNames.Count; }
+        public static uint GetNumAchievements()
+        {
+            Load();
+            return (uint)s_AchievementNames.Count;
+        }
 
         public static string GetAchievementName(uint iAchievement)
         {
+            Load();
             return iAchievement < s_AchievementNames.Count ? s_AchievementNames[(int)iAchievement] : string.Empty;
         }
 
         public static bool ResetAllStats(bool bAchievementsToo)
         {
+            Load();
             s_Stats.Clear();
             if (bAchievementsToo)
                 foreach (var name in s_AchievementNames)

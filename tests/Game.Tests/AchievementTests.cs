@@ -50,9 +50,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EnemiesKilledInADungeonCountOnThePlatformsStatsAndTheThousandthGolemUnlocksItsAchievement()
+        public void EnemiesKilledInADungeonCountOnThePlatformsStatsAndTheThousandthGolemUnlocksItsAchievementBothKeptForANewStart()
         {
-            PlayTown();
+            string folder = TestGame.PlayTown(0, () => HeroMerchant.Instance != null);
             WorldDungeonDoor.OnDungeonPortalActivate(ItemMaster.Culture.Golem, false);
             DungeonManager manager = TestGame.WaitForFloor();
             DungeonDoor door = manager.currentDungeonRoom.roomDoors.First(d => d != null && d.destinationRoom != null && d.destinationRoom != manager.healingDungeonRoom);
@@ -73,6 +73,12 @@ namespace Game.Tests
             Assert.Equal(1000f, Stat("GOLEM_ENEMIES_KILLED_NUM"));
             Assert.True(Unlocked("KILL_GOLEM_ENEMIES_TIMES"));
             Assert.False(Unlocked("KILL_A_LOT_OF_ENEMIES"));
+
+            // Stored with the platform's stats on a later frame, they are still counted after a new start on the same data.
+            EngineLoop.Run(2);
+            TestGame.PlayTown(0, folder: folder);
+            Assert.Equal(killed + 2, Stat("ENEMIES_KILLED"));
+            Assert.True(Unlocked("KILL_GOLEM_ENEMIES_TIMES"));
         }
 
         [Fact]
