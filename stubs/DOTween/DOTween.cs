@@ -55,6 +55,12 @@ namespace DG.Tweening
             return TweenManager.Add(new ValueTweener<string>(getter, setter, endValue, duration, ValueOps.Text(false)));
         }
 
+        /// <summary>Shakes the value toward the direction and back, fading out to where it started.</summary>
+        public static Tweener Punch(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 direction, float duration, int vibrato = 10, float elasticity = 1)
+        {
+            return TweenManager.Add(new ValueTweener<Vector3>(getter, setter, direction, duration, Tw.Punch3(vibrato, elasticity)));
+        }
+
         public static Sequence Sequence()
         {
             return TweenManager.Add(new Sequence());

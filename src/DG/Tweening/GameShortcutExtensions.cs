@@ -1,6 +1,3 @@
-// Stands in for the further DO* extensions that the game reaches through DG.Tweening without their
-// source being in src: frame animations (DOSprite, DOOverrideSprite), SpriteRenderer.DOSize,
-// SimpleLUT.DOAmount, a bouncing jump of a UI rect (DOAnchorJump) and a size punch (DOPunchSizeDelta).
 using System;
 using System.Collections.Generic;
 using DigitalRuby.SimpleLUT;
@@ -9,6 +6,11 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
+    /// <summary>
+    /// The game's own DO* shortcuts, beside DOTween's: frame animations (DOSprite, DOOverrideSprite),
+    /// SpriteRenderer.DOSize, SimpleLUT.DOAmount, a bouncing jump of a UI rect (DOAnchorJump) and a size punch
+    /// (DOPunchSizeDelta), each a tween made through DOTween and targeting the object it changes.
+    /// </summary>
     public static class GameShortcutExtensions
     {
         /// <summary>Shows the frames one after another, evenly over the duration; speed-based,
@@ -31,22 +33,21 @@ namespace DG.Tweening
         static Tweener Frames(object target, IList<Sprite> frames, float duration, Action<Sprite> show)
         {
             int count = frames == null ? 0 : frames.Count;
-            var t = Tw.F(target, () => 0f, f =>
+            return DOTween.To(() => 0f, f =>
             {
                 if (count == 0) return;
                 show(frames[Math.Max(0, Math.Min(count - 1, (int)f))]);
-            }, count, duration);
-            return t.SetEase(Ease.Linear);
+            }, count, duration).SetTarget(target).SetEase(Ease.Linear);
         }
 
         public static Tweener DOSize(this SpriteRenderer target, Vector2 endValue, float duration)
         {
-            return Tw.Make(target, () => target.size, v => target.size = v, endValue, duration, ValueOps.Vector2);
+            return DOTween.To(() => target.size, v => target.size = v, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOAmount(this SimpleLUT target, float endValue, float duration)
         {
-            return Tw.F(target, () => target.Amount, a => target.Amount = a, endValue, duration);
+            return DOTween.To(() => target.Amount, a => target.Amount = a, endValue, duration).SetTarget(target);
         }
 
         /// <summary>Bounces the anchored position numJumps times, the first jump jumpPower high and
@@ -54,23 +55,24 @@ namespace DG.Tweening
         public static Tweener DOAnchorJump(this RectTransform target, float offsetX, float jumpPower, int numJumps, float duration, float elasticity)
         {
             int jumps = Math.Max(1, numJumps);
-            var ops = new ValueOps<Vector2>
+            // Where it stands when the tween starts (after any delay), read by the tween's getter.
+            Vector2 start = Vector2.zero;
+            return DOTween.To(() =>
             {
-                Lerp = (a, offset, p) =>
-                {
-                    int jump = Math.Min(jumps - 1, (int)Math.Floor(p * jumps));
-                    float f = p >= 1f ? 0f : p * jumps - jump;
-                    float height = jumpPower * (float)Math.Pow(elasticity, jump);
-                    return new Vector2(a.x + offset.x * p, a.y + height * 4f * f * (1f - f));
-                },
-                Distance = (a, offset) => Math.Abs(offset.x)
-            };
-            return Tw.Make(target, () => target.anchoredPosition, v => target.anchoredPosition = v, new Vector2(offsetX, 0f), duration, ops);
+                start = target.anchoredPosition;
+                return 0f;
+            }, p =>
+            {
+                int jump = Math.Min(jumps - 1, (int)Math.Floor(p * jumps));
+                float f = p >= 1f ? 0f : p * jumps - jump;
+                float height = jumpPower * (float)Math.Pow(elasticity, jump);
+                target.anchoredPosition = new Vector2(start.x + offsetX * p, start.y + height * 4f * f * (1f - f));
+            }, 1f, duration).SetTarget(target);
         }
 
         public static Tweener DOPunchSizeDelta(this RectTransform target, Vector2 punch, float duration, int vibrato = 10, float elasticity = 1)
         {
-            return Tw.Make(target, () => target.sizeDelta, v => target.sizeDelta = v, punch, duration, Tw.Punch2(vibrato, elasticity));
+            return DOTween.Punch(() => target.sizeDelta, v => target.sizeDelta = v, punch, duration, vibrato, elasticity).SetTarget(target);
         }
     }
 }
