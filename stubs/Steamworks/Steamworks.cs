@@ -113,14 +113,6 @@ namespace Steamworks
             s_CallResults.Clear();
         }
 
-        /// <summary>The game runs as launched by the platform, so no restart is needed; a valid id becomes the app id.</summary>
-        public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
-        {
-            if (unOwnAppID != AppId_t.Invalid)
-                s_AppId = unOwnAppID;
-            return false;
-        }
-
         public static bool Init()
         {
             s_Initialized = true;

@@ -5,18 +5,12 @@ namespace EvsaLin.Platforms
 {
     /// <summary>
     /// The Steam platform controller: starts the Steam API once for the whole game, runs its callbacks every
-    /// frame and shuts it down on quit. When the game was not started through Steam, Steam restarts it and this
-    /// copy quits; when the API cannot start, the controller stays uninitialized and nothing waiting on it
-    /// (achievements, cloud saves) goes on.
+    /// frame and shuts it down on quit. When the API cannot start, the controller stays uninitialized and nothing
+    /// waiting on it (achievements, cloud saves) goes on.
     /// </summary>
     [DisallowMultipleComponent]
     public class SteamManager : MonoBehaviour, IPlatformController
     {
-        /// <summary>
-        /// The Steam application id the game runs under (Steam's development id until a store id is given).
-        /// </summary>
-        public const uint AppId = 480;
-
         private static SteamManager s_instance;
 
         private bool m_bInitialized;
@@ -50,13 +44,6 @@ namespace EvsaLin.Platforms
             }
             s_instance = this;
             DontDestroyOnLoad(gameObject);
-
-            if (SteamAPI.RestartAppIfNecessary(new AppId_t(AppId)))
-            {
-                Debug.Log("SteamManager - The game was not started through Steam, which starts it again");
-                Application.Quit();
-                return;
-            }
 
             m_bInitialized = SteamAPI.Init();
             if (!m_bInitialized)
