@@ -12,6 +12,5 @@ namespace EvsaLin.Platforms
         bool WriteBytes(string file, byte[] data);
         void ExistsAsync(string file, Action<bool> callback, Action corruptedCallback);
         void ReadBytesAsync(string file, Action<byte[]> callback, Action corruptedCallback);
-        void WriteBytesAsync(string file, byte[] data, Action callback);
     }
 }

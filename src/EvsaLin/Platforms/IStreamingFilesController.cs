@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace EvsaLin.Platforms
 {
     /// <summary>
@@ -7,9 +5,6 @@ namespace EvsaLin.Platforms
     /// </summary>
     public interface IStreamingFilesController
     {
-        bool Exists(string file);
         byte[] ReadBytes(string filePath);
-        void WriteBytes(string filePath, byte[] data);
-        AssetBundle ReadAssetBundle(string file);
     }
 }
