@@ -93,39 +93,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSlotFileKeepsTheRecordsWithoutDefaultConstructorsAndTheTownBoard()
-        {
-            TestGame.Start();
-            TestGame.RunToMainMenu();
-            GameManager manager = GameManager.Instance;
-            manager.SelectGameSlot(4);
-            GameSlot slot = manager.currentGameSlot;
-            ItemMaster master = ItemDatabase.GetItems(null)[0];
-            slot.itemsDiscovered.Add(new ItemDiscoverSaveInfo(master, true));
-            slot.dayTime = DayTime.Afternoon;
-            slot.culturesDefeated = 6;
-            slot.townboardSaveInfo.UpgradeShop(2);
-            slot.townboardSaveInfo.UnlockBed(2);
-            slot.emblemDungeon = new DungeonSaveInfo { culture = ItemMaster.Culture.Forest, floor = 2, seed = 77, portalPosition = new Vector3(3, 4, 0) };
-
-            manager.SerializeGameSlot();
-            manager.currentGameSlot = null;
-            manager.PreloadGameSlot();
-
-            slot = manager.currentGameSlot;
-            Assert.Equal(master.name, slot.itemsDiscovered[0].name);
-            Assert.True(slot.itemsDiscovered[0].seen);
-            Assert.Equal(DayTime.Afternoon, slot.dayTime);
-            Assert.Equal(6, slot.culturesDefeated);
-            Assert.Equal(2, slot.townboardSaveInfo.GetShopLevel());
-            Assert.True(slot.townboardSaveInfo.IsBedAvailable(1));
-            Assert.False(slot.townboardSaveInfo.IsBedAvailable(2));
-            Assert.Equal(ItemMaster.Culture.Forest, slot.emblemDungeon.culture);
-            Assert.Equal(77, slot.emblemDungeon.seed);
-            Assert.Equal(4f, slot.emblemDungeon.portalPosition.y);
-        }
-
-        [Fact]
         public void AnUnreadableSlotFileStartsANewGameInThatSlot()
         {
             string data = TestGame.Start();

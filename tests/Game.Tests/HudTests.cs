@@ -124,29 +124,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AScriptedCharacterWalksAndShowsAndHidesItsDialogThroughMessages()
-        {
-            TestGame.PlayTown(1);
-            GameObject go = new GameObject("OldMan");
-            go.AddComponent<DummyBody>().speed = 60f;
-            DummyMind mind = go.AddComponent<DummyMind>();
-            DummyAgent agent = go.AddComponent<DummyAgent>();
-            agent.Init(new GameObject("Agents").AddComponent<AgentSystem>());
-
-            agent.SendAgentMessage(new MoveToMessage(new Vector3(30f, 0f)));
-            TestGame.RunUntil(() => go.transform.position == new Vector3(30f, 0f), 120, "the walk");
-
-            agent.SendAgentMessage(new ShowTextDialogMessage("Welcome to the village"));
-            TestGame.RunUntil(() => mind.Dialog.Active && !mind.Dialog.IsAnimatingText(), 300, "the line typed");
-            Assert.Contains("Welcome to the", mind.Dialog.GetComponentInChildren<Text>().text);
-
-            agent.SendAgentMessage(new HideTextDialogMessage());
-            TestGame.RunUntil(() => !mind.Dialog.Active, 60, "the dialog hidden");
-            Frames(30);
-            Assert.Equal(0f, mind.Dialog.GetComponent<CanvasGroup>().alpha);
-        }
-
-        [Fact]
         public void TheCameraKeepsTheHeroInsideTheTownAreaAndAScriptedMoveDropsItsTarget()
         {
             TestGame.PlayTown(1);

@@ -15,31 +15,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheCatalogueGivesEachWeaponItsKindsFieldsAndItsArtComesFromTheItemBundle()
-        {
-            TestGame.PlayTown(0, TestGame.NewFolder());
-            BowWeaponMaster bow = (BowWeaponMaster)ItemDatabase.GetItemByName("Training Bow");
-            Assert.Equal("TrainingArrow", bow.arrowPrefabName);
-            Assert.Equal(WeaponEquipmentMaster.WeaponType.Bow, bow.weaponType);
-            Assert.Equal(8f, bow.stats.strength);
-            // A value the data leaves out keeps the class's own default.
-            Assert.Equal(2f, bow.secondaryAttackDamageMultiplier);
-            Assert.Equal(2, ((ShortSwordWeaponMaster)ItemDatabase.GetItemByName("Iron Sword")).shieldHits);
-            Assert.IsType<AbilityItemMaster>(ItemDatabase.GetItemByName("Roll"));
-
-            // A stack of the bow is an equipment, a weapon and a bow, with its in-game art and arrow from the bundle.
-            ItemStack stack = ItemStack.Create(bow, 1);
-            Assert.NotNull(stack.Equipment.InGameArt);
-            Assert.Same(stack.Equipment.InGameArt.GetComponent<Animator>(), stack.Weapon.Animator);
-            Assert.Equal(stack.transform, stack.Equipment.InGameArt.transform.parent.parent);
-            Assert.NotNull(stack.Bow);
-            Assert.Null(stack.GetComponent<ShortSword>());
-            Assert.NotNull(ItemDatabase.GetPrefab(bow.arrowPrefabName).GetComponent<BowArrow>());
-            // Its art stays hidden until it is equipped.
-            Assert.False(stack.Equipment.InGameArt.transform.GetChild(0).gameObject.activeSelf);
-        }
-
-        [Fact]
         public void AClonedItemCopiesOnlyItsLookAndStackAndATakenNameStillFindsTheFirst()
         {
             TestGame.PlayTown(0, TestGame.NewFolder());

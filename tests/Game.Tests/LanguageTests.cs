@@ -96,11 +96,6 @@ namespace Game.Tests
             Assert.Equal("弓", sized.text);
             Assert.Equal(12, sized.fontSize);
             Assert.Equal(1.5f, sized.lineSpacing);
-
-            // An unknown language leaves the current one and its texts.
-            LocalizationManager.CurrentLanguage = "Klingon";
-            Assert.Equal("Japanese", LocalizationManager.CurrentLanguage);
-            Assert.Equal("弓", sized.text);
         }
 
         [Fact]

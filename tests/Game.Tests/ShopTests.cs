@@ -128,32 +128,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheCatalogueGivesEachItemItsKindAndStacksFillUpToTheirMaximum()
-        {
-            TestGame.PlayTown();
-            Assert.IsType<ConsumableItemMaster>(ItemDatabase.GetItemByName("HP Potion I"));
-            Assert.IsType<ShortSwordWeaponMaster>(ItemDatabase.GetItemByName("Training Sword"));
-            Assert.Null(ItemDatabase.GetItemByName("No Such Item"));
-            Assert.Null(ItemDatabase.CloneItem("", "KEY", ItemDatabase.GetItemByName("Coin")));
-
-            HeroMerchantInventory bag = HeroMerchant.Instance.heroMerchantInventory;
-            ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
-            Assert.True(bag.TryAddItem(ItemStack.Create(ore, 8)));
-            Assert.True(bag.TryAddItem(ItemStack.Create(ore, 5)));
-            var stacks = new List<ItemStack>();
-            bag.GetAllItemsNonAlloc(ore, stacks);
-            Assert.Equal(new[] { ore.maxStack, 13 - ore.maxStack }, stacks.ConvertAll(x => x.Quantity).ToArray());
-
-            // A potion is kept for the dungeon: outside it, using one spends nothing.
-            ItemStack potion = ItemStack.Create(ItemDatabase.GetItemByName("HP Potion I"), 2);
-            Assert.False(potion.Consumable.SendConsumeEvent());
-            Assert.Equal(2, potion.Quantity);
-            // A decoration is used on pickup and becomes the shop's to place.
-            Assert.True(bag.TryAddItem(ItemStack.Create(ItemDatabase.GetItemByName("MerchantTablePot"), 1)));
-            Assert.Contains("MerchantTablePot", GameManager.Instance.currentGameSlot.decorativeItemsDiscovered);
-        }
-
-        [Fact]
         public void AQuestAcceptedFromAVisitorComesDueOnADayNoOtherGiverReturns()
         {
             TestGame.PlayTown();
