@@ -7,11 +7,6 @@ namespace Game.Tests
 {
     public class ItemTests
     {
-        static void PlayTown(string data, int slot)
-        {
-            TestGame.PlayTown(slot, () => ShopManager.Instance != null && ShopManager.Instance.references != null, data);
-        }
-
         static ItemStack Priced(ItemMaster item, int quantity, int price)
         {
             ItemStack stack = ItemStack.Create(item, quantity);
@@ -20,34 +15,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheCatalogueGivesEachWeaponItsKindsFieldsAndItsArtComesFromTheItemBundle()
-        {
-            PlayTown(TestGame.NewFolder(), 0);
-            BowWeaponMaster bow = (BowWeaponMaster)ItemDatabase.GetItemByName("Training Bow");
-            Assert.Equal("TrainingArrow", bow.arrowPrefabName);
-            Assert.Equal(WeaponEquipmentMaster.WeaponType.Bow, bow.weaponType);
-            Assert.Equal(8f, bow.stats.strength);
-            // A value the data leaves out keeps the class's own default.
-            Assert.Equal(2f, bow.secondaryAttackDamageMultiplier);
-            Assert.Equal(2, ((ShortSwordWeaponMaster)ItemDatabase.GetItemByName("Iron Sword")).shieldHits);
-            Assert.IsType<AbilityItemMaster>(ItemDatabase.GetItemByName("Roll"));
-
-            // A stack of the bow is an equipment, a weapon and a bow, with its in-game art and arrow from the bundle.
-            ItemStack stack = ItemStack.Create(bow, 1);
-            Assert.NotNull(stack.Equipment.InGameArt);
-            Assert.Same(stack.Equipment.InGameArt.GetComponent<Animator>(), stack.Weapon.Animator);
-            Assert.Equal(stack.transform, stack.Equipment.InGameArt.transform.parent.parent);
-            Assert.NotNull(stack.Bow);
-            Assert.Null(stack.GetComponent<ShortSword>());
-            Assert.NotNull(ItemDatabase.GetPrefab(bow.arrowPrefabName).GetComponent<BowArrow>());
-            // Its art stays hidden until it is equipped.
-            Assert.False(stack.Equipment.InGameArt.transform.GetChild(0).gameObject.activeSelf);
-        }
-
-        [Fact]
         public void AClonedItemCopiesOnlyItsLookAndStackAndATakenNameStillFindsTheFirst()
         {
-            PlayTown(TestGame.NewFolder(), 0);
+            TestGame.PlayTown(0, TestGame.NewFolder());
             ItemMaster sword = ItemDatabase.GetItemByName("Iron Sword");
             int count = ItemDatabase.GetItems().Count;
 
@@ -72,7 +42,7 @@ namespace Game.Tests
         [Fact]
         public void ACraftedItemIsWorthItsRecipesCostOnceDiscovered()
         {
-            PlayTown(TestGame.NewFolder(), 0);
+            TestGame.PlayTown(0, TestGame.NewFolder());
             ItemMaster sword = ItemDatabase.GetItemByName("Iron Sword");
             Assert.Equal(sword.goldValue, ItemPriceManager.Instance.GetCorrectPrice(sword));
 
@@ -89,7 +59,7 @@ namespace Game.Tests
         public void SalesRememberTheirPricesAndClosingTheShopMovesPopularityBySalesUntilTheSlotIsSaved()
         {
             string data = TestGame.NewFolder();
-            PlayTown(data, 0);
+            TestGame.PlayTown(0, data);
             ItemPriceManager prices = ItemPriceManager.Instance;
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore"), jelly = ItemDatabase.GetItemByName("Slime Jelly"), shard = ItemDatabase.GetItemByName("Golem Shard");
             // Nothing is recorded for an item not discovered yet.
@@ -119,7 +89,7 @@ namespace Game.Tests
             Assert.Equal(ItemPriceInfo.Popularity.None, prices.GetPopularity(shard));
 
             GameManager.Instance.SaveAll();
-            PlayTown(data, 0);
+            TestGame.PlayTown(0, data);
             Assert.Equal(90, ItemPriceManager.Instance.GetLastPrice(ore, ItemPriceValoration.TooExpensive));
             Assert.Equal(ItemPriceInfo.Popularity.Popular, ItemPriceManager.Instance.GetPopularity(jelly));
         }

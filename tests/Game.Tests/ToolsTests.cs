@@ -295,25 +295,21 @@ namespace Game.Tests
         // As the start's --slot 0 --debug: the hero in the town of a developer's game.
         internal static MoonlighterConsoleDebugPanel PlayTownDebugging()
         {
-            // The shopkeepers' shared dialog clears the selection as it is hidden once loaded: the console is opened after.
-            TestGame.PlayTown(0, () => UnityEngine.Object.FindObjectOfType<OptionsDialog>() != null, debug: true);
+            TestGame.PlayTown(debug: true);
             return GUIManager.Instance.GetComponentInChildren<MoonlighterConsoleDebugPanel>(true);
         }
 
-        internal static void Press(params KeyCode[] keys)
+        internal static void Keys(params KeyCode[] keys)
         {
             foreach (KeyCode key in keys)
-            {
-                Input.PressKey(key);
-                EngineLoop.Run(3);
-            }
+                TestGame.Press(key);
         }
 
         [Fact]
         public void TheConsoleOpensWithItsKeyAndItsFirstButtonGivesTheHeroThatItem()
         {
             MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
-            Press(KeyCode.BackQuote);
+            TestGame.Press(KeyCode.BackQuote);
             Assert.True(panel.gameObject.activeSelf);
             Assert.False(InputActionsManager.Instance.actions.Enabled);
 
@@ -321,11 +317,11 @@ namespace Game.Tests
             ItemMaster first = ItemDatabase.GetItems(null).OrderBy(x => x.culture).First();
             Assert.Equal(first.name, panel.itemGiverButtons[0].text.text);
             int before = HeroMerchant.Instance.heroMerchantInventory.GetBagItemCount(first);
-            Press(KeyCode.J);
+            TestGame.Press(KeyCode.J);
             Assert.Equal(before + 1, HeroMerchant.Instance.heroMerchantInventory.GetBagItemCount(first));
 
             // Escape closes it and gives the game its input back.
-            Press(KeyCode.Escape);
+            TestGame.Press(KeyCode.Escape);
             Assert.False(panel.gameObject.activeSelf);
             Assert.False(GameManager.Instance.consoleDebug);
             Assert.True(InputActionsManager.Instance.actions.Enabled);
@@ -338,15 +334,15 @@ namespace Game.Tests
         {
             MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
             // Up from the item grid's first button: its page, the trailers, the shop's level, whose list submit shows.
-            Press(KeyCode.BackQuote, Up, Up, Up, Submit);
+            Keys(KeyCode.BackQuote, Up, Up, Up, Submit);
             Assert.NotNull(panel.shopSelector.transform.Find("Dropdown List"));
             // Escape hides the list and leaves the console open.
-            Press(KeyCode.Escape);
+            TestGame.Press(KeyCode.Escape);
             Assert.Null(panel.shopSelector.transform.Find("Dropdown List"));
             Assert.True(panel.gameObject.activeSelf);
 
             // "ShopLvl3" is the third level above the first, 2; the selector goes back to its placeholder.
-            Press(Submit, Down, Down, Down, Submit);
+            Keys(Submit, Down, Down, Down, Submit);
             Assert.Equal(0, panel.shopSelector.value);
             GameSlot slot = GameManager.Instance.currentGameSlot;
             Assert.StartsWith("Shop_Lvl2", ShopManager.Instance.references.name);
@@ -365,23 +361,23 @@ namespace Game.Tests
         {
             MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
             // No enemy comes out of the spawner in the town.
-            Press(KeyCode.BackQuote);
-            Press(ForestSlime);
+            TestGame.Press(KeyCode.BackQuote);
+            Keys(ForestSlime);
             Assert.Equal(new[] { "BladeTreeSprout", "ForestBabySlime", "ForestLandscaper", "ForestSeeder", "ForestSlime", "ForestTangle",
                 "FruitTurret", "SpiningMushroom", "SporeBush", "VenomousTangle", "WindTreeSprout", "-" }, panel.enemySpawnerButtons.Select(x => x.text.text));
             Assert.Null(UnityEngine.Object.FindObjectOfType<Enemy>());
 
             // "Forest" in the teleport list, right of the shop's level: the dropdown goes back to its placeholder and
             // the hero to the dungeon.
-            Press(KeyCode.Escape, KeyCode.BackQuote, Up, Up, Up, Right, Right, Submit, Down, Down, Submit);
+            Keys(KeyCode.Escape, KeyCode.BackQuote, Up, Up, Up, Right, Right, Submit, Down, Down, Submit);
             Assert.Equal(0, panel.teleportToSelector.value);
             TestGame.WaitForFloor();
             Assert.Equal(ItemMaster.Culture.Forest, DungeonManager.Instance.culture);
 
             DungeonRoom room = DungeonManager.Instance.currentDungeonRoom;
             Enemy[] before = room.GetComponentsInChildren<Enemy>();
-            Press(KeyCode.Escape, KeyCode.BackQuote);
-            Press(ForestSlime);
+            Keys(KeyCode.Escape, KeyCode.BackQuote);
+            Keys(ForestSlime);
             Enemy slime = room.GetComponentsInChildren<Enemy>().Except(before).Single();
             Assert.StartsWith("ForestSlime", slime.name);
             Assert.Equal(room.transform.position, slime.transform.position);
@@ -397,12 +393,12 @@ namespace Game.Tests
             int gold = (int)(float)HeroMerchant.Instance.heroMerchantStats.gold.Value;
 
             Hold(KeyCode.LeftShift, true);
-            Press(KeyCode.S);
+            TestGame.Press(KeyCode.S);
             GameSlot saved = null;
             Assert.True(FsJSONManager.Deserialize(File.ReadAllText(file), ref saved));
             Assert.Equal(gold, saved.willGold);
 
-            Press(KeyCode.R);
+            TestGame.Press(KeyCode.R);
             Hold(KeyCode.LeftShift, false);
             saved = null;
             Assert.True(FsJSONManager.Deserialize(File.ReadAllText(file), ref saved));
