@@ -43,14 +43,14 @@ namespace Start
                 go.AddComponent<Button>();
                 go.AddComponent<DungeonRoomEditorButton>().textHolder = Child(go, "Text", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
             });
-            Prefab.Make("RoomEditor/EnemyButton", go => go.AddComponent<RoomEditorEnemyButton>().image = ToolImage(go));
-            Prefab.Make("RoomEditor/ObstacleButton", go => go.AddComponent<RoomEditorObstacleButton>().image = ToolImage(go));
-            Prefab.Make("RoomEditor/PrefabButton", go => go.AddComponent<RoomEditorPrefabButton>().image = ToolImage(go));
-            Prefab.Make("RoomEditor/EnemyInRoom", go => go.AddComponent<RoomEditorEnemyMoveButton>().image = ToolImage(go));
+            Prefab.Make("RoomEditor/EnemyButton", go => go.AddComponent<RoomEditorEnemyButton>().image = go.AddComponent<Image>());
+            Prefab.Make("RoomEditor/ObstacleButton", go => go.AddComponent<RoomEditorObstacleButton>().image = go.AddComponent<Image>());
+            Prefab.Make("RoomEditor/PrefabButton", go => go.AddComponent<RoomEditorPrefabButton>().image = go.AddComponent<Image>());
+            Prefab.Make("RoomEditor/EnemyInRoom", go => go.AddComponent<RoomEditorEnemyMoveButton>().image = go.AddComponent<Image>());
             Prefab.Make("RoomEditor/PrefabInRoom", go =>
             {
                 RoomEditorPrefabInRoom prefab = go.AddComponent<RoomEditorPrefabInRoom>();
-                prefab.image = ToolImage(go);
+                prefab.image = go.AddComponent<Image>();
                 prefab.button = go.AddComponent<Button>();
                 GameObject info = Child(go, "Info", typeof(RectTransform));
                 info.SetActive(false);
@@ -99,7 +99,7 @@ namespace Start
             for (int i = 0; i < trailers.Length; i++)
             {
                 int index = i + 1;
-                Button button = Child(panelObject, "Trailer" + index, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+                Button button = Part<Button>(panelObject, "Trailer" + index);
                 button.onClick.AddListener(() => panel.PlayTrailerScene(index));
                 trailers[i] = button;
             }
@@ -141,18 +141,18 @@ namespace Start
         // A grid of rows of buttons, each with its icon (child 0) and label, as the panel's command reads them.
         static Transform Grid(GameObject parent, string name, int rows, int columns)
         {
-            GameObject holder = Child(parent, name, typeof(RectTransform));
+            RectTransform holder = RectChild(parent, name);
             for (int i = 0; i < rows; i++)
             {
-                GameObject row = Child(holder, "Row" + i, typeof(RectTransform));
+                GameObject row = RectChild(holder.gameObject, "Row" + i).gameObject;
                 for (int j = 0; j < columns; j++)
                 {
-                    GameObject button = Child(row, "Button" + j, typeof(RectTransform), typeof(Button));
-                    Child(button, "Icon", typeof(RectTransform), typeof(Image));
-                    Child(button, "Label", typeof(RectTransform), typeof(Text));
+                    GameObject button = Part<Button>(row, "Button" + j).gameObject;
+                    Part<Image>(button, "Icon");
+                    Part<Text>(button, "Label");
                 }
             }
-            return holder.transform;
+            return holder;
         }
 
         /// <summary>
@@ -208,15 +208,15 @@ namespace Start
             editor.inputRoomName = Child(root, "RoomName", typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
             editor.inputWeight = Child(root, "Weight", typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
             editor.packSlider = Child(root, "Pack", typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();
-            editor.level1 = ToolToggle(root, "Level1");
-            editor.level2 = ToolToggle(root, "Level2");
-            editor.level3 = ToolToggle(root, "Level3");
-            editor.isChampion = ToolToggle(root, "Champion");
-            editor.isTimed = ToolToggle(root, "Timed");
-            editor.NorthDoor = ToolToggle(root, "NorthDoor");
-            editor.SouthDoor = ToolToggle(root, "SouthDoor");
-            editor.WestDoor = ToolToggle(root, "WestDoor");
-            editor.EastDoor = ToolToggle(root, "EastDoor");
+            editor.level1 = Part<Toggle>(root, "Level1");
+            editor.level2 = Part<Toggle>(root, "Level2");
+            editor.level3 = Part<Toggle>(root, "Level3");
+            editor.isChampion = Part<Toggle>(root, "Champion");
+            editor.isTimed = Part<Toggle>(root, "Timed");
+            editor.NorthDoor = Part<Toggle>(root, "NorthDoor");
+            editor.SouthDoor = Part<Toggle>(root, "SouthDoor");
+            editor.WestDoor = Part<Toggle>(root, "WestDoor");
+            editor.EastDoor = Part<Toggle>(root, "EastDoor");
 
             editor.holesSprite = Resources.Load<Sprite>("RoomEditor/Holes");
             editor.noneHolesSprite = Resources.Load<Sprite>("RoomEditor/NoneHoles");
@@ -225,17 +225,6 @@ namespace Start
             editor.fallingFloorsSprite = Resources.Load<Sprite>("RoomEditor/FallingFloors");
             editor.slimeSprite = Resources.Load<Sprite>("RoomEditor/Slime");
             editor.chestSprite = Resources.Load<Sprite>("RoomEditor/Chest");
-        }
-
-        static Toggle ToolToggle(GameObject parent, string name)
-        {
-            return Child(parent, name, typeof(RectTransform), typeof(Toggle)).GetComponent<Toggle>();
-        }
-
-        static Image ToolImage(GameObject go)
-        {
-            go.AddComponent<RectTransform>();
-            return go.AddComponent<Image>();
         }
     }
 
