@@ -28,6 +28,7 @@ namespace UnityEngine
     {
         private Keyframe[] m_Keys;
 
+        public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public Keyframe[] keys
