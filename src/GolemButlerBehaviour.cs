@@ -25,11 +25,10 @@ public class GolemButlerBehaviour : EnemyBehaviour
 
     public void Start()
     {
-        // The guard never walks on its own; facing changes come from LookToPosition and the
-        // repeating LookToPlayer.
+        // The guard never walks on its own; facing changes come from LookToPosition, repeated.
         ForbidEnemyMovement();
         LookToPosition();
-        InvokeRepeating("LookToPlayer", 0.1f, 2.5f);
+        InvokeRepeating("LookToPosition", 0.1f, 2.5f);
     }
 
     public override void Init()
