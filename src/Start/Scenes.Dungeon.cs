@@ -1,6 +1,7 @@
 // The start's builder of the "Dungeon" scene and the dungeon's assets: the room generator and the room database
 // (ScriptableObjects the code loads by name), the room, door and portal prefabs the floor generator instantiates,
-// and the enemies the rooms spawn. Room layouts come from Resources "rooms", enemy stats from "EnemyStats".
+// and the enemies the rooms spawn (Scenes.Enemies.cs). Room layouts come from Resources "rooms", enemy stats from
+// "EnemyStats".
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -50,19 +51,9 @@ namespace Start
             });
 
             Prefab.Make("Enemies/HealthBar", BuildEnemyHealthBar);
-            for (int i = 0; i < EnemyFolders.Length; i++)
+            RegisterEnemies();
+            foreach (EnemyBehaviour.CommonEnemyCulture culture in EnemyCultures)
             {
-                EnemyBehaviour.CommonEnemyCulture culture = EnemyCultures[i];
-                string loot = EnemyLoot[i];
-                Prefab.Make("Enemies/" + EnemyFolders[i] + "/" + culture + "Slime", enemy =>
-                {
-                    Child(enemy, "WillAbsorbedPoint");
-                    BuildEnemy(enemy, loot).AddComponent<Slime2_0Behaviour>().slimeCulture = culture;
-                });
-                Prefab.Make("Enemies/" + EnemyFolders[i] + "/" + culture + "Tangle", enemy =>
-                {
-                    BuildEnemy(enemy, loot).AddComponent<TangleBehaviour>().tangleCulture = culture;
-                });
                 // The rocks that a layout's rock tiles become (DungeonRoomGenerator: "<Culture>Rock").
                 string rock = culture + "Rock";
                 Prefab.Make("DungeonGeneration/Obstacles/Common/" + rock, obstacle =>
@@ -163,7 +154,7 @@ namespace Start
             Prefab.Make("Enemies/Golem/SlimeTrap", go =>
             {
                 BuildEnemy(go, EnemyLoot[0]).tag = "HardEnemy";
-                go.AddComponent<SlimeTrapBehaviour>().spawnPrefab = Resources.Load<GameObject>("Enemies/Golem/GolemSlime");
+                go.AddComponent<SlimeTrapBehaviour>().spawnPrefab = Resources.Load<GameObject>("Enemies/Golem/Slime");
             });
         }
 
@@ -615,12 +606,7 @@ namespace Start
             boss.LavaAttackPosition = boss.FireAttackPosition = boss.ElementalAttackPosition = boss.LavaCanonPosition = boss.head.transform;
             // Its fire, the lava that burns where it lands, and the fire spirits that burst into fire.
             boss.desertBossProjectile = Shot<DesertBossFireProyectile>("NajaFire");
-            boss.areaEffect = BossAttack("NajaLava", go =>
-            {
-                go.AddComponent<SpriteRenderer>();
-                go.AddComponent<CircleCollider2D>().isTrigger = true;
-                go.AddComponent<AreaEffect>();
-            });
+            boss.areaEffect = BossAttack("NajaLava", Lava);
             GameObject spiritFire = Shot<DesertBossElementalFireProyectile>("DesertBossElementalFire");
             boss.elementalPrefab = Prefab.Make(DungeonGenerator.BossRoomsPath + "DesertBossElemental", go =>
                 BuildEnemy(go, null).AddComponent<DesertBossElementalBehaviour>().desertBossElementalProjectile = spiritFire);
@@ -683,21 +669,8 @@ namespace Start
             boss.ballRadius = RoomTileSize * 6;
             boss.halfCircleAttackLights = Child(boss.gameObject, "HalfCircleLights").transform;
             boss.halfCircleAttackBeamStart = Child(boss.gameObject, "HalfCircleBeamStart").transform;
-            boss.electricBallPrefab = BossAttack("TeslaElectricBall", go =>
-            {
-                go.AddComponent<SpriteRenderer>();
-                go.AddComponent<CircleCollider2D>().isTrigger = true;
-                go.AddComponent<EnemyAttackCollisionDetection>();
-            });
-            boss.electricBallRayPrefab = BossAttack("TeslaElectricRay", go =>
-            {
-                go.AddComponent<MeshFilter>();
-                go.AddComponent<MeshRenderer>();
-                go.AddComponent<PolygonCollider2D>();
-                LightningBeamMesh ray = go.AddComponent<LightningBeamMesh>();
-                ray.Begin = Child(go, "Begin").transform;
-                ray.End = Child(go, "End").transform;
-            });
+            boss.electricBallPrefab = BossAttack("TeslaElectricBall", ElectricBall);
+            boss.electricBallRayPrefab = BossAttack("TeslaElectricRay", go => BeamMesh<LightningBeamMesh>(go));
             return boss;
         }
 
@@ -762,28 +735,32 @@ namespace Start
             return spawner;
         }
 
-        // An attack a boss leaves in its room (a prefab it instantiates), with an animator for its clips.
-        static GameObject BossAttack(string name, System.Action<GameObject> build)
+        // An attack a boss leaves in its room (a prefab it instantiates; an enemy's, in the folder given), with an
+        // animator for its clips.
+        static GameObject BossAttack(string name, System.Action<GameObject> build, string folder = DungeonGenerator.BossRoomsPath)
         {
-            return Prefab.Make(DungeonGenerator.BossRoomsPath + name, go =>
+            return Prefab.Make(folder + name, go =>
             {
                 go.AddComponent<Animator>();
                 build(go);
             });
         }
 
-        // A shot a boss fires: the body and box the engine's physics would move and hit, and its art.
-        static GameObject Shot<T>(string name, System.Action<T> setup = null) where T : Component
+        // A shot a boss (or an enemy) fires: the body and box the engine's physics would move and hit, and its art.
+        static GameObject Shot<T>(string name, System.Action<T> setup = null, string folder = DungeonGenerator.BossRoomsPath) where T : Component
         {
             return BossAttack(name, go =>
             {
                 go.AddComponent<Rigidbody2D>().isKinematic = true;
                 go.AddComponent<BoxCollider2D>().size = Vector2.one * 8;
                 T shot = go.AddComponent<T>();
-                typeof(T).GetField("projectileArt").SetValue(shot, Child(go, "Art", typeof(SpriteRenderer)));
+                GameObject art = Child(go, "Art", typeof(SpriteRenderer));
+                FieldInfo artField = typeof(T).GetField("projectileArt");
+                if (artField != null)
+                    artField.SetValue(shot, art);
                 if (setup != null)
                     setup(shot);
-            });
+            }, folder);
         }
 
         /// <summary>

@@ -97,7 +97,7 @@ namespace Start
             Child(scroll, "Particles", typeof(ParticleSystem));
 
             DungeonRoomInfo.EnemyPack slime = new DungeonRoomInfo.EnemyPack();
-            slime.spawns.Add(new DungeonRoomInfo.EnemySpawn { index = 5 * (RoomFloorWidth / RoomTileSize) + 14, enemy = new PrefabSpawnInfo { name = "GolemSlime" } });
+            slime.spawns.Add(new DungeonRoomInfo.EnemySpawn { index = 5 * (RoomFloorWidth / RoomTileSize) + 14, enemy = new PrefabSpawnInfo { name = "Slime" } });
             rooms[4].roomInfo.enemiesSpawnPacks = new List<DungeonRoomInfo.EnemyPack> { slime };
 
             Child(rooms[5].transform.GetChild(4).gameObject, "PotionSpot", new Vector3(40f, 0f));
@@ -106,7 +106,7 @@ namespace Start
             {
                 GameObject warp = Child(rooms[7].transform.GetChild(3).gameObject, "Warp" + i, new Vector3(-120f + 240f * i, 40f), typeof(Animator));
                 EnemyWarpSpawner spawner = warp.AddComponent<EnemyWarpSpawner>();
-                spawner.golemSpawnNamesPack = new List<string> { "GolemSlime" };
+                spawner.golemSpawnNamesPack = new List<string> { "Slime" };
                 spawner.enemiesToSpawn = -1;
                 spawner.maxConcurrentEnemies = 2;
                 spawner.spawnEffect = Child(warp, "Effect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
@@ -121,7 +121,7 @@ namespace Start
         {
             List<DungeonRoom> rooms = BuildTutorialRooms(go, 0, 1, 2, 3, 4, 5, 6);
             DungeonRoomInfo.EnemyPack slimes = new DungeonRoomInfo.EnemyPack();
-            slimes.spawns.Add(new DungeonRoomInfo.EnemySpawn { index = 4 * (RoomFloorWidth / RoomTileSize) + 6, enemy = new PrefabSpawnInfo { name = "GolemSlime" } });
+            slimes.spawns.Add(new DungeonRoomInfo.EnemySpawn { index = 4 * (RoomFloorWidth / RoomTileSize) + 6, enemy = new PrefabSpawnInfo { name = "Slime" } });
             rooms[2].roomInfo.enemiesSpawnPacks = new List<DungeonRoomInfo.EnemyPack> { slimes };
 
             GameObject camp = rooms[6].transform.GetChild(3).gameObject;

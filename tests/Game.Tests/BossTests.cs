@@ -232,7 +232,7 @@ namespace Game.Tests
             room.ReplaceBoss();
             GizmoPhase2Boss phase2 = (GizmoPhase2Boss)room.bossPhase2;
             phase2.OnEndedBossStartAnimation();
-            Enemy minion = room.SpawnEnemy(new DungeonRoomInfo.EnemySpawn { index = 30, enemy = new PrefabSpawnInfo { name = "GolemSlime" } }, 30);
+            Enemy minion = room.SpawnEnemy(new DungeonRoomInfo.EnemySpawn { index = 30, enemy = new PrefabSpawnInfo { name = "Slime" } }, 30);
 
             phase2.enemy.enemyStats.CurrentHealth = 0;
             EngineLoop.Step();

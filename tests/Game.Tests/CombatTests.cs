@@ -30,7 +30,7 @@ namespace Game.Tests
                 door.OnPlayerEnter(hero.gameObject);
                 DungeonRoom room = door.destinationRoom;
                 TestGame.RunUntil(() => room.roomEnemies.Count > 0, 120, "the enemies");
-                if (Find(room, "GolemSlime") && Find(room, "GolemTangle"))
+                if (Find(room, "Slime") && Find(room, "Tangle"))
                 {
                     // The hero walks in through the door before he is given control.
                     TestGame.RunUntil(() => hero.heroMerchantController.canMove && hero.heroMerchantController.canAttack, 120, "the hero in the room");
@@ -72,7 +72,7 @@ namespace Game.Tests
             DungeonRoom room = EnterFight("Training Sword", "Roll");
             HeroMerchantController controller = hero.heroMerchantController;
             ItemStack sword = hero.heroMerchantInventory.GetEquippedItemByType(HeroMerchantInventory.EquipmentSlot.Weapon1);
-            Enemy slime = Find(room, "GolemSlime");
+            Enemy slime = Find(room, "Slime");
 
             // J swings: the hero's animator is asked for the sword's attack, and its first state starts the swing.
             Input.PressKey(KeyCode.J);
@@ -109,7 +109,7 @@ namespace Game.Tests
             HeroMerchantController controller = hero.heroMerchantController;
             ItemStack sword = hero.heroMerchantInventory.GetEquippedItemByType(HeroMerchantInventory.EquipmentSlot.Weapon1);
             WeaponCollisionDetection hitbox = Hitbox(sword, WeaponCollisionDetection.WeaponAttackType.MAINATTACK);
-            Enemy slime = Find(room, "GolemSlime");
+            Enemy slime = Find(room, "Slime");
 
             // The damage numbers shown over the enemy, one per swing of the combination.
             foreach (string swing in new[] { "First", "Second", "Third" })
@@ -131,7 +131,7 @@ namespace Game.Tests
         public void ATangleChasesTheHeroAndItsHitHurtsHimOncePerInvincibility()
         {
             DungeonRoom room = EnterFight("Cloth Helmet", "Roll");
-            Enemy tangle = Find(room, "GolemTangle");
+            Enemy tangle = Find(room, "Tangle");
             Stat health = hero.heroMerchantStats.currentHealth;
             float distance = Vector2.Distance(tangle.transform.position, hero.transform.position);
             EngineLoop.Run(30);
@@ -147,14 +147,14 @@ namespace Game.Tests
             TestGame.RunUntil(() => (bool)health.variableStat, 120, "the end of the invincibility");
             tangle.enemyBehaviour.AttackHit(hero.gameObject);
             Assert.Equal(health.maxValue - 12f, (float)health.Value);
-            Assert.Equal("GolemTangle", hero.GetLastObjectToDealDamage());
+            Assert.Equal("Tangle", hero.GetLastObjectToDealDamage());
         }
 
         [Fact]
         public void ASwordBlockTurnsAwayAttacksFromInFrontOnly()
         {
             DungeonRoom room = EnterFight("Training Sword", "Roll");
-            Enemy tangle = Find(room, "GolemTangle");
+            Enemy tangle = Find(room, "Tangle");
             Stat health = hero.heroMerchantStats.currentHealth;
             // Not blocking, the sword keeps nothing off.
             tangle.enemyBehaviour.AttackHit(hero.gameObject);
@@ -183,7 +183,7 @@ namespace Game.Tests
         public void ASlimeHoldsTheHeroInsideItUntilHeWrigglesFree()
         {
             DungeonRoom room = EnterFight("Training Sword", "Roll");
-            Slime2_0Behaviour slime = (Slime2_0Behaviour)Find(room, "GolemSlime").enemyBehaviour;
+            Slime2_0Behaviour slime = (Slime2_0Behaviour)Find(room, "Slime").enemyBehaviour;
             HeroMerchantController controller = hero.heroMerchantController;
             // A slime takes the hero only some time after letting him go (and after the start).
             TestGame.RunUntil(() => Time.realtimeSinceStartup > 2.5f, 300, "the slime ready");
@@ -217,7 +217,7 @@ namespace Game.Tests
         public void AKilledEnemyDropsItsLootForTheHeroToPickUp()
         {
             DungeonRoom room = EnterFight("Iron Sword", "Roll");
-            Enemy tangle = Find(room, "GolemTangle");
+            Enemy tangle = Find(room, "Tangle");
             ItemMaster drop = ItemDatabase.GetItemByName(tangle.itemDrops.Single().item);
             ItemStack sword = hero.heroMerchantInventory.GetEquippedItemByType(HeroMerchantInventory.EquipmentSlot.Weapon1);
             WeaponCollisionDetection hitbox = Hitbox(sword, WeaponCollisionDetection.WeaponAttackType.MAINATTACK);
@@ -242,8 +242,8 @@ namespace Game.Tests
         {
             DungeonRoom room = EnterFight("Training Bow", "Roll");
             HeroMerchantController controller = hero.heroMerchantController;
-            Enemy slime = Find(room, "GolemSlime");
-            Enemy tangle = Find(room, "GolemTangle");
+            Enemy slime = Find(room, "Slime");
+            Enemy tangle = Find(room, "Tangle");
             controller.SetDirection(HeroMerchantController.Direction.Right);
             Vector3 start = hero.transform.position;
 

@@ -262,7 +262,7 @@ namespace Game.Tests
         static DungeonResultsPanel Die()
         {
             HeroMerchant hero = HeroMerchant.Instance;
-            hero.DealDamageToPlayer(100000f, "GolemSlime");
+            hero.DealDamageToPlayer(100000f, "Slime");
             Assert.True(hero.heroMerchantStats.isDead);
             EngineLoop.Run(2);
             hero.OnWillDeathAnimationEnded();

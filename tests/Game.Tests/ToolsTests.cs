@@ -107,7 +107,7 @@ namespace Game.Tests
             int packs = room.enemiesSpawnPacks.Count;
 
             PaintObstacle(editor, DungeonRoomInfo.DungeonTile.Rocks, 3, 2);
-            PaintEnemy(editor, "GolemTangle", 2, 8);
+            PaintEnemy(editor, "Tangle", 2, 8);
             // Shift and a click pick the enemy up; it goes down where the mouse button is let go.
             Hold(KeyCode.LeftShift, true);
             editor.OnClickInsideTileView();
@@ -130,7 +130,7 @@ namespace Game.Tests
             room = Room(editor, "Golem_Open").roomInfo;
             Assert.Equal(DungeonRoomInfo.DungeonTile.Rocks, room.obstaclesSpawnPacks[0].spawns.Single(x => x.index == 3 + 2 * 20).tile);
             Assert.Equal(layout.Skip(1).Concat(new[] { 6 + 7 * 20 }).OrderBy(x => x), Indexes(room.enemiesSpawnPacks[0]));
-            Assert.Equal("GolemTangle", room.enemiesSpawnPacks[0].spawns.Single(x => x.index == 6 + 7 * 20).enemy.name);
+            Assert.Equal("Tangle", room.enemiesSpawnPacks[0].spawns.Single(x => x.index == 6 + 7 * 20).enemy.name);
             Assert.Equal(packs, room.enemiesSpawnPacks.Count);
             DungeonRoomInfo.PrefabSpawn rock = room.prefabSpawnPacks.Single();
             Assert.Equal("GolemRock", rock.prefab.name);
@@ -179,7 +179,7 @@ namespace Game.Tests
             Assert.Equal(names[0], editor.inputRoomName.text);
             var enemies = editor.enemiesHolder.GetChild(0).GetComponentsInChildren<RoomEditorEnemyButton>().Select(x => x.enemyName).ToList();
             Assert.Contains("ForestSlime", enemies);
-            Assert.DoesNotContain("GolemSlime", enemies);
+            Assert.DoesNotContain("Slime", enemies);
 
             // Up from the first room goes round to the last.
             Hold(KeyCode.UpArrow, true);
@@ -200,7 +200,7 @@ namespace Game.Tests
             editor.AddPack();
             editor.packSlider.value = packs;
             editor.OnPackChanged();
-            PaintEnemy(editor, "GolemSlime", 0, 0);
+            PaintEnemy(editor, "Slime", 0, 0);
             // A drag that stays on its tile paints it once.
             editor.OnDragInsideTileView();
             Assert.Equal(new[] { 0 }, Indexes(room.enemiesSpawnPacks[packs]));
@@ -227,7 +227,7 @@ namespace Game.Tests
             Assert.Empty(room.enemiesSpawnPacks);
             editor.AddPack();
             PaintObstacle(editor, DungeonRoomInfo.DungeonTile.Rocks, 1, 2);
-            PaintEnemy(editor, "GolemSlime", 0, 0);
+            PaintEnemy(editor, "Slime", 0, 0);
             Vector2 rock = PlacePrefab(editor, "GolemRock", new Vector3(-100, 50)).info.position;
 
             editor.FlipX();

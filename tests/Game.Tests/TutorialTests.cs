@@ -336,7 +336,7 @@ namespace Game.Tests
             // The last room shuts, fills his bag, and there he falls.
             Assert.True(NextRoom().isLocked);
             Assert.Contains(hero.heroMerchantInventory.slots, s => s.item != null && s.item.master.tier == ItemMaster.Tier.Tier5);
-            hero.DealDamageToPlayer(100000f, "GolemSlime");
+            hero.DealDamageToPlayer(100000f, "Slime");
             hero.OnWillDeathAnimationEnded();
             Assert.Null(GUIManager.Instance.currentInventory);
 
