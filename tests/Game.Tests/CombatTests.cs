@@ -345,5 +345,52 @@ namespace Game.Tests
             Assert.Null(panel.imageChestPreview.overrideSprite);
             Assert.Equal("2", panel.labelDefense.text);
         }
+
+        // Every enemy that the console's spawner lists, spawned by its buttons page by page into the hero's room in a
+        // dungeon: each comes from the prefab of its path, with the behaviour that is its own, which goes on running
+        // with the loop, and none logs an error.
+        [Fact]
+        public void EveryEnemyTheConsolesSpawnerListsComesWithItsBehaviourRunning()
+        {
+            TestGame.PlayTown(debug: true);
+            // The town's music starts a while after it is loaded; its shop must still stand then.
+            TestGame.RunUntil(() => !PlaylistManager.Instance.IsInvoking("StartShopPlaylist"), 300, "the town's music");
+            MoonlighterConsoleDebugPanel panel = GUIManager.Instance.GetComponentInChildren<MoonlighterConsoleDebugPanel>(true);
+            TestGame.Press(KeyCode.BackQuote);
+            panel.teleportToSelector.value = 1;
+            TestGame.WaitForFloor();
+
+            var errors = new List<string>();
+            Application.LogCallback record = (message, stack, type) =>
+            {
+                if (type == LogType.Error || type == LogType.Exception) errors.Add(message);
+            };
+            Application.logMessageReceived += record;
+            try
+            {
+                var spawned = new List<Enemy>();
+                for (int page = 0; page < panel.enemySpawnerPageSelector.options.Count; page++)
+                {
+                    panel.enemySpawnerPageSelector.value = page;
+                    foreach (var button in panel.enemySpawnerButtons.Where(x => x.text.text != "-"))
+                    {
+                        Enemy[] before = Object.FindObjectsOfType<Enemy>();
+                        button.button.onClick.Invoke();
+                        Enemy enemy = Object.FindObjectsOfType<Enemy>().Except(before).Single();
+                        Assert.Equal(button.text.text, enemy.name);
+                        spawned.Add(enemy);
+                    }
+                }
+                Assert.Equal(44, spawned.Count);
+
+                EngineLoop.Run(120);
+                Assert.True(errors.Count == 0, string.Join("\n", errors.Distinct()));
+                Assert.All(spawned, x => Assert.True(x != null && x.enemyBehaviour.isActiveAndEnabled && x.enemyStats.isAlive));
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
+        }
     }
 }
