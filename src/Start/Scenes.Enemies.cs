@@ -12,10 +12,13 @@ namespace Start
     public static partial class Scenes
     {
         const string EnemyAttacks = "Enemies/Attacks/";
+        // The cultures' indexes in EnemyFolders; the unknown dungeon's enemies have a folder of their own.
         const int Golem = 0, Forest = 1, Desert = 2, Tesla = 3, Unknown = -1;
 
         static void RegisterEnemies()
         {
+            // Every culture's baby slime and slime (the Golem's without the culture's name), and the Golem's and the
+            // Forest's tangles: the Desert's and Tesla's are the cloth and tesla tangles, of classes of their own.
             for (int i = 0; i < EnemyFolders.Length; i++)
             {
                 EnemyBehaviour.CommonEnemyCulture culture = EnemyCultures[i];
@@ -30,6 +33,7 @@ namespace Start
                     Enemy<TangleBehaviour>(i, prefix + "Tangle", tangle => tangle.tangleCulture = culture);
             }
 
+            // Both turrets are of the turret class that counts golem turrets' deaths.
             GameObject turretShot = Shot<BrokenGolemTurretProjectile>("GolemTurretShot", null, EnemyAttacks);
             foreach (string turret in new[] { "BrokenGolemTurret", "GolemTurret" })
                 Enemy<BrokenGolemTurretBehaviour>(Golem, turret, t => Still(t).projectilePrefab = turretShot);
