@@ -203,9 +203,19 @@ namespace Start
             GameObject go = Child(parent, name, typeof(RectTransform));
             go.SetActive(false);
             T panel = go.AddComponent<T>();
-            panel.animator = go.AddComponent<Animator>();
-            panel.animator.AddStateBehaviour<InventroyPanelOpenState>("Open");
+            panel.animator = InventoryPanelAnimator(go);
             return panel;
+        }
+
+        // An inventory panel's controller, as its asset would name it: "Opened" leads into the "Open" state, whose
+        // behaviour lets the panel take input, and out of it again.
+        static Animator InventoryPanelAnimator(GameObject go)
+        {
+            Animator animator = go.AddComponent<Animator>();
+            animator.AddStateBehaviour<InventroyPanelOpenState>("Open");
+            animator.AddTransition("Opened", true, "Open");
+            animator.AddTransition("Opened", false, "Closed");
+            return animator;
         }
 
         /// <summary>

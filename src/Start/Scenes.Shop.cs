@@ -540,8 +540,7 @@ namespace Start
             Animator animator = null;
             if (typeof(InventoryPanel).IsAssignableFrom(typeof(T)))
             {
-                animator = go.AddComponent<Animator>();
-                animator.AddStateBehaviour<InventroyPanelOpenState>("Open");
+                animator = InventoryPanelAnimator(go);
             }
             T panel = go.AddComponent<T>();
             if (animator)

@@ -94,11 +94,10 @@ namespace Game.Tests
             Chest chest = room.roomChests[0];
             DefeatEnemies(room);
             Open(chest);
-            // The end of the chest's opening animation; the engine then plays the panel's "Open" state.
+            // The end of the chest's opening animation; the panel's "Opened" then leads its animator into "Open".
             chest.OpenChestGUI();
             ChestInventoryPanel panel = Assert.IsType<ChestInventoryPanel>(GUIManager.Instance.CurrentInventory);
             Assert.Same(chest, panel.currentOppenedChest);
-            panel.animator.Play("Open");
             EngineLoop.Run(2);
 
             int index = chest.ChestContent.FindIndex(s => s != null);

@@ -183,7 +183,8 @@ namespace Game.Tests
             Assert.False(hero.IsInCombat);
         }
 
-        // The results screen takes input once its animator is in the open state (the controller's move on "Opened").
+        // The results screen takes input once its animator is in the open state (the controller's move on "Opened"),
+        // which its opening enters.
         static DungeonResultsPanel OpenResults(bool died, string reason)
         {
             EngineLoop.Run(2);
@@ -191,7 +192,7 @@ namespace Game.Tests
             Assert.True(panel.IsActive());
             Assert.Equal(died, panel.replayButton.activeSelf);
             Assert.Equal(EvsaLin.Languages.I2.Localization.Get("GUI/RESULT_SCREEN_REASON_" + reason), panel.textReason.text);
-            panel.animator.Play("Open");
+            Assert.True(panel.receiveInput);
             return panel;
         }
 

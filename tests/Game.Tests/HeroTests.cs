@@ -19,15 +19,13 @@ namespace Game.Tests
             return ItemStack.Create(ItemDatabase.GetItemByName(item), quantity);
         }
 
-        // I opens the hero's inventory; the engine then plays the panel's "Open" state, which lets it take input.
+        // I opens the hero's inventory; its animator's move on "Opened" enters the "Open" state, which lets it take input.
         static HeroInventoryPanel OpenInventory()
         {
             Input.PressKey(KeyCode.I);
             TestGame.RunUntil(() => GUIManager.Instance.CurrentInventory is HeroInventoryPanel, 10, "the inventory");
-            HeroInventoryPanel panel = (HeroInventoryPanel)GUIManager.Instance.CurrentInventory;
-            panel.animator.Play("Open");
             EngineLoop.Run(2);
-            return panel;
+            return (HeroInventoryPanel)GUIManager.Instance.CurrentInventory;
         }
 
         static void Press(KeyCode key, int frames = 2)

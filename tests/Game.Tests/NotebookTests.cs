@@ -12,24 +12,15 @@ namespace Game.Tests
             EngineLoop.Run(2);
         }
 
-        // A panel of the book takes input once its animator is in the open state (the controller's move on
-        // "Opened"); the stand-in runs no transitions, so the test plays the state.
-        static void Opened()
-        {
-            ((InventoryPanel)GUIManager.Instance.currentInventory).animator.Play("Open");
-        }
-
         // The hero's inventory, then the right trigger (E) pages right through the book to the section asked for.
         internal static T OpenSection<T>() where T : SideInventoryPanelContainer
         {
             GUIManager.Instance.GoToHeroInventoryPanel();
             EngineLoop.Run(2);
-            Opened();
             for (int i = 0; i < 4 && !(GUIManager.Instance.currentInventory is T); i++)
             {
                 Input.PressKey(KeyCode.E);
                 EngineLoop.Run(2);
-                Opened();
             }
             return Assert.IsType<T>(GUIManager.Instance.currentInventory);
         }
@@ -86,7 +77,6 @@ namespace Game.Tests
             HeroMerchant.Instance.wishlistManager.AddRecipe(RecipeManager.Instance.GetRecipe("Iron Sword"));
 
             WishlistPanel wishlist = OpenSection<WishlistPanel>();
-            Opened();
 
             Assert.Equal("Iron Sword", wishlist.wishlistSlots[0].item.name);
             Assert.Null(wishlist.wishlistSlots[1].item);

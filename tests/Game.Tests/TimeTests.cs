@@ -116,7 +116,6 @@ namespace Game.Tests
             {
                 Input.PressKey(key);
                 EngineLoop.Run(2);
-                ((InventoryPanel)GUIManager.Instance.currentInventory).animator.Play("Open");
             }
             Assert.Same(calendar, GUIManager.Instance.currentInventory);
             Assert.Equal(EvsaLin.Languages.I2.Localization.Get(MoonlighterCalendar.MonthNames[1], 16), calendar.monthPanel.textMonthName.text);

@@ -53,16 +53,12 @@ namespace Game.Tests
             return person.GetComponent<T>();
         }
 
-        // The panel's animator reaches its "Open" state, which lets the panel take input; the engine's
-        // transition from "Opened" would enter it, the stand-in runs no transitions.
+        // The panel's "Opened" leads its animator into the "Open" state, which lets the panel take input.
         internal static T Opened<T>() where T : InventoryPanel
         {
             TestGame.RunUntil(() => GUIManager.Instance.currentInventory is T, 120, typeof(T).Name + " opening");
-            var panel = (T)GUIManager.Instance.currentInventory;
-            Assert.True(panel.animator.GetBool("Opened"));
-            panel.animator.Play("Open");
             EngineLoop.Run(2);
-            return panel;
+            return (T)GUIManager.Instance.currentInventory;
         }
 
         internal static ShoperConfirmationPanel Confirmation(Component panel)

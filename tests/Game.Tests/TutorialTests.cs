@@ -469,7 +469,6 @@ namespace Game.Tests
             Input.HoldKey(KeyCode.L, false);
             hero.GetComponent<SMAnimatorHandler>().InternalStateExit(Animator.StringToHash("UsePendant"));
             EngineLoop.Run(2);
-            ((DungeonResultsPanel)GUIManager.Instance.CurrentInventory).animator.Play("Open");
             Press(KeyCode.Backspace);
             TestGame.RunUntil(() => GameManager.Instance.IsTownSceneLoaded() && Object.FindObjectOfType<TutorialManager>() == null, 900, "the town");
             Assert.Equal(TutorialTypes.Definitive, GameManager.Instance.currentGameSlot.playedTutorial);

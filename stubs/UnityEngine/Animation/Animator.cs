@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Animator and its state types: parameters are kept and read back, the state
 // last played (Play/CrossFade) is the current state, its normalizedTime counting one per second of
-// animator time; no controller transitions, clips or animation events run.
+// animator time; of a controller's transitions, only those the start names run (a parameter's value leading to a
+// state); no clips or animation events run.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -74,6 +75,15 @@ namespace UnityEngine
         public string defaultState = "";
         public List<string> stateTags = new List<string>();
 
+        // ... and the transitions that panels rest on ("Parameter=Value>State"): setting the parameter to that value
+        // enters the state, as Play does, unless the base layer is in it already.
+        public List<string> transitions = new List<string>();
+
+        public void AddTransition(string parameter, object value, string stateName)
+        {
+            transitions.Add(parameter + "=" + value + ">" + stateName);
+        }
+
         public void SetStateTag(string stateName, string tag)
         {
             stateTags.Add(stateName + "=" + tag);
@@ -111,6 +121,10 @@ namespace UnityEngine
             if (!_values.ContainsKey(name))
                 _parameters.Add(new AnimatorControllerParameter { name = name, type = type });
             _values[name] = value;
+            string transition = name + "=" + value + ">";
+            foreach (var entry in transitions)
+                if (entry.StartsWith(transition) && !GetCurrentAnimatorStateInfo(0).IsName(entry.Substring(transition.Length)))
+                    Enter(entry.Substring(transition.Length), 0, 0f);
         }
 
         private T Get<T>(string name)
