@@ -1,6 +1,6 @@
-// The start's options part: the options pop-up (OptionsPanel with its game, graphics and controls tabs) among the
-// managers' GUI, the button prompt table on GUIManager, the UI's EventSystem when nobody made one, and the prefab
-// of the shop's two-option dialog.
+// The start's options part: the pause panel and the options pop-up (OptionsPanel with its game, graphics and
+// controls tabs) among the managers' GUI, the button prompt table on GUIManager, the UI's EventSystem when nobody
+// made one, and the prefab of the shop's two-option dialog.
 using System.Collections.Generic;
 using InControl;
 using UnityEngine;
@@ -28,7 +28,9 @@ namespace Start
             if (!Object.FindObjectOfType<EventSystem>())
                 new GameObject("EventSystem", typeof(EventSystem), typeof(InControlInputModule));
 
+            // Away from the other panels and dialogs, so that moving the selection stays among its rows.
             GameObject panelObject = OptionsUi("OptionsPanel", gui.transform);
+            panelObject.transform.localPosition = new Vector3(-2000f, 0f, 0f);
             OptionsPanel panel = panelObject.AddComponent<OptionsPanel>();
             // The tabs wake when the panel first opens.
             GameObject content = OptionsUi("Content", panelObject.transform);
@@ -41,6 +43,35 @@ namespace Start
                 BuildOptionsControlTab(content.transform)
             };
             gui.optionsPanel = panel;
+            BuildPausePanel(gui.transform);
+        }
+
+        // The pause panel (GUIManager.GoToPausePanel finds it among its children), away from the other panels so
+        // that moving the selection stays among its buttons: its bars open around the mask, whose first child is the
+        // column of buttons, each wired to the method it stands for, one under another for the keys' navigation.
+        static void BuildPausePanel(Transform parent)
+        {
+            GameObject panelObject = OptionsUi("PausePanel", parent);
+            panelObject.transform.localPosition = new Vector3(-1000f, 0f, 0f);
+            panelObject.SetActive(false);
+            PausePanel panel = panelObject.AddComponent<PausePanel>();
+            GameObject content = OptionsUi("Content", panelObject.transform);
+            panel.canvasGroup = content.AddComponent<CanvasGroup>();
+            panel.rectTop = OptionsUi("Top", content.transform).GetComponent<RectTransform>();
+            panel.rectBot = OptionsUi("Bottom", content.transform).GetComponent<RectTransform>();
+            panel.rectMask = OptionsUi("Mask", content.transform).GetComponent<RectTransform>();
+            panel.spriteSelector = Resources.Load<Sprite>("GUI/Dialogs/Selector");
+
+            GameObject column = OptionsUi("Buttons", panel.rectMask);
+            column.GetComponent<RectTransform>().sizeDelta = new Vector2(120f, 96f);
+            UnityEngine.Events.UnityAction[] actions = { panel.ResumeGame, panel.GoToOptions, panel.GoToMenu, panel.ExitGame };
+            for (int i = 0; i < actions.Length; i++)
+            {
+                Button button = OptionsUi(actions[i].Method.Name, column.transform, i).AddComponent<Button>();
+                button.onClick.AddListener(actions[i]);
+                panel.buttons.Add(button);
+            }
+            panelObject.SetActive(true);
         }
 
         static OptionsTabContent BuildOptionsGameTab(Transform parent)

@@ -4,7 +4,6 @@
 using System.Collections.Generic;
 using I2.Loc;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Localization = EvsaLin.Languages.I2.Localization;
@@ -32,17 +31,16 @@ namespace Game.Tests
         [Fact]
         public void TheLanguageChosenInTheOptionsTranslatesTheGamesTermsAndIsKeptForTheNextStart()
         {
-            string folder = StartToMainMenu(TestGame.NewFolder());
+            string folder = TestGame.PlayTown(0);
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             Assert.Equal("English", LocalizationManager.CurrentLanguage);
             Assert.Equal("Spear", Localization.Get("GUI/SELECTOR_SPEAR"));
             Assert.Equal("<size=10>Iron Ore</size>", ore.displayName);
 
-            GUIManager.Instance.ShowOptionsPopUp();
-            EngineLoop.Run(20);
+            // Escape, then the pause panel's options; their first row is the language, which D steps right.
+            OptionsTests.OpenOptions();
             HorizontalOptionSelector languages = Object.FindObjectOfType<OptionsGameTabContent>().dropdownLanguages;
             Assert.Equal("English", languages.label.text);
-            EventSystem.current.SetSelectedGameObject(languages.gameObject);
             Input.PressKey(KeyCode.D);
             EngineLoop.Run(12);
 
@@ -52,6 +50,9 @@ namespace Game.Tests
             Assert.Equal("Español", languages.label.text);
             Assert.Equal(Object.FindObjectOfType<FontSizeManager>().defaultFontSize, languages.label.fontSize);
             Assert.Equal("Spanish", OptionsManager.Get("GAME", "Language", ""));
+            Input.PressKey(KeyCode.Backspace);
+            EngineLoop.Run(30);
+            Assert.Contains("Language=Spanish", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "steam_remote", "options.ini")));
 
             StartToMainMenu(folder);
             Assert.Equal("Spanish", LocalizationManager.CurrentLanguage);

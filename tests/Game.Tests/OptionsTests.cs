@@ -22,16 +22,28 @@ namespace Game.Tests
             return folder;
         }
 
+        // As the start's --slot 0 in the given data folder: the town, where Escape pauses the game.
+        static string PlayTown(string folder)
+        {
+            Object.DestroyImmediate(InputActionsManager.Instance);
+            return TestGame.PlayTown(0, folder: folder);
+        }
+
         static void Press(KeyCode key, int framesAfter = 12)
         {
             Input.PressKey(key);
             EngineLoop.Run(framesAfter);
         }
 
-        static OptionsPanel OpenOptions()
+        // Escape opens the pause panel, whose first button takes the selection once it has opened; S moves down to
+        // the options button and Return opens the options on their game tab, its first row selected.
+        internal static OptionsPanel OpenOptions()
         {
-            GUIManager.Instance.ShowOptionsPopUp();
-            EngineLoop.Run(20);
+            Press(KeyCode.Escape, 60);
+            Assert.True(GameManager.Instance.isGamePaused);
+            Press(KeyCode.S);
+            Press(KeyCode.Return, 20);
+            Assert.Same(GUIManager.Instance.optionsPanel, GUIManager.Instance.currentPopUp);
             return GUIManager.Instance.optionsPanel;
         }
 
@@ -48,10 +60,18 @@ namespace Game.Tests
             return controls;
         }
 
-        // Selects the row, presses Return to listen and then the new key.
+        // S or W moves the selection row by row to the given one.
+        static void MoveTo(Component row)
+        {
+            for (int i = 0; i < 30 && EventSystem.current.currentSelectedGameObject != row.gameObject; i++)
+                Press(EventSystem.current.currentSelectedGameObject.transform.position.y > row.transform.position.y ? KeyCode.S : KeyCode.W);
+            Assert.Same(row.gameObject, EventSystem.current.currentSelectedGameObject);
+        }
+
+        // Return on the row listens, and the new key is taken.
         static void Rebind(OptionsControlSelectable row, KeyCode newKey)
         {
-            EventSystem.current.SetSelectedGameObject(row.gameObject);
+            MoveTo(row);
             Press(KeyCode.Return, 5);
             Press(newKey, 30);
         }
@@ -64,24 +84,34 @@ namespace Game.Tests
         [Fact]
         public void TextSpeedChangedInTheGameTabIsSavedAndReadBackAtTheNextStart()
         {
-            string folder = StartIn(TestGame.NewFolder());
+            string folder = PlayTown(TestGame.NewFolder());
             OptionsPanel panel = OpenOptions();
             var game = Object.FindObjectOfType<OptionsGameTabContent>();
+            Assert.Equal(game.dropdownLanguages.gameObject, EventSystem.current.currentSelectedGameObject);
             Assert.Equal(1, game.dropdownTextSpeed.Index);
 
-            EventSystem.current.SetSelectedGameObject(game.dropdownTextSpeed.gameObject);
+            // S moves down from the language to the text speed, D steps it right.
+            Press(KeyCode.S);
             Press(KeyCode.D);
             Assert.Equal(2, OptionsManager.Get("GAME", "TextSpeed", 1));
 
+            // Backspace (B) stores the options and goes back to the pause panel, Escape to the game.
             Press(KeyCode.Backspace, 30);
             Assert.False(panel.IsActive());
             string file = Directory.GetFiles(folder, "options.ini", SearchOption.AllDirectories).Single();
             Assert.Contains("TextSpeed=2", File.ReadAllText(file));
+            PausePanel pause = Assert.IsType<PausePanel>(GUIManager.Instance.currentInventory);
+            Assert.Equal("GoToOptions", EventSystem.current.currentSelectedGameObject.name);
+            Press(KeyCode.Escape, 60);
+            Assert.False(pause.IsActive());
+            Assert.Null(GUIManager.Instance.currentInventory);
+            Assert.False(GameManager.Instance.isGamePaused);
 
             // Nothing of this run is kept in memory: the next start reads the file.
             OptionsManager.LoadString(string.Empty);
             StartIn(folder);
             Assert.Equal(2, OptionsManager.Get("GAME", "TextSpeed", 1));
+            PlayTown(folder);
             OpenOptions();
             Assert.Equal(2, Object.FindObjectOfType<OptionsGameTabContent>().dropdownTextSpeed.Index);
         }
@@ -89,7 +119,7 @@ namespace Game.Tests
         [Fact]
         public void KeyReboundInTheControlsTabDrivesTheHerosActionAndSurvivesARestart()
         {
-            string folder = StartIn(TestGame.NewFolder());
+            string folder = PlayTown(TestGame.NewFolder());
             OptionsControlTabContent controls = OpenKeyboardControls();
             HeroMerchantActions actions = InputActionsManager.Instance.actions;
             OptionsControlSelectable mainAttack = controls.keyboardSelectables.mainAttack;
@@ -122,7 +152,7 @@ namespace Game.Tests
         [Fact]
         public void KeyTakenFromAnotherActionGivesItTheReboundActionsOldKey()
         {
-            StartIn(TestGame.NewFolder());
+            PlayTown(TestGame.NewFolder());
             OptionsControlTabContent controls = OpenKeyboardControls();
             HeroMerchantActions actions = InputActionsManager.Instance.actions;
 
@@ -138,12 +168,12 @@ namespace Game.Tests
         [Fact]
         public void ResetPutsTheDefaultKeysBack()
         {
-            StartIn(TestGame.NewFolder());
+            PlayTown(TestGame.NewFolder());
             OptionsControlTabContent controls = OpenKeyboardControls();
             Rebind(controls.keyboardSelectables.roll, KeyCode.X);
             Assert.True(HasKey(InputActionsManager.Instance.actions.LeftTrigger, Key.X));
 
-            EventSystem.current.SetSelectedGameObject(controls.buttonReset.gameObject);
+            MoveTo(controls.buttonReset);
             Press(KeyCode.Return, 30);
 
             PlayerAction roll = InputActionsManager.Instance.actions.LeftTrigger;
@@ -156,11 +186,11 @@ namespace Game.Tests
         [Fact]
         public void ListeningWithoutAKeyStopsAfterFourSecondsAndKeepsTheBinding()
         {
-            StartIn(TestGame.NewFolder());
+            PlayTown(TestGame.NewFolder());
             OptionsControlTabContent controls = OpenKeyboardControls();
             PlayerAction attack = InputActionsManager.Instance.actions.Action1;
 
-            EventSystem.current.SetSelectedGameObject(controls.keyboardSelectables.mainAttack.gameObject);
+            MoveTo(controls.keyboardSelectables.mainAttack);
             Press(KeyCode.Return, 5);
             Assert.True(attack.IsListeningForBinding);
             Assert.True(GUIManager.Instance.optionsPanel.blockInput);
@@ -174,11 +204,14 @@ namespace Game.Tests
         [Fact]
         public void VSyncTurnedOffIsAppliedWhenTheOptionsAreReadAtTheNextStart()
         {
-            string folder = StartIn(TestGame.NewFolder());
+            string folder = PlayTown(TestGame.NewFolder());
             OpenOptions();
+            // C (the right bumper) shows the graphics tab; S twice goes from the resolution down to the VSync.
             Press(KeyCode.C, 20);
             var graphics = Object.FindObjectOfType<OptionsGraphicTabContent>();
-            EventSystem.current.SetSelectedGameObject(graphics.dropdownVSync.gameObject);
+            Press(KeyCode.S);
+            Press(KeyCode.S);
+            Assert.Same(graphics.dropdownVSync.gameObject, EventSystem.current.currentSelectedGameObject);
             Press(KeyCode.A);
             Assert.Equal(0, QualitySettings.vSyncCount);
             Press(KeyCode.Backspace, 30);
