@@ -72,6 +72,25 @@ namespace Start
                 panel.buttons.Add(button);
             }
             panelObject.SetActive(true);
+            BuildInfoPopUp(parent);
+        }
+
+        // The confirmation pop-up that the pause panel's menu and exit buttons ask through, beside the pause panel:
+        // its text and, in its "Content", the accept button left of the cancel button.
+        static void BuildInfoPopUp(Transform parent)
+        {
+            GameObject popUpObject = OptionsUi("InfoPopUp", parent);
+            popUpObject.transform.localPosition = new Vector3(-1000f, 200f, 0f);
+            popUpObject.SetActive(false);
+            popUpObject.AddComponent<CanvasGroup>();
+            InfoPopUp popUp = popUpObject.AddComponent<InfoPopUp>();
+            GameObject content = OptionsUi("Content", popUpObject.transform);
+            popUp.textInfo = OptionsUi("Text", content.transform).AddComponent<Text>();
+            popUp.buttonAccept = OptionsUi("Accept", content.transform, 2).AddComponent<Button>();
+            popUp.buttonAccept.transform.localPosition += Vector3.left * 40f;
+            popUp.buttonCancel = OptionsUi("Cancel", content.transform, 2).AddComponent<Button>();
+            popUp.buttonCancel.transform.localPosition += Vector3.right * 40f;
+            popUpObject.SetActive(true);
         }
 
         static OptionsTabContent BuildOptionsGameTab(Transform parent)

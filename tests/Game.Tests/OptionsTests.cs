@@ -117,6 +117,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThePausePanelsMenuButtonAsksFirstAndGoesBackToTheMainMenuOnlyOnYes()
+        {
+            PlayTown(TestGame.NewFolder());
+            Press(KeyCode.Escape, 60);
+            Press(KeyCode.S);
+            Press(KeyCode.S);
+            Assert.Equal("GoToMenu", EventSystem.current.currentSelectedGameObject.name);
+
+            // The confirmation selects its cancel button first: Return keeps the game paused, the button selected.
+            Press(KeyCode.Return, 20);
+            Assert.True(InfoPopUp.Active);
+            Assert.Equal("Cancel", EventSystem.current.currentSelectedGameObject.name);
+            Press(KeyCode.Return, 20);
+            Assert.Equal("GoToMenu", EventSystem.current.currentSelectedGameObject.name);
+            Assert.True(GameManager.Instance.isGamePaused);
+            Assert.True(GameManager.Instance.IsTownSceneLoaded());
+
+            // A moves to the accept button on its left.
+            Press(KeyCode.Return, 20);
+            Press(KeyCode.A);
+            Assert.Equal("Accept", EventSystem.current.currentSelectedGameObject.name);
+            Press(KeyCode.Return, 1);
+            TestGame.RunUntil(() => TestGame.ActiveScene == GameManager.MainMenuScene, 300, "the main menu");
+            Assert.False(GameManager.Instance.isGamePaused);
+        }
+
+        [Fact]
         public void KeyReboundInTheControlsTabDrivesTheHerosActionAndSurvivesARestart()
         {
             string folder = PlayTown(TestGame.NewFolder());
