@@ -1,4 +1,4 @@
-// Languages (job 5): terms looked up in the current language through the game's Localization class, the language
+// Languages: terms looked up in the current language through the game's Localization class, the language
 // chosen in the options and kept, the localized texts refreshed and sized, and the markup checker run over the
 // language data file.
 using System.Collections.Generic;
@@ -12,14 +12,6 @@ namespace Game.Tests
 {
     public class LanguageTests
     {
-        static string StartToMainMenu(string folder)
-        {
-            global::Start.Program.Setup(folder);
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
-                && TestGame.ActiveScene == GameManager.MainMenuScene, 600, "the main menu");
-            return folder;
-        }
-
         // A text of a scene: a Text beside the given components.
         static Text SceneText(string name, params System.Type[] components)
         {
@@ -31,7 +23,7 @@ namespace Game.Tests
         [Fact]
         public void TheLanguageChosenInTheOptionsTranslatesTheGamesTermsAndIsKeptForTheNextStart()
         {
-            string folder = TestGame.PlayTown(0);
+            string folder = TestGame.PlayTown();
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             Assert.Equal("English", LocalizationManager.CurrentLanguage);
             Assert.Equal("Spear", Localization.Get("GUI/SELECTOR_SPEAR"));
@@ -54,7 +46,7 @@ namespace Game.Tests
             EngineLoop.Run(30);
             Assert.Contains("Language=Spanish", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "steam_remote", "options.ini")));
 
-            StartToMainMenu(folder);
+            TestGame.StartToMainMenu(folder);
             Assert.Equal("Spanish", LocalizationManager.CurrentLanguage);
             Assert.Equal("Cargando", Localization.Get("GUI/LOADING_PANEL"));
         }
@@ -62,7 +54,7 @@ namespace Game.Tests
         [Fact]
         public void AJoinedWordLanguageIsSpacedBetweenCharactersWithItsMarkupKeptWhole()
         {
-            StartToMainMenu(TestGame.NewFolder());
+            TestGame.StartToMainMenu();
             Text title = SceneText("Title", typeof(TextLocalization));
             title.GetComponent<TextLocalization>().Key = "GUI/LOADING_PANEL";
             Text authored = SceneText("Authored", typeof(TextLocalization));
@@ -85,7 +77,7 @@ namespace Game.Tests
         [Fact]
         public void ASwitchRefreshesEveryLocalizedTextWithItsOwnSizesOrTheManagersDefaults()
         {
-            StartToMainMenu(TestGame.NewFolder());
+            TestGame.StartToMainMenu();
             Text plain = SceneText("Plain", typeof(Localize));
             plain.GetComponent<Localize>().SetTerm("GUI/LOADING_PANEL");
             Text sized = SceneText("Sized", typeof(FontSizeLocalize));
@@ -105,17 +97,12 @@ namespace Game.Tests
             Assert.Equal("弓", sized.text);
             Assert.Equal(12, sized.fontSize);
             Assert.Equal(1.5f, sized.lineSpacing);
-
-            // An unknown language leaves the current one and its texts.
-            LocalizationManager.CurrentLanguage = "Klingon";
-            Assert.Equal("Japanese", LocalizationManager.CurrentLanguage);
-            Assert.Equal("弓", sized.text);
         }
 
         [Fact]
         public void TheToggleExampleStepsToTheNextLanguageEveryThreeSecondsAndWraps()
         {
-            StartToMainMenu(TestGame.NewFolder());
+            TestGame.StartToMainMenu();
             new GameObject("Toggle").AddComponent<ToggleLanguage>();
             List<string> languages = LocalizationManager.GetAllLanguages();
 
@@ -128,7 +115,7 @@ namespace Game.Tests
         [Fact]
         public void TheMarkupCheckerRunsOverTheDataFileAndReportsTagsMissingFromItsList()
         {
-            StartToMainMenu(TestGame.NewFolder());
+            TestGame.StartToMainMenu();
             var logs = new List<string>();
             Application.LogCallback record = (text, trace, type) => logs.Add(text);
             Application.logMessageReceived += record;

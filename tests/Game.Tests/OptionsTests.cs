@@ -1,5 +1,5 @@
-// Options (job 4): settings changed in the options pop-up, written to the options file and read back at the next
-// start; keys rebound through the controls tab; and the rules those rest on. The wishlist (job 19): kept in the slot.
+// Options: settings changed in the options pop-up, written to the options file and read back at the next
+// start; keys rebound through the controls tab; and the rules those rest on. The wishlist: kept in the slot.
 using System.IO;
 using System.Linq;
 using InControl;
@@ -29,20 +29,14 @@ namespace Game.Tests
             return TestGame.PlayTown(0, folder: folder);
         }
 
-        static void Press(KeyCode key, int framesAfter = 12)
-        {
-            Input.PressKey(key);
-            EngineLoop.Run(framesAfter);
-        }
-
         // Escape opens the pause panel, whose first button takes the selection once it has opened; S moves down to
         // the options button and Return opens the options on their game tab, its first row selected.
         internal static OptionsPanel OpenOptions()
         {
-            Press(KeyCode.Escape, 60);
+            TestGame.Press(KeyCode.Escape, 60);
             Assert.True(GameManager.Instance.isGamePaused);
-            Press(KeyCode.S);
-            Press(KeyCode.Return, 20);
+            TestGame.Press(KeyCode.S, 12);
+            TestGame.Press(KeyCode.Return, 20);
             Assert.Same(GUIManager.Instance.optionsPanel, GUIManager.Instance.currentPopUp);
             return GUIManager.Instance.optionsPanel;
         }
@@ -51,11 +45,11 @@ namespace Game.Tests
         static OptionsControlTabContent OpenKeyboardControls()
         {
             OpenOptions();
-            Press(KeyCode.C);
-            Press(KeyCode.C, 30);
+            TestGame.Press(KeyCode.C, 12);
+            TestGame.Press(KeyCode.C, 30);
             var controls = Object.FindObjectOfType<OptionsControlTabContent>();
             Assert.Equal(controls.dropdownDevice.gameObject, EventSystem.current.currentSelectedGameObject);
-            Press(KeyCode.D, 30);
+            TestGame.Press(KeyCode.D, 30);
             Assert.True(controls.keyboardSelectables.parent.activeInHierarchy);
             return controls;
         }
@@ -64,7 +58,7 @@ namespace Game.Tests
         static void MoveTo(Component row)
         {
             for (int i = 0; i < 30 && EventSystem.current.currentSelectedGameObject != row.gameObject; i++)
-                Press(EventSystem.current.currentSelectedGameObject.transform.position.y > row.transform.position.y ? KeyCode.S : KeyCode.W);
+                TestGame.Press(EventSystem.current.currentSelectedGameObject.transform.position.y > row.transform.position.y ? KeyCode.S : KeyCode.W, 12);
             Assert.Same(row.gameObject, EventSystem.current.currentSelectedGameObject);
         }
 
@@ -72,8 +66,8 @@ namespace Game.Tests
         static void Rebind(OptionsControlSelectable row, KeyCode newKey)
         {
             MoveTo(row);
-            Press(KeyCode.Return, 5);
-            Press(newKey, 30);
+            TestGame.Press(KeyCode.Return, 5);
+            TestGame.Press(newKey, 30);
         }
 
         static bool HasKey(PlayerAction action, Key key)
@@ -91,18 +85,18 @@ namespace Game.Tests
             Assert.Equal(1, game.dropdownTextSpeed.Index);
 
             // S moves down from the language to the text speed, D steps it right.
-            Press(KeyCode.S);
-            Press(KeyCode.D);
+            TestGame.Press(KeyCode.S, 12);
+            TestGame.Press(KeyCode.D, 12);
             Assert.Equal(2, OptionsManager.Get("GAME", "TextSpeed", 1));
 
             // Backspace (B) stores the options and goes back to the pause panel, Escape to the game.
-            Press(KeyCode.Backspace, 30);
+            TestGame.Press(KeyCode.Backspace, 30);
             Assert.False(panel.IsActive());
             string file = Directory.GetFiles(folder, "options.ini", SearchOption.AllDirectories).Single();
             Assert.Contains("TextSpeed=2", File.ReadAllText(file));
             PausePanel pause = Assert.IsType<PausePanel>(GUIManager.Instance.currentInventory);
             Assert.Equal("GoToOptions", EventSystem.current.currentSelectedGameObject.name);
-            Press(KeyCode.Escape, 60);
+            TestGame.Press(KeyCode.Escape, 60);
             Assert.False(pause.IsActive());
             Assert.Null(GUIManager.Instance.currentInventory);
             Assert.False(GameManager.Instance.isGamePaused);
@@ -120,25 +114,25 @@ namespace Game.Tests
         public void ThePausePanelsMenuButtonAsksFirstAndGoesBackToTheMainMenuOnlyOnYes()
         {
             PlayTown(TestGame.NewFolder());
-            Press(KeyCode.Escape, 60);
-            Press(KeyCode.S);
-            Press(KeyCode.S);
+            TestGame.Press(KeyCode.Escape, 60);
+            TestGame.Press(KeyCode.S, 12);
+            TestGame.Press(KeyCode.S, 12);
             Assert.Equal("GoToMenu", EventSystem.current.currentSelectedGameObject.name);
 
             // The confirmation selects its cancel button first: Return keeps the game paused, the button selected.
-            Press(KeyCode.Return, 20);
+            TestGame.Press(KeyCode.Return, 20);
             Assert.True(InfoPopUp.Active);
             Assert.Equal("Cancel", EventSystem.current.currentSelectedGameObject.name);
-            Press(KeyCode.Return, 20);
+            TestGame.Press(KeyCode.Return, 20);
             Assert.Equal("GoToMenu", EventSystem.current.currentSelectedGameObject.name);
             Assert.True(GameManager.Instance.isGamePaused);
             Assert.True(GameManager.Instance.IsTownSceneLoaded());
 
             // A moves to the accept button on its left.
-            Press(KeyCode.Return, 20);
-            Press(KeyCode.A);
+            TestGame.Press(KeyCode.Return, 20);
+            TestGame.Press(KeyCode.A, 12);
             Assert.Equal("Accept", EventSystem.current.currentSelectedGameObject.name);
-            Press(KeyCode.Return, 1);
+            TestGame.Press(KeyCode.Return, 1);
             TestGame.RunUntil(() => TestGame.ActiveScene == GameManager.MainMenuScene, 300, "the main menu");
             Assert.False(GameManager.Instance.isGamePaused);
         }
@@ -165,7 +159,7 @@ namespace Game.Tests
             Rebind(controls.keyboardSelectables.back, KeyCode.N);
             Assert.True(HasKey(GUIManager.Instance.input.Action2, Key.N));
 
-            Press(KeyCode.Backspace, 30);
+            TestGame.Press(KeyCode.Backspace, 30);
             Assert.False(GUIManager.Instance.optionsPanel.IsActive());
 
             StartIn(folder);
@@ -201,7 +195,7 @@ namespace Game.Tests
             Assert.True(HasKey(InputActionsManager.Instance.actions.LeftTrigger, Key.X));
 
             MoveTo(controls.buttonReset);
-            Press(KeyCode.Return, 30);
+            TestGame.Press(KeyCode.Return, 30);
 
             PlayerAction roll = InputActionsManager.Instance.actions.LeftTrigger;
             Assert.True(HasKey(roll, Key.Space));
@@ -218,7 +212,7 @@ namespace Game.Tests
             PlayerAction attack = InputActionsManager.Instance.actions.Action1;
 
             MoveTo(controls.keyboardSelectables.mainAttack);
-            Press(KeyCode.Return, 5);
+            TestGame.Press(KeyCode.Return, 5);
             Assert.True(attack.IsListeningForBinding);
             Assert.True(GUIManager.Instance.optionsPanel.blockInput);
 
@@ -234,14 +228,14 @@ namespace Game.Tests
             string folder = PlayTown(TestGame.NewFolder());
             OpenOptions();
             // C (the right bumper) shows the graphics tab; S twice goes from the resolution down to the VSync.
-            Press(KeyCode.C, 20);
+            TestGame.Press(KeyCode.C, 20);
             var graphics = Object.FindObjectOfType<OptionsGraphicTabContent>();
-            Press(KeyCode.S);
-            Press(KeyCode.S);
+            TestGame.Press(KeyCode.S, 12);
+            TestGame.Press(KeyCode.S, 12);
             Assert.Same(graphics.dropdownVSync.gameObject, EventSystem.current.currentSelectedGameObject);
-            Press(KeyCode.A);
+            TestGame.Press(KeyCode.A, 12);
             Assert.Equal(0, QualitySettings.vSyncCount);
-            Press(KeyCode.Backspace, 30);
+            TestGame.Press(KeyCode.Backspace, 30);
 
             OptionsManager.LoadString(string.Empty);
             StartIn(folder);
@@ -291,21 +285,15 @@ namespace Game.Tests
 
     public class WishlistTests
     {
-        // As the start's --slot N: once the main menu is up, the slot is played in the town.
-        static void PlaySlot(string data, int slot)
-        {
-            TestGame.PlayTown(slot, folder: data);
-        }
-
         [Fact]
         public void AWishlistedRecipeIsKeptInTheSlotAndMarksItsIngredients()
         {
             string data = TestGame.NewFolder();
-            PlaySlot(data, 2);
+            TestGame.PlayTown(2, data);
             HeroMerchant.Instance.wishlistManager.AddRecipe(RecipeManager.Instance.GetRecipe("Iron Sword"));
             GameManager.Instance.SaveAll();
 
-            PlaySlot(data, 2);
+            TestGame.PlayTown(2, data);
             WishlistManager wishlist = HeroMerchant.Instance.wishlistManager;
             Assert.Equal(1, wishlist.Count);
             Assert.True(wishlist.ContainsRecipeFor(ItemDatabase.GetItemByName("Iron Sword")));
@@ -316,7 +304,7 @@ namespace Game.Tests
         [Fact]
         public void SavedNamesFindRecipesThenEnchantmentsAndSkipTheUnknown()
         {
-            PlaySlot(TestGame.NewFolder(), 2);
+            TestGame.PlayTown(2, TestGame.NewFolder());
             var wishlist = new WishlistManager();
 
             wishlist.LoadFromString("Iron Sword;No Such Thing;Training Sword;Iron Sword");

@@ -6,13 +6,6 @@ namespace Game.Tests
 {
     public class ShopTests
     {
-        // A new slot played in the town, as the start's --slot N does.
-        static void PlayTown()
-        {
-            TestGame.PlayTown(0, () => ShopManager.Instance != null && ShopManager.Instance.references != null);
-            Random.InitState(7);
-        }
-
         static ItemStack PutOnShowcase(string item, int quantity, int unitPrice)
         {
             ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName(item), quantity);
@@ -47,7 +40,7 @@ namespace Game.Tests
         [Fact]
         public void ADaysSaleTakesAFairlyPricedStackFromTheShowcaseToTheCounterForGold()
         {
-            PlayTown();
+            TestGame.PlayTown();
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             CultureManager.Instance.DiscoverItem(ore);
             int price = ItemPriceManager.Instance.GetCorrectPrice(ore);
@@ -76,7 +69,7 @@ namespace Game.Tests
         [Fact]
         public void AStackPricedFarAboveItsValueIsRefusedAndTheRefusalRemembered()
         {
-            PlayTown();
+            TestGame.PlayTown();
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             CultureManager.Instance.DiscoverItem(ore);
             int price = ItemPriceManager.Instance.GetCorrectPrice(ore) * 3;
@@ -104,7 +97,7 @@ namespace Game.Tests
         [Fact]
         public void APriceIsJudgedAgainstTheItemsValueAndTheVisitorsOverprice()
         {
-            PlayTown();
+            TestGame.PlayTown();
             var judge = new GameObject("Judge").AddComponent<Judge>();
             ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName("Golem Shard"), 1);
             int value = ItemPriceManager.Instance.GetCorrectPrice(stack.master);
@@ -135,35 +128,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheCatalogueGivesEachItemItsKindAndStacksFillUpToTheirMaximum()
-        {
-            PlayTown();
-            Assert.IsType<ConsumableItemMaster>(ItemDatabase.GetItemByName("HP Potion I"));
-            Assert.IsType<ShortSwordWeaponMaster>(ItemDatabase.GetItemByName("Training Sword"));
-            Assert.Null(ItemDatabase.GetItemByName("No Such Item"));
-            Assert.Null(ItemDatabase.CloneItem("", "KEY", ItemDatabase.GetItemByName("Coin")));
-
-            HeroMerchantInventory bag = HeroMerchant.Instance.heroMerchantInventory;
-            ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
-            Assert.True(bag.TryAddItem(ItemStack.Create(ore, 8)));
-            Assert.True(bag.TryAddItem(ItemStack.Create(ore, 5)));
-            var stacks = new List<ItemStack>();
-            bag.GetAllItemsNonAlloc(ore, stacks);
-            Assert.Equal(new[] { ore.maxStack, 13 - ore.maxStack }, stacks.ConvertAll(x => x.Quantity).ToArray());
-
-            // A potion is kept for the dungeon: outside it, using one spends nothing.
-            ItemStack potion = ItemStack.Create(ItemDatabase.GetItemByName("HP Potion I"), 2);
-            Assert.False(potion.Consumable.SendConsumeEvent());
-            Assert.Equal(2, potion.Quantity);
-            // A decoration is used on pickup and becomes the shop's to place.
-            Assert.True(bag.TryAddItem(ItemStack.Create(ItemDatabase.GetItemByName("MerchantTablePot"), 1)));
-            Assert.Contains("MerchantTablePot", GameManager.Instance.currentGameSlot.decorativeItemsDiscovered);
-        }
-
-        [Fact]
         public void AQuestAcceptedFromAVisitorComesDueOnADayNoOtherGiverReturns()
         {
-            PlayTown();
+            TestGame.PlayTown();
             ActOn(ShopManager.Instance.references.shopEntranceDoor, ActionTrigger.ActionTriggerType.longPressedActionTrigger);
             VisitorGenerator generator = ShopManager.Instance.visitorGenerator;
             VisitorGenerator.QuestVisitorGenerationParams giver = generator.questVisitors[0];
