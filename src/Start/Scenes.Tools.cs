@@ -1,6 +1,7 @@
 // The start's tools part: the developer's debug tools among the managers (HUDDebug and the console panel under the
 // GUI canvas, opened while GameManager.debug is on) and the "RoomEditor" developer scene (the dungeon room editor
-// with its menus, tile grid and the prefabs of its buttons), which --scene RoomEditor opens instead of the main menu.
+// with its menus, tile grid and the prefabs of its buttons), which --scene RoomEditor opens instead of the main menu,
+// and the "MarkupChecker" developer scene (the language data's markup checker).
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,6 +13,7 @@ namespace Start
     public static partial class Scenes
     {
         public const string RoomEditorScene = "RoomEditor";
+        public const string MarkupCheckerScene = "MarkupChecker";
 
         /// <summary>
         /// The scene the start opens once the main menu is up, in its place (--scene NAME); null for none.
@@ -26,6 +28,9 @@ namespace Start
         static partial void RegisterTools()
         {
             SceneManager.RegisterBuilder(RoomEditorScene, BuildRoomEditor);
+            // The markup checker (Main), which logs its report on the language data's tags: those the data uses.
+            SceneManager.RegisterBuilder(MarkupCheckerScene, () =>
+                new GameObject("Main").AddComponent<Main>().validTokensList = new List<string> { "<color>", "<b>" });
             // The editor's test play makes the hero from "HeroMerchant".
             Resources.RegisterPrefab("HeroMerchant", Resources.Load<GameObject>(HeroPrefab));
             // ... and moves the entry points of its room's doors, unconnected: the room prefab's doors start with

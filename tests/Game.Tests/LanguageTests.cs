@@ -112,26 +112,40 @@ namespace Game.Tests
             Assert.Equal(languages[0], LocalizationManager.CurrentLanguage);
         }
 
-        [Fact]
-        public void TheMarkupCheckerRunsOverTheDataFileAndReportsTagsMissingFromItsList()
+        // The checker's report: the lines it logs after "Report:", once it has gone over the data file.
+        static List<string> CheckerReport(System.Action start)
         {
-            TestGame.StartToMainMenu();
             var logs = new List<string>();
             Application.LogCallback record = (text, trace, type) => logs.Add(text);
             Application.logMessageReceived += record;
             try
             {
-                Main checker = new GameObject("Checker").AddComponent<Main>();
-                // Every tag the data file uses but bold.
-                checker.validTokensList = new List<string> { "<color>", "<size>", "<i>" };
+                start();
                 TestGame.RunUntil(() => logs.Contains("Report:"), 60 * 60 * 2, "the checker's report");
             }
             finally
             {
                 Application.logMessageReceived -= record;
             }
+            return logs.GetRange(logs.IndexOf("Report:") + 1, logs.Count - logs.IndexOf("Report:") - 1);
+        }
 
-            List<string> report = logs.GetRange(logs.IndexOf("Report:") + 1, logs.Count - logs.IndexOf("Report:") - 1);
+        [Fact]
+        public void TheMarkupCheckerSceneOpenedByTheStartReportsNoFaultInTheDataFile()
+        {
+            List<string> report = CheckerReport(() => global::Start.Program.Setup(TestGame.NewFolder(), scene: "MarkupChecker"));
+            Assert.Empty(report);
+            Assert.Equal("MarkupChecker", TestGame.ActiveScene);
+        }
+
+        [Fact]
+        public void TheMarkupCheckerReportsTagsMissingFromItsList()
+        {
+            TestGame.StartToMainMenu();
+            List<string> report = CheckerReport(() =>
+                // Every tag the data file uses but bold.
+                new GameObject("Checker").AddComponent<Main>().validTokensList = new List<string> { "<color>", "<size>", "<i>" });
+
             Assert.DoesNotContain(report, line => line.StartsWith("ERROR"));
             foreach (string language in LocalizationManager.GetAllLanguages())
                 Assert.Contains("WARNING - GAME_ENDING/END_GAME_PEOPLE_1, " + language + ": Tokens not in valid tokens list", report);
