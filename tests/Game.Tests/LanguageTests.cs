@@ -4,7 +4,6 @@
 using System.Collections.Generic;
 using I2.Loc;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Localization = EvsaLin.Languages.I2.Localization;
@@ -24,17 +23,16 @@ namespace Game.Tests
         [Fact]
         public void TheLanguageChosenInTheOptionsTranslatesTheGamesTermsAndIsKeptForTheNextStart()
         {
-            string folder = TestGame.StartToMainMenu();
+            string folder = TestGame.PlayTown();
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             Assert.Equal("English", LocalizationManager.CurrentLanguage);
             Assert.Equal("Spear", Localization.Get("GUI/SELECTOR_SPEAR"));
             Assert.Equal("<size=10>Iron Ore</size>", ore.displayName);
 
-            GUIManager.Instance.ShowOptionsPopUp();
-            EngineLoop.Run(20);
+            // Escape, then the pause panel's options; their first row is the language, which D steps right.
+            OptionsTests.OpenOptions();
             HorizontalOptionSelector languages = Object.FindObjectOfType<OptionsGameTabContent>().dropdownLanguages;
             Assert.Equal("English", languages.label.text);
-            EventSystem.current.SetSelectedGameObject(languages.gameObject);
             Input.PressKey(KeyCode.D);
             EngineLoop.Run(12);
 
@@ -44,6 +42,9 @@ namespace Game.Tests
             Assert.Equal("Español", languages.label.text);
             Assert.Equal(Object.FindObjectOfType<FontSizeManager>().defaultFontSize, languages.label.fontSize);
             Assert.Equal("Spanish", OptionsManager.Get("GAME", "Language", ""));
+            Input.PressKey(KeyCode.Backspace);
+            EngineLoop.Run(30);
+            Assert.Contains("Language=Spanish", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "steam_remote", "options.ini")));
 
             TestGame.StartToMainMenu(folder);
             Assert.Equal("Spanish", LocalizationManager.CurrentLanguage);
@@ -111,26 +112,40 @@ namespace Game.Tests
             Assert.Equal(languages[0], LocalizationManager.CurrentLanguage);
         }
 
-        [Fact]
-        public void TheMarkupCheckerRunsOverTheDataFileAndReportsTagsMissingFromItsList()
+        // The checker's report: the lines it logs after "Report:", once it has gone over the data file.
+        static List<string> CheckerReport(System.Action start)
         {
-            TestGame.StartToMainMenu();
             var logs = new List<string>();
             Application.LogCallback record = (text, trace, type) => logs.Add(text);
             Application.logMessageReceived += record;
             try
             {
-                Main checker = new GameObject("Checker").AddComponent<Main>();
-                // Every tag the data file uses but bold.
-                checker.validTokensList = new List<string> { "<color>", "<size>", "<i>" };
+                start();
                 TestGame.RunUntil(() => logs.Contains("Report:"), 60 * 60 * 2, "the checker's report");
             }
             finally
             {
                 Application.logMessageReceived -= record;
             }
+            return logs.GetRange(logs.IndexOf("Report:") + 1, logs.Count - logs.IndexOf("Report:") - 1);
+        }
 
-            List<string> report = logs.GetRange(logs.IndexOf("Report:") + 1, logs.Count - logs.IndexOf("Report:") - 1);
+        [Fact]
+        public void TheMarkupCheckerSceneOpenedByTheStartReportsNoFaultInTheDataFile()
+        {
+            List<string> report = CheckerReport(() => global::Start.Program.Setup(TestGame.NewFolder(), scene: "MarkupChecker"));
+            Assert.Empty(report);
+            Assert.Equal("MarkupChecker", TestGame.ActiveScene);
+        }
+
+        [Fact]
+        public void TheMarkupCheckerReportsTagsMissingFromItsList()
+        {
+            TestGame.StartToMainMenu();
+            List<string> report = CheckerReport(() =>
+                // Every tag the data file uses but bold.
+                new GameObject("Checker").AddComponent<Main>().validTokensList = new List<string> { "<color>", "<size>", "<i>" });
+
             Assert.DoesNotContain(report, line => line.StartsWith("ERROR"));
             foreach (string language in LocalizationManager.GetAllLanguages())
                 Assert.Contains("WARNING - GAME_ENDING/END_GAME_PEOPLE_1, " + language + ": Tokens not in valid tokens list", report);

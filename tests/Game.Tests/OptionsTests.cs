@@ -22,10 +22,22 @@ namespace Game.Tests
             return folder;
         }
 
-        static OptionsPanel OpenOptions()
+        // As the start's --slot 0 in the given data folder: the town, where Escape pauses the game.
+        static string PlayTown(string folder)
         {
-            GUIManager.Instance.ShowOptionsPopUp();
-            EngineLoop.Run(20);
+            Object.DestroyImmediate(InputActionsManager.Instance);
+            return TestGame.PlayTown(0, folder: folder);
+        }
+
+        // Escape opens the pause panel, whose first button takes the selection once it has opened; S moves down to
+        // the options button and Return opens the options on their game tab, its first row selected.
+        internal static OptionsPanel OpenOptions()
+        {
+            TestGame.Press(KeyCode.Escape, 60);
+            Assert.True(GameManager.Instance.isGamePaused);
+            TestGame.Press(KeyCode.S, 12);
+            TestGame.Press(KeyCode.Return, 20);
+            Assert.Same(GUIManager.Instance.optionsPanel, GUIManager.Instance.currentPopUp);
             return GUIManager.Instance.optionsPanel;
         }
 
@@ -42,10 +54,18 @@ namespace Game.Tests
             return controls;
         }
 
-        // Selects the row, presses Return to listen and then the new key.
+        // S or W moves the selection row by row to the given one.
+        static void MoveTo(Component row)
+        {
+            for (int i = 0; i < 30 && EventSystem.current.currentSelectedGameObject != row.gameObject; i++)
+                TestGame.Press(EventSystem.current.currentSelectedGameObject.transform.position.y > row.transform.position.y ? KeyCode.S : KeyCode.W, 12);
+            Assert.Same(row.gameObject, EventSystem.current.currentSelectedGameObject);
+        }
+
+        // Return on the row listens, and the new key is taken.
         static void Rebind(OptionsControlSelectable row, KeyCode newKey)
         {
-            EventSystem.current.SetSelectedGameObject(row.gameObject);
+            MoveTo(row);
             TestGame.Press(KeyCode.Return, 5);
             TestGame.Press(newKey, 30);
         }
@@ -58,32 +78,69 @@ namespace Game.Tests
         [Fact]
         public void TextSpeedChangedInTheGameTabIsSavedAndReadBackAtTheNextStart()
         {
-            string folder = StartIn(TestGame.NewFolder());
+            string folder = PlayTown(TestGame.NewFolder());
             OptionsPanel panel = OpenOptions();
             var game = Object.FindObjectOfType<OptionsGameTabContent>();
+            Assert.Equal(game.dropdownLanguages.gameObject, EventSystem.current.currentSelectedGameObject);
             Assert.Equal(1, game.dropdownTextSpeed.Index);
 
-            EventSystem.current.SetSelectedGameObject(game.dropdownTextSpeed.gameObject);
+            // S moves down from the language to the text speed, D steps it right.
+            TestGame.Press(KeyCode.S, 12);
             TestGame.Press(KeyCode.D, 12);
             Assert.Equal(2, OptionsManager.Get("GAME", "TextSpeed", 1));
 
+            // Backspace (B) stores the options and goes back to the pause panel, Escape to the game.
             TestGame.Press(KeyCode.Backspace, 30);
             Assert.False(panel.IsActive());
             string file = Directory.GetFiles(folder, "options.ini", SearchOption.AllDirectories).Single();
             Assert.Contains("TextSpeed=2", File.ReadAllText(file));
+            PausePanel pause = Assert.IsType<PausePanel>(GUIManager.Instance.currentInventory);
+            Assert.Equal("GoToOptions", EventSystem.current.currentSelectedGameObject.name);
+            TestGame.Press(KeyCode.Escape, 60);
+            Assert.False(pause.IsActive());
+            Assert.Null(GUIManager.Instance.currentInventory);
+            Assert.False(GameManager.Instance.isGamePaused);
 
             // Nothing of this run is kept in memory: the next start reads the file.
             OptionsManager.LoadString(string.Empty);
             StartIn(folder);
             Assert.Equal(2, OptionsManager.Get("GAME", "TextSpeed", 1));
+            PlayTown(folder);
             OpenOptions();
             Assert.Equal(2, Object.FindObjectOfType<OptionsGameTabContent>().dropdownTextSpeed.Index);
         }
 
         [Fact]
+        public void ThePausePanelsMenuButtonAsksFirstAndGoesBackToTheMainMenuOnlyOnYes()
+        {
+            PlayTown(TestGame.NewFolder());
+            TestGame.Press(KeyCode.Escape, 60);
+            TestGame.Press(KeyCode.S, 12);
+            TestGame.Press(KeyCode.S, 12);
+            Assert.Equal("GoToMenu", EventSystem.current.currentSelectedGameObject.name);
+
+            // The confirmation selects its cancel button first: Return keeps the game paused, the button selected.
+            TestGame.Press(KeyCode.Return, 20);
+            Assert.True(InfoPopUp.Active);
+            Assert.Equal("Cancel", EventSystem.current.currentSelectedGameObject.name);
+            TestGame.Press(KeyCode.Return, 20);
+            Assert.Equal("GoToMenu", EventSystem.current.currentSelectedGameObject.name);
+            Assert.True(GameManager.Instance.isGamePaused);
+            Assert.True(GameManager.Instance.IsTownSceneLoaded());
+
+            // A moves to the accept button on its left.
+            TestGame.Press(KeyCode.Return, 20);
+            TestGame.Press(KeyCode.A, 12);
+            Assert.Equal("Accept", EventSystem.current.currentSelectedGameObject.name);
+            TestGame.Press(KeyCode.Return, 1);
+            TestGame.RunUntil(() => TestGame.ActiveScene == GameManager.MainMenuScene, 300, "the main menu");
+            Assert.False(GameManager.Instance.isGamePaused);
+        }
+
+        [Fact]
         public void KeyReboundInTheControlsTabDrivesTheHerosActionAndSurvivesARestart()
         {
-            string folder = StartIn(TestGame.NewFolder());
+            string folder = PlayTown(TestGame.NewFolder());
             OptionsControlTabContent controls = OpenKeyboardControls();
             HeroMerchantActions actions = InputActionsManager.Instance.actions;
             OptionsControlSelectable mainAttack = controls.keyboardSelectables.mainAttack;
@@ -116,7 +173,7 @@ namespace Game.Tests
         [Fact]
         public void KeyTakenFromAnotherActionGivesItTheReboundActionsOldKey()
         {
-            StartIn(TestGame.NewFolder());
+            PlayTown(TestGame.NewFolder());
             OptionsControlTabContent controls = OpenKeyboardControls();
             HeroMerchantActions actions = InputActionsManager.Instance.actions;
 
@@ -132,12 +189,12 @@ namespace Game.Tests
         [Fact]
         public void ResetPutsTheDefaultKeysBack()
         {
-            StartIn(TestGame.NewFolder());
+            PlayTown(TestGame.NewFolder());
             OptionsControlTabContent controls = OpenKeyboardControls();
             Rebind(controls.keyboardSelectables.roll, KeyCode.X);
             Assert.True(HasKey(InputActionsManager.Instance.actions.LeftTrigger, Key.X));
 
-            EventSystem.current.SetSelectedGameObject(controls.buttonReset.gameObject);
+            MoveTo(controls.buttonReset);
             TestGame.Press(KeyCode.Return, 30);
 
             PlayerAction roll = InputActionsManager.Instance.actions.LeftTrigger;
@@ -150,11 +207,11 @@ namespace Game.Tests
         [Fact]
         public void ListeningWithoutAKeyStopsAfterFourSecondsAndKeepsTheBinding()
         {
-            StartIn(TestGame.NewFolder());
+            PlayTown(TestGame.NewFolder());
             OptionsControlTabContent controls = OpenKeyboardControls();
             PlayerAction attack = InputActionsManager.Instance.actions.Action1;
 
-            EventSystem.current.SetSelectedGameObject(controls.keyboardSelectables.mainAttack.gameObject);
+            MoveTo(controls.keyboardSelectables.mainAttack);
             TestGame.Press(KeyCode.Return, 5);
             Assert.True(attack.IsListeningForBinding);
             Assert.True(GUIManager.Instance.optionsPanel.blockInput);
@@ -168,11 +225,14 @@ namespace Game.Tests
         [Fact]
         public void VSyncTurnedOffIsAppliedWhenTheOptionsAreReadAtTheNextStart()
         {
-            string folder = StartIn(TestGame.NewFolder());
+            string folder = PlayTown(TestGame.NewFolder());
             OpenOptions();
+            // C (the right bumper) shows the graphics tab; S twice goes from the resolution down to the VSync.
             TestGame.Press(KeyCode.C, 20);
             var graphics = Object.FindObjectOfType<OptionsGraphicTabContent>();
-            EventSystem.current.SetSelectedGameObject(graphics.dropdownVSync.gameObject);
+            TestGame.Press(KeyCode.S, 12);
+            TestGame.Press(KeyCode.S, 12);
+            Assert.Same(graphics.dropdownVSync.gameObject, EventSystem.current.currentSelectedGameObject);
             TestGame.Press(KeyCode.A, 12);
             Assert.Equal(0, QualitySettings.vSyncCount);
             TestGame.Press(KeyCode.Backspace, 30);
