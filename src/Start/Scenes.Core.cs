@@ -196,9 +196,11 @@ namespace Start
             Child(menu, "CloudRight", typeof(Image), typeof(MainMenuCloud)).GetComponent<MainMenuCloud>().moveDirection = MainMenuCloud.StartScreenCloudMoveDirection.Right;
             Child(menu, "LowCloud", typeof(Image), typeof(MainMenuLowCloud));
 
+            // Played once: a return to the menu leaves the player on it.
             if (SlotToLoad >= 0)
             {
                 menu.AddComponent<SlotFromStart>().slot = SlotToLoad;
+                SlotToLoad = -1;
             }
         }
 

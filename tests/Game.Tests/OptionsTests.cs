@@ -135,6 +135,9 @@ namespace Game.Tests
             TestGame.Press(KeyCode.Return, 1);
             TestGame.RunUntil(() => TestGame.ActiveScene == GameManager.MainMenuScene, 300, "the main menu");
             Assert.False(GameManager.Instance.isGamePaused);
+            // The player stays on the menu: the start's slot was played once.
+            EngineLoop.Run(300);
+            Assert.False(GameManager.Instance.IsTownSceneLoaded());
         }
 
         [Fact]
