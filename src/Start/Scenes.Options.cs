@@ -1,6 +1,6 @@
-// The start's options part: the options pop-up (OptionsPanel with its game, graphics and controls tabs) among the
-// managers' GUI, the button prompt table on GUIManager, the UI's EventSystem when nobody made one, and the prefab
-// of the shop's two-option dialog.
+// The start's options part: the pause panel and the options pop-up (OptionsPanel with its game, graphics and
+// controls tabs) among the managers' GUI, the button prompt table on GUIManager, the UI's EventSystem when nobody
+// made one, and the prefab of the shop's two-option dialog.
 using System.Collections.Generic;
 using InControl;
 using UnityEngine;
@@ -28,7 +28,8 @@ namespace Start
             if (!Object.FindObjectOfType<EventSystem>())
                 new GameObject("EventSystem", typeof(EventSystem), typeof(InControlInputModule));
 
-            GameObject panelObject = Child(gui.gameObject, "OptionsPanel", typeof(RectTransform));
+            // Away from the other panels and dialogs, so that moving the selection stays among its rows.
+            GameObject panelObject = Child(gui.gameObject, "OptionsPanel", new Vector3(-2000f, 0f, 0f), typeof(RectTransform));
             OptionsPanel panel = panelObject.AddComponent<OptionsPanel>();
             // The tabs wake when the panel first opens.
             GameObject content = Child(panelObject, "Content", typeof(RectTransform));
@@ -41,6 +42,50 @@ namespace Start
                 BuildOptionsControlTab(content)
             };
             gui.optionsPanel = panel;
+            BuildPausePanel(gui.gameObject);
+        }
+
+        // The pause panel (GUIManager.GoToPausePanel finds it among its children), away from the other panels so
+        // that moving the selection stays among its buttons: its bars open around the mask, whose first child is the
+        // column of buttons, each wired to the method it stands for, one under another for the keys' navigation.
+        static void BuildPausePanel(GameObject gui)
+        {
+            GameObject panelObject = Child(gui, "PausePanel", new Vector3(-1000f, 0f, 0f), typeof(RectTransform));
+            panelObject.SetActive(false);
+            PausePanel panel = panelObject.AddComponent<PausePanel>();
+            GameObject content = Child(panelObject, "Content", typeof(RectTransform));
+            panel.canvasGroup = content.AddComponent<CanvasGroup>();
+            panel.rectTop = RectChild(content, "Top");
+            panel.rectBot = RectChild(content, "Bottom");
+            panel.rectMask = RectChild(content, "Mask");
+            panel.spriteSelector = Resources.Load<Sprite>("GUI/Dialogs/Selector");
+
+            RectTransform column = RectChild(panel.rectMask.gameObject, "Buttons");
+            column.sizeDelta = new Vector2(120f, 96f);
+            UnityEngine.Events.UnityAction[] actions = { panel.ResumeGame, panel.GoToOptions, panel.GoToMenu, panel.ExitGame };
+            for (int i = 0; i < actions.Length; i++)
+            {
+                Button button = Child(column.gameObject, actions[i].Method.Name, Row(i), typeof(RectTransform)).AddComponent<Button>();
+                button.onClick.AddListener(actions[i]);
+                panel.buttons.Add(button);
+            }
+            panelObject.SetActive(true);
+            BuildInfoPopUp(gui);
+        }
+
+        // The confirmation pop-up that the pause panel's menu and exit buttons ask through, beside the pause panel:
+        // its text and, in its "Content", the accept button left of the cancel button.
+        static void BuildInfoPopUp(GameObject gui)
+        {
+            GameObject popUpObject = Child(gui, "InfoPopUp", new Vector3(-1000f, 200f, 0f), typeof(RectTransform));
+            popUpObject.SetActive(false);
+            popUpObject.AddComponent<CanvasGroup>();
+            InfoPopUp popUp = popUpObject.AddComponent<InfoPopUp>();
+            GameObject content = Child(popUpObject, "Content", typeof(RectTransform));
+            popUp.textInfo = Part<Text>(content, "Text");
+            popUp.buttonAccept = Child(content, "Accept", Row(2) + Vector3.left * 40f, typeof(RectTransform)).AddComponent<Button>();
+            popUp.buttonCancel = Child(content, "Cancel", Row(2) + Vector3.right * 40f, typeof(RectTransform)).AddComponent<Button>();
+            popUpObject.SetActive(true);
         }
 
         static OptionsTabContent BuildOptionsGameTab(GameObject parent)
