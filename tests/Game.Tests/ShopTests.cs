@@ -6,17 +6,16 @@ namespace Game.Tests
 {
     public class ShopTests
     {
-        // The hero's action on the first showcase opens its panel on the bag's first slot, where the stack lies; the
-        // engine then plays the panel's "Open" state. C (the right bumper) sends the stack to the showcase's first
-        // slot; left twice reaches that slot and down its price label. The action edits the price from its units:
-        // up adds one, left goes to the next digit; the action again keeps it, and B closes the panel.
+        // The hero's action on the first showcase opens its panel on the bag's first slot, where the stack lies. C (the
+        // right bumper) sends the stack to the showcase's first slot; left twice reaches that slot and down its price
+        // label. The action edits the price from its units: up adds one, left goes to the next digit; the action
+        // again keeps it, and B closes the panel.
         static ItemStack PlaceAndPrice(string item, int quantity, int unitPrice)
         {
             ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName(item), quantity);
             HeroMerchant.Instance.heroMerchantInventory.SetItem(stack, 0);
             ActOn(ShopManager.Instance.references.shopShowcases[0], ActionTrigger.ActionTriggerType.instantActionTrigger);
-            var panel = Assert.IsType<ShowcaseInventoryPanel>(GUIManager.Instance.currentInventory);
-            panel.animator.Play("Open");
+            Assert.IsType<ShowcaseInventoryPanel>(GUIManager.Instance.currentInventory);
             EngineLoop.Run(2);
             TestGame.Press(KeyCode.C, 40);
             TestGame.Press(KeyCode.A);
@@ -116,7 +115,6 @@ namespace Game.Tests
             box.GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
             box.OpenChestGUI();
             var panel = Assert.IsType<SalesBoxInventoryPanel>(GUIManager.Instance.currentInventory);
-            panel.animator.Play("Open");
             EngineLoop.Run(2);
             TestGame.Press(KeyCode.C, 40);
             Assert.Null(HeroMerchant.Instance.heroMerchantInventory.GetItem(0));
