@@ -1192,8 +1192,8 @@ public class ShopManager : MonoBehaviour
             for (int i = 0; i < saleBoxContent.Count; i++)
             {
                 var itemStack = saleBoxContent[i];
-                // Mathf.Min caps the unit price at 1, so each item sells for at most 1 gold.
-                var sellingPrice = Mathf.Min(1, (int)(ItemPriceManager.Instance.GetCorrectPrice(itemStack.master)
+                // Each item sells for at least 1 gold.
+                var sellingPrice = Mathf.Max(1, (int)(ItemPriceManager.Instance.GetCorrectPrice(itemStack.master)
                         * (1f - Constants.GetFloatArray("salesboxPricePercentPerLevel")[GameManager.Instance.currentGameSlot.townboardSaveInfo.GetSalesBoxLevel()])));
                 if (sellingPrice > 0)
                 {

@@ -128,7 +128,9 @@ namespace Game.Tests
             ActOn(ShopManager.Instance.references.shopEntranceDoor, ActionTrigger.ActionTriggerType.longPressedActionTrigger);
             Assert.True(ShopManager.Instance.IsShopClosed);
             Assert.Null(box.ChestContent[0]);
-            Assert.True(Gold > gold);
+            // Each unit at its price less the box's level-1 share.
+            float share = Constants.GetFloatArray("salesboxPricePercentPerLevel")[1];
+            Assert.Equal(gold + 3 * (int)(ItemPriceManager.Instance.GetCorrectPrice(stack.master) * (1f - share)), Gold);
         }
 
         [Fact]
