@@ -16,7 +16,7 @@ namespace Start
     {
         // The shop interior lies north of the village, as its own room of the town.
         static readonly Vector3 ShopOrigin = new Vector3(0f, 1000f, 0f);
-        const int ShopLevels = 4;
+        const int ShopLevels = 5;
 
         static partial void RegisterShop()
         {
