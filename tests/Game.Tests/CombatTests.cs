@@ -30,7 +30,7 @@ namespace Game.Tests
                 door.OnPlayerEnter(hero.gameObject);
                 DungeonRoom room = door.destinationRoom;
                 TestGame.RunUntil(() => room.roomEnemies.Count > 0, 120, "the enemies");
-                if (Find(room, "GolemSlime") && Find(room, "GolemTangle"))
+                if (Find(room, "Slime") && Find(room, "Tangle"))
                 {
                     // The hero walks in through the door before he is given control.
                     TestGame.RunUntil(() => hero.heroMerchantController.canMove && hero.heroMerchantController.canAttack, 120, "the hero in the room");
@@ -72,7 +72,7 @@ namespace Game.Tests
             DungeonRoom room = EnterFight("Training Sword", "Roll");
             HeroMerchantController controller = hero.heroMerchantController;
             ItemStack sword = hero.heroMerchantInventory.GetEquippedItemByType(HeroMerchantInventory.EquipmentSlot.Weapon1);
-            Enemy slime = Find(room, "GolemSlime");
+            Enemy slime = Find(room, "Slime");
 
             // J swings: the hero's animator is asked for the sword's attack, and its first state starts the swing.
             Input.PressKey(KeyCode.J);
@@ -109,7 +109,7 @@ namespace Game.Tests
             HeroMerchantController controller = hero.heroMerchantController;
             ItemStack sword = hero.heroMerchantInventory.GetEquippedItemByType(HeroMerchantInventory.EquipmentSlot.Weapon1);
             WeaponCollisionDetection hitbox = Hitbox(sword, WeaponCollisionDetection.WeaponAttackType.MAINATTACK);
-            Enemy slime = Find(room, "GolemSlime");
+            Enemy slime = Find(room, "Slime");
 
             // The damage numbers shown over the enemy, one per swing of the combination.
             foreach (string swing in new[] { "First", "Second", "Third" })
@@ -131,7 +131,7 @@ namespace Game.Tests
         public void ATangleChasesTheHeroAndItsHitHurtsHimOncePerInvincibility()
         {
             DungeonRoom room = EnterFight("Cloth Helmet", "Roll");
-            Enemy tangle = Find(room, "GolemTangle");
+            Enemy tangle = Find(room, "Tangle");
             Stat health = hero.heroMerchantStats.currentHealth;
             float distance = Vector2.Distance(tangle.transform.position, hero.transform.position);
             EngineLoop.Run(30);
@@ -147,14 +147,14 @@ namespace Game.Tests
             TestGame.RunUntil(() => (bool)health.variableStat, 120, "the end of the invincibility");
             tangle.enemyBehaviour.AttackHit(hero.gameObject);
             Assert.Equal(health.maxValue - 12f, (float)health.Value);
-            Assert.Equal("GolemTangle", hero.GetLastObjectToDealDamage());
+            Assert.Equal("Tangle", hero.GetLastObjectToDealDamage());
         }
 
         [Fact]
         public void ASwordBlockTurnsAwayAttacksFromInFrontOnly()
         {
             DungeonRoom room = EnterFight("Training Sword", "Roll");
-            Enemy tangle = Find(room, "GolemTangle");
+            Enemy tangle = Find(room, "Tangle");
             Stat health = hero.heroMerchantStats.currentHealth;
             // Not blocking, the sword keeps nothing off.
             tangle.enemyBehaviour.AttackHit(hero.gameObject);
@@ -183,7 +183,7 @@ namespace Game.Tests
         public void ASlimeHoldsTheHeroInsideItUntilHeWrigglesFree()
         {
             DungeonRoom room = EnterFight("Training Sword", "Roll");
-            Slime2_0Behaviour slime = (Slime2_0Behaviour)Find(room, "GolemSlime").enemyBehaviour;
+            Slime2_0Behaviour slime = (Slime2_0Behaviour)Find(room, "Slime").enemyBehaviour;
             HeroMerchantController controller = hero.heroMerchantController;
             // A slime takes the hero only some time after letting him go (and after the start).
             TestGame.RunUntil(() => Time.realtimeSinceStartup > 2.5f, 300, "the slime ready");
@@ -217,7 +217,7 @@ namespace Game.Tests
         public void AKilledEnemyDropsItsLootForTheHeroToPickUp()
         {
             DungeonRoom room = EnterFight("Iron Sword", "Roll");
-            Enemy tangle = Find(room, "GolemTangle");
+            Enemy tangle = Find(room, "Tangle");
             ItemMaster drop = ItemDatabase.GetItemByName(tangle.itemDrops.Single().item);
             ItemStack sword = hero.heroMerchantInventory.GetEquippedItemByType(HeroMerchantInventory.EquipmentSlot.Weapon1);
             WeaponCollisionDetection hitbox = Hitbox(sword, WeaponCollisionDetection.WeaponAttackType.MAINATTACK);
@@ -242,8 +242,8 @@ namespace Game.Tests
         {
             DungeonRoom room = EnterFight("Training Bow", "Roll");
             HeroMerchantController controller = hero.heroMerchantController;
-            Enemy slime = Find(room, "GolemSlime");
-            Enemy tangle = Find(room, "GolemTangle");
+            Enemy slime = Find(room, "Slime");
+            Enemy tangle = Find(room, "Tangle");
             controller.SetDirection(HeroMerchantController.Direction.Right);
             Vector3 start = hero.transform.position;
 
@@ -344,6 +344,53 @@ namespace Game.Tests
             Assert.Same(helmet.InGameArt.GetComponentInChildren<SpriteRenderer>().sprite, panel.imageHeadPreview.overrideSprite);
             Assert.Null(panel.imageChestPreview.overrideSprite);
             Assert.Equal("2", panel.labelDefense.text);
+        }
+
+        // Every enemy that the console's spawner lists, spawned by its buttons page by page into the hero's room in a
+        // dungeon: each comes from the prefab of its path, with the behaviour that is its own, which goes on running
+        // with the loop, and none logs an error.
+        [Fact]
+        public void EveryEnemyTheConsolesSpawnerListsComesWithItsBehaviourRunning()
+        {
+            TestGame.PlayTown(debug: true);
+            // The town's music starts a while after it is loaded; its shop must still stand then.
+            TestGame.RunUntil(() => !PlaylistManager.Instance.IsInvoking("StartShopPlaylist"), 300, "the town's music");
+            MoonlighterConsoleDebugPanel panel = GUIManager.Instance.GetComponentInChildren<MoonlighterConsoleDebugPanel>(true);
+            TestGame.Press(KeyCode.BackQuote);
+            panel.teleportToSelector.value = 1;
+            TestGame.WaitForFloor();
+
+            var errors = new List<string>();
+            Application.LogCallback record = (message, stack, type) =>
+            {
+                if (type == LogType.Error || type == LogType.Exception) errors.Add(message);
+            };
+            Application.logMessageReceived += record;
+            try
+            {
+                var spawned = new List<Enemy>();
+                for (int page = 0; page < panel.enemySpawnerPageSelector.options.Count; page++)
+                {
+                    panel.enemySpawnerPageSelector.value = page;
+                    foreach (var button in panel.enemySpawnerButtons.Where(x => x.text.text != "-"))
+                    {
+                        Enemy[] before = Object.FindObjectsOfType<Enemy>();
+                        button.button.onClick.Invoke();
+                        Enemy enemy = Object.FindObjectsOfType<Enemy>().Except(before).Single();
+                        Assert.Equal(button.text.text, enemy.name);
+                        spawned.Add(enemy);
+                    }
+                }
+                Assert.Equal(44, spawned.Count);
+
+                EngineLoop.Run(120);
+                Assert.True(errors.Count == 0, string.Join("\n", errors.Distinct()));
+                Assert.All(spawned, x => Assert.True(x != null && x.enemyBehaviour.isActiveAndEnabled && x.enemyStats.isAlive));
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
         }
     }
 }

@@ -268,7 +268,8 @@ namespace Game.Tests
             Assert.Equal("Town", TestGame.ActiveScene);
         }
 
-        // The results screen takes input once its animator is in the open state (the controller's move on "Opened").
+        // The results screen takes input once its animator is in the open state (the controller's move on "Opened"),
+        // which its opening enters.
         static DungeonResultsPanel OpenResults(bool died, string reason)
         {
             EngineLoop.Run(2);
@@ -276,7 +277,7 @@ namespace Game.Tests
             Assert.True(panel.IsActive());
             Assert.Equal(died, panel.replayButton.activeSelf);
             Assert.Equal(EvsaLin.Languages.I2.Localization.Get("GUI/RESULT_SCREEN_REASON_" + reason), panel.textReason.text);
-            panel.animator.Play("Open");
+            Assert.True(panel.receiveInput);
             return panel;
         }
 
@@ -352,7 +353,7 @@ namespace Game.Tests
         static DungeonResultsPanel Die()
         {
             HeroMerchant hero = HeroMerchant.Instance;
-            hero.DealDamageToPlayer(100000f, "GolemSlime");
+            hero.DealDamageToPlayer(100000f, "Slime");
             Assert.True(hero.heroMerchantStats.isDead);
             EngineLoop.Run(2);
             hero.OnWillDeathAnimationEnded();

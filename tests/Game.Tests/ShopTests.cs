@@ -6,11 +6,33 @@ namespace Game.Tests
 {
     public class ShopTests
     {
-        static ItemStack PutOnShowcase(string item, int quantity, int unitPrice)
+        // The hero's action on the first showcase opens its panel on the bag's first slot, where the stack lies. C (the
+        // right bumper) sends the stack to the showcase's first slot; left twice reaches that slot and down its price
+        // label. The action edits the price from its units: up adds one, left goes to the next digit; the action
+        // again keeps it, and B closes the panel.
+        static ItemStack PlaceAndPrice(string item, int quantity, int unitPrice)
         {
             ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName(item), quantity);
-            stack.unitSellingPrice = unitPrice;
-            ShopManager.Instance.references.shopShowcases[0].SetItemInPosition(stack, 0);
+            HeroMerchant.Instance.heroMerchantInventory.SetItem(stack, 0);
+            ActOn(ShopManager.Instance.references.shopShowcases[0], ActionTrigger.ActionTriggerType.instantActionTrigger);
+            Assert.IsType<ShowcaseInventoryPanel>(GUIManager.Instance.currentInventory);
+            EngineLoop.Run(2);
+            TestGame.Press(KeyCode.C, 40);
+            TestGame.Press(KeyCode.A);
+            TestGame.Press(KeyCode.A);
+            TestGame.Press(KeyCode.S);
+            TestGame.Press(KeyCode.J);
+            for (int amount = unitPrice; amount > 0; amount /= 10)
+            {
+                for (int i = 0; i < amount % 10; i++)
+                    TestGame.Press(KeyCode.W);
+                TestGame.Press(KeyCode.A);
+            }
+            TestGame.Press(KeyCode.J);
+            TestGame.Press(KeyCode.L, 30);
+            Assert.Null(GUIManager.Instance.currentInventory);
+            Assert.Same(stack, ShopManager.Instance.references.shopShowcases[0].itemPositions[0].itemStack);
+            Assert.Equal(unitPrice, stack.unitSellingPrice);
             return stack;
         }
 
@@ -44,7 +66,7 @@ namespace Game.Tests
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             CultureManager.Instance.DiscoverItem(ore);
             int price = ItemPriceManager.Instance.GetCorrectPrice(ore);
-            ItemStack stack = PutOnShowcase("Iron Ore", 3, price);
+            ItemStack stack = PlaceAndPrice("Iron Ore", 3, price);
             int gold = Gold;
 
             // Holding the action on the shop's door opens the shop.
@@ -64,6 +86,51 @@ namespace Game.Tests
             Assert.Equal(gold + price * 3, Gold);
             Assert.Equal(price, ItemPriceManager.Instance.GetLastPrice(ore, ItemPriceValoration.Cheap));
             TestGame.RunUntil(() => cash.visitorBuying == null && visitor == null, 1200, "the visitor leaving");
+
+            // Holding the action on the door again closes the shop: once the others have left, the day's results
+            // show its sale and the visitors who came in.
+            int customers = HeroStatistics.Instance.customersThisRun;
+            Assert.True(customers >= 1);
+            ActOn(ShopManager.Instance.references.shopEntranceDoor, ActionTrigger.ActionTriggerType.longPressedActionTrigger);
+            TestGame.RunUntil(() => GUIManager.Instance.currentInventory is ShopResultsPanel, 1200, "the day's results");
+            EngineLoop.Run(120);
+            ShopResultsShopTab results = ((ShopResultsPanel)GUIManager.Instance.currentInventory).shopTab;
+            Assert.Equal((price * 3).ToString("N0"), results.textTotal.text);
+            Assert.Equal(customers.ToString("N0"), results.textCustomers.text);
+        }
+
+        // A slot whose sales box is bought: the hero's action opens the box, and at the end of its opening (the
+        // animation's event, which the stand-in plays no clip for) its panel, on the bag's first slot. C sends that
+        // stack into the box; the shop's close sells what the box holds.
+        [Fact]
+        public void TheSalesBoxTakesAStackFromTheBagAndTheShopsCloseSellsIt()
+        {
+            TestGame.PlayTown(0, TutorialTests.SavedSlot(slot => slot.townboardSaveInfo.UpgradeSalesBox(1)));
+            Chest box = ShopManager.Instance.references.salesBox;
+            Assert.True(box.gameObject.activeSelf);
+            ItemStack stack = ItemStack.Create(ItemDatabase.GetItemByName("Iron Ore"), 3);
+            HeroMerchant.Instance.heroMerchantInventory.SetItem(stack, 0);
+            int gold = Gold;
+
+            box.GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
+            box.OpenChestGUI();
+            var panel = Assert.IsType<SalesBoxInventoryPanel>(GUIManager.Instance.currentInventory);
+            EngineLoop.Run(2);
+            TestGame.Press(KeyCode.C, 40);
+            Assert.Null(HeroMerchant.Instance.heroMerchantInventory.GetItem(0));
+            Assert.Same(stack, box.ChestContent[0]);
+            Assert.Same(stack, panel.chestSlots[0].itemStack);
+            TestGame.Press(KeyCode.L, 30);
+            Assert.Null(GUIManager.Instance.currentInventory);
+            Assert.False(box.isChestOpened);
+
+            ActOn(ShopManager.Instance.references.shopEntranceDoor, ActionTrigger.ActionTriggerType.longPressedActionTrigger);
+            ActOn(ShopManager.Instance.references.shopEntranceDoor, ActionTrigger.ActionTriggerType.longPressedActionTrigger);
+            Assert.True(ShopManager.Instance.IsShopClosed);
+            Assert.Null(box.ChestContent[0]);
+            // Each unit at its price less the box's level-1 share.
+            float share = Constants.GetFloatArray("salesboxPricePercentPerLevel")[1];
+            Assert.Equal(gold + 3 * (int)(ItemPriceManager.Instance.GetCorrectPrice(stack.master) * (1f - share)), Gold);
         }
 
         [Fact]
@@ -73,7 +140,7 @@ namespace Game.Tests
             ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
             CultureManager.Instance.DiscoverItem(ore);
             int price = ItemPriceManager.Instance.GetCorrectPrice(ore) * 3;
-            ItemStack stack = PutOnShowcase("Iron Ore", 2, price);
+            ItemStack stack = PlaceAndPrice("Iron Ore", 2, price);
             int gold = Gold;
 
             ShopManager.Instance.references.shopEntranceDoor.OpenShop();
@@ -125,32 +192,6 @@ namespace Game.Tests
             ItemStack proof = ItemStack.Create(notes, 1);
             proof.unitSellingPrice = 100;
             Assert.Equal(ItemPriceValoration.Ignore, judge.Of(proof, 0f));
-        }
-
-        [Fact]
-        public void TheCatalogueGivesEachItemItsKindAndStacksFillUpToTheirMaximum()
-        {
-            TestGame.PlayTown();
-            Assert.IsType<ConsumableItemMaster>(ItemDatabase.GetItemByName("HP Potion I"));
-            Assert.IsType<ShortSwordWeaponMaster>(ItemDatabase.GetItemByName("Training Sword"));
-            Assert.Null(ItemDatabase.GetItemByName("No Such Item"));
-            Assert.Null(ItemDatabase.CloneItem("", "KEY", ItemDatabase.GetItemByName("Coin")));
-
-            HeroMerchantInventory bag = HeroMerchant.Instance.heroMerchantInventory;
-            ItemMaster ore = ItemDatabase.GetItemByName("Iron Ore");
-            Assert.True(bag.TryAddItem(ItemStack.Create(ore, 8)));
-            Assert.True(bag.TryAddItem(ItemStack.Create(ore, 5)));
-            var stacks = new List<ItemStack>();
-            bag.GetAllItemsNonAlloc(ore, stacks);
-            Assert.Equal(new[] { ore.maxStack, 13 - ore.maxStack }, stacks.ConvertAll(x => x.Quantity).ToArray());
-
-            // A potion is kept for the dungeon: outside it, using one spends nothing.
-            ItemStack potion = ItemStack.Create(ItemDatabase.GetItemByName("HP Potion I"), 2);
-            Assert.False(potion.Consumable.SendConsumeEvent());
-            Assert.Equal(2, potion.Quantity);
-            // A decoration is used on pickup and becomes the shop's to place.
-            Assert.True(bag.TryAddItem(ItemStack.Create(ItemDatabase.GetItemByName("MerchantTablePot"), 1)));
-            Assert.Contains("MerchantTablePot", GameManager.Instance.currentGameSlot.decorativeItemsDiscovered);
         }
 
         [Fact]

@@ -107,7 +107,7 @@ namespace Game.Tests
             int packs = room.enemiesSpawnPacks.Count;
 
             PaintObstacle(editor, DungeonRoomInfo.DungeonTile.Rocks, 3, 2);
-            PaintEnemy(editor, "GolemTangle", 2, 8);
+            PaintEnemy(editor, "Tangle", 2, 8);
             // Shift and a click pick the enemy up; it goes down where the mouse button is let go.
             Hold(KeyCode.LeftShift, true);
             editor.OnClickInsideTileView();
@@ -130,7 +130,7 @@ namespace Game.Tests
             room = Room(editor, "Golem_Open").roomInfo;
             Assert.Equal(DungeonRoomInfo.DungeonTile.Rocks, room.obstaclesSpawnPacks[0].spawns.Single(x => x.index == 3 + 2 * 20).tile);
             Assert.Equal(layout.Skip(1).Concat(new[] { 6 + 7 * 20 }).OrderBy(x => x), Indexes(room.enemiesSpawnPacks[0]));
-            Assert.Equal("GolemTangle", room.enemiesSpawnPacks[0].spawns.Single(x => x.index == 6 + 7 * 20).enemy.name);
+            Assert.Equal("Tangle", room.enemiesSpawnPacks[0].spawns.Single(x => x.index == 6 + 7 * 20).enemy.name);
             Assert.Equal(packs, room.enemiesSpawnPacks.Count);
             DungeonRoomInfo.PrefabSpawn rock = room.prefabSpawnPacks.Single();
             Assert.Equal("GolemRock", rock.prefab.name);
@@ -200,7 +200,7 @@ namespace Game.Tests
             Assert.Equal(names[0], editor.inputRoomName.text);
             var enemies = editor.enemiesHolder.GetChild(0).GetComponentsInChildren<RoomEditorEnemyButton>().Select(x => x.enemyName).ToList();
             Assert.Contains("ForestSlime", enemies);
-            Assert.DoesNotContain("GolemSlime", enemies);
+            Assert.DoesNotContain("Slime", enemies);
 
             // Up from the first room goes round to the last.
             Hold(KeyCode.UpArrow, true);
@@ -221,7 +221,7 @@ namespace Game.Tests
             editor.AddPack();
             editor.packSlider.value = packs;
             editor.OnPackChanged();
-            PaintEnemy(editor, "GolemSlime", 0, 0);
+            PaintEnemy(editor, "Slime", 0, 0);
             // A drag that stays on its tile paints it once.
             editor.OnDragInsideTileView();
             Assert.Equal(new[] { 0 }, Indexes(room.enemiesSpawnPacks[packs]));
@@ -248,7 +248,7 @@ namespace Game.Tests
             Assert.Empty(room.enemiesSpawnPacks);
             editor.AddPack();
             PaintObstacle(editor, DungeonRoomInfo.DungeonTile.Rocks, 1, 2);
-            PaintEnemy(editor, "GolemSlime", 0, 0);
+            PaintEnemy(editor, "Slime", 0, 0);
             Vector2 rock = PlacePrefab(editor, "GolemRock", new Vector3(-100, 50)).info.position;
 
             editor.FlipX();
@@ -314,10 +314,16 @@ namespace Game.Tests
         }
 
         // As the start's --slot 0 --debug: the hero in the town of a developer's game.
-        static MoonlighterConsoleDebugPanel PlayTownDebugging()
+        internal static MoonlighterConsoleDebugPanel PlayTownDebugging()
         {
             TestGame.PlayTown(debug: true);
             return GUIManager.Instance.GetComponentInChildren<MoonlighterConsoleDebugPanel>(true);
+        }
+
+        internal static void Keys(params KeyCode[] keys)
+        {
+            foreach (KeyCode key in keys)
+                TestGame.Press(key);
         }
 
         [Fact]
@@ -342,14 +348,22 @@ namespace Game.Tests
             Assert.True(InputActionsManager.Instance.actions.Enabled);
         }
 
+        const KeyCode Up = KeyCode.UpArrow, Down = KeyCode.DownArrow, Right = KeyCode.RightArrow, Submit = KeyCode.Return;
+
         [Fact]
         public void TheConsolesShopSelectorUpgradesTheShopAndTheTownToThatLevel()
         {
             MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
-            TestGame.Press(KeyCode.BackQuote);
+            // Up from the item grid's first button: its page, the trailers, the shop's level, whose list submit shows.
+            Keys(KeyCode.BackQuote, Up, Up, Up, Submit);
+            Assert.NotNull(panel.shopSelector.transform.Find("Dropdown List"));
+            // Escape hides the list and leaves the console open.
+            TestGame.Press(KeyCode.Escape);
+            Assert.Null(panel.shopSelector.transform.Find("Dropdown List"));
+            Assert.True(panel.gameObject.activeSelf);
 
             // "ShopLvl3" is the third level above the first, 2; the selector goes back to its placeholder.
-            panel.shopSelector.value = 3;
+            Keys(Submit, Down, Down, Down, Submit);
             Assert.Equal(0, panel.shopSelector.value);
             GameSlot slot = GameManager.Instance.currentGameSlot;
             Assert.StartsWith("Shop_Lvl2", ShopManager.Instance.references.name);
@@ -359,40 +373,32 @@ namespace Game.Tests
             Assert.Equal(new[] { 2, 2, 0, 0 }, slot.maxDungeonLevelVisited.Take(4));
         }
 
-        [Fact]
-        public void EachPageOfTheConsolesEnemySpawnerNamesItsButtonsAfterThatPagesEnemies()
-        {
-            MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
-            TestGame.Press(KeyCode.BackQuote);
-
-            // Tesla's page: ten enemies on a grid of twelve buttons.
-            panel.enemySpawnerPageSelector.value = 3;
-            Assert.Equal(new[] { "DeathGenerator", "ElectricPost", "ElectromagneticBall", "GraafGenerator", "Recharger",
-                "RepairDrone", "TechBabySlime", "TechSlime", "TechTurret", "TeslaTangle", "-", "-" },
-                panel.enemySpawnerButtons.Select(x => x.text.text));
-        }
+        // Down from the item grid's first button to the enemy spawner's page: its Forest page, then that page's fifth
+        // enemy (the grid's second row), the forest slime.
+        static readonly KeyCode[] ForestSlime = { Down, Down, Down, Down, Submit, Down, Submit, Down, Down, Submit };
 
         [Fact]
-        public void TheConsoleTakesTheHeroToADungeonAndSpawnsTheChosenEnemyInHisRoomThere()
+        public void TheConsoleTakesTheHeroToADungeonOfTheChosenCultureAndSpawnsTheChosenEnemyInHisRoomThere()
         {
             MoonlighterConsoleDebugPanel panel = PlayTownDebugging();
-            TestGame.Press(KeyCode.BackQuote);
             // No enemy comes out of the spawner in the town.
-            panel.enemySpawnerPageSelector.value = 1;
-            panel.enemySpawnerButtons[4].button.onClick.Invoke();
-            EngineLoop.Step();
+            TestGame.Press(KeyCode.BackQuote);
+            Keys(ForestSlime);
+            Assert.Equal(new[] { "BladeTreeSprout", "ForestBabySlime", "ForestLandscaper", "ForestSeeder", "ForestSlime", "ForestTangle",
+                "FruitTurret", "SpiningMushroom", "SporeBush", "VenomousTangle", "WindTreeSprout", "-" }, panel.enemySpawnerButtons.Select(x => x.text.text));
             Assert.Null(UnityEngine.Object.FindObjectOfType<Enemy>());
 
-            // "Golem" in the teleport list: the dropdown goes back to its placeholder and the hero to the dungeon.
-            panel.teleportToSelector.value = 1;
+            // "Forest" in the teleport list, right of the shop's level: the dropdown goes back to its placeholder and
+            // the hero to the dungeon.
+            Keys(KeyCode.Escape, KeyCode.BackQuote, Up, Up, Up, Right, Right, Submit, Down, Down, Submit);
             Assert.Equal(0, panel.teleportToSelector.value);
             TestGame.WaitForFloor();
-            Assert.Equal(ItemMaster.Culture.Golem, DungeonManager.Instance.culture);
+            Assert.Equal(ItemMaster.Culture.Forest, DungeonManager.Instance.culture);
 
-            // The Forest page's fifth enemy, the forest slime, in the hero's room.
             DungeonRoom room = DungeonManager.Instance.currentDungeonRoom;
             Enemy[] before = room.GetComponentsInChildren<Enemy>();
-            panel.enemySpawnerButtons[4].button.onClick.Invoke();
+            Keys(KeyCode.Escape, KeyCode.BackQuote);
+            Keys(ForestSlime);
             Enemy slime = room.GetComponentsInChildren<Enemy>().Except(before).Single();
             Assert.StartsWith("ForestSlime", slime.name);
             Assert.Equal(room.transform.position, slime.transform.position);

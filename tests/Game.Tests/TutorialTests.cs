@@ -31,7 +31,7 @@ namespace Game.Tests
         }
 
         // A data folder whose slot 0 is a new game changed by hand, saved from the main menu.
-        static string SavedSlot(System.Action<GameSlot> change)
+        internal static string SavedSlot(System.Action<GameSlot> change)
         {
             string folder = TestGame.Start();
             TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
@@ -123,16 +123,15 @@ namespace Game.Tests
             Assert.True(Steamworks.SteamUserStats.GetAchievement("FINISH_GAME", out finished) && finished);
         }
 
-        // A trailer shot played from the console (--debug) in the town.
+        // A trailer shot played by its button in the console (--debug) in the town: up from the item grid's first
+        // button, past its page, to the trailers' row.
         static T PlayTrailer<T>(int index) where T : Component
         {
-            global::Start.Program.Setup(TestGame.NewFolder(), 0, null, true);
-            WaitForTown();
-            TestGame.Press(KeyCode.BackQuote, 3);
-            MoonlighterConsoleDebugPanel panel = GUIManager.Instance.GetComponentInChildren<MoonlighterConsoleDebugPanel>(true);
-            Assert.True(panel.gameObject.activeSelf);
-            panel.PlayTrailerScene(index);
-            EngineLoop.Run(2);
+            MoonlighterConsoleDebugPanel panel = ToolsTests.PlayTownDebugging();
+            ToolsTests.Keys(KeyCode.BackQuote, KeyCode.UpArrow, KeyCode.UpArrow);
+            for (int i = 1; i < index; i++)
+                TestGame.Press(KeyCode.RightArrow);
+            TestGame.Press(KeyCode.Return);
             Assert.False(panel.gameObject.activeSelf);
             Assert.False(HeroMerchant.Instance.heroMerchantController.canMove);
             return Object.FindObjectOfType<T>();
@@ -336,7 +335,7 @@ namespace Game.Tests
             // The last room shuts, fills his bag, and there he falls.
             Assert.True(NextRoom().isLocked);
             Assert.Contains(hero.heroMerchantInventory.slots, s => s.item != null && s.item.master.tier == ItemMaster.Tier.Tier5);
-            hero.DealDamageToPlayer(100000f, "GolemSlime");
+            hero.DealDamageToPlayer(100000f, "Slime");
             hero.OnWillDeathAnimationEnded();
             Assert.Null(GUIManager.Instance.currentInventory);
 
@@ -463,7 +462,6 @@ namespace Game.Tests
             Input.HoldKey(KeyCode.L, false);
             hero.GetComponent<SMAnimatorHandler>().InternalStateExit(Animator.StringToHash("UsePendant"));
             EngineLoop.Run(2);
-            ((DungeonResultsPanel)GUIManager.Instance.CurrentInventory).animator.Play("Open");
             TestGame.Press(KeyCode.Backspace, 10);
             TestGame.RunUntil(() => GameManager.Instance.IsTownSceneLoaded() && Object.FindObjectOfType<TutorialManager>() == null, 900, "the town");
             Assert.Equal(TutorialTypes.Definitive, GameManager.Instance.currentGameSlot.playedTutorial);
