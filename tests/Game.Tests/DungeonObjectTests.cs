@@ -33,10 +33,14 @@ namespace Game.Tests
             return door.destinationRoom;
         }
 
+        // Some are invincible until their moves open them up (a golem's head): that is cleared first.
         static void DefeatEnemies(DungeonRoom room)
         {
             foreach (Enemy enemy in new List<Enemy>(room.roomEnemies))
+            {
+                enemy.enemyStats.Invencible = false;
                 enemy.enemyStats.CurrentHealth = 0;
+            }
             Assert.True(room.isRoomCleared);
         }
 
