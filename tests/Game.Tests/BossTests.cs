@@ -185,16 +185,17 @@ namespace Game.Tests
             AssertRewarded(room, ItemMaster.Culture.Tech);
         }
 
-        // Gizmo's wake ends in his talk, the first time; A goes through it.
+        // Gizmo's wake ends in his talk, the first time; A goes through it, and its end gives the panels back (the
+        // pause is allowed from the wake on).
         static void TalkToGizmo(GizmoBoss gizmo)
         {
             gizmo.OnEndedBossStartAnimation();
-            for (int i = 0; i < 40 && !GUIManager.Instance.canOpenPause; i++)
+            for (int i = 0; i < 40 && !GUIManager.Instance.canOpenPanels; i++)
             {
                 Input.PressKey(KeyCode.J);
                 EngineLoop.Run(3);
             }
-            Assert.True(GUIManager.Instance.canOpenPause);
+            Assert.True(GUIManager.Instance.canOpenPanels);
         }
 
         [Fact]
