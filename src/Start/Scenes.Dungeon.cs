@@ -439,6 +439,8 @@ namespace Start
             // What broken boxes may leave.
             manager.breakableObjectNames = new List<string> { "Coin", "Slime Jelly", "HP Potion I" };
             manager.breakableObjectProbs = new List<float> { 0.5f, 0.35f, 0.15f };
+            // The one who comes for a hero who stays too long, and whom an emptied wanderer's nest calls.
+            manager.wandererPrefab = Resources.Load<GameObject>("Enemies/Unknown/Wanderer");
             managerObject.SetActive(true);
 
             GameObject polyNav = new GameObject("PolyNav");
