@@ -40,11 +40,6 @@ namespace DG.Tweening
             return TweenManager.Add(new ValueTweener<Vector2>(getter, setter, endValue, duration, ValueOps.Vector2));
         }
 
-        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
-        {
-            return TweenManager.Add(new ValueTweener<Vector3>(getter, setter, endValue, duration, ValueOps.Vector3));
-        }
-
         public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
         {
             return TweenManager.Add(new ValueTweener<Color>(getter, setter, endValue, duration, ValueOps.Color));

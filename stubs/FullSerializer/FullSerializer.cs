@@ -136,23 +136,12 @@ namespace FullSerializer
 
         public bool Failed { get { return _failed; } }
         public bool Succeeded { get { return !_failed; } }
-        public bool HasWarnings { get { return _messages != null && _messages.Count > 0; } }
         public IEnumerable<string> RawMessages { get { return _messages ?? new List<string>(); } }
         public string FormattedMessages { get { return string.Join(",\n", RawMessages.ToArray()); } }
 
-        public Exception AsException
-        {
-            get
-            {
-                if (!Failed && !HasWarnings)
-                    throw new Exception("Only a failed result can be converted to an exception");
-                return new Exception(FormattedMessages);
-            }
-        }
-
         public fsResult AssertSuccess()
         {
-            if (Failed) throw AsException;
+            if (Failed) throw new Exception(FormattedMessages);
             return this;
         }
     }

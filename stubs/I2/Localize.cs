@@ -31,12 +31,6 @@ namespace I2.Loc
             set { SetTerm(value); }
         }
 
-        public string SecondaryTerm
-        {
-            get { return mTermSecondary; }
-            set { SetTerm(null, value); }
-        }
-
         void OnEnable()
         {
             OnLocalize();

@@ -24,7 +24,6 @@ namespace Steamworks
         public static readonly AppId_t Invalid = new AppId_t(0);
         public uint m_AppId;
         public AppId_t(uint value) { m_AppId = value; }
-        public static explicit operator uint(AppId_t that) { return that.m_AppId; }
         public static bool operator ==(AppId_t a, AppId_t b) { return a.m_AppId == b.m_AppId; }
         public static bool operator !=(AppId_t a, AppId_t b) { return !(a == b); }
         public bool Equals(AppId_t other) { return m_AppId == other.m_AppId; }
@@ -171,12 +170,6 @@ namespace Steamworks
             return callback;
         }
 
-        public void Unregister()
-        {
-            List<Delegate> list;
-            if (SteamAPI.s_Callbacks.TryGetValue(typeof(T), out list))
-                list.Remove(m_Func);
-        }
     }
 
     internal interface ICallResult
@@ -206,8 +199,6 @@ namespace Steamworks
                 m_Func = func;
             m_hAPICall = hAPICall;
         }
-
-        public bool IsActive() { return m_hAPICall != SteamAPICall_t.Invalid; }
 
         void ICallResult.TryDispatch(SteamAPICall_t handle, object result)
         {
@@ -316,20 +307,10 @@ namespace Steamworks
             return true;
         }
 
-        public static bool SetStat(string pchName, int nData) { return SetStat(pchName, (float)nData); }
-
         public static bool GetStat(string pchName, out float pData)
         {
             Load();
             return s_Stats.TryGetValue(pchName ?? string.Empty, out pData);
-        }
-
-        public static bool GetStat(string pchName, out int pData)
-        {
-            float value;
-            bool found = GetStat(pchName, out value);
-            pData = (int)value;
-            return found;
         }
 
         public static bool SetAchievement(string pchName)

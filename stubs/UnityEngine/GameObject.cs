@@ -77,15 +77,7 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (var c in components) if (c.GetType().Name == type && !c.destroyed) return c;
-            return null;
-        }
-
         public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Select(c => (T)(object)c).ToArray(); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-        public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
 
         IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
         {
@@ -107,28 +99,14 @@ namespace UnityEngine
             foreach (var go in SelfAndDescendants(includeInactive || isAsset)) { var c = go.GetComponent<T>(); if (c != null) return c; }
             return default(T);
         }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            foreach (var go in SelfAndDescendants(includeInactive || isAsset)) { var c = go.GetComponent(type); if (c != null) return c; }
-            return null;
-        }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return SelfAndDescendants(includeInactive || isAsset).SelectMany(go => go.GetComponents<T>()).ToArray(); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return SelfAndDescendants(includeInactive || isAsset).SelectMany(go => go.GetComponents(type)).ToArray(); }
         public T GetComponentInParent<T>()
         {
             foreach (var go in SelfAndAncestors(isAsset)) { var c = go.GetComponent<T>(); if (c != null) return c; }
             return default(T);
         }
-        public Component GetComponentInParent(Type type)
-        {
-            foreach (var go in SelfAndAncestors(isAsset)) { var c = go.GetComponent(type); if (c != null) return c; }
-            return null;
-        }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -153,7 +131,6 @@ namespace UnityEngine
             return World.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return World.LiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return World.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
     }

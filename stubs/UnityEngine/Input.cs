@@ -17,14 +17,10 @@ namespace UnityEngine
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
-        public static bool mousePresent { get { return false; } }
-        public static int touchCount { get { return 0; } }
 
         // The key goes down at the start of the next frame, and up one frame later.
         public static void PressKey(KeyCode key) { toPress.Add(key); }
         public static void HoldKey(KeyCode key, bool isDown) { if (isDown) toHold.Add(key); else toRelease.Add(key); }
-        public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
         static readonly HashSet<KeyCode> pressedOnce = new HashSet<KeyCode>();
 
@@ -71,16 +67,11 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
         public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
         public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
         public static float GetAxisRaw(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
-        public static string[] GetJoystickNames() { return new string[0]; }
-        public static void ResetInputAxes() { axes.Clear(); }
     }
 }

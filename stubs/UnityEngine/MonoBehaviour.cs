@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; }
 
         public static void print(object message) { Debug.Log(message); }
 
@@ -22,10 +21,8 @@ namespace UnityEngine
             return Scheduler.Start(this, routine, methodName);
         }
 
-        public void StopCoroutine(IEnumerator routine) { Scheduler.Stop(this, c => c.root == routine); }
         public void StopCoroutine(Coroutine routine) { Scheduler.Stop(this, c => c == routine); }
         public void StopCoroutine(string methodName) { Scheduler.Stop(this, c => c.methodName == methodName); }
-        public void StopAllCoroutines() { Scheduler.Stop(this, c => true); }
 
         public void Invoke(string methodName, float time) { Scheduler.AddInvoke(this, methodName, time, -1f); }
 
@@ -36,7 +33,6 @@ namespace UnityEngine
 
         public void CancelInvoke() { Scheduler.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Scheduler.IsInvoking(this, null); }
         public bool IsInvoking(string methodName) { return Scheduler.IsInvoking(this, methodName); }
     }
 
@@ -96,20 +92,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         bool allow = true;
@@ -117,19 +99,11 @@ namespace UnityEngine
         internal Action onAllowed;
 
         public bool isDone { get { return finished; } }
-        public float progress { get { return finished ? 1f : 0.9f; } }
-        public int priority { get; set; }
 
         public bool allowSceneActivation
         {
             get { return allow; }
             set { allow = value; if (value && onAllowed != null) { var a = onAllowed; onAllowed = null; a(); } }
-        }
-
-        public event Action<AsyncOperation> completed
-        {
-            add { if (finished) value(this); else completedHandlers += value; }
-            remove { completedHandlers -= value; }
         }
 
         Action<AsyncOperation> completedHandlers;

@@ -80,15 +80,9 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, null, false, position, rotation); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false, position, rotation); }
         public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, parent, false, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, null, false, position, rotation); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Instantiate(original, parent, false, position, rotation); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return (T)World.FindObjectsOfType(typeof(T), includeInactive, true).Find(x => true); }
         public static Object FindObjectOfType(Type type) { var all = World.FindObjectsOfType(type, false, true); return all.Count > 0 ? all[0] : null; }
         public static T[] FindObjectsOfType<T>() where T : Object { return World.FindObjectsOfType(typeof(T), false, false).ConvertAll(o => (T)o).ToArray(); }
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object { return World.FindObjectsOfType(typeof(T), includeInactive, false).ConvertAll(o => (T)o).ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return World.FindObjectsOfType(type, false, false).ToArray(); }
     }
 }

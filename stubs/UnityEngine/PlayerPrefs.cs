@@ -27,23 +27,7 @@ namespace UnityEngine
             }
         }
 
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
-
-        public static void SetInt(string key, int value) { Values[key] = (long)value; Save(); }
-        public static void SetFloat(string key, float value) { Values[key] = (double)value; Save(); }
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            object v; return Values.TryGetValue(key, out v) && v is long ? (int)(long)v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object v; return Values.TryGetValue(key, out v) && v is double ? (float)(double)v : defaultValue;
-        }
 
         public static string GetString(string key, string defaultValue = "")
         {

@@ -18,7 +18,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes) { data = bytes; }
 
         public string text { get { return System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); } }
-        public byte[] bytes { get { return data; } }
         public override string ToString() { return text; }
     }
 
@@ -83,7 +82,6 @@ namespace UnityEngine
         }
 
         public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
 
         static Object Fit(Object asset, Type type)
         {

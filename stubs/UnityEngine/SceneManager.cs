@@ -18,10 +18,7 @@ namespace UnityEngine.SceneManagement
 
         public int handle { get { return data == null ? 0 : data.handle; } }
         public string name { get { return data == null ? null : data.name; } }
-        public string path { get { return data == null ? "" : "Assets/Scenes/" + data.name + ".unity"; } }
         public bool isLoaded { get { return data != null && data.isLoaded; } }
-
-        public bool IsValid() { return data != null; }
 
         internal SceneData Data { get { return data; } }
 
@@ -75,8 +72,6 @@ namespace UnityEngine.SceneManagement
             if (!Known(sceneName)) return;
             pending.Add(() => Load(sceneName, mode));
         }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {

@@ -24,14 +24,5 @@ namespace UnityEngine
             Messages.Call(so, "OnEnable", null, false);
         }
 
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                var t = asm.GetType(className);
-                if (t != null) return CreateInstance(t);
-            }
-            return null;
-        }
     }
 }

@@ -13,9 +13,6 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float fixedTime { get { return time; } }
-        public static float fixedUnscaledDeltaTime { get { return FrameLength; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float maximumDeltaTime { get; set; }
         public static int frameCount { get; internal set; }
 

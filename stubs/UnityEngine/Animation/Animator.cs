@@ -150,9 +150,7 @@ namespace UnityEngine
 
         // A trigger stays set until a transition would consume it; with no transitions, until reset.
         public void SetTrigger(string name) { Set(name, AnimatorControllerParameterType.Trigger, true); }
-        public void SetTrigger(int id) { SetTrigger(NameOf(id)); }
         public void ResetTrigger(string name) { Set(name, AnimatorControllerParameterType.Trigger, false); }
-        public void ResetTrigger(int id) { ResetTrigger(NameOf(id)); }
 
         public bool IsInTransition(int layerIndex) { return false; }
 
@@ -194,8 +192,6 @@ namespace UnityEngine
         }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { Enter(stateName, layer, normalizedTime); }
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { Enter(NameOf(stateNameHash), layer, normalizedTime); }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTime = 0f) { Enter(stateName, layer, normalizedTime); }
         public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTime = 0f) { Enter(NameOf(stateHashName), layer, normalizedTime); }
 
         private void Enter(string stateName, int layer, float normalizedTime)

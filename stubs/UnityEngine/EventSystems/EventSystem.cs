@@ -47,8 +47,6 @@ namespace UnityEngine.EventSystems
 
         public bool alreadySelecting { get; private set; }
 
-        public BaseInputModule currentInputModule { get { return m_CurrentInputModule; } }
-
         public void SetSelectedGameObject(GameObject selected)
         {
             SetSelectedGameObject(selected, new BaseEventData(this));

@@ -31,11 +31,6 @@ namespace UnityEngine
         public AssetBundle assetBundle { get; internal set; }
     }
 
-    public class AssetBundleRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
-    }
-
     // A download finished at once: a file:// URL reads the file, any other URL fails to connect.
     public class WWW : CustomYieldInstruction
     {
@@ -51,7 +46,6 @@ namespace UnityEngine
         public string url { get; private set; }
         public string error { get; private set; }
         public byte[] bytes { get; private set; }
-        public bool isDone { get { return true; } }
         public override bool keepWaiting { get { return false; } }
 
         // The data is no asset bundle that this stand-in can read.

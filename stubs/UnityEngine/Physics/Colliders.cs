@@ -93,21 +93,14 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider;
-        public Collider2D otherCollider;
-        public Rigidbody2D rigidbody;
-        public Vector2 relativeVelocity;
         public ContactPoint2D[] contacts = new ContactPoint2D[0];
 
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public struct ContactPoint2D
     {
-        public Vector2 point;
         public Vector2 normal;
-        public Collider2D collider;
-        public Collider2D otherCollider;
     }
 
     public class PhysicsMaterial2D : Object

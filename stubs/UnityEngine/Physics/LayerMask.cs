@@ -24,11 +24,6 @@ namespace UnityEngine
             return System.Array.IndexOf(Names, layerName);
         }
 
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < Names.Length ? Names[layer] : "";
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

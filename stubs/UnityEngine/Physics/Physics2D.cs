@@ -6,15 +6,10 @@ namespace UnityEngine
     {
         public Vector2 point;
         public Vector2 normal;
-        public float distance;
-        public float fraction;
         public Collider2D collider;
 
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody2D rigidbody { get { return collider != null ? collider.GetComponent<Rigidbody2D>() : null; } }
 
-        // As in the engine, a hit converts to true only when it hit a collider.
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public static class Physics2D
@@ -61,6 +56,5 @@ namespace UnityEngine
             IgnoredLayers[layer2, layer1] = ignore;
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return IgnoredLayers[layer1, layer2]; }
     }
 }

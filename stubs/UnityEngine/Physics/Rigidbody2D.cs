@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public float mass = 1f;
         public float drag;
-        public float angularDrag = 0.05f;
-        public float gravityScale = 1f;
         public float angularVelocity;
         public RigidbodyType2D bodyType;
         public RigidbodyConstraints2D constraints;

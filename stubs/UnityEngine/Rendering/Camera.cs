@@ -9,9 +9,7 @@ namespace UnityEngine
     {
         private readonly List<KeyValuePair<Rendering.CameraEvent, Rendering.CommandBuffer>> m_Buffers = new List<KeyValuePair<Rendering.CameraEvent, Rendering.CommandBuffer>>();
 
-        public bool orthographic = true;
         public float orthographicSize = 5f;
-        public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
 
         // The first enabled camera tagged MainCamera.
         public static Camera main
@@ -118,8 +116,6 @@ namespace UnityEngine.Rendering
     public class CommandBuffer
     {
         private readonly List<Renderer> m_Renderers = new List<Renderer>();
-
-        public string name = "";
 
         public void Clear() { m_Renderers.Clear(); }
 

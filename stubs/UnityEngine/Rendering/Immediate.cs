@@ -70,7 +70,6 @@ namespace UnityEngine
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
         public static void DragWindow(Rect position) { }
         public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
     }
 
     public static class GUILayout

@@ -71,8 +71,6 @@ namespace UnityEngine
     {
         private Mesh m_Mesh;
 
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
-
         // The engine makes a mesh on first read when there is none.
         public Mesh mesh
         {

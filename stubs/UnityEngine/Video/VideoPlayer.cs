@@ -17,7 +17,6 @@ namespace UnityEngine.Video
         public bool isLooping;
 
         public Texture texture { get { return null; } }
-        public bool isPlaying { get { return m_Stage != 0; } }
 
         public void Play() { if (m_Stage == 0) m_Stage = 1; }
 
