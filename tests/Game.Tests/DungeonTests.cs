@@ -253,7 +253,6 @@ namespace Game.Tests
             Assert.Equal(1, HeroStatistics.Instance.bossChestsOpenedThisRun);
             // The end of its opening animation shows its panel; B closes it, and the portal home opens.
             chest.OpenChestGUI();
-            GUIManager.Instance.CurrentInventory.animator.Play("Open");
             EngineLoop.Run(2);
             Input.PressKey(KeyCode.L);
             EngineLoop.Run(30);

@@ -6,11 +6,10 @@ namespace Game.Tests
 {
     public class NotebookTests
     {
-        // The hero's inventory, then the right trigger (E) pages right through the book to the section asked for.
+        // The hero's inventory (I), then the right trigger (E) pages right through the book to the section asked for.
         internal static T OpenSection<T>() where T : SideInventoryPanelContainer
         {
-            GUIManager.Instance.GoToHeroInventoryPanel();
-            EngineLoop.Run(2);
+            TestGame.Press(KeyCode.I, 2);
             for (int i = 0; i < 4 && !(GUIManager.Instance.currentInventory is T); i++)
             {
                 Input.PressKey(KeyCode.E);
