@@ -14,19 +14,10 @@ namespace Game.Tests
         // Starts the game in the given data folder, as the program does, until the managers' GUI is up.
         static string StartIn(string folder)
         {
-            // A fresh process has no action sets yet: the one kept by a previous test is let go.
-            Object.DestroyImmediate(InputActionsManager.Instance);
             global::Start.Program.Setup(folder);
             TestGame.RunUntil(() => GUIManager.Instance != null && GUIManager.Instance.optionsPanel.Content != null, 3000, "the managers' GUI");
             EngineLoop.Run(30);
             return folder;
-        }
-
-        // As the start's --slot 0 in the given data folder: the town, where Escape pauses the game.
-        static string PlayTown(string folder)
-        {
-            Object.DestroyImmediate(InputActionsManager.Instance);
-            return TestGame.PlayTown(0, folder: folder);
         }
 
         // Escape opens the pause panel, whose first button takes the selection once it has opened; S moves down to
@@ -78,7 +69,7 @@ namespace Game.Tests
         [Fact]
         public void TextSpeedChangedInTheGameTabIsSavedAndReadBackAtTheNextStart()
         {
-            string folder = PlayTown(TestGame.NewFolder());
+            string folder = TestGame.PlayTown();
             OptionsPanel panel = OpenOptions();
             var game = Object.FindObjectOfType<OptionsGameTabContent>();
             Assert.Equal(game.dropdownLanguages.gameObject, EventSystem.current.currentSelectedGameObject);
@@ -105,7 +96,7 @@ namespace Game.Tests
             OptionsManager.LoadString(string.Empty);
             StartIn(folder);
             Assert.Equal(2, OptionsManager.Get("GAME", "TextSpeed", 1));
-            PlayTown(folder);
+            TestGame.PlayTown(0, folder);
             OpenOptions();
             Assert.Equal(2, Object.FindObjectOfType<OptionsGameTabContent>().dropdownTextSpeed.Index);
         }
@@ -113,7 +104,7 @@ namespace Game.Tests
         [Fact]
         public void ThePausePanelsMenuButtonAsksFirstAndGoesBackToTheMainMenuOnlyOnYes()
         {
-            PlayTown(TestGame.NewFolder());
+            TestGame.PlayTown();
             TestGame.Press(KeyCode.Escape, 60);
             TestGame.Press(KeyCode.S, 12);
             TestGame.Press(KeyCode.S, 12);
@@ -143,7 +134,7 @@ namespace Game.Tests
         [Fact]
         public void KeyReboundInTheControlsTabDrivesTheHerosActionAndSurvivesARestart()
         {
-            string folder = PlayTown(TestGame.NewFolder());
+            string folder = TestGame.PlayTown();
             OptionsControlTabContent controls = OpenKeyboardControls();
             HeroMerchantActions actions = InputActionsManager.Instance.actions;
             OptionsControlSelectable mainAttack = controls.keyboardSelectables.mainAttack;
@@ -176,7 +167,7 @@ namespace Game.Tests
         [Fact]
         public void KeyTakenFromAnotherActionGivesItTheReboundActionsOldKey()
         {
-            PlayTown(TestGame.NewFolder());
+            TestGame.PlayTown();
             OptionsControlTabContent controls = OpenKeyboardControls();
             HeroMerchantActions actions = InputActionsManager.Instance.actions;
 
@@ -192,7 +183,7 @@ namespace Game.Tests
         [Fact]
         public void ResetPutsTheDefaultKeysBack()
         {
-            PlayTown(TestGame.NewFolder());
+            TestGame.PlayTown();
             OptionsControlTabContent controls = OpenKeyboardControls();
             Rebind(controls.keyboardSelectables.roll, KeyCode.X);
             Assert.True(HasKey(InputActionsManager.Instance.actions.LeftTrigger, Key.X));
@@ -210,7 +201,7 @@ namespace Game.Tests
         [Fact]
         public void ListeningWithoutAKeyStopsAfterFourSecondsAndKeepsTheBinding()
         {
-            PlayTown(TestGame.NewFolder());
+            TestGame.PlayTown();
             OptionsControlTabContent controls = OpenKeyboardControls();
             PlayerAction attack = InputActionsManager.Instance.actions.Action1;
 
@@ -228,7 +219,7 @@ namespace Game.Tests
         [Fact]
         public void VSyncTurnedOffIsAppliedWhenTheOptionsAreReadAtTheNextStart()
         {
-            string folder = PlayTown(TestGame.NewFolder());
+            string folder = TestGame.PlayTown();
             OpenOptions();
             // C (the right bumper) shows the graphics tab; S twice goes from the resolution down to the VSync.
             TestGame.Press(KeyCode.C, 20);

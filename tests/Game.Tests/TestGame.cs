@@ -89,7 +89,8 @@ namespace Game.Tests
         // So are the handlers that a finished game's objects left on the game's static events (the hero skips
         // unsubscribing once the GameManager is gone): they would act in the next world, or fail before its own
         // handlers are called; so are the dialogs the shopkeepers share through static fields (kept for a program's
-        // whole run under the managers' canvas), and the tutorial's lock on the hero's weapon. The game's random draws
+        // whole run under the managers' canvas), the action sets (a program makes them once, with the bindings it
+        // reads at its start), and the tutorial's lock on the hero's weapon. The game's random draws
         // start from the same seed, so that each run of a test takes the same path.
         static TestGame()
         {
@@ -109,6 +110,7 @@ namespace Game.Tests
                 UnityEngine.Random.InitState(0);
                 TutorialScene1.isWeaponActive = true;
                 typeof(EvsaLin.Platforms.Platform).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                typeof(InputActionsManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 foreach (FieldInfo field in staticEvents) field.SetValue(null, null);
                 foreach (string field in new[] { "_dialog", "_optionsDialog", "_dialogResource", "_optionsResource" })
                     typeof(ShopkeeperInteractive).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
