@@ -33,9 +33,7 @@ namespace Game.Tests
         // A data folder whose slot 0 is a new game changed by hand, saved from the main menu.
         internal static string SavedSlot(System.Action<GameSlot> change)
         {
-            string folder = TestGame.Start();
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
-                && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == GameManager.MainMenuScene, 900, "the main menu");
+            string folder = TestGame.StartToMainMenu();
             GameManager.Instance.SelectGameSlot(0);
             change(GameManager.Instance.currentGameSlot);
             GameManager.Instance.SerializeGameSlot();
@@ -477,9 +475,7 @@ namespace Game.Tests
         // The options' game tab, from the main menu: its credits button.
         static CreditsPanel OpenCredits()
         {
-            TestGame.Start();
-            TestGame.RunUntil(() => GameManager.Instance != null && GameManager.Instance.NotLoadingScene
-                && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == GameManager.MainMenuScene, 900, "the main menu");
+            TestGame.StartToMainMenu();
             EngineLoop.Run(30);
             GUIManager.Instance.ShowOptionsPopUp();
             EngineLoop.Run(20);
