@@ -926,7 +926,7 @@ namespace Start
             GameObject shopObject = RectChild(content, "Shop").gameObject;
             shopObject.transform.localPosition = new Vector3(400f, 0f);
             var shop = shopObject.AddComponent<TownBoardShopPanel>();
-            shop.shopEntries = TownBoardEntries(shopObject, TownBoardShopPanel.TownBoardShopEntry.Type.Shop, 3);
+            shop.shopEntries = TownBoardEntries(shopObject, TownBoardShopPanel.TownBoardShopEntry.Type.Shop, 4);
             shop.salesBoxEntries = TownBoardEntries(shopObject, TownBoardShopPanel.TownBoardShopEntry.Type.SalesBox, 3);
             shop.cashMachineEntries = TownBoardEntries(shopObject, TownBoardShopPanel.TownBoardShopEntry.Type.CashMachine, 3);
             shop.bedEntries = TownBoardEntries(shopObject, TownBoardShopPanel.TownBoardShopEntry.Type.Bed, 3);

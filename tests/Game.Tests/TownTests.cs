@@ -265,12 +265,13 @@ namespace Game.Tests
             Assert.Equal(1000 - Constants.GetInt("townboardBlacksmithUnlockCost"), Gold);
         }
 
-        // The slot's progress: its Golem and Forest bosses beaten. Each beaten boss offers the shop's next level,
-        // whose worker builds it; the second level brings the banker to the staff page.
+        // The slot's progress: its four bosses beaten. Each beaten boss offers the shop's next level, whose worker
+        // builds it; the second level brings the banker to the staff page.
         [Fact]
         public void TheTownBoardOffersAShopLevelForEachBeatenBossAndTheBankerWithTheSecond()
         {
-            TestGame.PlayTown(0, TutorialTests.SavedSlot(slot => slot.culturesDefeated = 1 << (int)ItemMaster.Culture.Golem | 1 << (int)ItemMaster.Culture.Forest));
+            TestGame.PlayTown(0, TutorialTests.SavedSlot(slot => slot.culturesDefeated = 1 << (int)ItemMaster.Culture.Golem | 1 << (int)ItemMaster.Culture.Forest
+                | 1 << (int)ItemMaster.Culture.Desert | 1 << (int)ItemMaster.Culture.Tech));
             HeroMerchant.Instance.addGold(40000);
             WorkerCinematicActionable worker = Object.FindObjectOfType<TownCinematics>().worker;
             Assert.True(Board.gameObjectWarningSignal.activeSelf);
@@ -302,7 +303,6 @@ namespace Game.Tests
             TestGame.Press(KeyCode.D);
             BuyOnTheBoard();
             Assert.Equal(2, Slot.townboardSaveInfo.GetShopLevel());
-            Assert.False(Slot.townboardSaveInfo.IsShopAvailable(2));
             TestGame.RunUntil(() => worker.isActive, 1500, "the second level built");
 
             // The banker's entry, three to the right of the blacksmith's.
@@ -314,6 +314,23 @@ namespace Game.Tests
             BuyOnTheBoard();
             Assert.True(Slot.townboardSaveInfo.IsBankerUnlocked());
             Assert.Equal(40000 - spent - shopCosts[1] - Constants.GetInt("townboardBankerUnlockCost"), Gold);
+
+            // The third and fourth levels, the last: the shop opens at it and a visitor comes in.
+            TestGame.Press(KeyCode.L, 30);
+            HeroMerchant.Instance.addGold(shopCosts[2] + shopCosts[3]);
+            for (int level = 3; level <= 4; level++)
+            {
+                Talk(Board.stand);
+                ChooseOption(2);
+                Opened<TownBoardPanel>();
+                for (int i = 1; i < level; i++)
+                    TestGame.Press(KeyCode.D);
+                BuyOnTheBoard();
+                Assert.Equal(level, Slot.townboardSaveInfo.GetShopLevel());
+                TestGame.RunUntil(() => worker.isActive, 1500, "the level built");
+            }
+            ShopManager.Instance.references.shopEntranceDoor.OpenShop();
+            TestGame.RunUntil(() => Object.FindObjectOfType<VisitorMind>() != null, 3000, "a visitor");
         }
 
         [Fact]
