@@ -95,7 +95,10 @@ public static class DungeonGenerator
 
         manager.level = level;
         manager.culture = culture;
-        currentFloor = new DungeonSaveInfo { culture = culture, floor = level, seed = seed };
+        // A floor rebuilt from its record keeps the camp it was first made with, so that its rooms fall the same.
+        int[] visited = GameManager.Instance.currentGameSlot.maxDungeonLevelVisited;
+        bool camp = saved != null ? saved.camp : culture == ItemMaster.Culture.Golem && level > 0 && visited[(int)culture] < level;
+        currentFloor = new DungeonSaveInfo { culture = culture, floor = level, seed = seed, camp = camp };
 
         GameObject bossRoomPrefab = level == LastLevel ? Resources.Load<GameObject>(BossRoomsPath + culture) : null;
         int exitSide = -1;
@@ -118,7 +121,7 @@ public static class DungeonGenerator
             minY = Mathf.Min(minY, last.y + DungeonLevelBlueprint.StepY(exitSide));
         }
 
-        Dictionary<DungeonLevelBlueprint.Cell, List<DungeonRoomInfo>> special = isTest ? new Dictionary<DungeonLevelBlueprint.Cell, List<DungeonRoomInfo>>() : PickSpecialRooms(database, plan, culture, level);
+        Dictionary<DungeonLevelBlueprint.Cell, List<DungeonRoomInfo>> special = isTest ? new Dictionary<DungeonLevelBlueprint.Cell, List<DungeonRoomInfo>>() : PickSpecialRooms(database, plan, culture, level, camp);
         List<DungeonRoomInfo> corrupted = database.GetCorruptedRooms(culture) ?? new List<DungeonRoomInfo>();
         var common = new List<DungeonRoom>();
 
@@ -282,11 +285,10 @@ public static class DungeonGenerator
     /// floor's chest rooms and one of its timed chest rooms, which the common picks leave out (GetRoomsByCulture);
     /// and one of the culture's corrupted rooms.
     /// </summary>
-    static Dictionary<DungeonLevelBlueprint.Cell, List<DungeonRoomInfo>> PickSpecialRooms(DungeonRoomDatabase database, DungeonLevelBlueprint plan, ItemMaster.Culture culture, int level)
+    static Dictionary<DungeonLevelBlueprint.Cell, List<DungeonRoomInfo>> PickSpecialRooms(DungeonRoomDatabase database, DungeonLevelBlueprint plan, ItemMaster.Culture culture, int level, bool camp)
     {
         var kinds = new List<List<DungeonRoomInfo>>();
-        int[] visited = GameManager.Instance.currentGameSlot.maxDungeonLevelVisited;
-        if (culture == ItemMaster.Culture.Golem && level > 0 && visited[(int)culture] < level)
+        if (camp)
             kinds.Add(new List<DungeonRoomInfo> { database.campRoomInfo });
         if (culture == ItemMaster.Culture.Forest && level < LastLevel)
             kinds.Add(new List<DungeonRoomInfo> { database.specialForestRoomInfo });

@@ -598,6 +598,7 @@ public class GameManager : MonoBehaviour
             info.culture = DungeonGenerator.currentFloor.culture;
             info.floor = DungeonGenerator.currentFloor.floor;
             info.seed = DungeonGenerator.currentFloor.seed;
+            info.camp = DungeonGenerator.currentFloor.camp;
             info.portalPosition = _dungeonPortal ? _dungeonPortal.transform.position : HeroMerchant.Instance.transform.position;
         }
         currentGameSlot.emblemDungeon = info;

@@ -137,6 +137,10 @@ public class DungeonSaveInfo
     /// The floor's layout is generated again from it.
     /// </summary>
     public int seed;
+    /// <summary>
+    /// Whether the floor was first made with the camp (its first visit), which its rebuilding keeps.
+    /// </summary>
+    public bool camp;
     public Vector3 portalPosition;
 }
 

@@ -424,7 +424,13 @@ namespace Game.Tests
         [Fact]
         public void TheEmblemsPortalKeepsTheFloorToComeBackTo()
         {
-            DungeonManager manager = EnterDungeon(ItemMaster.Culture.Golem, 5);
+            // The Golem dungeon's second floor, first made with its camp, which comes back with it.
+            TestGame.PlayTown(1);
+            Random.InitState(1);
+            GameManager.Instance.LoadDungeonScene(ItemMaster.Culture.Golem, 1);
+            DungeonManager manager = TestGame.WaitForFloor();
+            string layout = Layout(manager);
+            Assert.Contains(":Camp:", layout);
             HeroMerchant hero = HeroMerchant.Instance;
             int seed = DungeonGenerator.currentFloor.seed;
             hero.heroMerchantStats.gold.Value = 1000;
@@ -444,7 +450,7 @@ namespace Game.Tests
             Object.FindObjectOfType<EmblemPortal>().GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
             TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene, 900, "the way back");
             Assert.Equal(seed, DungeonGenerator.currentFloor.seed);
-            Assert.Equal(ItemMaster.Culture.Golem, DungeonManager.Instance.culture);
+            Assert.Equal(layout, Layout(DungeonManager.Instance));
         }
     }
 }
