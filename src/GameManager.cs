@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Text;
 using EvsaLin.Platforms;
 using FullSerializer;
@@ -203,6 +204,8 @@ public class GameManager : MonoBehaviour
         return "slot" + index + ".json";
     }
 
+    const string GlobalStatsFile = "globalStats.json";
+
     /// <summary>
     /// A new game: the slot as it is before anything has been played.
     /// </summary>
@@ -238,12 +241,30 @@ public class GameManager : MonoBehaviour
             slot = null;
         }
 
+        // A new game hands the achievements no stats of its own: they start at 0.
+        LoadStats(slot != null ? slot.achievements.localStats : null);
         if (slot == null)
         {
             slot = NewGameSlot(_slotIndex);
         }
         slot.slotIndex = _slotIndex;
         currentGameSlot = slot;
+    }
+
+    /// <summary>
+    /// The achievements' stats as kept: the slot's own (IsGlobal false) and those kept once for every slot,
+    /// beside the slots. The stats of a slot played before in this run go first.
+    /// </summary>
+    void LoadStats(Dictionary<string, float> localStats)
+    {
+        Dictionary<string, float> globalStats = null;
+        string json = ReadText(GlobalStatsFile);
+        if (!string.IsNullOrEmpty(json))
+        {
+            FsJSONManager.Deserialize(json, ref globalStats);
+        }
+        Platform.Achievements.ResetAchievementsAndStats();
+        Platform.Achievements.LoadStats(localStats, globalStats);
     }
 
     /// <summary>
@@ -257,10 +278,15 @@ public class GameManager : MonoBehaviour
         }
 
         fsData data;
+        currentGameSlot.achievements.localStats = new Dictionary<string, float>(Platform.Achievements.GetLocalStats());
         if (FsJSONManager.Serialize<GameSlot>(currentGameSlot, out data))
         {
             WriteText(SlotFile(currentGameSlot.slotIndex), fsJsonPrinter.PrettyJson(data));
             Debug.Log("GameManager - Slot " + currentGameSlot.slotIndex + " saved");
+        }
+        if (FsJSONManager.Serialize(Platform.Achievements.GetGlobalStats(), out data))
+        {
+            WriteText(GlobalStatsFile, fsJsonPrinter.PrettyJson(data));
         }
     }
 
@@ -269,6 +295,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public void ResetSlot()
     {
+        LoadStats(null);
         currentGameSlot = NewGameSlot(_slotIndex);
     }
 

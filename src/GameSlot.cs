@@ -153,6 +153,10 @@ public class AchievementsSaveInfo
     /// Seconds played in this slot.
     /// </summary>
     public float totalPlayTime;
+    /// <summary>
+    /// The achievements' stats of this slot (those not global), as the achievement controller holds them.
+    /// </summary>
+    public Dictionary<string, float> localStats;
 }
 
 /// <summary>

@@ -70,11 +70,20 @@ namespace Game.Tests
             Assert.True(Unlocked("KILL_GOLEM_ENEMIES_TIMES"));
             Assert.False(Unlocked("KILL_A_LOT_OF_ENEMIES"));
 
-            // Stored with the platform's stats on a later frame, they are still counted after a new start on the same data.
-            EngineLoop.Run(2);
+            // Kept with the slot (the Golem's count is the slot's own, the enemies killed count for every slot), they
+            // are counted on after a new start on the same data: the next kill stores the sum on the platform.
+            GameManager.Instance.SaveAll();
             TestGame.PlayTown(folder: folder);
-            Assert.Equal(killed + 2, Stat("ENEMIES_KILLED"));
+            Assert.Equal(killed + 2, Platform.Achievements.GetStatValue("ENEMIES_KILLED"));
+            Assert.Equal(1000f, Platform.Achievements.GetStatValue("GOLEM_ENEMIES_KILLED_NUM"));
             Assert.True(Unlocked("KILL_GOLEM_ENEMIES_TIMES"));
+            Platform.Achievements.AddToStatValue("ENEMIES_KILLED", 1);
+            Assert.Equal(killed + 3, Stat("ENEMIES_KILLED"));
+
+            // Another slot, a new game: the Golem's count starts again, the enemies killed go on.
+            TestGame.PlayTown(1, folder);
+            Assert.Equal(0f, Platform.Achievements.GetStatValue("GOLEM_ENEMIES_KILLED_NUM"));
+            Assert.Equal(killed + 2, Platform.Achievements.GetStatValue("ENEMIES_KILLED"));
         }
 
         [Fact]

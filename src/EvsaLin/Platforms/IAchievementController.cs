@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace EvsaLin.Platforms
 {
     public interface IAchievementController
@@ -8,5 +10,8 @@ namespace EvsaLin.Platforms
         float GetStatValue(string statID);
         void UnlockAchievement(string achievementID);
         void ResetAchievementsAndStats();
+        void LoadStats(Dictionary<string, float> localStats, Dictionary<string, float> globalStats);
+        Dictionary<string, float> GetLocalStats();
+        Dictionary<string, float> GetGlobalStats();
     }
 }

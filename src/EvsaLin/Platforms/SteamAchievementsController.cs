@@ -528,5 +528,19 @@ namespace EvsaLin.Platforms
             Stat s = steamStats.Find((x) => x.m_strStatID == statID);
             return s == null ? 0f : s.m_flStatvalue;
         }
+        /// <summary>
+        /// Steam keeps these stats itself: the game's save keeps none of them and hands none back.
+        /// </summary>
+        public void LoadStats(Dictionary<string, float> localStats, Dictionary<string, float> globalStats)
+        {
+        }
+        public Dictionary<string, float> GetLocalStats()
+        {
+            return new Dictionary<string, float>();
+        }
+        public Dictionary<string, float> GetGlobalStats()
+        {
+            return new Dictionary<string, float>();
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using EvsaLin;
 
 
@@ -36,6 +37,20 @@ namespace EvsaLin.Platforms
 
         public void Init(AchievementDatabase database)
         {
+        }
+
+        public void LoadStats(Dictionary<string, float> localStats, Dictionary<string, float> globalStats)
+        {
+        }
+
+        public Dictionary<string, float> GetLocalStats()
+        {
+            return new Dictionary<string, float>();
+        }
+
+        public Dictionary<string, float> GetGlobalStats()
+        {
+            return new Dictionary<string, float>();
         }
     }
 }
