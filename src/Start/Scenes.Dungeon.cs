@@ -310,7 +310,9 @@ namespace Start
                 if (field.FieldType == typeof(List<Sprite>))
                     field.SetValue(scroll, new List<Sprite> { Resources.Load<Sprite>("GUI/DungeonScroll/" + field.Name) });
             }
-            typeof(GUIManager).GetField("dungeonWelcomeScroll", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gui, scroll);
+            GuiField(gui, "dungeonWelcomeScroll", scroll);
+            GuiField(gui, "minimapPanel", gui.HUDSPanel.minimap);
+            TownPanelField(gui, "minimapDetailPanel", BuildMinimapDetailPanel(gui));
 
             BuildDungeonResultsPanel(gui.gameObject);
             BuildChestInventoryPanel(gui.gameObject);
@@ -352,18 +354,7 @@ namespace Start
             panel.returnButton = Part<Image>(content, "ReturnButton").gameObject;
             panel.returnText = Part<Text>(content, "ReturnText").gameObject;
 
-            // The trail: a gradient and three circles, each with its half and full images.
-            DungeonTrailGizmo trail = Part<DungeonTrailGizmo>(content, "Trail");
-            trail.imageProgress = Part<Image>(trail.gameObject, "Progress");
-            trail.transformCircles = new List<Transform>();
-            for (int i = 0; i < 3; i++)
-            {
-                GameObject circle = Child(trail.gameObject, "Circle" + i, typeof(RectTransform));
-                Part<Image>(circle, "Image - HalfCircle");
-                Part<Image>(circle, "Image - FullCircle");
-                trail.transformCircles.Add(circle.transform);
-            }
-            panel.dungeonTrailGizmo = trail;
+            panel.dungeonTrailGizmo = BuildTrail(content);
 
             // One slot per bag slot (the bag's grid: the constants are not read yet while the managers are built); the
             // slot prefab's parts come from its own GetReferences.
@@ -383,6 +374,50 @@ namespace Start
             }
 
             panelObject.SetActive(true);
+        }
+
+        // The trail of the floors reached: a gradient and three circles, each with its half and full images.
+        static DungeonTrailGizmo BuildTrail(GameObject content)
+        {
+            DungeonTrailGizmo trail = Part<DungeonTrailGizmo>(content, "Trail");
+            trail.imageProgress = Part<Image>(trail.gameObject, "Progress");
+            trail.transformCircles = new List<Transform>();
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject circle = Child(trail.gameObject, "Circle" + i, typeof(RectTransform));
+                Part<Image>(circle, "Image - HalfCircle");
+                Part<Image>(circle, "Image - FullCircle");
+                trail.transformCircles.Add(circle.transform);
+            }
+            return trail;
+        }
+
+        /// <summary>
+        /// The detail map (GUIManager opens it by the map key while the HUD's minimap is up): under its "Content"
+        /// the rooms' container, the four arrows, the run's counts, the looted share and the trail of the floors
+        /// reached; and the effect over a corrupted room.
+        /// </summary>
+        static MinimapDetailPanel BuildMinimapDetailPanel(GUIManager gui)
+        {
+            GameObject go = Child(gui.gameObject, "MinimapDetailPanel", typeof(RectTransform), typeof(CanvasGroup));
+            go.SetActive(false);
+            MinimapDetailPanel panel = go.AddComponent<MinimapDetailPanel>();
+            GameObject content = Child(go, "Content", typeof(RectTransform));
+            panel.minimapContainer = RectChild(content, "Container");
+            panel.corruptedRoomEffect = Prefab.Make("GUI/Minimap/CorruptedRoomEffect", effect => Child(effect, "Particles", typeof(ParticleSystem)));
+            panel.arrowUnselected = Color.white;
+            panel.rightArrow = Part<Image>(content, "RightArrow");
+            panel.upArrow = Part<Image>(content, "UpArrow");
+            panel.leftArrow = Part<Image>(content, "LeftArrow");
+            panel.downArrow = Part<Image>(content, "DownArrow");
+            panel.textEnemiesKilles = Part<Text>(content, "EnemiesKilled");
+            panel.textWoodenChestsOpened = Part<Text>(content, "WoodenChests");
+            panel.textIronChestsOpened = Part<Text>(content, "IronChests");
+            panel.textGoldChestsOpened = Part<Text>(content, "GoldChests");
+            panel.textPurpleChestsOpened = Part<Text>(content, "PurpleChests");
+            panel.exploitedLabel = Part<Text>(content, "Exploited");
+            panel.dungeonTrailGizmo = BuildTrail(content);
+            return panel;
         }
 
         // The look of the inventory slots: placeholders named after the sprites' fields.

@@ -598,7 +598,13 @@ namespace Start
         {
             panel.transform.localPosition = new Vector3(1000f * panel.transform.GetSiblingIndex(), 0f);
             panel.gameObject.SetActive(true);
-            typeof(GUIManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gui, panel);
+            GuiField(gui, field, panel);
+        }
+
+        // A serialized field of GUIManager that the scene sets.
+        static void GuiField(GUIManager gui, string field, Object value)
+        {
+            typeof(GUIManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gui, value);
         }
 
         // A panel with its "Content"; an inventory panel takes input while its animator is in the "Open" state.

@@ -446,5 +446,28 @@ namespace Game.Tests
             Assert.Equal(seed, DungeonGenerator.currentFloor.seed);
             Assert.Equal(ItemMaster.Culture.Golem, DungeonManager.Instance.culture);
         }
+
+        [Fact]
+        public void TheMapKeyOpensTheDetailMapWithTheRoomsEnteredSoFarAndClosesItAgain()
+        {
+            DungeonManager manager = EnterDungeon(ItemMaster.Culture.Golem, 7);
+            DungeonRoom first = manager.currentDungeonRoom;
+            DungeonDoor door = first.roomDoors.First(d => d != null && d.destinationRoom != null);
+            door.OnPlayerEnter(HeroMerchant.Instance.gameObject);
+            MinimapPanel minimap = HUDManager.Instance.minimap;
+            Assert.True(minimap.IsActive());
+
+            TestGame.Press(KeyCode.M, 70);
+            MinimapDetailPanel detail = Assert.IsType<MinimapDetailPanel>(GUIManager.Instance.currentInventory);
+            Assert.True(detail.receiveInput);
+            Assert.False(minimap.IsActive());
+            var rooms = detail.minimapContainer.Cast<Transform>().Select(t => t.name).Where(n => n.StartsWith("Room_")).OrderBy(n => n);
+            Assert.Equal(new[] { first, door.destinationRoom }.Select(r => minimap.minimapGraphics[r].roomImage.name).OrderBy(n => n), rooms);
+
+            TestGame.Press(KeyCode.M, 20);
+            Assert.Null(GUIManager.Instance.currentInventory);
+            Assert.False(detail.IsActive());
+            Assert.True(minimap.IsActive());
+        }
     }
 }
