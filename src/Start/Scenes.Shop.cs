@@ -1,10 +1,10 @@
 // The start's shop and village: the objects AddShop puts into the "Town" scene (ShopManager, its visitor
 // generator and agent system, VillageManager with the town's interactives, the town's navigation map) and the
-// prefabs RegisterShop makes (the shop of each level with its showcases, cash point, queues, chests and sales
-// box; beds, bed chests and cash machines; the visitors; the item stack). Positions are in the game's units.
-// AddManagersTown puts the town people's panels among the managers' GUI (blacksmith, witch, rival, hawker,
-// banker, town board, decorations, quests, the day's results) with the prefabs those panels instantiate, and the
-// shop's inventory panels (a showcase's, the sales box's).
+// prefabs RegisterShop makes (the shop of each level with its showcases, cash point, queues, chests, sales box
+// and the diagram of the dungeons beaten; beds, bed chests and cash machines; the visitors; the item stack).
+// Positions are in the game's units. AddManagersTown puts the town people's panels among the managers' GUI
+// (blacksmith, witch, rival, hawker, banker, town board, decorations, quests, the day's results, the diagram)
+// with the prefabs those panels instantiate, and the shop's inventory panels (a showcase's, the sales box's).
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -298,6 +298,12 @@ namespace Start
                 slot.spriteRenderer = slot.spriteDepthOrder.GetComponent<SpriteRenderer>();
                 refs.shopDecorativeSlots.Add(slot);
             }
+
+            // The diagram of the dungeons beaten, on the wall: the hero reads it.
+            var diagramGo = Child(go, "Diagram", new Vector3(-50f, 90f));
+            var diagram = diagramGo.AddComponent<DiagramInteractive>();
+            diagram.WarningSignal = Child(diagramGo, "WarningSignal", new Vector3(0f, 30f));
+            Calls(Trigger(diagramGo, ActionTrigger.ActionTriggerType.instantActionTrigger, diagramGo), diagram, "ShowDiagram");
         }
 
         // A stand with its slots: each slot has the anchor the stack sits on, the point a visitor stands at and
@@ -520,6 +526,7 @@ namespace Start
             TownPanelField(gui, "decorativePanel", BuildDecorativePanel(canvas));
             TownPanelField(gui, "questPanel", BuildQuestPanel(canvas));
             TownPanelField(gui, "shopResultsPanel", BuildShopResultsPanel(canvas));
+            TownPanelField(gui, "diagramPanel", BuildDiagramPanel(canvas));
             BuildShowcaseInventoryPanel(canvas);
             BuildSalesBoxInventoryPanel(canvas);
         }
@@ -1054,6 +1061,25 @@ namespace Start
             tab.content = tab.scroll.content;
             TownFill(tab, go);
             return tab;
+        }
+
+        // The diagram of the dungeons beaten: a path and a cross for each dungeon, the diagram's group and its button's.
+        static Panel BuildDiagramPanel(GameObject canvas)
+        {
+            GameObject content;
+            var panel = TownPanel<DiagramPanel>(canvas, out content);
+            panel.canvasGroup = content.AddComponent<CanvasGroup>();
+            panel.buttonGroup = Part<CanvasGroup>(content, "Button");
+            panel.crosses = new List<Image>();
+            panel.paths = new List<Image>();
+            for (int i = 0; i < (int)ItemMaster.Culture.Tech; i++)
+            {
+                panel.paths.Add(Part<Image>(content, "Path" + i));
+                panel.crosses.Add(Part<Image>(content, "Cross" + i));
+            }
+            panel.disabledPathColor = Color.gray;
+            panel.enabledPathColor = Color.white;
+            return panel;
         }
 
         static Panel BuildQuestPanel(GameObject canvas)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -314,6 +315,26 @@ namespace Game.Tests
             BuyOnTheBoard();
             Assert.True(Slot.townboardSaveInfo.IsBankerUnlocked());
             Assert.Equal(40000 - spent - shopCosts[1] - Constants.GetInt("townboardBankerUnlockCost"), Gold);
+        }
+
+        [Fact]
+        public void TheShopsDiagramCrossesTheBeatenDungeonsAndTheActionClosesIt()
+        {
+            TestGame.PlayTown(0, TutorialTests.SavedSlot(slot => slot.culturesDefeated = 1 << (int)ItemMaster.Culture.Golem | 1 << (int)ItemMaster.Culture.Forest));
+            DiagramInteractive diagram = Object.FindObjectOfType<DiagramInteractive>();
+            HeroMerchantController hero = HeroMerchant.Instance.heroMerchantController;
+
+            ActOn(diagram);
+            DiagramPanel panel = Assert.IsType<DiagramPanel>(GUIManager.Instance.currentInventory);
+            Assert.False(hero.canMove);
+            Assert.Equal(new[] { 1f, 1f, 0f, 0f }, panel.crosses.Select(c => c.color.a));
+            Assert.Equal(new[] { true, true, false, false }, panel.paths.Select(p => p.color == panel.enabledPathColor));
+
+            TestGame.RunUntil(() => panel.receiveInput, 150, "the diagram's button");
+            TestGame.Press(KeyCode.J, 40);
+            Assert.Null(GUIManager.Instance.currentInventory);
+            Assert.False(panel.IsActive());
+            Assert.True(hero.canMove);
         }
 
         [Fact]
