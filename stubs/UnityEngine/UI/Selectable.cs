@@ -1,7 +1,8 @@
 // Stands in for Unity's UI controls (UnityEngine.UI): Selectable with its navigation and the EventSystem
 // selection, Navigation, Button, Toggle, Slider, Dropdown and InputField, holding their values and raising
-// their UnityEvents as the engine does (a submit or click presses a Button and flips a Toggle; a submit shows a
-// Dropdown's list, whose items are chosen by Up/Down and picked by a submit). Nothing is drawn.
+// their UnityEvents as the engine does (a submit or click presses a Button and flips a Toggle; the moves step a
+// Slider; a submit shows a Dropdown's list, whose items are chosen by Up/Down and picked by a submit; a selected
+// InputField takes the keys typed). Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -181,12 +182,25 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        [SerializeField] private bool m_IsOn;
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> { }
 
+        [SerializeField] private bool m_IsOn;
+        [SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
+
+        public ToggleEvent onValueChanged { get { return m_OnValueChanged; } }
+
+        // Listeners hear only real changes, whether a click, a submit or the code sets it.
         public bool isOn
         {
             get { return m_IsOn; }
-            set { m_IsOn = value; }
+            set
+            {
+                if (value == m_IsOn)
+                    return;
+                m_IsOn = value;
+                m_OnValueChanged.Invoke(value);
+            }
         }
 
         private void InternalToggle()
@@ -209,9 +223,22 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float> { }
+
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
+        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private float m_Value;
+        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public SliderEvent onValueChanged { get { return m_OnValueChanged; } }
+
+        public bool wholeNumbers
+        {
+            get { return m_WholeNumbers; }
+            set { m_WholeNumbers = value; }
+        }
 
         public float minValue
         {
@@ -219,17 +246,38 @@ namespace UnityEngine.UI
             set { m_MinValue = value; this.value = m_Value; }
         }
 
+        // A change of the range moves the value into it.
         public float maxValue
         {
             get { return m_MaxValue; }
-            set { m_MaxValue = value; this.value = m_Value; }
+            set { if (value != m_MaxValue) { m_MaxValue = value; this.value = m_Value; } }
         }
 
-        // Kept within [minValue, maxValue].
+        // Kept within [minValue, maxValue]; listeners hear only real changes.
         public float value
         {
             get { return m_Value; }
-            set { m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); }
+            set
+            {
+                value = Mathf.Clamp(value, m_MinValue, m_MaxValue);
+                if (value == m_Value)
+                    return;
+                m_Value = value;
+                m_OnValueChanged.Invoke(value);
+            }
+        }
+
+        // A horizontal slider: Left and Right step its value (by 1 for whole numbers, else by a tenth of its
+        // range); Up and Down lead on.
+        public override void OnMove(AxisEventData eventData)
+        {
+            float step = m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
+            if (eventData.moveDir == MoveDirection.Left && IsInteractable())
+                value -= step;
+            else if (eventData.moveDir == MoveDirection.Right && IsInteractable())
+                value += step;
+            else
+                base.OnMove(eventData);
         }
     }
 
@@ -350,14 +398,84 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable
+    // Selected (by a click or a move), it takes the characters typed until Return or a deselect ends the edit and
+    // raises onEndEdit; while it edits, the moves stay in it. An edit starts with the text all selected, so that the
+    // first key typed replaces it; then each is added at the end, and Backspace deletes the last. The typed keys:
+    // the letters (upper case with Left Shift), the digits, Space, Minus ('_' with Left Shift) and Period.
+    public class InputField : Selectable, IPointerClickHandler
     {
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string> { }
+
         [SerializeField] private string m_Text = "";
+        [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
+        private bool m_Editing;
+        private bool m_AllSelected;
 
         public string text
         {
             get { return m_Text; }
             set { m_Text = value ?? ""; }
+        }
+
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
+
+        public override void OnSelect(BaseEventData eventData)
+        {
+            m_Editing = m_AllSelected = IsInteractable();
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (!m_Editing)
+                OnSelect(eventData);
+        }
+
+        public override void OnDeselect(BaseEventData eventData)
+        {
+            EndEdit();
+        }
+
+        public override void OnMove(AxisEventData eventData)
+        {
+            if (!m_Editing)
+                base.OnMove(eventData);
+        }
+
+        private void EndEdit()
+        {
+            if (!m_Editing)
+                return;
+            m_Editing = false;
+            m_OnEndEdit.Invoke(m_Text);
+        }
+
+        protected virtual void Update()
+        {
+            if (!m_Editing)
+                return;
+            bool shift = Input.GetKey(KeyCode.LeftShift);
+            foreach (KeyCode key in Enum.GetValues(typeof(KeyCode)))
+            {
+                if (!Input.GetKeyDown(key))
+                    continue;
+                if (key == KeyCode.Return)
+                {
+                    EndEdit();
+                    return;
+                }
+                string typed = key >= KeyCode.A && key <= KeyCode.Z ? ((char)((shift ? 'A' : 'a') + (key - KeyCode.A))).ToString()
+                    : key >= KeyCode.Alpha0 && key <= KeyCode.Alpha9 ? ((char)('0' + (key - KeyCode.Alpha0))).ToString()
+                    : key == KeyCode.Space ? " " : key == KeyCode.Minus ? (shift ? "_" : "-") : key == KeyCode.Period ? "." : null;
+                if (typed == null && key != KeyCode.Backspace)
+                    continue;
+                if (m_AllSelected)
+                    m_Text = "";
+                else if (typed == null && m_Text.Length > 0)
+                    m_Text = m_Text.Substring(0, m_Text.Length - 1);
+                m_Text += typed;
+                m_AllSelected = false;
+            }
         }
     }
 }
