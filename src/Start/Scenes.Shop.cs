@@ -771,6 +771,13 @@ namespace Start
             calls.calls.Add(new TriggerCalls.Call { button = button, target = target, method = method });
         }
 
+        // ... and the end of the field's edit.
+        static void Calls(InputField field, Component target, string method)
+        {
+            var calls = field.GetComponent<TriggerCalls>() ?? field.gameObject.AddComponent<TriggerCalls>();
+            calls.calls.Add(new TriggerCalls.Call { field = field, target = target, method = method });
+        }
+
         // A speech bubble: the tail (child 0), the background (child 1) with the text, which has its own
         // canvas group; the bubble with a button has the button's label before the text.
         static void BuildBubble(GameObject go, Component bubble, bool withButton)
@@ -1076,6 +1083,7 @@ namespace Start
         {
             public ActionTrigger trigger;
             public Button button;
+            public InputField field;
             public Component target;
             public string method;
         }
@@ -1090,6 +1098,8 @@ namespace Start
                 System.Reflection.MethodInfo method = target.GetType().GetMethod(call.method, System.Type.EmptyTypes);
                 if (call.button)
                     call.button.onClick.AddListener(() => method.Invoke(target, null));
+                else if (call.field)
+                    call.field.onEndEdit.AddListener(text => method.Invoke(target, null));
                 else
                     call.trigger.onExecuteAction.AddListener(() => method.Invoke(target, null));
             }

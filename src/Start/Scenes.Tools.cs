@@ -57,13 +57,23 @@ namespace Start
             {
                 RoomEditorPrefabInRoom prefab = go.AddComponent<RoomEditorPrefabInRoom>();
                 prefab.image = go.AddComponent<Image>();
-                prefab.button = go.AddComponent<Button>();
+                // The image takes its sprite's size, none for the blank art: the button is a tile's size over it.
+                prefab.button = Part<Button>(go, "Button");
+                Place(prefab.button, Vector2.zero, new Vector2(24f, 24f));
                 Calls(prefab.button, prefab, "OnButtonClick");
                 GameObject info = Child(go, "Info", typeof(RectTransform));
                 info.SetActive(false);
                 prefab.infoHolder = (RectTransform)info.transform;
                 prefab.X = Child(info, "X", typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
                 prefab.Y = Child(info, "Y", typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
+                Button delete = Part<Button>(info, "Delete");
+                // Its fields under it: the position's, taken when an edit ends, and its delete button.
+                Calls(prefab.X, prefab, "OnPositionChanged");
+                Calls(prefab.Y, prefab, "OnPositionChanged");
+                Calls(delete, prefab, "OnDelete");
+                Component[] fields = { prefab.X, prefab.Y, delete };
+                for (int i = 0; i < fields.Length; i++)
+                    Place(fields[i], new Vector2(0f, -62f - 22f * i), new Vector2(60f, 20f));
             });
             Prefab.Make("RoomEditor/Tile", go =>
             {
@@ -251,6 +261,18 @@ namespace Start
                 editor.isChampion, editor.isTimed, editor.NorthDoor, editor.SouthDoor, editor.WestDoor, editor.EastDoor };
             for (int i = 0; i < fields.Length; i++)
                 Place(fields[i], new Vector2(330f, 120f - 22f * i), new Vector2(120f, 20f));
+            // Their listeners, as the scene's: the name is read by RenameRoom and AddRoom, the weight is taken when
+            // its edit ends, the toggles and the pack's slider (a pack a step) on each change.
+            editor.inputWeight.onEndEdit.AddListener(text => editor.OnWeightChanged());
+            editor.packSlider.wholeNumbers = true;
+            editor.packSlider.onValueChanged.AddListener(value => editor.OnPackChanged());
+            editor.level1.onValueChanged.AddListener(on => editor.OnLevel1Changed());
+            editor.level2.onValueChanged.AddListener(on => editor.OnLevel2Changed());
+            editor.level3.onValueChanged.AddListener(on => editor.OnLevel3Changed());
+            editor.isChampion.onValueChanged.AddListener(on => editor.OnPropertyChanged());
+            editor.isTimed.onValueChanged.AddListener(on => editor.OnPropertyChanged());
+            foreach (Toggle door in new[] { editor.NorthDoor, editor.SouthDoor, editor.WestDoor, editor.EastDoor })
+                door.onValueChanged.AddListener(editor.OnDoorChanged);
 
             editor.holesSprite = Resources.Load<Sprite>("RoomEditor/Holes");
             editor.noneHolesSprite = Resources.Load<Sprite>("RoomEditor/NoneHoles");

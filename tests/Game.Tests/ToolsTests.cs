@@ -86,6 +86,12 @@ namespace Game.Tests
             return editor.prefabsInRoomHolder.GetComponentsInChildren<RoomEditorPrefabInRoom>().Last();
         }
 
+        static void Click(float x, float y)
+        {
+            Input.mousePosition = new Vector3(x, y);
+            TestGame.Press(KeyCode.Mouse0);
+        }
+
         static void Hold(KeyCode key, bool down)
         {
             Input.HoldKey(key, down);
@@ -159,6 +165,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AKeyScriptSetsARoomsFieldsAndSecondPackInTheEditorAndTheSavedRoomsHaveThem()
+        {
+            // The pointer picks Golem_Open, the fifth room, and its name field, where the keys type the new name over
+            // the old, and Rename; it picks the room again and its weight field, typed over; S goes down to the pack's
+            // slider, and D steps it to the second pack; the pointer unticks the second floor and the north door, puts
+            // the first enemy on the tile of column 3, row 2, and saves.
+            string folder = TestGame.NewFolder();
+            Directory.CreateDirectory(folder);
+            string keys = Path.Combine(folder, "keys.txt");
+            File.WriteAllLines(keys, new[] { "200 pointer -330 32", "201 mouse 0", "203 pointer 330 120", "204 mouse 0",
+                "206 v", "207 a", "208 u", "209 l", "210 t", "212 Return", "214 pointer 330 156", "215 mouse 0",
+                "217 pointer -330 32", "218 mouse 0", "220 pointer 330 98", "221 mouse 0", "223 3", "225 Return", "227 s", "231 d",
+                "234 pointer 330 32", "235 mouse 0", "237 pointer 330 -56", "238 mouse 0", "240 pointer -156 -72", "241 mouse 0",
+                "243 pointer -210 156", "244 mouse 0" });
+            Assert.Equal(0, global::Start.Program.Main(new[] { "--data", folder, "--scene", "RoomEditor", "--frames", "250", "--keys", keys }));
+
+            DungeonRoomInfo room = Room(OpenRoomEditor(folder), "vault").roomInfo;
+            Assert.Equal(3f, room.weight);
+            Assert.Equal(new[] { true, false, true }, new[] { room.isOnLevel1, room.isOnLevel2, room.isOnLevel3 });
+            Assert.Equal(new[] { DungeonRoomInfo.Doors.South, DungeonRoomInfo.Doors.West, DungeonRoomInfo.Doors.East }, room.availableDoors);
+            string enemy = EnemiesPrefabRegister.GetEnemiesByCulture(ItemMaster.Culture.Golem)[0].name;
+            Assert.Equal(enemy, room.enemiesSpawnPacks[1].spawns.Single(x => x.index == 3 + 2 * 20).enemy.name);
+            Assert.DoesNotContain(room.enemiesSpawnPacks[0].spawns, x => x.index == 3 + 2 * 20);
+        }
+
+        [Fact]
         public void ARoomAddedAsACopyKeepsItsOwnLayoutAndADeletedRoomLeavesTheSavedRooms()
         {
             string folder = TestGame.NewFolder();
@@ -220,15 +252,15 @@ namespace Game.Tests
 
             editor.AddPack();
             editor.packSlider.value = packs;
-            editor.OnPackChanged();
             PaintEnemy(editor, "Slime", 0, 0);
             // A drag that stays on its tile paints it once.
             editor.OnDragInsideTileView();
             Assert.Equal(new[] { 0 }, Indexes(room.enemiesSpawnPacks[packs]));
             Assert.Equal(first, Indexes(room.enemiesSpawnPacks[0]));
 
+            // The slider, moved back into the packs left, shows the last.
             editor.DeletePack();
-            Assert.Equal(0, editor.currentPack);
+            Assert.Equal(packs - 1, editor.currentPack);
             Assert.Equal(packs, room.enemiesSpawnPacks.Count);
             for (int i = 0; i < packs; i++)
                 editor.DeletePack();
@@ -268,17 +300,18 @@ namespace Game.Tests
             RoomEditorPrefabInRoom prefab = PlacePrefab(editor, "GolemRock", new Vector3(-100, 50));
             Assert.Equal("-108.0", prefab.X.text);
 
-            prefab.OnButtonClick();
+            // A click on it shows its fields under it: X, Y and its delete button, 22 apart from 62 below it.
+            Click(-100, 50);
             Assert.True(prefab.infoHolder.gameObject.activeSelf);
-            // An empty field keeps its coordinate.
-            prefab.X.text = "30";
-            prefab.Y.text = "";
-            prefab.OnPositionChanged();
-            Assert.Equal(new Vector2(30, 48), room.prefabSpawnPacks.Single().position);
+            // The X typed over the field's text, which an edit's end takes; the Y emptied keeps its coordinate.
+            Click(-100, -12);
+            Keys(KeyCode.Alpha3, KeyCode.Alpha0, KeyCode.Return);
             Assert.Equal(new Vector3(30, 48), prefab.transform.position);
+            Click(30, -36);
+            Keys(KeyCode.Backspace, KeyCode.Return);
+            Assert.Equal(new Vector2(30, 48), room.prefabSpawnPacks.Single().position);
 
-            prefab.OnDelete();
-            EngineLoop.Step();
+            Click(30, -58);
             Assert.Empty(room.prefabSpawnPacks);
             Assert.True(prefab == null);
         }
