@@ -325,8 +325,10 @@ public class DungeonRoomEditorGUI : MonoBehaviour
         level1.isOn = currentRoomButton.roomInfo.isOnLevel1;
         level2.isOn = currentRoomButton.roomInfo.isOnLevel2;
         level3.isOn = currentRoomButton.roomInfo.isOnLevel3;
-        isChampion.isOn = currentRoomButton.roomInfo.canContainChampion;
-        isTimed.isOn = currentRoomButton.roomInfo.isTimedRoom;
+        // Both flags are read before either toggle is set, as a toggle's change writes both toggles to the room.
+        bool canContainChampion = currentRoomButton.roomInfo.canContainChampion, isTimedRoom = currentRoomButton.roomInfo.isTimedRoom;
+        isChampion.isOn = canContainChampion;
+        isTimed.isOn = isTimedRoom;
         inputWeight.text = currentRoomButton.roomInfo.weight.ToString();
 
 
