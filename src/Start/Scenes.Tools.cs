@@ -26,6 +26,11 @@ namespace Start
         /// </summary>
         public static bool DebugTools;
 
+        /// <summary>
+        /// The gold and the health that the console's buttons give the hero.
+        /// </summary>
+        public const int ConsoleCoins = 1000, ConsoleHealth = 50;
+
         static partial void RegisterTools()
         {
             SceneManager.RegisterBuilder(RoomEditorScene, BuildRoomEditor);
@@ -121,9 +126,27 @@ namespace Start
                 trailers[i] = button;
             }
 
-            // The arrows move within the console: its choices, then the item giver's page and grid, then the enemy
-            // spawner's (the grids' rows linked as the panel's command links them).
-            var rows = new List<Selectable[]>
+            // Its actions' buttons: the hero's (coins and health given with their amounts) and the slot's.
+            UnityEngine.Events.UnityAction[][] actions =
+            {
+                new UnityEngine.Events.UnityAction[] { panel.OnSerializeButton, panel.OnNewSlotButton, panel.OnFakeContinueButton, panel.OnLoadSlotButton, panel.OnSaveSlotButton },
+                new UnityEngine.Events.UnityAction[] { () => panel.OnAddCoins(ConsoleCoins), () => panel.OnAddHealth(ConsoleHealth), panel.OnAdditionalPotion, panel.OnFreeEmblemUse }
+            };
+            var actionRows = new Selectable[actions.Length][];
+            for (int i = 0; i < actions.Length; i++)
+            {
+                actionRows[i] = new Selectable[actions[i].Length];
+                for (int j = 0; j < actions[i].Length; j++)
+                {
+                    Button button = Part<Button>(panelObject, "Action" + i + j);
+                    button.onClick.AddListener(actions[i][j]);
+                    actionRows[i][j] = button;
+                }
+            }
+
+            // The arrows move within the console: its actions, its choices, then the item giver's page and grid,
+            // then the enemy spawner's (the grids' rows linked as the panel's command links them).
+            var rows = new List<Selectable[]>(actionRows)
             {
                 new Selectable[] { panel.shopSelector, panel.starterPackSelector, panel.teleportToSelector },
                 trailers,

@@ -439,6 +439,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheConsolesGoldButtonGivesItsCoinsAndItsSaveButtonWritesTheSlot()
+        {
+            PlayTownDebugging();
+            string file = Path.Combine(EngineLoop.DataFolder, "steam_remote", "slot0.json");
+            int gold = (int)(float)HeroMerchant.Instance.heroMerchantStats.gold.Value + global::Start.Scenes.ConsoleCoins;
+
+            // Up from the item grid's first button: its page, the trailers, the choices, then the hero's buttons, the
+            // first giving coins; above them the slot's, the fifth saving it.
+            Keys(KeyCode.BackQuote, Up, Up, Up, Up, Submit);
+            Assert.Equal(gold, (int)(float)HeroMerchant.Instance.heroMerchantStats.gold.Value);
+            Keys(Up, Right, Right, Right, Right, Submit);
+            GameSlot saved = null;
+            Assert.True(FsJSONManager.Deserialize(File.ReadAllText(file), ref saved));
+            Assert.Equal(gold, saved.willGold);
+        }
+
+        [Fact]
         public void TheDebugShortcutsSaveTheSlotAndStartItAnew()
         {
             PlayTownDebugging();
