@@ -604,6 +604,29 @@ namespace Start
             punch.dustExplosion = Child(fist, "Dust", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             punch.punchCrack = BossAttack("GolemKingPunchCrack", go => go.AddComponent<SpriteRenderer>());
             boss.rockPunchReference.SetActive(false);
+
+            // The slime arm: a ribbon through its begin, middle and end, each with the handle that bends it (the
+            // curve's pairs), which he aims at the hero, shoots, sweeps across the room and draws back; what it
+            // touches is hurt through him.
+            boss.stickyArmReference = Child(boss.gameObject, "StickyArm", typeof(MeshFilter), typeof(MeshRenderer), typeof(PolygonCollider2D));
+            var armPoints = new List<Transform>();
+            foreach (string part in new[] { "Begin", "Middle", "End" })
+            {
+                armPoints.Add(Child(boss.stickyArmReference, part).transform);
+                armPoints.Add(Child(armPoints[armPoints.Count - 1].gameObject, "Handle").transform);
+            }
+            boss.beginStickyArm = armPoints[0];
+            boss.middleStickyArm = armPoints[2];
+            boss.endStickyArm = armPoints[4];
+            boss.curveedMesh = boss.stickyArmReference.AddComponent<CurvedMesh>();
+            boss.curveedMesh.controlPoints = armPoints.ToArray();
+            boss.curveedMesh.definition = 20;
+            boss.stickyArmReference.AddComponent<GolemKingSlimeArm>().GolemKing = boss.GetComponent<Enemy>();
+            boss.stickyArmReference.SetActive(false);
+            // What his animations' events show besides, in his room: the eyeball, and the books that are hit.
+            boss.eyeball = Child(room.gameObject, "Eyeball", typeof(SpriteRenderer));
+            boss.eyeball.SetActive(false);
+            boss.booksAnimator = Child(room.gameObject, "Books", typeof(Animator)).GetComponent<Animator>();
             return boss;
         }
 

@@ -13,6 +13,8 @@ namespace Game.Tests
         static T EnterBossRoom<T>(ItemMaster.Culture culture) where T : BossBehaviour
         {
             TestGame.PlayTown(1);
+            // The town's music starts a while after it is loaded, in the town.
+            TestGame.RunUntil(() => !PlaylistManager.Instance.IsInvoking("StartShopPlaylist"), 300, "the town's music");
             HeroMerchant hero = HeroMerchant.Instance;
             hero.heroMerchantInventory.SetEquippedItemByType(ItemStack.Create(ItemDatabase.GetItemByName("Training Sword"), 1), HeroMerchantInventory.EquipmentSlot.Weapon1);
             GameManager.Instance.LoadDungeonScene(culture, 2);
@@ -30,6 +32,26 @@ namespace Game.Tests
             Assert.True(hero.IsInCombat);
             Assert.False(hero.canUsePendant);
             return (T)room.Boss;
+        }
+
+        // The moves given (the boss's animation events, made by name) log no error.
+        static void WithoutErrors(System.Action moves)
+        {
+            var errors = new List<string>();
+            Application.LogCallback record = (message, stack, type) =>
+            {
+                if (type == LogType.Error || type == LogType.Exception) errors.Add(message);
+            };
+            Application.logMessageReceived += record;
+            try
+            {
+                moves();
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
+            Assert.True(errors.Count == 0, string.Join("\n", errors.Distinct()));
         }
 
         // What the room gives for a beaten boss: the culture, the chest, the way out.
@@ -58,6 +80,26 @@ namespace Game.Tests
                 lights.ResetTrigger("Glow");
             }
             Assert.Equal(new[] { 2, 0, 1, 2 }, moves);
+
+            // The slime arm: aimed at the hero, shot, swept across the room (the hero hit by it), drawn back; the
+            // eyeball and the books of his other animations.
+            Stat health = HeroMerchant.Instance.heroMerchantStats.currentHealth;
+            WithoutErrors(() =>
+            {
+                king.StartChasingPlayer();
+                EngineLoop.Run(10);
+                king.StopChasingPlayer();
+                king.ShootStickyArmInTheCurrentDirection();
+                king.DoSwipeAttack();
+                float before = health.Value;
+                king.stickyArmReference.transform.SendMessage("OnCollisionEnter2D", new Collision2D { collider = HeroMerchant.Instance.GetComponent<Collider2D>() });
+                Assert.True(health.Value < before);
+                TestGame.RunUntil(() => animator.GetBool("FinishedStickyArmAttack"), 400, "the swipe's end");
+                king.RecoverStickyArm();
+                EngineLoop.Run(90);
+                king.SpawnEyeball();
+                king.BooksHit();
+            });
 
             king.enemy.enemyStats.CurrentHealth = 0;
             king.OnMovemmentEnded();
