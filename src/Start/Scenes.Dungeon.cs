@@ -660,6 +660,7 @@ namespace Start
             CarnivorousMutaeBossSpawnProjectile projectile = seed.AddComponent<CarnivorousMutaeBossSpawnProjectile>();
             projectile.projectileArt = Child(seed, "Art", typeof(SpriteRenderer));
             projectile.height = RoomTileSize * 3;
+            GameObject shot = Shot<CuttingProjectile>("CuttingShot");
             GameObject cutting = Prefab.Make("DungeonGeneration/BossRooms/Cutting", minion =>
             {
                 minion.tag = "SoftEnemy";
@@ -670,7 +671,9 @@ namespace Start
                 Child(minion, "Sprite", typeof(SpriteRenderer));
                 minion.AddComponent<EnemyStats>();
                 minion.AddComponent<Enemy>().itemDrops = new List<ItemDrop>();
-                minion.AddComponent<CuttingBehaviour>().head = Child(minion, "Head").transform;
+                CuttingBehaviour behaviour = minion.AddComponent<CuttingBehaviour>();
+                behaviour.head = Child(minion, "Head").transform;
+                behaviour.projectilePrefab = shot;
             });
             projectile.enemyPrefab = cutting;
         }

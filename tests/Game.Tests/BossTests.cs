@@ -122,6 +122,15 @@ namespace Game.Tests
             EngineLoop.Run(150);
             List<CuttingBehaviour> cuttings = Object.FindObjectsOfType<CuttingBehaviour>().ToList();
             Assert.Equal(mutae.maxSpawnedEnemies, cuttings.Count);
+            // A cutting's shot flies at the hero.
+            WithoutErrors(() =>
+            {
+                cuttings[0].ShootProjectile();
+                Transform shot = Object.FindObjectOfType<CuttingProjectile>().transform;
+                Vector3 from = shot.position;
+                EngineLoop.Run(10);
+                Assert.True(Vector3.Distance(from, shot.position) > 20f);
+            });
 
             var moves = new List<int>();
             for (int i = 0; i < 4; i++)
