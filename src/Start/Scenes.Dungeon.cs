@@ -506,6 +506,7 @@ namespace Start
 
                 GameObject boundary = Child(doors, DoorSides[side] + "Wall", position, typeof(BoxCollider2D));
                 boundary.tag = "LevelBoundary";
+                boundary.layer = LayerMask.NameToLayer("LevelBoundary");
                 boundary.SetActive(door == null);
                 room.roomDoorsBoundaries.Add(boundary);
             }
@@ -689,6 +690,11 @@ namespace Start
             boss.engage = boss.head.transform;
             boss.moodyEffect = Child(boss.head, "MoodyEffect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             boss.piecesOutEffect = Child(boss.gameObject, "PiecesOutEffect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.TrailParticles = Particles(boss.head, "TrailParticles").transform;
+            // The head ends its charge on the wall it hits, and hurts the breakables it hits.
+            DesertBossHead headRelay = boss.head.AddComponent<DesertBossHead>();
+            headRelay.desertBoss = boss;
+            headRelay.crashEffect = Particles(boss.head, "CrashEffect");
             boss.beams = new List<BeamSet> { new BeamSet { beams = new List<DynamicWaterBeam>() } };
             boss.LavaAttackPosition = boss.FireAttackPosition = boss.ElementalAttackPosition = boss.LavaCanonPosition = boss.head.transform;
             // Its fire, the lava that burns where it lands, and the fire spirits that burst into fire.
@@ -729,6 +735,7 @@ namespace Start
                 piece.body = pieceObject.GetComponent<Rigidbody2D>();
                 piece.embers = Child(pieceObject, "Embers", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
                 piece.bounce = Child(pieceObject, "Bounce", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                piece.TrailParticles = Particles(pieceObject, "TrailParticles").transform;
                 piece.engage = pieceObject.transform;
                 piece.target = previous;
                 piece.targetTransform = follow;

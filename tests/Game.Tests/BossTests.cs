@@ -166,6 +166,25 @@ namespace Game.Tests
             List<DesertBossBodyPiece> pieces = new List<DesertBossBodyPiece>(naja.pieces);
             Assert.Equal(4, pieces.Count);
 
+            // The next moves until the charge: the head turns to the hero, charges and ends on the wall it hits. Then
+            // the pieces bounce round the room for ten seconds.
+            Animator animator = naja.GetComponent<Animator>();
+            Collider2D wall = DungeonManager.Instance.bossRoom.roomDoorsBoundaries[DungeonLevelBlueprint.North].GetComponent<Collider2D>();
+            WithoutErrors(() =>
+            {
+                for (int i = 0; i < 20 && animator.GetInteger("curentMovemment") != 0; i++)
+                    naja.OnMovemmentEnded();
+                TestGame.RunUntil(() => animator.GetBool("charge"), 150, "the charge");
+                naja.ChargePrepared();
+                EngineLoop.Run(5);
+                naja.head.transform.SendMessage("OnCollisionEnter2D", new Collision2D { collider = wall });
+                Assert.True(animator.GetBool("endCharge"));
+                for (int i = 0; i < 20 && animator.GetInteger("curentMovemment") != 5; i++)
+                    naja.OnMovemmentEnded();
+                naja.SendMessage("PiecesOutAttack");
+                EngineLoop.Run(610);
+            });
+
             foreach (DesertBossBodyPiece piece in pieces)
             {
                 head.CurrentHealth = 0;
