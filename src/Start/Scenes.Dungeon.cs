@@ -763,6 +763,16 @@ namespace Start
             boss.ballRadius = RoomTileSize * 6;
             boss.halfCircleAttackLights = Child(boss.gameObject, "HalfCircleLights").transform;
             boss.halfCircleAttackBeamStart = Child(boss.gameObject, "HalfCircleBeamStart").transform;
+            // The beam it sweeps round half a circle; what the beam touches is hurt through it.
+            GameObject beam = Child(boss.gameObject, "HalfCircleBeam");
+            boss.halfCircleAttack = beam.AddComponent<LightningBeam>();
+            boss.halfCircleAttack.mesh = BeamMesh<LightningBeamMesh>(beam);
+            boss.halfCircleAttack.enemy = boss;
+            // The electrified wave: the advisor shows the gap it leaves, the effects spread it, the collider is what
+            // it hits.
+            boss.electrifiedWaveAdvisor = Particles(boss.gameObject, "WaveAdvisor");
+            boss.electrifiedWaveEffects = new List<ParticleSystem> { Particles(boss.gameObject, "Wave") };
+            boss.electrifiedWaveCollider = Child(boss.gameObject, "WaveCollider", typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
             boss.electricBallPrefab = BossAttack("TeslaElectricBall", ElectricBall);
             boss.electricBallRayPrefab = BossAttack("TeslaElectricRay", go => BeamMesh<LightningBeamMesh>(go));
             return boss;

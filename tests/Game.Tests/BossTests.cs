@@ -247,6 +247,19 @@ namespace Game.Tests
                 Assert.NotEqual(moves[i - 1], moves[i]);
             Assert.True(moves.Distinct().Count() > 2);
 
+            // The half circle's beam sweeps; the electrified wave's collider takes its shape.
+            WithoutErrors(() =>
+            {
+                tesla.PrepareHalfCirlcleAttack();
+                tesla.HalfCircleAttack();
+                EngineLoop.Run(70);
+                tesla.ElectrifiedWaveAdvise();
+                tesla.ElectrifiedWaveAttack();
+                EngineLoop.Run(30);
+                Assert.NotEmpty(tesla.electrifiedWaveCollider.points);
+                EngineLoop.Run(220);
+            });
+
             tesla.enemy.enemyStats.CurrentHealth = 0;
             Assert.True(room.lowerBarrier.GetBool("Activate"));
             tesla.OnEndedBossDieAnimation();
