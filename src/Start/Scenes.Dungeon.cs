@@ -794,6 +794,9 @@ namespace Start
             gizmo.machineAnimator = gizmo.machine.GetComponent<Animator>();
             gizmo.machineCameraTarget = gizmo.machine;
             gizmo.machineDestruction = Child(gizmo.machine.gameObject, "Destruction", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            // The machine's animation's events reach Gizmo through it; his own clips play his sounds.
+            gizmo.machine.gameObject.AddComponent<PirateDungeonMachine>().boss = gizmo;
+            gizmo.gameObject.AddComponent<SoundsGizmo1>();
             gizmo.conversation = Child(gizmo.gameObject, "Conversation", typeof(I2Conversation)).GetComponent<I2Conversation>();
             gizmo.headAnimator = Child(gizmo.gameObject, "Head", typeof(Animator)).GetComponent<Animator>();
             gizmo.deadBoss = Child(room.gameObject, "DeadGizmo", typeof(SpriteRenderer));
@@ -810,6 +813,9 @@ namespace Start
             phase2.willExpectatorPosition = Child(room.gameObject, "WillExpectatorPosition", room.playerBossRoomDestinyPoint.localPosition).transform;
             phase2.leftTentacle = Child(phase2.gameObject, "LeftTentacle", Vector3.left * RoomTileSize * 3, typeof(Animator)).GetComponent<Animator>();
             phase2.rightTentacle = Child(phase2.gameObject, "RightTentacle", Vector3.right * RoomTileSize * 3, typeof(Animator)).GetComponent<Animator>();
+            // Each tentacle's clip tells the boss when it has reached its warp.
+            foreach (Animator tentacle in new[] { phase2.leftTentacle, phase2.rightTentacle })
+                tentacle.gameObject.AddComponent<TentacleAdvisor>().boss = phase2;
             phase2.waveCircle = Child(phase2.gameObject, "WaveCircle", typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
             phase2.waveEffects = new List<ParticleSystem>();
             phase2.deathBlobAnimation = Child(phase2.gameObject, "DeathBlob", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
@@ -836,6 +842,9 @@ namespace Start
         {
             EnemyWarpSpawner spawner = Child(boss.transform.parent.parent.gameObject, name, Vector3.Scale(place, new Vector3(RoomFloorWidth, RoomFloorHeight)), typeof(Animator)).AddComponent<EnemyWarpSpawner>();
             spawner.isActive = false;
+            // A warp the boss opens brings the unknown dungeon's slimes, of each culture, two in all.
+            spawner.unknownSpawnNamesPack = new List<string> { "Slime", "ForestSlime", "DesertSlime", "TechSlime" };
+            spawner.enemiesToSpawn = 2;
             return spawner;
         }
 

@@ -268,11 +268,15 @@ namespace Game.Tests
             AssertRewarded(room, ItemMaster.Culture.Tech);
         }
 
-        // Gizmo's wake ends in his talk, the first time; A goes through it, and its end gives the panels back (the
-        // pause is allowed from the wake on).
+        // The machine's wake animation (its events: the boss's bar, his wake-up sound, its end) ends in Gizmo's talk,
+        // the first time; A goes through it, and its end gives the panels back (the pause is allowed from the wake on).
         static void TalkToGizmo(GizmoBoss gizmo)
         {
-            gizmo.OnEndedBossStartAnimation();
+            WithoutErrors(() =>
+            {
+                foreach (string step in new[] { "ShowBossGUI", "PlayBossWakeUpSound", "OnWakeUpFinished" })
+                    gizmo.machine.SendMessage(step);
+            });
             for (int i = 0; i < 40 && !GUIManager.Instance.canOpenPanels; i++)
             {
                 Input.PressKey(KeyCode.J);
@@ -297,7 +301,8 @@ namespace Game.Tests
             Animator machine = gizmo.machine.GetComponent<Animator>();
             TestGame.RunUntil(() => machine.GetBool("EnterMachine"), 900, "Gizmo in his machine");
             Assert.True(Vector2.Distance(gizmo.machine.position, gizmo.transform.position) < 1f);
-            gizmo.OnEnterMachine();
+            // The end of the machine's explosion.
+            gizmo.machine.SendMessage("OnMachineExplodeFinished");
             EngineLoop.Run(90);
 
             Assert.Equal(room.bossPhase2, room.Boss);
@@ -316,11 +321,22 @@ namespace Game.Tests
             room.ReplaceBoss();
             GizmoPhase2Boss phase2 = (GizmoPhase2Boss)room.bossPhase2;
             phase2.OnEndedBossStartAnimation();
-            Enemy minion = room.SpawnEnemy(new DungeonRoomInfo.EnemySpawn { index = 30, enemy = new PrefabSpawnInfo { name = "Slime" } }, 30);
+            // The crack sends the tentacles to their warps; each tentacle's clip opens its own, which brings an enemy.
+            Enemy[] before = Object.FindObjectsOfType<Enemy>();
+            List<Enemy> minions = null;
+            WithoutErrors(() =>
+            {
+                phase2.SpawnCrack();
+                phase2.leftTentacle.SendMessage("ActivateSpawner");
+                phase2.rightTentacle.SendMessage("ActivateSpawner");
+                EngineLoop.Run(130);
+                minions = Object.FindObjectsOfType<Enemy>().Except(before).ToList();
+            });
+            Assert.NotEmpty(minions);
 
             phase2.enemy.enemyStats.CurrentHealth = 0;
             EngineLoop.Step();
-            Assert.True(minion == null);
+            Assert.All(minions, minion => Assert.True(minion == null));
             Assert.Equal(ItemMaster.Culture.Unknown, GameManager.Instance.bossDefeatedCulture);
 
             // The corruption grows for ten seconds; then the screen fades and the hero is back in the town.
