@@ -541,6 +541,7 @@ namespace Start
 
                 GameObject boundary = Child(doors, DoorSides[side] + "Wall", position, typeof(BoxCollider2D));
                 boundary.tag = "LevelBoundary";
+                boundary.layer = LayerMask.NameToLayer("LevelBoundary");
                 boundary.SetActive(door == null);
                 room.roomDoorsBoundaries.Add(boundary);
             }
@@ -639,6 +640,29 @@ namespace Start
             punch.dustExplosion = Child(fist, "Dust", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             punch.punchCrack = BossAttack("GolemKingPunchCrack", go => go.AddComponent<SpriteRenderer>());
             boss.rockPunchReference.SetActive(false);
+
+            // The slime arm: a ribbon through its begin, middle and end, each with the handle that bends it (the
+            // curve's pairs), which he aims at the hero, shoots, sweeps across the room and draws back; what it
+            // touches is hurt through him.
+            boss.stickyArmReference = Child(boss.gameObject, "StickyArm", typeof(MeshFilter), typeof(MeshRenderer), typeof(PolygonCollider2D));
+            var armPoints = new List<Transform>();
+            foreach (string part in new[] { "Begin", "Middle", "End" })
+            {
+                armPoints.Add(Child(boss.stickyArmReference, part).transform);
+                armPoints.Add(Child(armPoints[armPoints.Count - 1].gameObject, "Handle").transform);
+            }
+            boss.beginStickyArm = armPoints[0];
+            boss.middleStickyArm = armPoints[2];
+            boss.endStickyArm = armPoints[4];
+            boss.curveedMesh = boss.stickyArmReference.AddComponent<CurvedMesh>();
+            boss.curveedMesh.controlPoints = armPoints.ToArray();
+            boss.curveedMesh.definition = 20;
+            boss.stickyArmReference.AddComponent<GolemKingSlimeArm>().GolemKing = boss.GetComponent<Enemy>();
+            boss.stickyArmReference.SetActive(false);
+            // What his animations' events show besides, in his room: the eyeball, and the books that are hit.
+            boss.eyeball = Child(room.gameObject, "Eyeball", typeof(SpriteRenderer));
+            boss.eyeball.SetActive(false);
+            boss.booksAnimator = Child(room.gameObject, "Books", typeof(Animator)).GetComponent<Animator>();
             return boss;
         }
 
@@ -672,6 +696,7 @@ namespace Start
             CarnivorousMutaeBossSpawnProjectile projectile = seed.AddComponent<CarnivorousMutaeBossSpawnProjectile>();
             projectile.projectileArt = Child(seed, "Art", typeof(SpriteRenderer));
             projectile.height = RoomTileSize * 3;
+            GameObject shot = Shot<CuttingProjectile>("CuttingShot");
             GameObject cutting = Prefab.Make("DungeonGeneration/BossRooms/Cutting", minion =>
             {
                 minion.tag = "SoftEnemy";
@@ -682,7 +707,9 @@ namespace Start
                 Child(minion, "Sprite", typeof(SpriteRenderer));
                 minion.AddComponent<EnemyStats>();
                 minion.AddComponent<Enemy>().itemDrops = new List<ItemDrop>();
-                minion.AddComponent<CuttingBehaviour>().head = Child(minion, "Head").transform;
+                CuttingBehaviour behaviour = minion.AddComponent<CuttingBehaviour>();
+                behaviour.head = Child(minion, "Head").transform;
+                behaviour.projectilePrefab = shot;
             });
             projectile.enemyPrefab = cutting;
         }
@@ -698,6 +725,11 @@ namespace Start
             boss.engage = boss.head.transform;
             boss.moodyEffect = Child(boss.head, "MoodyEffect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             boss.piecesOutEffect = Child(boss.gameObject, "PiecesOutEffect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            boss.TrailParticles = Particles(boss.head, "TrailParticles").transform;
+            // The head ends its charge on the wall it hits, and hurts the breakables it hits.
+            DesertBossHead headRelay = boss.head.AddComponent<DesertBossHead>();
+            headRelay.desertBoss = boss;
+            headRelay.crashEffect = Particles(boss.head, "CrashEffect");
             boss.beams = new List<BeamSet> { new BeamSet { beams = new List<DynamicWaterBeam>() } };
             boss.LavaAttackPosition = boss.FireAttackPosition = boss.ElementalAttackPosition = boss.LavaCanonPosition = boss.head.transform;
             // Its fire, the lava that burns where it lands, and the fire spirits that burst into fire.
@@ -738,6 +770,7 @@ namespace Start
                 piece.body = pieceObject.GetComponent<Rigidbody2D>();
                 piece.embers = Child(pieceObject, "Embers", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
                 piece.bounce = Child(pieceObject, "Bounce", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                piece.TrailParticles = Particles(pieceObject, "TrailParticles").transform;
                 piece.engage = pieceObject.transform;
                 piece.target = previous;
                 piece.targetTransform = follow;
@@ -765,6 +798,16 @@ namespace Start
             boss.ballRadius = RoomTileSize * 6;
             boss.halfCircleAttackLights = Child(boss.gameObject, "HalfCircleLights").transform;
             boss.halfCircleAttackBeamStart = Child(boss.gameObject, "HalfCircleBeamStart").transform;
+            // The beam it sweeps round half a circle; what the beam touches is hurt through it.
+            GameObject beam = Child(boss.gameObject, "HalfCircleBeam");
+            boss.halfCircleAttack = beam.AddComponent<LightningBeam>();
+            boss.halfCircleAttack.mesh = BeamMesh<LightningBeamMesh>(beam);
+            boss.halfCircleAttack.enemy = boss;
+            // The electrified wave: the advisor shows the gap it leaves, the effects spread it, the collider is what
+            // it hits.
+            boss.electrifiedWaveAdvisor = Particles(boss.gameObject, "WaveAdvisor");
+            boss.electrifiedWaveEffects = new List<ParticleSystem> { Particles(boss.gameObject, "Wave") };
+            boss.electrifiedWaveCollider = Child(boss.gameObject, "WaveCollider", typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
             boss.electricBallPrefab = BossAttack("TeslaElectricBall", ElectricBall);
             boss.electricBallRayPrefab = BossAttack("TeslaElectricRay", go => BeamMesh<LightningBeamMesh>(go));
             return boss;
@@ -786,6 +829,9 @@ namespace Start
             gizmo.machineAnimator = gizmo.machine.GetComponent<Animator>();
             gizmo.machineCameraTarget = gizmo.machine;
             gizmo.machineDestruction = Child(gizmo.machine.gameObject, "Destruction", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            // The machine's animation's events reach Gizmo through it; his own clips play his sounds.
+            gizmo.machine.gameObject.AddComponent<PirateDungeonMachine>().boss = gizmo;
+            gizmo.gameObject.AddComponent<SoundsGizmo1>();
             gizmo.conversation = Child(gizmo.gameObject, "Conversation", typeof(I2Conversation)).GetComponent<I2Conversation>();
             gizmo.headAnimator = Child(gizmo.gameObject, "Head", typeof(Animator)).GetComponent<Animator>();
             gizmo.deadBoss = Child(room.gameObject, "DeadGizmo", typeof(SpriteRenderer));
@@ -802,6 +848,9 @@ namespace Start
             phase2.willExpectatorPosition = Child(room.gameObject, "WillExpectatorPosition", room.playerBossRoomDestinyPoint.localPosition).transform;
             phase2.leftTentacle = Child(phase2.gameObject, "LeftTentacle", Vector3.left * RoomTileSize * 3, typeof(Animator)).GetComponent<Animator>();
             phase2.rightTentacle = Child(phase2.gameObject, "RightTentacle", Vector3.right * RoomTileSize * 3, typeof(Animator)).GetComponent<Animator>();
+            // Each tentacle's clip tells the boss when it has reached its warp.
+            foreach (Animator tentacle in new[] { phase2.leftTentacle, phase2.rightTentacle })
+                tentacle.gameObject.AddComponent<TentacleAdvisor>().boss = phase2;
             phase2.waveCircle = Child(phase2.gameObject, "WaveCircle", typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
             phase2.waveEffects = new List<ParticleSystem>();
             phase2.deathBlobAnimation = Child(phase2.gameObject, "DeathBlob", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
@@ -828,6 +877,9 @@ namespace Start
         {
             EnemyWarpSpawner spawner = Child(boss.transform.parent.parent.gameObject, name, Vector3.Scale(place, new Vector3(RoomFloorWidth, RoomFloorHeight)), typeof(Animator)).AddComponent<EnemyWarpSpawner>();
             spawner.isActive = false;
+            // A warp the boss opens brings the unknown dungeon's slimes, of each culture, two in all.
+            spawner.unknownSpawnNamesPack = new List<string> { "Slime", "ForestSlime", "DesertSlime", "TechSlime" };
+            spawner.enemiesToSpawn = 2;
             return spawner;
         }
 

@@ -13,6 +13,8 @@ namespace Game.Tests
         static T EnterBossRoom<T>(ItemMaster.Culture culture) where T : BossBehaviour
         {
             TestGame.PlayTown(1);
+            // The town's music starts a while after it is loaded, in the town.
+            TestGame.RunUntil(() => !PlaylistManager.Instance.IsInvoking("StartShopPlaylist"), 300, "the town's music");
             HeroMerchant hero = HeroMerchant.Instance;
             hero.heroMerchantInventory.SetEquippedItemByType(ItemStack.Create(ItemDatabase.GetItemByName("Training Sword"), 1), HeroMerchantInventory.EquipmentSlot.Weapon1);
             GameManager.Instance.LoadDungeonScene(culture, 2);
@@ -30,6 +32,26 @@ namespace Game.Tests
             Assert.True(hero.IsInCombat);
             Assert.False(hero.canUsePendant);
             return (T)room.Boss;
+        }
+
+        // The moves given (the boss's animation events, made by name) log no error.
+        static void WithoutErrors(System.Action moves)
+        {
+            var errors = new List<string>();
+            Application.LogCallback record = (message, stack, type) =>
+            {
+                if (type == LogType.Error || type == LogType.Exception) errors.Add(message);
+            };
+            Application.logMessageReceived += record;
+            try
+            {
+                moves();
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
+            Assert.True(errors.Count == 0, string.Join("\n", errors.Distinct()));
         }
 
         // What the room gives for a beaten boss: the culture, the chest, the way out.
@@ -59,6 +81,26 @@ namespace Game.Tests
             }
             Assert.Equal(new[] { 2, 0, 1, 2 }, moves);
 
+            // The slime arm: aimed at the hero, shot, swept across the room (the hero hit by it), drawn back; the
+            // eyeball and the books of his other animations.
+            Stat health = HeroMerchant.Instance.heroMerchantStats.currentHealth;
+            WithoutErrors(() =>
+            {
+                king.StartChasingPlayer();
+                EngineLoop.Run(10);
+                king.StopChasingPlayer();
+                king.ShootStickyArmInTheCurrentDirection();
+                king.DoSwipeAttack();
+                float before = health.Value;
+                king.stickyArmReference.transform.SendMessage("OnCollisionEnter2D", new Collision2D { collider = HeroMerchant.Instance.GetComponent<Collider2D>() });
+                Assert.True(health.Value < before);
+                TestGame.RunUntil(() => animator.GetBool("FinishedStickyArmAttack"), 400, "the swipe's end");
+                king.RecoverStickyArm();
+                EngineLoop.Run(90);
+                king.SpawnEyeball();
+                king.BooksHit();
+            });
+
             king.enemy.enemyStats.CurrentHealth = 0;
             king.OnMovemmentEnded();
             Assert.False(lights.GetBool("Glow"));
@@ -80,6 +122,15 @@ namespace Game.Tests
             EngineLoop.Run(150);
             List<CuttingBehaviour> cuttings = Object.FindObjectsOfType<CuttingBehaviour>().ToList();
             Assert.Equal(mutae.maxSpawnedEnemies, cuttings.Count);
+            // A cutting's shot flies at the hero.
+            WithoutErrors(() =>
+            {
+                cuttings[0].ShootProjectile();
+                Transform shot = Object.FindObjectOfType<CuttingProjectile>().transform;
+                Vector3 from = shot.position;
+                EngineLoop.Run(10);
+                Assert.True(Vector3.Distance(from, shot.position) > 20f);
+            });
 
             var moves = new List<int>();
             for (int i = 0; i < 4; i++)
@@ -114,6 +165,25 @@ namespace Game.Tests
             EnemyStats head = naja.enemy.enemyStats;
             List<DesertBossBodyPiece> pieces = new List<DesertBossBodyPiece>(naja.pieces);
             Assert.Equal(4, pieces.Count);
+
+            // The next moves until the charge: the head turns to the hero, charges and ends on the wall it hits. Then
+            // the pieces bounce round the room for ten seconds.
+            Animator animator = naja.GetComponent<Animator>();
+            Collider2D wall = DungeonManager.Instance.bossRoom.roomDoorsBoundaries[DungeonLevelBlueprint.North].GetComponent<Collider2D>();
+            WithoutErrors(() =>
+            {
+                for (int i = 0; i < 20 && animator.GetInteger("curentMovemment") != 0; i++)
+                    naja.OnMovemmentEnded();
+                TestGame.RunUntil(() => animator.GetBool("charge"), 150, "the charge");
+                naja.ChargePrepared();
+                EngineLoop.Run(5);
+                naja.head.transform.SendMessage("OnCollisionEnter2D", new Collision2D { collider = wall });
+                Assert.True(animator.GetBool("endCharge"));
+                for (int i = 0; i < 20 && animator.GetInteger("curentMovemment") != 5; i++)
+                    naja.OnMovemmentEnded();
+                naja.SendMessage("PiecesOutAttack");
+                EngineLoop.Run(610);
+            });
 
             foreach (DesertBossBodyPiece piece in pieces)
             {
@@ -177,6 +247,19 @@ namespace Game.Tests
                 Assert.NotEqual(moves[i - 1], moves[i]);
             Assert.True(moves.Distinct().Count() > 2);
 
+            // The half circle's beam sweeps; the electrified wave's collider takes its shape.
+            WithoutErrors(() =>
+            {
+                tesla.PrepareHalfCirlcleAttack();
+                tesla.HalfCircleAttack();
+                EngineLoop.Run(70);
+                tesla.ElectrifiedWaveAdvise();
+                tesla.ElectrifiedWaveAttack();
+                EngineLoop.Run(30);
+                Assert.NotEmpty(tesla.electrifiedWaveCollider.points);
+                EngineLoop.Run(220);
+            });
+
             tesla.enemy.enemyStats.CurrentHealth = 0;
             Assert.True(room.lowerBarrier.GetBool("Activate"));
             tesla.OnEndedBossDieAnimation();
@@ -185,11 +268,15 @@ namespace Game.Tests
             AssertRewarded(room, ItemMaster.Culture.Tech);
         }
 
-        // Gizmo's wake ends in his talk, the first time; A goes through it, and its end gives the panels back (the
-        // pause is allowed from the wake on).
+        // The machine's wake animation (its events: the boss's bar, his wake-up sound, its end) ends in Gizmo's talk,
+        // the first time; A goes through it, and its end gives the panels back (the pause is allowed from the wake on).
         static void TalkToGizmo(GizmoBoss gizmo)
         {
-            gizmo.OnEndedBossStartAnimation();
+            WithoutErrors(() =>
+            {
+                foreach (string step in new[] { "ShowBossGUI", "PlayBossWakeUpSound", "OnWakeUpFinished" })
+                    gizmo.machine.SendMessage(step);
+            });
             for (int i = 0; i < 40 && !GUIManager.Instance.canOpenPanels; i++)
             {
                 Input.PressKey(KeyCode.J);
@@ -214,7 +301,8 @@ namespace Game.Tests
             Animator machine = gizmo.machine.GetComponent<Animator>();
             TestGame.RunUntil(() => machine.GetBool("EnterMachine"), 900, "Gizmo in his machine");
             Assert.True(Vector2.Distance(gizmo.machine.position, gizmo.transform.position) < 1f);
-            gizmo.OnEnterMachine();
+            // The end of the machine's explosion.
+            gizmo.machine.SendMessage("OnMachineExplodeFinished");
             EngineLoop.Run(90);
 
             Assert.Equal(room.bossPhase2, room.Boss);
@@ -233,11 +321,22 @@ namespace Game.Tests
             room.ReplaceBoss();
             GizmoPhase2Boss phase2 = (GizmoPhase2Boss)room.bossPhase2;
             phase2.OnEndedBossStartAnimation();
-            Enemy minion = room.SpawnEnemy(new DungeonRoomInfo.EnemySpawn { index = 30, enemy = new PrefabSpawnInfo { name = "Slime" } }, 30);
+            // The crack sends the tentacles to their warps; each tentacle's clip opens its own, which brings an enemy.
+            Enemy[] before = Object.FindObjectsOfType<Enemy>();
+            List<Enemy> minions = null;
+            WithoutErrors(() =>
+            {
+                phase2.SpawnCrack();
+                phase2.leftTentacle.SendMessage("ActivateSpawner");
+                phase2.rightTentacle.SendMessage("ActivateSpawner");
+                EngineLoop.Run(130);
+                minions = Object.FindObjectsOfType<Enemy>().Except(before).ToList();
+            });
+            Assert.NotEmpty(minions);
 
             phase2.enemy.enemyStats.CurrentHealth = 0;
             EngineLoop.Step();
-            Assert.True(minion == null);
+            Assert.All(minions, minion => Assert.True(minion == null));
             Assert.Equal(ItemMaster.Culture.Unknown, GameManager.Instance.bossDefeatedCulture);
 
             // The corruption grows for ten seconds; then the screen fades and the hero is back in the town.
