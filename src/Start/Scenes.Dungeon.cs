@@ -234,12 +234,13 @@ namespace Start
             });
         }
 
-        // A chest of the dungeon: the hero opens it from its trigger, once its room lets him.
+        // A chest of the dungeon: the hero opens it from its trigger, once its room lets him; its controller rests in
+        // its closed state.
         static T DungeonChest<T>(T chest, Chest.chestType type) where T : Chest
         {
             GameObject go = chest.gameObject;
             go.tag = "Chest";
-            go.AddComponent<Animator>();
+            go.AddComponent<Animator>().defaultState = "Closed";
             go.AddComponent<BoxCollider2D>().size = Vector2.one * RoomTileSize;
             Art(go, "Art");
             Calls(Trigger(Child(go, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger, go), chest, "OpenChest");

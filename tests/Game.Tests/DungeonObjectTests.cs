@@ -56,8 +56,6 @@ namespace Game.Tests
 
         static void Open(Chest chest)
         {
-            // The chest's controller rests in its closed state.
-            chest.GetComponent<Animator>().Play("Closed");
             chest.GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
         }
 

@@ -247,7 +247,6 @@ namespace Game.Tests
             Assert.True(chest.gameObject.activeSelf);
             Assert.NotEmpty(chest.ChestContent.Where(s => s != null));
             TestGame.RunUntil(() => !chest.isLocked, 900, "the chest's unlocking");
-            chest.GetComponent<Animator>().Play("Closed");
             chest.GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
             Assert.True(chest.isChestOpened);
             Assert.Equal(1, HeroStatistics.Instance.bossChestsOpenedThisRun);
