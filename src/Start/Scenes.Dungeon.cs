@@ -104,8 +104,8 @@ namespace Start
         /// <summary>
         /// What room layouts place besides enemies (DungeonRoomInfo.prefabSpawnPacks and the falling floor tiles,
         /// found by name among the common obstacles): chests, breakable boxes, the shrine that locks its room, the
-        /// floors that give way, the chests of the special rooms; and the Golem dungeon's slime trap with its
-        /// scissors.
+        /// floors that give way, the chests of the special rooms, Crazy Pete's notes; and the Golem dungeon's slime
+        /// trap with its scissors.
         /// </summary>
         static void RegisterDungeonObjects()
         {
@@ -156,6 +156,14 @@ namespace Start
             });
             Prefab.Make(CommonObjects + "DungeonToHomeChest", go => DungeonChest(go.AddComponent<DungeonToHomeChest>(), Chest.chestType.PEDESTAL).chestOpenAtStart = true);
             RegisterSpecialRoomObjects();
+
+            // Crazy Pete's notes, which some layouts place: the room that holds them keeps the pursuer out.
+            Prefab.Make(CommonObjects + "CrazyPeteNotes", go =>
+            {
+                CrazyPeteNotes notes = go.AddComponent<CrazyPeteNotes>();
+                notes.conversation = go.AddComponent<I2Conversation>();
+                Note(notes);
+            });
 
             // The trap is an enemy of the Golem dungeon; its scissors stand beside it in the layout.
             Prefab.Make("DungeonGeneration/Obstacles/Golem/SlimeTrapScissors", go =>
@@ -232,6 +240,15 @@ namespace Start
                 camp.utilitySprite = Child(go, "UtilitySprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
                 FillSprites(camp, "DungeonGeneration/Camp/");
             });
+        }
+
+        // A note the hero reads through its conversation, from its trigger.
+        static ActionTrigger Note(MonoBehaviour note)
+        {
+            Art(note.gameObject, "Art");
+            ActionTrigger trigger = Trigger(Child(note.gameObject, "Trigger"), ActionTrigger.ActionTriggerType.instantActionTrigger);
+            Calls(trigger, note, "Interact");
+            return trigger;
         }
 
         // A chest of the dungeon: the hero opens it from its trigger, once its room lets him; its controller rests in

@@ -239,10 +239,10 @@ namespace Game.Tests
         public void FlippingMirrorsTheTilesAndEnemiesOfAClearedRoomButNotItsPrefabs()
         {
             DungeonRoomEditorGUI editor = OpenRoomEditor();
-            DungeonRoomInfo room = Select(editor, "Golem_Corner");
+            DungeonRoomInfo room = Select(editor, "Golem_Pillars");
             // Cleared: four doors, one empty pack of tiles and none of enemies until one is added.
             editor.Clear();
-            Assert.Equal("Golem_Corner", editor.inputRoomName.text);
+            Assert.Equal("Golem_Pillars", editor.inputRoomName.text);
             Assert.Equal(4, room.availableDoors.Count);
             Assert.Empty(room.obstaclesSpawnPacks.Single().spawns);
             Assert.Empty(room.enemiesSpawnPacks);
