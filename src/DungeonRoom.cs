@@ -163,6 +163,10 @@ public class DungeonRoom : MonoBehaviour
                 {
                     GameObject instance = Instantiate(prefab, transform);
                     instance.transform.localPosition = spawn.position;
+                    // The floor's first breakables lie as skeletons, as many as TransformToSkeleton lets
+                    // (maxSkeletonsInFloor).
+                    foreach (BreakableObjectBehaviour breakable in instance.GetComponentsInChildren<BreakableObjectBehaviour>(true))
+                        breakable.TransformToSkeleton();
                 }
             }
         }

@@ -100,16 +100,17 @@ namespace Start
         }
 
         const string CommonObjects = "DungeonGeneration/Obstacles/Common/";
+        const string BreakParticles = "DungeonGeneration/Obstacles/BreakParticles";
 
         /// <summary>
         /// What room layouts place besides enemies (DungeonRoomInfo.prefabSpawnPacks and the falling floor tiles,
-        /// found by name among the common obstacles): chests, breakable boxes, the shrine that locks its room, the
-        /// floors that give way, the chests of the special rooms, Crazy Pete's notes; and the Golem dungeon's slime
-        /// trap with its scissors.
+        /// found by name among the common obstacles): chests, breakable boxes (a floor's first ones lie as skeletons,
+        /// which may leave a note), the shrine that locks its room, the floors that give way, the chests of the special
+        /// rooms, Crazy Pete's notes; and the Golem dungeon's slime trap with its scissors.
         /// </summary>
         static void RegisterDungeonObjects()
         {
-            GameObject breakParticles = Prefab.Make("DungeonGeneration/Obstacles/BreakParticles", go => go.AddComponent<ParticleSystem>());
+            Prefab.Make(BreakParticles, go => go.AddComponent<ParticleSystem>());
             // The chests by tier, which rooms also place by name through PrefabRegister (a chest tile's, the waves
             // shrine's: the constants' ChestsIDs).
             string[] chests = { "WoodenChest", "IronChest", "GoldChest", "PurpleChest" };
@@ -119,7 +120,7 @@ namespace Start
                 Chest.chestType type = types[i];
                 RegisteredPrefabs.Add(Prefab.Make(CommonObjects + chests[i], go => DungeonChest(go.AddComponent<Chest>(), type).generateRandomContentOnInit = true));
             }
-            Prefab.Make(CommonObjects + "Box", go => BuildBreakable(go, breakParticles));
+            Prefab.Make(CommonObjects + "Box", BuildBreakable);
             Prefab.Make(CommonObjects + "Shrine", go =>
             {
                 go.AddComponent<Animator>();
@@ -163,6 +164,15 @@ namespace Start
                 CrazyPeteNotes notes = go.AddComponent<CrazyPeteNotes>();
                 notes.conversation = go.AddComponent<I2Conversation>();
                 Note(notes);
+            });
+            // The note a broken skeleton may leave: it is read once its room is cleared, as its advisor then shows.
+            Prefab.Make(CommonObjects + "SkeletonPaper", go =>
+            {
+                SkeletonNotes notes = go.AddComponent<SkeletonNotes>();
+                notes.conversation = go.AddComponent<I2Conversation>();
+                notes.trigger = Note(notes);
+                notes.advisor = Child(go, "Advisor", typeof(ParticleSystem));
+                notes.advisor.SetActive(false);
             });
 
             // The trap is an enemy of the Golem dungeon; its scissors stand beside it in the layout.
@@ -269,7 +279,7 @@ namespace Start
         }
 
         // A box that breaks like an enemy dies, leaving its pieces and maybe an item.
-        static void BuildBreakable(GameObject box, GameObject breakParticles)
+        static void BuildBreakable(GameObject box)
         {
             box.tag = "SoftEnemy";
             box.AddComponent<Rigidbody2D>();
@@ -279,16 +289,22 @@ namespace Start
             Child(box, "Sprite", typeof(SpriteRenderer));
             Child(box, "Obstacle", typeof(BoxCollider2D), typeof(PolyNavObstacle));
             box.AddComponent<EnemyStats>();
-            box.AddComponent<BreakableObject>().prefabName = "Box";
+            BreakableObject breakable = box.AddComponent<BreakableObject>();
+            breakable.prefabName = "Box";
             BreakableBoxBehaviour behaviour = box.AddComponent<BreakableBoxBehaviour>();
-            behaviour.skins = new List<BreakableObjectBehaviour.BreakableObjectSkin>
+            // The prefab's own reference, which a box that its room turns into a skeleton reads before it starts.
+            behaviour.enemy = breakable;
+            behaviour.skins = new List<BreakableObjectBehaviour.BreakableObjectSkin> { BreakableSkin("Box") };
+        }
+
+        // A breakable's look, whole and broken, and the pieces it breaks into.
+        static BreakableObjectBehaviour.BreakableObjectSkin BreakableSkin(string name)
+        {
+            return new BreakableObjectBehaviour.BreakableObjectSkin
             {
-                new BreakableObjectBehaviour.BreakableObjectSkin
-                {
-                    breakParticles = breakParticles.GetComponent<ParticleSystem>(),
-                    fullHealthSprite = Resources.Load<Sprite>("DungeonGeneration/Box"),
-                    breakSprite = Resources.Load<Sprite>("DungeonGeneration/BoxBroken")
-                }
+                breakParticles = Resources.Load<GameObject>(BreakParticles).GetComponent<ParticleSystem>(),
+                fullHealthSprite = Resources.Load<Sprite>("DungeonGeneration/" + name),
+                breakSprite = Resources.Load<Sprite>("DungeonGeneration/" + name + "Broken")
             };
         }
 
@@ -457,6 +473,9 @@ namespace Start
             // What broken boxes may leave.
             manager.breakableObjectNames = new List<string> { "Coin", "Slime Jelly", "HP Potion I" };
             manager.breakableObjectProbs = new List<float> { 0.5f, 0.35f, 0.15f };
+            // How a box looks as a skeleton, and what a broken skeleton may leave.
+            manager.skeletonBreakableSkins = new List<BreakableObjectBehaviour.BreakableObjectSkin> { BreakableSkin("Skeleton") };
+            manager.SetSkeletonBreakableProbs(new List<string> { "Broken Sword", "HP Potion II", "Iron Bar" }, new List<float> { 0.5f, 0.3f, 0.2f });
             // The one who comes for a hero who stays too long, and whom an emptied wanderer's nest calls.
             manager.wandererPrefab = Resources.Load<GameObject>("Enemies/Unknown/Wanderer");
             managerObject.SetActive(true);

@@ -10,7 +10,7 @@ namespace Game.Tests
     public class DungeonObjectTests
     {
         // The Golem dungeon's first floor; beside the first room, seed 40 puts a treasure room, 6 a timed room and a
-        // collapsing room, 30 a slime trap's room and 4 a shrine's.
+        // collapsing room, 30 a slime trap's room, 4 a shrine's and 169 a hall.
         static DungeonManager EnterGolemDungeon(int seed)
         {
             TestGame.PlayTown(1);
@@ -130,8 +130,9 @@ namespace Game.Tests
         [Fact]
         public void ABrokenBoxStopsBlockingAndLeavesAtMostOneItemOfTheFloorsTable()
         {
-            EnterGolemDungeon(40);
-            DungeonRoom room = WalkInto("Golem_Treasure");
+            // The hall's boxes come after the floor's first two, which lie as skeletons.
+            EnterGolemDungeon(169);
+            DungeonRoom room = WalkInto("Golem_Hall");
             BreakableObject[] boxes = room.GetComponentsInChildren<BreakableObject>();
             Assert.Equal(2, boxes.Length);
             Assert.DoesNotContain(boxes, b => room.roomEnemies.Contains(b));

@@ -141,7 +141,7 @@ namespace Game.Tests
         [Fact]
         public void ARoomStaysClosedUntilItsEnemiesAreDefeated()
         {
-            DungeonManager manager = EnterDungeon(ItemMaster.Culture.Golem, 7);
+            DungeonManager manager = EnterDungeon(ItemMaster.Culture.Golem, 10);
             DungeonRoom first = manager.currentDungeonRoom;
             DungeonDoor door = first.roomDoors.First(d => d != null && d.destinationRoom != null && d.destinationRoom != manager.healingDungeonRoom);
             DungeonRoom next = door.destinationRoom;
