@@ -887,8 +887,14 @@ namespace Start
             enemy.AddComponent<EnemyStats>();
             enemy.AddComponent<Enemy>().itemDrops = new List<ItemDrop>();
             if (loot != null)
-                enemy.GetComponent<Enemy>().itemDrops.Add(new ItemDrop { item = loot, dropProbability = 1f, minDropRate = 1, maxDropRate = 1 });
+                enemy.GetComponent<Enemy>().itemDrops.Add(Loot(loot));
             return enemy;
+        }
+
+        // One of the item, always.
+        static ItemDrop Loot(string item)
+        {
+            return new ItemDrop { item = item, dropProbability = 1f, minDropRate = 1, maxDropRate = 1 };
         }
 
         /// <summary>

@@ -18,7 +18,9 @@ namespace Start
         static void RegisterEnemies()
         {
             // Every culture's baby slime and slime (the Golem's without the culture's name), and the Golem's and the
-            // Forest's tangles: the Desert's and Tesla's are the cloth and tesla tangles, of classes of their own.
+            // Forest's tangles: the Desert's and Tesla's are the cloth and tesla tangles, of classes of their own. And
+            // the chest enemies, of the same name in every culture's folder; the gold one shoots.
+            GameObject goldShot = Shot<GoldMimicProjectile>("GoldMimicShot", shot => shot.particleSystem = Particles(shot.gameObject, "Crash"), EnemyAttacks);
             for (int i = 0; i < EnemyFolders.Length; i++)
             {
                 EnemyBehaviour.CommonEnemyCulture culture = EnemyCultures[i];
@@ -31,6 +33,25 @@ namespace Start
                 });
                 if (i <= Forest)
                     Enemy<TangleBehaviour>(i, prefix + "Tangle", tangle => tangle.tangleCulture = culture);
+
+                Enemy<WoodMimic>(i, "WoodMimic", mimic =>
+                {
+                    ChestEnemy<SoundsWoodMimic>(mimic);
+                    mimic.slamEffect = Particles(mimic.gameObject, "Slam");
+                });
+                Enemy<IronMimic>(i, "IronMimic", mimic =>
+                {
+                    ChestEnemy<SoundsIronMimic>(mimic);
+                    mimic.slamEffect = Particles(mimic.gameObject, "Slam");
+                });
+                Enemy<GoldMimic>(i, "GoldMimic", mimic =>
+                {
+                    ChestEnemy<SoundsGoldMimic>(mimic);
+                    // It rolls in particles of its own and pushes with its body's box.
+                    mimic.gameObject.AddComponent<ParticleSystem>();
+                    mimic.pushCollider = mimic.GetComponent<BoxCollider2D>();
+                    mimic.goldMimicProjectile = goldShot;
+                });
             }
 
             // Both turrets are of the turret class that counts golem turrets' deaths.
@@ -185,6 +206,19 @@ namespace Start
         }
 
         const string EnemiesPath = "Enemies/";
+
+        // A chest enemy, with the sounds its clips call: its bites hit through its hitbox, and it drops what its room's
+        // culture gives (Mimic.Start).
+        static void ChestEnemy<TSounds>(Mimic mimic) where TSounds : Component
+        {
+            mimic.gameObject.AddComponent<TSounds>();
+            Hitbox(mimic.gameObject);
+            mimic.golemItemDrops = new List<ItemDrop> { Loot(EnemyLoot[Golem]) };
+            mimic.forestItemDrops = new List<ItemDrop> { Loot(EnemyLoot[Forest]) };
+            mimic.desertItemDrops = new List<ItemDrop> { Loot(EnemyLoot[Desert]) };
+            mimic.techItemDrops = new List<ItemDrop> { Loot(EnemyLoot[Tesla]) };
+            mimic.unknownItemDrops = new List<ItemDrop>();
+        }
 
         // An enemy that flies: over holes, on its own layer.
         static T Flying<T>(T behaviour) where T : EnemyBehaviour
