@@ -174,7 +174,11 @@ public class Wanderer : EnemyBehaviour
 		isMovingThoughtRooms = true;
 		base.transform.SetParent(DungeonManager.Instance.transform);
 		base.gameObject.layer = LayerMask.NameToLayer("TransparentFX");
-		enemy.enemyRoom.OnDropListChanged -= OnItemDroppedInRoom;
+		// One that appears in a room it keeps out of (Crazy Pete's notes) has entered no room yet.
+		if ((bool)enemy.enemyRoom)
+		{
+			enemy.enemyRoom.OnDropListChanged -= OnItemDroppedInRoom;
+		}
 		base.OnPlayerLeaveRoom();
 	}
 
