@@ -9,11 +9,13 @@ namespace Game.Tests
     // the special rooms. Animation events and trigger messages are called by hand, as the engine would.
     public class DungeonObjectTests
     {
-        // The Golem dungeon's first floor; beside the first room, seed 40 puts a treasure room, 6 a timed room and a
-        // collapsing room, 30 a slime trap's room, 4 a shrine's and 169 a hall.
-        static DungeonManager EnterGolemDungeon(int seed)
+        // The Golem dungeon's first floor, the hero carrying the gold given; beside the first room, seed 40 puts a
+        // treasure room, 6 a timed room and a collapsing room, 30 a slime trap's room, 4 a shrine's, 169 a hall and 100
+        // a timed room and a corner room.
+        static DungeonManager EnterGolemDungeon(int seed, int gold = 0)
         {
             TestGame.PlayTown(1);
+            HeroMerchant.Instance.heroMerchantStats.gold.Value = gold;
             Random.InitState(seed);
             HeroMerchant.Instance.LoadDungeonScene(ItemMaster.Culture.Golem);
             TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene
@@ -151,6 +153,44 @@ namespace Game.Tests
                 Assert.All(drops, s => Assert.Contains(s.master.name, DungeonManager.Instance.breakableObjectNames));
             }
             Assert.False(room.isRoomCleared);
+        }
+
+        [Fact]
+        public void CrazyPetesNotesKeepThePursuerOutASkeletonLeavesItsNoteAndAChestEnemyCountsForTheRun()
+        {
+            DungeonManager manager = EnterGolemDungeon(100, 1000);
+            // The timed room's gold chest enemy falls, and the run's results count it.
+            DungeonRoom timed = WalkInto("Golem_Timed");
+            Assert.NotNull(timed.GetComponentInChildren<GoldMimic>());
+            DefeatEnemies(timed);
+            Assert.Equal(1, HeroStatistics.Instance.goldMimicKilledThisRun);
+
+            // In the corner room, among Crazy Pete's things, the floor's first boxes lie as skeletons; one leaves a note.
+            WalkInto("Init");
+            DungeonRoom corner = WalkInto("Golem_Corner");
+            DefeatEnemies(corner);
+            foreach (BreakableObjectBehaviour skeleton in corner.GetComponentsInChildren<BreakableObjectBehaviour>())
+            {
+                Assert.True(skeleton.isSkeleton);
+                skeleton.enemy.enemyStats.CurrentHealth = 0;
+                EngineLoop.Run(2);
+            }
+            Assert.True(corner.GetComponentInChildren<SkeletonNotes>().advisor.activeSelf);
+
+            // Reading Crazy Pete's note counts toward the achievement.
+            corner.GetComponentInChildren<CrazyPeteNotes>().GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
+            Assert.Equal(new List<int> { 0 }, GameManager.Instance.currentGameSlot.achievements.crazyPeteNotesRead);
+            float read;
+            Steamworks.SteamUserStats.GetStat("CRAZY_PETE_READ_NOTES", out read);
+            Assert.Equal(1f, read);
+
+            // The pursuer comes for the hero who stays, with its music, but keeps out of the room.
+            TestGame.RunUntil(() => manager.isWandererActive, 200 * 60, "the pursuer");
+            Assert.Equal("WandererPlaylist", PlaylistManager.Instance.genericDungeonPlaylistController.PlaylistName);
+            Wanderer wanderer = manager.GetComponentInChildren<Wanderer>(true);
+            EngineLoop.Run(300);
+            Assert.True(wanderer.isMovingThoughtRooms);
+            Assert.Equal(manager.transform, wanderer.transform.parent);
         }
 
         [Fact]
