@@ -141,7 +141,7 @@ namespace Game.Tests
         [Fact]
         public void ARoomStaysClosedUntilItsEnemiesAreDefeated()
         {
-            DungeonManager manager = EnterDungeon(ItemMaster.Culture.Golem, 7);
+            DungeonManager manager = EnterDungeon(ItemMaster.Culture.Golem, 10);
             DungeonRoom first = manager.currentDungeonRoom;
             DungeonDoor door = first.roomDoors.First(d => d != null && d.destinationRoom != null && d.destinationRoom != manager.healingDungeonRoom);
             DungeonRoom next = door.destinationRoom;
@@ -247,7 +247,6 @@ namespace Game.Tests
             Assert.True(chest.gameObject.activeSelf);
             Assert.NotEmpty(chest.ChestContent.Where(s => s != null));
             TestGame.RunUntil(() => !chest.isLocked, 900, "the chest's unlocking");
-            chest.GetComponent<Animator>().Play("Closed");
             chest.GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
             Assert.True(chest.isChestOpened);
             Assert.Equal(1, HeroStatistics.Instance.bossChestsOpenedThisRun);
