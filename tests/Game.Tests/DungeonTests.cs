@@ -70,14 +70,19 @@ namespace Game.Tests
             Assert.Equal(ItemMaster.Culture.Golem, DungeonGenerator.currentFloor.culture);
         }
 
-        [Fact]
-        public void AFloorGeneratedFromASeedHoldsItsSpecialRooms()
+        // The Golem dungeon's second floor, reached for the first time (the camp's), from a seed.
+        static DungeonManager EnterGolemsSecondFloor()
         {
-            // The Golem dungeon's second floor, reached for the first time.
             TestGame.PlayTown(1);
             Random.InitState(1);
             GameManager.Instance.LoadDungeonScene(ItemMaster.Culture.Golem, 1);
-            DungeonManager manager = TestGame.WaitForFloor();
+            return TestGame.WaitForFloor();
+        }
+
+        [Fact]
+        public void AFloorGeneratedFromASeedHoldsItsSpecialRooms()
+        {
+            DungeonManager manager = EnterGolemsSecondFloor();
             List<DungeonRoom> rooms = manager.dungeonRooms;
 
             // The camp where the mirror lies, a chest room's chest of the floor's tier, a timed room's sinking chest,
@@ -424,10 +429,7 @@ namespace Game.Tests
         public void TheEmblemsPortalKeepsTheFloorToComeBackTo()
         {
             // The Golem dungeon's second floor, first made with its camp, which comes back with it.
-            TestGame.PlayTown(1);
-            Random.InitState(1);
-            GameManager.Instance.LoadDungeonScene(ItemMaster.Culture.Golem, 1);
-            DungeonManager manager = TestGame.WaitForFloor();
+            DungeonManager manager = EnterGolemsSecondFloor();
             string layout = Layout(manager);
             Assert.Contains(":Camp:", layout);
             HeroMerchant hero = HeroMerchant.Instance;

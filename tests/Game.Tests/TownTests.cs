@@ -266,6 +266,20 @@ namespace Game.Tests
             Assert.Equal(1000 - Constants.GetInt("townboardBlacksmithUnlockCost"), Gold);
         }
 
+        // The board's shop page: the shop's row of levels from left to right, the first selected. The level bought,
+        // its worker builds it.
+        static void BuyShopLevel(int level, WorkerCinematicActionable worker)
+        {
+            Talk(Board.stand);
+            ChooseOption(2);
+            Opened<TownBoardPanel>();
+            for (int i = 1; i < level; i++)
+                TestGame.Press(KeyCode.D);
+            BuyOnTheBoard();
+            Assert.Equal(level, Slot.townboardSaveInfo.GetShopLevel());
+            TestGame.RunUntil(() => worker.isActive, 1500, "level " + level + " built");
+        }
+
         // The slot's progress: its four bosses beaten. Each beaten boss offers the shop's next level, whose worker
         // builds it; the second level brings the banker to the staff page.
         [Fact]
@@ -279,12 +293,7 @@ namespace Game.Tests
             Assert.False(Slot.townboardSaveInfo.IsBankerAvailable());
             int[] shopCosts = Constants.GetIntArray("townboardShowUpgradeCost");
 
-            Talk(Board.stand);
-            ChooseOption(2);
-            Opened<TownBoardPanel>();
-            BuyOnTheBoard();
-            Assert.Equal(1, Slot.townboardSaveInfo.GetShopLevel());
-            TestGame.RunUntil(() => worker.isActive, 1500, "the first level built");
+            BuyShopLevel(1, worker);
 
             // The first level lets the sales box and the cash machine be bought, below the shop's row.
             Talk(Board.stand);
@@ -319,17 +328,8 @@ namespace Game.Tests
             // The third and fourth levels, the last: the shop opens at it and a visitor comes in.
             TestGame.Press(KeyCode.L, 30);
             HeroMerchant.Instance.addGold(shopCosts[2] + shopCosts[3]);
-            for (int level = 3; level <= 4; level++)
-            {
-                Talk(Board.stand);
-                ChooseOption(2);
-                Opened<TownBoardPanel>();
-                for (int i = 1; i < level; i++)
-                    TestGame.Press(KeyCode.D);
-                BuyOnTheBoard();
-                Assert.Equal(level, Slot.townboardSaveInfo.GetShopLevel());
-                TestGame.RunUntil(() => worker.isActive, 1500, "the level built");
-            }
+            BuyShopLevel(3, worker);
+            BuyShopLevel(4, worker);
             ShopManager.Instance.references.shopEntranceDoor.OpenShop();
             TestGame.RunUntil(() => Object.FindObjectOfType<VisitorMind>() != null, 3000, "a visitor");
         }
