@@ -780,11 +780,22 @@ public class GameManager : MonoBehaviour
         SaveLastPrizePerItem();
         SaveSlotOnGoToDungeon(true);
 
-        isSceneLoadedFromEmblemPortal = true;
         isTownLoadedFromMainmenu = false;
         string previous = LeaveScene();
         GUIManager.Instance.GoToDungeonLoadingPanel(true, info);
-        StartCoroutine(LoadDungeon(previous, false, null, null));
+        StartCoroutine(LoadDungeonFromEmblemPortal(previous));
+    }
+
+    /// <summary>
+    /// The floor's manager and its loading panel read isSceneLoadedFromEmblemPortal as it comes in, to put the hero
+    /// back at the portal; the portal's user (HeroMerchant.SwapScene) lets the flag down once it has asked for this
+    /// load, so it is raised as the load goes on, and the next load lets it down.
+    /// </summary>
+    IEnumerator LoadDungeonFromEmblemPortal(string previous)
+    {
+        yield return null;
+        isSceneLoadedFromEmblemPortal = true;
+        yield return LoadDungeon(previous, false, null, null);
     }
 
     /// <summary>

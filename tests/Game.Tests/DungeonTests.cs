@@ -79,6 +79,19 @@ namespace Game.Tests
             return TestGame.WaitForFloor();
         }
 
+        // The hero goes through the door into the room behind it, whose enemies are then defeated.
+        static DungeonRoom ClearTheRoomBehind(DungeonDoor door)
+        {
+            HeroMerchant hero = HeroMerchant.Instance;
+            DungeonRoom room = door.destinationRoom;
+            door.OnPlayerEnter(hero.gameObject);
+            TestGame.RunUntil(() => room.roomEnemies.Count > 0, 120, "the enemies");
+            foreach (Enemy enemy in new List<Enemy>(room.roomEnemies))
+                enemy.enemyStats.CurrentHealth = 0;
+            TestGame.RunUntil(() => hero.heroMerchantController.canMove, 120, "the hero in the room");
+            return room;
+        }
+
         [Fact]
         public void AFloorGeneratedFromASeedHoldsItsSpecialRooms()
         {
@@ -100,12 +113,7 @@ namespace Game.Tests
             Assert.All(secret.roomDoors, d => Assert.Null(d));
             HeroMerchant hero = HeroMerchant.Instance;
             DungeonDoor door = manager.currentDungeonRoom.roomDoors.First(d => d != null && d.destinationRoom == rooms.Single(r => r.secretRoom == secret));
-            DungeonRoom room = door.destinationRoom;
-            door.OnPlayerEnter(hero.gameObject);
-            TestGame.RunUntil(() => room.roomEnemies.Count > 0, 120, "the enemies");
-            foreach (Enemy enemy in new List<Enemy>(room.roomEnemies))
-                enemy.enemyStats.CurrentHealth = 0;
-            TestGame.RunUntil(() => hero.heroMerchantController.canMove, 120, "the hero in the room");
+            DungeonRoom room = ClearTheRoomBehind(door);
 
             // He falls into it through the hole that its advisor shows...
             Assert.Equal((int)DungeonLevelBlueprint.Object.HOLE, room.obstaclesGrid[room.secretHoleTile]);
@@ -434,10 +442,13 @@ namespace Game.Tests
             Assert.Contains(":Camp:", layout);
             HeroMerchant hero = HeroMerchant.Instance;
             int seed = DungeonGenerator.currentFloor.seed;
+            // It is used in the room beside the first.
+            DungeonRoom room = ClearTheRoomBehind(manager.currentDungeonRoom.roomDoors.First(d => d != null && d.destinationRoom != null));
             hero.heroMerchantStats.gold.Value = 1000;
             hero.UseMerchantEmblem();
             Assert.Equal(1000 - Constants.GetIntArray("merchantEmblemNeededMoney")[(int)ItemMaster.Culture.Golem], hero.heroMerchantStats.gold.Value);
-            EmblemPortal portal = manager.currentDungeonRoom.portal;
+            EmblemPortal portal = room.portal;
+            Vector3 place = portal.transform.position;
             EngineLoop.Run(2);
 
             portal.GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
@@ -452,6 +463,15 @@ namespace Game.Tests
             TestGame.RunUntil(() => GameManager.Instance.IsWillInDungeon() && GameManager.Instance.NotLoadingScene, 900, "the way back");
             Assert.Equal(seed, DungeonGenerator.currentFloor.seed);
             Assert.Equal(layout, Layout(DungeonManager.Instance));
+
+            // The hero steps out of a portal at its place in that room, and the floor kept is used once.
+            manager = DungeonManager.Instance;
+            TestGame.RunUntil(() => hero.heroMerchantController.canMove, 120, "the hero out of the portal");
+            Assert.Equal(room.x + "," + room.y, manager.currentDungeonRoom.x + "," + manager.currentDungeonRoom.y);
+            Assert.NotNull(manager.currentDungeonRoom.portal);
+            Assert.True(Vector2.Distance(place, manager.currentDungeonRoom.portal.transform.position) < 1f);
+            Assert.True(Vector2.Distance(place, hero.transform.position) < 1f);
+            Assert.Null(GameManager.Instance.currentGameSlot.emblemDungeon);
         }
 
         [Fact]
