@@ -643,10 +643,16 @@ namespace Start
         static BossBehaviour BuildGolemKing(DungeonBossRoom room, GameObject kingRock)
         {
             GolemKingBoss boss = Boss<GolemKingBoss>(room, "GolemKing");
-            boss.rockMovemments = new List<RockMovement> { new RockMovement { numOfLineRocks = 1, numOfRocksPerLine = 1 } };
+            // His rocks' patterns (RockMovement's own fan, aimed at the hero, scattered), of one size: Start makes the
+            // rocks' pool from the first.
+            boss.rockMovemments = new List<RockMovement> { new RockMovement(), new RockMovement { aimAtWill = true }, new RockMovement { random = true } };
             boss.attackRockPrefabs = new List<GameObject> { kingRock };
             boss.pushAttack = Child(boss.gameObject, "ForcePush").AddComponent<GolemKingForcePushAttack>();
             boss.pushAttack.boss = boss;
+            // The push after each move throws the hero (on his layer, HeroMerchantController.SetDefaultLayer) away from him.
+            boss.pushRadius = RoomTileSize * 5;
+            boss.pushForce = 250f;
+            boss.pushMask = LayerMask.GetMask("Default");
             boss.pushAttack.forcePushParticles = Child(boss.pushAttack.gameObject, "Push", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             boss.pushAttack.forceSparklesParticles = Child(boss.pushAttack.gameObject, "Sparkles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             boss.pushAttack.forceSparklesParticlesContinuous = Child(boss.pushAttack.gameObject, "SparklesLoop", typeof(ParticleSystem)).GetComponent<ParticleSystem>();

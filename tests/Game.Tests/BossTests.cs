@@ -81,6 +81,11 @@ namespace Game.Tests
             }
             Assert.Equal(new[] { 2, 0, 1, 2 }, moves);
 
+            // His rocks come down round him, one column after another.
+            king.DoRocksAttack();
+            EngineLoop.Run(90);
+            Assert.True(king.golemKingRocks.Count(r => r.isActive && r.transform.parent.parent == king.transform) > 10);
+
             // The slime arm: aimed at the hero, shot, swept across the room (the hero hit by it), drawn back; the
             // eyeball and the books of his other animations.
             Stat health = HeroMerchant.Instance.heroMerchantStats.currentHealth;

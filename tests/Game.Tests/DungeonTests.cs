@@ -251,6 +251,9 @@ namespace Game.Tests
                 .SendMessage("OnTriggerEnter2D", room.Boss.GetComponent<Collider2D>());
             TestGame.RunUntil(() => !room.Boss.enemy.enemyStats.isAlive, 3000, "the boss's death");
             Assert.NotEqual(ItemMaster.Culture.Golem, GameManager.Instance.bossDefeatedCulture);
+            // The chest draws its content as it shows, from a seed known to draw the culture's items (a draw may find
+            // only tiers that hold none of them, and leave it empty).
+            Random.InitState(0);
             room.Boss.EndedBossDieAnimation();
             Assert.Equal(ItemMaster.Culture.Golem, GameManager.Instance.bossDefeatedCulture);
             Assert.False(hero.IsInCombat);
