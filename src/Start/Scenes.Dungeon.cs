@@ -702,8 +702,12 @@ namespace Start
             boss.curveedMesh.definition = 20;
             boss.stickyArmReference.AddComponent<GolemKingSlimeArm>().GolemKing = boss.GetComponent<Enemy>();
             boss.stickyArmReference.SetActive(false);
-            // What his animations' events show besides, in his room: the eyeball, and the books that are hit.
-            boss.eyeball = Child(room.gameObject, "Eyeball", typeof(SpriteRenderer));
+            // What his animations' events show besides, in his room: the eyeball, which the hero's weapons knock about
+            // (GolemKingBossEye) until it rolls to a stop, and the books that are hit.
+            boss.eyeball = Child(room.gameObject, "Eyeball", typeof(SpriteRenderer), typeof(Rigidbody2D));
+            boss.eyeball.GetComponent<Rigidbody2D>().drag = 2f;
+            boss.eyeball.AddComponent<CircleCollider2D>().isTrigger = true;
+            boss.eyeball.AddComponent<GolemKingBossEye>().pushForce = 10000f;
             boss.eyeball.SetActive(false);
             boss.booksAnimator = Child(room.gameObject, "Books", typeof(Animator)).GetComponent<Animator>();
             return boss;

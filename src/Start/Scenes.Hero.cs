@@ -17,6 +17,8 @@ namespace Start
 
         // The inGameArtPrefabName of the catalogue's weapons and armour (items.json).
         static readonly string[] WeaponArts = { "BareHands", "TrainingSword", "IronSword", "TrainingBow" };
+        // The tags of their hitboxes, which what they hit reads: the weapon types of the items (items.json) that wear them.
+        static readonly string[] WeaponTags = { "Gloves", "ShortSword", "ShortSword", "Bow" };
         static readonly string[] ArmourArts = { "ClothHelmet", "ClothVest", "ClothBoots" };
 
         // The effects a chest may put on an item: InventorySlotAction kind, how harmful, the bag slots it reaches.
@@ -29,13 +31,14 @@ namespace Start
         /// </summary>
         static void RegisterItems()
         {
-            foreach (string art in WeaponArts)
+            for (int i = 0; i < WeaponArts.Length; i++)
             {
-                Prefab.Make(ItemBundle + "/" + art, go => BuildItemArt(go, true));
+                string tag = WeaponTags[i];
+                Prefab.Make(ItemBundle + "/" + WeaponArts[i], go => BuildItemArt(go, tag));
             }
             foreach (string art in ArmourArts)
             {
-                Prefab.Make(ItemBundle + "/" + art, go => BuildItemArt(go, false));
+                Prefab.Make(ItemBundle + "/" + art, go => BuildItemArt(go, null));
             }
             Prefab.Make(ItemBundle + "/TrainingArrow", BuildArrow);
             Prefab.Make("Hero/PotionEffect", go => go.AddComponent<ParticleSystem>());
@@ -56,23 +59,25 @@ namespace Start
 
         /// <summary>
         /// An item's in-game art: its animator and, under "InGameArt", the sprite drawn over the hero (the inventory's
-        /// preview reads InGameArt's first child). A weapon's art holds the hitboxes of its two attacks.
+        /// preview reads InGameArt's first child). A weapon's art (with its hitboxes' tag) holds the hitboxes of its two
+        /// attacks.
         /// </summary>
-        static void BuildItemArt(GameObject art, bool weapon)
+        static void BuildItemArt(GameObject art, string weaponTag)
         {
             art.AddComponent<Animator>();
             GameObject sprite = Child(Child(art, "InGameArt"), "Sprite", typeof(SpriteRenderer), typeof(SpriteDepthOrderRender));
             sprite.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(ItemBundle + "/Art/" + art.name);
-            if (weapon)
+            if (weaponTag != null)
             {
-                Hitbox(art, "MainAttack").weaponAttackType = WeaponCollisionDetection.WeaponAttackType.MAINATTACK;
-                Hitbox(art, "SecondaryAttack").weaponAttackType = WeaponCollisionDetection.WeaponAttackType.SECONDARYATTACK;
+                Hitbox(art, "MainAttack", weaponTag).weaponAttackType = WeaponCollisionDetection.WeaponAttackType.MAINATTACK;
+                Hitbox(art, "SecondaryAttack", weaponTag).weaponAttackType = WeaponCollisionDetection.WeaponAttackType.SECONDARYATTACK;
             }
         }
 
-        static WeaponCollisionDetection Hitbox(GameObject art, string name)
+        static WeaponCollisionDetection Hitbox(GameObject art, string name, string tag)
         {
             GameObject box = Child(art, name, typeof(BoxCollider2D));
+            box.tag = tag;
             box.GetComponent<BoxCollider2D>().isTrigger = true;
             return box.AddComponent<WeaponCollisionDetection>();
         }

@@ -105,6 +105,12 @@ namespace Game.Tests
                 king.SpawnEyeball();
                 king.BooksHit();
             });
+            // The eyeball rolls away from the hero's sword that strikes it.
+            Vector3 eye = king.eyeball.transform.position;
+            Collider2D sword = HeroMerchant.Instance.GetComponentInChildren<WeaponCollisionDetection>(true).GetComponent<Collider2D>();
+            king.eyeball.transform.SendMessage("OnTriggerEnter2D", sword);
+            EngineLoop.Run(10);
+            Assert.True(Vector3.Distance(eye, king.eyeball.transform.position) > 10f);
 
             king.enemy.enemyStats.CurrentHealth = 0;
             king.OnMovemmentEnded();
