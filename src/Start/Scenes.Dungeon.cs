@@ -828,7 +828,8 @@ namespace Start
             return boss;
         }
 
-        // The tech dungeon's boss: it jumps between fixed points of its room, behind the room's barriers.
+        // The tech dungeon's boss: it jumps between eight fixed points round its room (GetRandomPos's), behind the
+        // room's barriers.
         static BossBehaviour BuildTeslaBoss(DungeonBossRoom room)
         {
             room.upperBarrier = Child(room.gameObject, "UpperBarrier", Vector3.up * RoomFloorHeight * 0.5f, typeof(Animator)).GetComponent<Animator>();
@@ -836,8 +837,8 @@ namespace Start
             TeslaBoss boss = Boss<TeslaBoss>(room, "TeslaBoss");
             boss.fade = Child(boss.gameObject, "Fade", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
             boss.fixedMovePositions = new List<Transform>();
-            foreach (Vector2 point in new[] { new Vector2(-0.3f, 0.2f), new Vector2(0.3f, 0.2f), new Vector2(0f, 0.35f) })
-                boss.fixedMovePositions.Add(Child(room.gameObject, "FixedPoint", Vector2.Scale(point, new Vector2(RoomFloorWidth, RoomFloorHeight))).transform);
+            for (int i = 0; i < 8; i++)
+                boss.fixedMovePositions.Add(Child(room.gameObject, "FixedPoint", Vector2.Scale((i * 45f).GetVectorFromAngle(), new Vector2(RoomFloorWidth, RoomFloorHeight) * 0.35f)).transform);
             boss.dashAdvisor = Child(boss.gameObject, "DashAdvisor", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             boss.electricBallContainer = Child(boss.gameObject, "Balls").transform;
             // The balls that circle it, each tied to it by a lightning ray.

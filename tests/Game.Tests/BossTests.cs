@@ -257,6 +257,13 @@ namespace Game.Tests
             for (int i = 1; i < moves.Count; i++)
                 Assert.NotEqual(moves[i - 1], moves[i]);
             Assert.True(moves.Distinct().Count() > 2);
+            // Nor does it land where it stood, jump after jump.
+            for (int i = 0; i < 6; i++)
+            {
+                Vector3 from = tesla.transform.position;
+                tesla.TeleportToRandomFixedPoint();
+                Assert.NotEqual(from, tesla.transform.position);
+            }
 
             // The half circle's beam sweeps; the electrified wave's collider takes its shape.
             WithoutErrors(() =>
