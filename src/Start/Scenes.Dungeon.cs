@@ -855,7 +855,7 @@ namespace Start
             // it hits.
             boss.electrifiedWaveAdvisor = Particles(boss.gameObject, "WaveAdvisor");
             boss.electrifiedWaveEffects = new List<ParticleSystem> { Particles(boss.gameObject, "Wave") };
-            boss.electrifiedWaveCollider = Child(boss.gameObject, "WaveCollider", typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
+            boss.electrifiedWaveCollider = HitArea<PolygonCollider2D>(boss.gameObject, "WaveCollider");
             boss.electricBallPrefab = BossAttack("TeslaElectricBall", ElectricBall);
             boss.electricBallRayPrefab = BossAttack("TeslaElectricRay", go => BeamMesh<LightningBeamMesh>(go));
             return boss;
@@ -899,7 +899,7 @@ namespace Start
             // Each tentacle's clip tells the boss when it has reached its warp.
             foreach (Animator tentacle in new[] { phase2.leftTentacle, phase2.rightTentacle })
                 tentacle.gameObject.AddComponent<TentacleAdvisor>().boss = phase2;
-            phase2.waveCircle = Child(phase2.gameObject, "WaveCircle", typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
+            phase2.waveCircle = HitArea<PolygonCollider2D>(phase2.gameObject, "WaveCircle");
             phase2.waveEffects = new List<ParticleSystem>();
             phase2.deathBlobAnimation = Child(phase2.gameObject, "DeathBlob", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             phase2.deathCorruptionAnimation = Child(phase2.gameObject, "DeathCorruption", typeof(ParticleSystem)).GetComponent<ParticleSystem>();

@@ -241,13 +241,20 @@ namespace Start
             return Child(parent, name, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         }
 
-        // The box an enemy hits with: what it touches is reported to the enemy (EnemyAttackCollisionDetection).
+        // The box an enemy hits with.
         static GameObject Hitbox(GameObject enemy)
         {
-            GameObject box = Child(enemy, "Attack", typeof(BoxCollider2D));
-            box.GetComponent<BoxCollider2D>().isTrigger = true;
-            box.AddComponent<EnemyAttackCollisionDetection>().gameObjectToAdvise = enemy;
-            return box;
+            return HitArea<BoxCollider2D>(enemy, "Attack").gameObject;
+        }
+
+        // An area an enemy hits with: what enters it is reported to the enemy (EnemyAttackCollisionDetection), whose
+        // AttackHit hurts the hero.
+        static T HitArea<T>(GameObject enemy, string name) where T : Collider2D
+        {
+            T area = Child(enemy, name, typeof(T)).GetComponent<T>();
+            area.isTrigger = true;
+            area.gameObject.AddComponent<EnemyAttackCollisionDetection>().gameObjectToAdvise = enemy;
+            return area;
         }
 
         // A ball that hurts what it touches, for the one that makes it.

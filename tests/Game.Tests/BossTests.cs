@@ -54,6 +54,15 @@ namespace Game.Tests
             Assert.True(errors.Count == 0, string.Join("\n", errors.Distinct()));
         }
 
+        // The hero entering a boss's hit area (the engine's trigger message) is hurt.
+        static void AssertHurtsTheHero(Collider2D area)
+        {
+            Stat health = HeroMerchant.Instance.heroMerchantStats.currentHealth;
+            float before = health.Value;
+            area.SendMessage("OnTriggerEnter2D", HeroMerchant.Instance.GetComponent<Collider2D>());
+            Assert.True(health.Value < before);
+        }
+
         // What the room gives for a beaten boss: the culture, the chest, the way out.
         static void AssertRewarded(DungeonBossRoom room, ItemMaster.Culture culture)
         {
@@ -275,6 +284,7 @@ namespace Game.Tests
                 tesla.ElectrifiedWaveAttack();
                 EngineLoop.Run(30);
                 Assert.NotEmpty(tesla.electrifiedWaveCollider.points);
+                AssertHurtsTheHero(tesla.electrifiedWaveCollider);
                 EngineLoop.Run(220);
             });
 
@@ -351,6 +361,9 @@ namespace Game.Tests
                 minions = Object.FindObjectsOfType<Enemy>().Except(before).ToList();
             });
             Assert.NotEmpty(minions);
+            // Hugging his machine he sends out waves, which hurt the hero they reach.
+            phase2.DoWave();
+            AssertHurtsTheHero(phase2.waveCircle);
 
             phase2.enemy.enemyStats.CurrentHealth = 0;
             EngineLoop.Step();
