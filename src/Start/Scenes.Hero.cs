@@ -15,10 +15,12 @@ namespace Start
         /// </summary>
         public const string ItemBundle = "Bundles/Items";
 
-        // The inGameArtPrefabName of the catalogue's weapons and armour (items.json).
-        static readonly string[] WeaponArts = { "BareHands", "TrainingSword", "IronSword", "TrainingBow" };
-        // The tags of their hitboxes, which what they hit reads: the weapon types of the items (items.json) that wear them.
-        static readonly string[] WeaponTags = { "Gloves", "ShortSword", "ShortSword", "Bow" };
+        // The inGameArtPrefabName of the catalogue's weapons and armour (items.json); a weapon's with the tag of its
+        // hitboxes, which what they hit reads: the weapon type of the items that wear it.
+        static readonly Dictionary<string, string> WeaponArts = new Dictionary<string, string>
+        {
+            { "BareHands", "Gloves" }, { "TrainingSword", "ShortSword" }, { "IronSword", "ShortSword" }, { "TrainingBow", "Bow" }
+        };
         static readonly string[] ArmourArts = { "ClothHelmet", "ClothVest", "ClothBoots" };
 
         // The effects a chest may put on an item: InventorySlotAction kind, how harmful, the bag slots it reaches.
@@ -31,10 +33,9 @@ namespace Start
         /// </summary>
         static void RegisterItems()
         {
-            for (int i = 0; i < WeaponArts.Length; i++)
+            foreach (KeyValuePair<string, string> weapon in WeaponArts)
             {
-                string tag = WeaponTags[i];
-                Prefab.Make(ItemBundle + "/" + WeaponArts[i], go => BuildItemArt(go, tag));
+                Prefab.Make(ItemBundle + "/" + weapon.Key, go => BuildItemArt(go, weapon.Value));
             }
             foreach (string art in ArmourArts)
             {
