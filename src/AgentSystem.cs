@@ -35,8 +35,9 @@ public class AgentSystem : MonoBehaviour
 
 	public void Unregister(Agent agent) 
 	{ 
-		// Removes the agent only from the active list; its mailbox entry is kept.
+		// Removes the agent from the active and pending lists; its mailbox entry is kept.
 		m_Agents.Remove (agent); 
+		m_AgentsToAdd.Remove (agent);
 	}
 
 	public bool HasUnreadMessages(Agent agent)
