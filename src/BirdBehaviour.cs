@@ -73,7 +73,7 @@ public class BirdBehaviour : MonoBehaviour
     void TreeBeingHit(TreeBehaviour tree) {
         // A tree hit within 100 units forces take-off; the pending trigger is cleared so the
         // forced state wins.
-        if(Vector3.Distance(tree.transform.position, transform.position) < 100) {
+        if(path.Count > 0 && Vector3.Distance(tree.transform.position, transform.position) < 100) {
             animator.ResetTrigger("change");
             GoToState((int)state.FlyBegin);
         }
@@ -86,7 +86,7 @@ public class BirdBehaviour : MonoBehaviour
         // draws at or above the current index up by one. With 4 points and current 2, the draw is
         // 0–2 and the result is 0, 1 or 3.
         var nextIndex = Random.Range(0, path.Count - 1);
-        currentStateIndex = nextIndex >= currentStateIndex ? ++nextIndex : nextIndex;
+        currentStateIndex = path.Count > 1 ? (nextIndex >= currentStateIndex ? ++nextIndex : nextIndex) : 0;
 
         // Offset inside a square of side areaDistance centred on the path point.
         Vector3 nextPoint = path[currentStateIndex] + new Vector2(Random.Range(0, areaDistance) - areaDistanceHalf, Random.Range(0, areaDistance) - areaDistanceHalf);
