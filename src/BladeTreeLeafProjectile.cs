@@ -43,6 +43,14 @@ public class BladeTreeLeafProjectile : MonoBehaviour
 
     public void StartMove()
     {
+        if (projectileAnimator == null)
+        {
+            projectileAnimator = GetComponent<Animator>();
+        }
+        if (body == null)
+        {
+            body = gameObject.GetComponent<Rigidbody2D>();
+        }
         mask = LayerMask.GetMask("LevelBoundary", "RisenObstacle", "EnemyBoundary");
         LayerMask projectileMask = LayerMask.GetMask("Default", "RisenObstacle", "SunkenObstacle", "EnemyBoundary");
         // Aims at the hero only when nothing on the projectile mask lies between them; otherwise a
@@ -112,7 +120,8 @@ public class BladeTreeLeafProjectile : MonoBehaviour
     #region Update Methods
     public void Update()
     {
-        if (isMoving)
+        // Ray handling only applies while no bounce tween is driving the leaf.
+        if (isMoving && !DOTween.IsTweening(transform))
         {
             // Side rays use directions that are only set after the first bounce here.
             RaycastHit2D frontHit = Physics2D.Raycast(transform.position, projectileDirection, colliderDistace, mask);

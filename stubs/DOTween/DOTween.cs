@@ -90,6 +90,11 @@ namespace DG.Tweening
         {
             return TweenManager.Filter(targetOrId, t => { bool was = t.isPlaying; t.DoPlay(); return !was && t.isPlaying; });
         }
+
+        public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
+        {
+            return TweenManager.Filter(targetOrId, t => !alsoCheckIfIsPlaying || t.isPlaying) > 0;
+        }
     }
 
     public static class DOVirtual

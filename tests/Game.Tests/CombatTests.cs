@@ -382,9 +382,12 @@ namespace Game.Tests
                     }
                 }
                 Assert.Equal(44, spawned.Count);
+                // The blade tree sprout's shot, its attack clip's event: the leaf stops where it meets no wall, and goes.
+                spawned.Single(x => x.name == "BladeTreeSprout").SendMessage("ShootProjectile");
 
                 EngineLoop.Run(120);
                 Assert.True(errors.Count == 0, string.Join("\n", errors.Distinct()));
+                Assert.Empty(Object.FindObjectsOfType<BladeTreeLeafProjectile>());
                 Assert.All(spawned, x => Assert.True(x != null && x.enemyBehaviour.isActiveAndEnabled && x.enemyStats.isAlive));
             }
             finally
