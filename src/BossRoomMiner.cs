@@ -109,9 +109,9 @@ public class BossRoomMiner : Miner
                 bossRoom.pathFromInit = new List<Vector2>(generator.usedRoomUnits[currentPosition].room.pathFromInit);
                 bossRoom.pathFromInit.Add(currentPosition);
             }
+            generator.usedRoomUnits[pos + u.localPos] = u;
         }
-        // Boss units are added to rooms but never to usedRoomUnits, so later miners do not see
-        // those cells as occupied.
+        // Boss units are registered in usedRoomUnits, so later miners see those cells as occupied.
         generator.rooms.Add(bossRoom);
         Die();
     }
