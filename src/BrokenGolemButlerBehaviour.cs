@@ -46,7 +46,7 @@ public class BrokenGolemButlerBehaviour : EnemyBehaviour
         // 4 second wait; isWaiting keeps that wait from restarting each frame.
         if (Vector2.Distance(transform.position, heroMerchantTransform.position) < rangeAttackMinDistance)
         {
-            if (!isWaiting)
+            if (!isWaiting || !IsInvoking("LookToPosition"))
             {
                 isWaiting = true;
                 CancelInvoke("LookToPosition");
@@ -56,6 +56,7 @@ public class BrokenGolemButlerBehaviour : EnemyBehaviour
         }
         else
         {
+            isWaiting = false;
             LookToPosition();
         }
 
@@ -148,6 +149,11 @@ public class BrokenGolemButlerBehaviour : EnemyBehaviour
         if (enemyAnimator.GetCurrentAnimatorStateInfo(0).IsName("WalkLeft") || enemyAnimator.GetCurrentAnimatorStateInfo(0).IsName("AttackLeft") || enemyAnimator.GetCurrentAnimatorStateInfo(0).IsName("AttackDefenseLeft"))
         {
             enemyFront = -1f * Vector3.right;
+        }
+
+        if (enemyFront == Vector3.zero)
+        {
+            return false;
         }
 
         // Behind means within 55 degrees of the facing's reverse, measured from hero to butler.

@@ -155,7 +155,8 @@ public class GolemButlerBehaviour : EnemyBehaviour
         Vector3 fieldOfVisionDirection = Vector3.zero;
 
         // Facing is read from the animator state name; any other state leaves the direction zero.
-        // Vector3.Angle with a zero vector returns 0, so both vision tests then pass.
+        // Vector3.Angle with a zero vector returns 0, so the vision test then passes; the back test
+        // returns false.
         if (enemyAnimator.GetCurrentAnimatorStateInfo(0).IsName("WalkUp") || enemyAnimator.GetCurrentAnimatorStateInfo(0).IsName("AttackUp") || enemyAnimator.GetCurrentAnimatorStateInfo(0).IsName("AttackDefenseUp"))
         {
             fieldOfVisionDirection = Vector3.up;
@@ -204,6 +205,11 @@ public class GolemButlerBehaviour : EnemyBehaviour
         if (enemyAnimator.GetCurrentAnimatorStateInfo(0).IsName("WalkLeft") || enemyAnimator.GetCurrentAnimatorStateInfo(0).IsName("AttackLeft") || enemyAnimator.GetCurrentAnimatorStateInfo(0).IsName("AttackDefenseLeft"))
         {
             fieldOfVisionDirection = -1 * Vector3.right;
+        }
+
+        if (fieldOfVisionDirection == Vector3.zero)
+        {
+            return false;
         }
 
         // Uses the vector from the hero to the guard, so true means the hero is behind: the
