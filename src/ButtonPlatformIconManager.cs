@@ -79,6 +79,13 @@ public class ButtonPlatformIconManager : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		if (InputActionsManager.Instance != null)
+		{
+			InputActionsManager.Instance.actions.OnLastInputTypeChanged -= HeroMerchantActions_OnLastInputTypeChanged;
+		}
+		InputManager.OnActiveDeviceChanged -= InputManager_OnActiveDeviceChanged;
+		OnPlatformChange -= ButtonPlatformIconManager_OnPlatformChange;
+		OptionsControlSelectable.OnBindingChange -= OptionsControlSelectable_OnBindingChange;
 	}
 
 	/// <summary>
