@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Globalization;
 
 public static class CSVParser
 {
@@ -95,7 +96,7 @@ public static class CSVParser
                         }
                         else if (f_type.IsAssignableFrom(typeof(float)))
                         {
-                            f_info.SetValue(element, Single.Parse(value));
+                            f_info.SetValue(element, Single.Parse(value, CultureInfo.InvariantCulture));
                         }
                         else if (f_type.IsAssignableFrom(typeof(string)))
                         {
