@@ -364,6 +364,8 @@ public class CarnivorousMutaeBossBehaviour : BossBehaviour {
         CameraManager.Instance.SetFollowTarget(this.transform);
         canMove = false;
         CancelInvoke("ThrowSpores");
+        CancelInvoke("OnPositionReached");
+        enemy.navAgent.Stop();
         EndJump();
 
         HeroStatistics.Instance.RegisterCarnivorousMutaeDeath();

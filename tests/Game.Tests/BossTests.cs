@@ -172,6 +172,11 @@ namespace Game.Tests
             EngineLoop.Step();
             Assert.All(cuttings.Skip(1), c => Assert.True(c == null));
             Assert.Equal(1, HeroStatistics.Instance.carnivorousMutaesKilledThisRun);
+            // Dead, it wanders no more, once its fall has put it off the room's middle.
+            EngineLoop.Run(60);
+            Vector3 at = mutae.transform.position;
+            EngineLoop.Run(300);
+            Assert.Equal(at, mutae.transform.position);
             mutae.OnEndedBossDieAnimation();
             mutae.EndedBossDieAnimation();
             AssertRewarded(DungeonManager.Instance.bossRoom, ItemMaster.Culture.Forest);
