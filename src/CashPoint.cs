@@ -29,9 +29,9 @@ public class CashPoint : TargetPoint, IActionable
 
 	[Space]
 	[TermsPopup]
-	string I2Key_MediumPopularity;
+	string I2Key_MediumPopularity = "GUI/CASHPOINT_MEDIUM_POPULARITY";
 	[TermsPopup]
-	string I2Key_LowPopularity;
+	string I2Key_LowPopularity = "GUI/CASHPOINT_LOW_POPULARITY";
 
 	/// <summary>
 	/// The pool is created before the prefab load finishes, so the anchors are set while the asset
@@ -171,6 +171,7 @@ public class CashPoint : TargetPoint, IActionable
 		string popularityKey = ItemPriceManager.Instance.GetPopularity(master) == ItemPriceInfo.Popularity.Low ? I2Key_LowPopularity : I2Key_MediumPopularity;
 
 		var Text = dialog.GetComponentInChildren<Text>();
+		Text.text = Localization.Get(popularityKey);
 
 		/* I need to recalculate the dialog rect to adapt it to the text textwidth. 
 		* The problem I faced is that the rect transform (modified by the contentSizeFitter)
