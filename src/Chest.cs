@@ -379,6 +379,7 @@ public class Chest : MonoBehaviour, IActionable
         // Shuffling scatters the fixed drops so they do not always sit in the first slots. Random
         // content generated after this is shuffled again.
         _chestContent.Shuffle();
+        RefreshIndex();
     }
 
     public void GenerateChestContent(ItemMaster.Culture culture)
@@ -480,6 +481,8 @@ public class Chest : MonoBehaviour, IActionable
                 shuffled.Add(to);
             }
         }
+
+        RefreshIndex();
     }
 
     public List<int> GetItemIndexes(ItemMaster master = null)
@@ -1123,6 +1126,13 @@ public class Chest : MonoBehaviour, IActionable
                             // Effects are not restored from the save. A random effect for this
                             // chest type is generated again on every load.
                             stack.GenerateEffect(ItemEffectManager.Instance.GetRandomEffect(type));
+
+                            if (i < ChestContent.Count && ChestContent[i])
+                            {
+                                var previous = ChestContent[i];
+                                SetItem(null, i);
+                                Destroy(previous.gameObject);
+                            }
 
                             // The saved index goes straight to SetItem, which ignores indexes
                             // outside the capacity, so extra saved entries are dropped.
