@@ -563,7 +563,7 @@ public class ChestInventoryPanel : SideInventoryPanelContainer
 		for (i = 0; i < chestSlots.Count; i++)
 		{
 			// Only slots below the chest's capacity are shown, so a pedestal shows just slot 0.
-			chestSlots[i].gameObject.SetActive(i < c.capacity);
+			chestSlots[i].gameObject.SetActive(i + start < c.capacity);
 		}
 	}
 
