@@ -119,10 +119,10 @@ public class CommonRoomMiner : Miner
         int next = Random.Range(0, directions.Count);
         if (preDir >= 0)
         {
-            // The exclusive bound gives 3 options; landing on the excluded index shifts to the
-            // next one.
+            // The exclusive bound gives 3 options; indices at or above the excluded one shift up
+            // by one.
             next = Random.Range(0, directions.Count - 1);
-            if (next == preDir)
+            if (next >= preDir)
                 next = (next + 1) % directions.Count;
         }
         direction = directions[next];
