@@ -139,7 +139,11 @@ public class Constants : ScriptableObject
         Dictionary<string, fsData> dict = val.AsDictionary;
         // The object must contain r, g, b and a. A missing channel throws instead of returning a
         // default.
-        return new Color((float)dict["r"].AsDouble, (float)dict["g"].AsDouble, (float)dict["b"].AsDouble, (float)dict["a"].AsDouble);
+        return new Color(ChannelValue(dict["r"]), ChannelValue(dict["g"]), ChannelValue(dict["b"]), ChannelValue(dict["a"]));
+    }
+
+    static float ChannelValue(fsData d) {
+        return d.IsInt64 ? (float)d.AsInt64 : (float)d.AsDouble;
     }
 
     public static float[] GetFloatArray(string key) {
@@ -163,7 +167,7 @@ public class Constants : ScriptableObject
                 list.Add(new fsData((double)x.AsInt64));
             }
             else if (x.IsString) {
-                list.Add(new fsData(Double.Parse(x.AsString)));
+                list.Add(new fsData(Double.Parse(x.AsString, System.Globalization.CultureInfo.InvariantCulture)));
             }
             else {
                 list.Add(new fsData(0.0));
@@ -228,7 +232,7 @@ public class Constants : ScriptableObject
             return null;
         }
 
-        return list.ConvertAll(x => new Color((float)x.AsDictionary["r"].AsDouble, (float)x.AsDictionary["g"].AsDouble, (float)x.AsDictionary["b"].AsDouble, (float)x.AsDictionary["a"].AsDouble)).ToArray();
+        return list.ConvertAll(x => new Color(ChannelValue(x.AsDictionary["r"]), ChannelValue(x.AsDictionary["g"]), ChannelValue(x.AsDictionary["b"]), ChannelValue(x.AsDictionary["a"]))).ToArray();
     }
 
     public static string[][] GetString2DArray(string key) {
