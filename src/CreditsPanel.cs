@@ -192,6 +192,10 @@ public class CreditsPanel : Panel
         {
             PlaylistManager.Instance.StartTownPlaylist();
         }
+        if (GUIManager.Instance.currentPopUp)
+        {
+            GUIManager.Instance.currentPopUp.blockInput = false;
+        }
         GameManager.Instance.ClosedCreditsPopup();
         Disable();
         if (GUIManager.Instance.CurrentPanel)
