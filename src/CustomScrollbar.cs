@@ -56,7 +56,7 @@ public class CustomScrollbar : MonoBehaviour
 
 	public void SetStep(int step)
 	{
-		m_Step = Mathf.Clamp(step, 0, m_MaxStep);
+		m_Step = Mathf.Clamp(step, 0, m_MaxStep - 1);
 		imageHandle.rectTransform.DOAnchorPosY(-m_StepHeight*m_Step, animationStep);
 		// Gradient at 0 marks an arrow that can still scroll, at 1 one that cannot.
 		imageUpArrow.color = gradientCanScroll.Evaluate(m_Step != 0 ? 0f : 1f);
