@@ -196,6 +196,10 @@ public class BardPuppetBehaviour : EnemyBehaviour
 
 	private void OnBoostEffectReachesTarget()
 	{
+		if (affectedEnemy == null)
+		{
+			return;
+		}
 		boosteffect.transform.parent = affectedEnemy.transform;
 		boosteffect.transform.localPosition = Vector2.zero;
 	}

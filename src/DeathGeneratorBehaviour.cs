@@ -354,6 +354,8 @@ public class DeathGeneratorBehaviour : EnemyBehaviour
 
     void OnBoostEffectReachesTarget()
     {
+        if (affectedEnemy == null)
+            return;
         boostEffectT.parent = affectedEnemy.transform;
         boostEffectT.localPosition = Vector2.zero;
     }
