@@ -79,9 +79,9 @@ public class DebugColliders : MonoBehaviour
 							{
 								GL.Vertex(poly.transform.position + (Vector3)path[k]);
 								if (k != 0)
-									GL.Vertex((Vector2)poly.transform.position + poly.points[k]);
+									GL.Vertex((Vector2)poly.transform.position + path[k]);
 							}
-							GL.Vertex((Vector2)poly.transform.position + poly.points[0]);
+							GL.Vertex((Vector2)poly.transform.position + path[0]);
 							GL.End();
 						}
 						continue;
