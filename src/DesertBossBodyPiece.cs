@@ -176,7 +176,8 @@ public class DesertBossBodyPiece : EnemyBehaviour
 
         // Speed scales with distance and is capped at 1.7x: at 40 units the factor is 1.0, at 20
         // it is 0.5, and from 68 units on it is 1.7.
-        enemy.navAgent.maxSpeed = enemy.enemyStats.speed * Mathf.Min(1.7f, Vector2.Distance(transform.position, _target.position) / 40);
+        if (!isCharging)
+            enemy.navAgent.maxSpeed = enemy.enemyStats.speed * Mathf.Min(1.7f, Vector2.Distance(transform.position, _target.position) / 40);
         enemy.navAgent.SetDestination(_target.position);
         Vector3 position = transform.position;
         // Points from the target toward this piece, so the engage point sits engageDistance units
@@ -274,15 +275,18 @@ public class DesertBossBodyPiece : EnemyBehaviour
     /// </summary>
     private float chargeSpeed;
     private float acceleration;
+    private bool isCharging;
 
     public void StartChargeAttack()
     {
         chargeSpeed = enemy.enemyStats.speed;
         enemy.navAgent.maxSpeed = chargeSpeed * 4;
+        isCharging = true;
     }
 
     public void EndChargeAttack()
     {
+        isCharging = false;
         enemy.navAgent.maxSpeed = chargeSpeed;
     }
 
