@@ -145,8 +145,6 @@ public class DungeonBossRoomExitDoor : DungeonDoor
         // The navigation area is moved and resized to cover the new room.
         polyNavInstance.transform.position = destinationRoom.cameraObjective.gameObject.transform.position;
         polyNavInstance.GetComponent<BoxCollider2D>().size = destinationRoom.size;
-
-        destinationRoom.EnterRoom();
     }
 
 
