@@ -16,6 +16,7 @@ public class DungeonFinalBossRoom : DungeonBossRoom
     {
         CameraManager.Instance.followForwardPlayer = false;
         HeroMerchant.Instance.heroMerchantController.TeleportTo(transform.position);
+        HeroMerchant.OnDie -= OnWillDeath;
         HeroMerchant.OnDie += OnWillDeath;
 
         // Copied before base.EnterRoom sets the flag, so this holds the state from before this
