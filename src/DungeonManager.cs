@@ -68,6 +68,12 @@ public class DungeonManager : MonoBehaviour
 	void Start()
 	{
 		{
+			// Unless arriving through the emblem portal, the tracked room starts as the initial room.
+			if (!GameManager.Instance.isSceneLoadedFromEmblemPortal && initialDungeonRoom)
+			{
+				currentDungeonRoom = initialDungeonRoom;
+			}
+
 			if (!currentDungeonRoom)
 			{
 				if (initialDungeonRoom)
@@ -86,13 +92,6 @@ public class DungeonManager : MonoBehaviour
 			if (HeroMerchant.Instance)
 			{
 				HeroMerchant.Instance.ChangeToDungeonModeWithReposition();
-			}
-
-			// Unless arriving through the emblem portal, the tracked room is reset to the initial
-			// room after the camera has already moved to the chosen one.
-			if (!GameManager.Instance.isSceneLoadedFromEmblemPortal)
-			{
-				currentDungeonRoom = initialDungeonRoom;
 			}
 		}
 
