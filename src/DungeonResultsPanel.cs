@@ -687,7 +687,7 @@ public class DungeonResultsPanel : InventoryPanel
     {
         for (int i = 0; i < count; i++)
         {
-            GameObject go = imageEnemies.AddChild("Animation", true, typeof(RectTransform));
+            GameObject go = rectTransformEnemiesBackground.gameObject.AddChild("Animation", true, typeof(RectTransform));
             Image image = go.AddComponent<Image>();
             image.sprite = animation.sprites[0];
             image.SetNativeSize();
@@ -765,7 +765,7 @@ public class DungeonResultsPanel : InventoryPanel
 
         // Retry happens only after a death with the A button; without a death, A behaves like B
         // and returns to town.
-        if (_willDied && _ReplayPressed)
+        if (_willDied && !_bossJustDefeated && _ReplayPressed)
         {
             CameraManager.Instance.RewindPixelatedEffect(0.5f);
             HeroMerchant.Instance.ResetDungeonLevel();
