@@ -28,6 +28,9 @@ public class DungeonRoomEditor : MonoBehaviour {
         Vector3 pos = Vector3.one;
         pos.x = Mathf.Floor ((currentX + room.gridSlicesX * width / 2) / width);
         pos.y = Mathf.Floor ((currentY + room.gridSlicesY * height / 2) / height);
+        if (pos.x < 0 || pos.x >= room.gridSlicesX || pos.y < 0 || pos.y >= room.gridSlicesY) {
+            return;
+        }
 
         room.obstaclesGrid[(int)pos.x + room.gridSlicesX * (int)pos.y] = value ? (int)mode : (int)DungeonRoomGenerator.EditionMode.NONE;
     }
