@@ -175,7 +175,7 @@ public class DungeonRoomEditorGUI : MonoBehaviour
 
 		    gameObject.transform.SetParent(obstaclesHolder.GetChild(0));
 		    // The height is set equal to the width, so each icon is square.
-		    oButton.image.rectTransform.sizeDelta = Vector2.up * oButton.image.rectTransform.sizeDelta.x;
+		    oButton.image.rectTransform.sizeDelta = Vector2.one * oButton.image.rectTransform.sizeDelta.x;
 	    }
 
         // This fills the lists for the first culture and also selects its first room and enemy.
@@ -292,7 +292,7 @@ public class DungeonRoomEditorGUI : MonoBehaviour
             prefabs.Add(pButton);
 
             gameObject.transform.SetParent(PrefabsHolder.GetChild(0));
-            pButton.image.rectTransform.sizeDelta = Vector2.up * pButton.image.rectTransform.sizeDelta.x;
+            pButton.image.rectTransform.sizeDelta = Vector2.one * pButton.image.rectTransform.sizeDelta.x;
         }
 
         // Selecting the first enemy means a drag always has an enemy to paint, as long as the
@@ -1295,8 +1295,8 @@ public class DungeonRoomEditorGUI : MonoBehaviour
 
 	public void Clear()
 	{
-        // Name and weight are kept. The room gets four doors, one empty obstacle pack and no enemy
-        // packs, which leaves no pack for enemy editing until one is added.
+        // Name and weight are kept. The room gets four doors, one empty obstacle pack and one empty
+        // enemy pack.
         DungeonRoomInfo editing = currentRoomButton.roomInfo;
         string name = editing.name;
 
@@ -1308,7 +1308,7 @@ public class DungeonRoomEditorGUI : MonoBehaviour
 			DungeonRoomInfo.Doors.East
 		};
         editing.obstaclesSpawnPacks = new List<DungeonRoomInfo.ObstaclePack>() { new DungeonRoomInfo.ObstaclePack() };
-        editing.enemiesSpawnPacks = new List<DungeonRoomInfo.EnemyPack>();
+        editing.enemiesSpawnPacks = new List<DungeonRoomInfo.EnemyPack>() { new DungeonRoomInfo.EnemyPack() };
 
         OnCultureChanged(selectedCulture);
         int index = 0;

@@ -272,13 +272,12 @@ namespace Game.Tests
         {
             DungeonRoomEditorGUI editor = OpenRoomEditor();
             DungeonRoomInfo room = Select(editor, "Golem_Pillars");
-            // Cleared: four doors, one empty pack of tiles and none of enemies until one is added.
+            // Cleared: four doors, one empty pack of tiles and one of enemies.
             editor.Clear();
             Assert.Equal("Golem_Pillars", editor.inputRoomName.text);
             Assert.Equal(4, room.availableDoors.Count);
             Assert.Empty(room.obstaclesSpawnPacks.Single().spawns);
-            Assert.Empty(room.enemiesSpawnPacks);
-            editor.AddPack();
+            Assert.Empty(room.enemiesSpawnPacks.Single().spawns);
             PaintObstacle(editor, DungeonRoomInfo.DungeonTile.Rocks, 1, 2);
             PaintEnemy(editor, "Slime", 0, 0);
             Vector2 rock = PlacePrefab(editor, "GolemRock", new Vector3(-100, 50)).info.position;
