@@ -57,16 +57,18 @@ public class DungeonToHomeChest : Chest, IActionable
 		// leaves room for 8 more.
 		chestMaxItems -= rescuedItemsParent.childCount;
 
+		int sentItems = 0;
 		for (int i = 0; i < ChestContent.Count; i++)
 		{
 			ItemStack itemStack = ChestContent[i];
 
 			if (itemStack)
 			{
-				// The first chestMaxItems occupied-or-empty indices go home. A negative count
+				// The first chestMaxItems items go home. A negative count
 				// sends nothing home.
-				if (i < chestMaxItems)
+				if (sentItems < chestMaxItems)
 				{
+					sentItems++;
 					itemStack.transform.parent = rescuedItemsParent;
 					if (itemStack.effect)
 					{
