@@ -95,7 +95,8 @@ public class DungeonWelcomeScroll : Panel
         textDungeon.rectTransform.DOAnchorPosY(55, appearLength).SetEase(curve);
 
         DOVirtual.DelayedCall(appearLength * 0.8f, () => imageScroll.enabled = true);
-        imageScroll.DOSprite(animation, 12).SetSpeedBased().SetDelay(appearLength * 0.8f);
+        if (animation != null)
+            imageScroll.DOSprite(animation, 12).SetSpeedBased().SetDelay(appearLength * 0.8f);
 
         textDungeon.DOFade(1, 1).SetDelay(appearLength);
         textFloor.DOFade(1, 1).SetDelay(appearLength + 0.2f);
@@ -108,8 +109,9 @@ public class DungeonWelcomeScroll : Panel
 
         // The sprite list is reversed in place to play the closing animation. It is reversed back
         // below so the serialized list keeps its opening order for the next call.
-        animation.Reverse();
-        imageScroll.DOSprite(animation, 12).SetSpeedBased().SetDelay(appearLength + idleLength).OnStart(() => MasterAudio.PlaySound("gui_dungeon_scroll"));
+        animation?.Reverse();
+        if (animation != null)
+            imageScroll.DOSprite(animation, 12).SetSpeedBased().SetDelay(appearLength + idleLength).OnStart(() => MasterAudio.PlaySound("gui_dungeon_scroll"));
         textFloor.DOFade(0, 1).SetDelay(appearLength + idleLength);
         imagePointLeft.DOFade(0, 1).SetDelay(appearLength + idleLength);
         imagePointRight.DOFade(0, 1).SetDelay(appearLength + idleLength);
@@ -128,7 +130,7 @@ public class DungeonWelcomeScroll : Panel
         // s.
         imageFade.DOFade(0, appearLength).SetDelay((appearLength * 2) + idleLength + 1f);
 
-        animation.Reverse();
+        animation?.Reverse();
 
         DOVirtual.DelayedCall((appearLength * 2) + idleLength + 1f, Disable);
     }
