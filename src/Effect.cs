@@ -18,6 +18,7 @@ public class Effect : MonoBehaviour
     [Multiline()]
     public string description;
     bool _destroyed;
+    bool _applied;
 
     public virtual void SetActive(bool active)
     {
@@ -155,7 +156,11 @@ public class Effect : MonoBehaviour
         if(_active)
         {
             _active = false;
-            _action.Undo();
+            if (_applied)
+            {
+                _applied = false;
+                _action.Undo();
+            }
         }
     }
 
@@ -163,17 +168,17 @@ public class Effect : MonoBehaviour
     {
         if(!_destroyed)
         {
-            // Does not set _active, so a later OnTriggerUndo undoes only if SetActive(true) was
-            // called earlier.
+            // Does not set _active; records the apply so that a later OnTriggerUndo undoes it.
+            _applied = true;
             _action.Apply();
         }
     }
 
     private void Trigger_OnTriggerUndo()
     {
-        if(_active)
+        if(_applied)
         {
-            _active = false;
+            _applied = false;
             _action.Undo();
         }
     }
