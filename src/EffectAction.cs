@@ -21,8 +21,8 @@ public abstract class EffectAction : MonoBehaviour
         {
             var fx = Instantiate(prefabEffectFX);
             fx.transform.parent = target.transform;
-            // This sets the world position to the origin, not a position relative to target.
-            fx.transform.position = Vector3.zero;
+            // This sets the position relative to target, placing the FX at target's origin.
+            fx.transform.localPosition = Vector3.zero;
         }
     }
 }
