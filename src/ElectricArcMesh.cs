@@ -90,11 +90,11 @@ public class ElectricArcMesh : LightningMesh
                 lastKnowPosition = end;
             }
 
-            float percent = ((float) i) / ((float) definition);
+            float percent = ((float) (i + 1)) / ((float) definition);
 
             {
                 percent = (percent - 0.5f) * 2f;
-                // Makes a triangle of 0 at the start, 1 at the middle and near 0 toward the end,
+                // Makes a triangle of 0 at the start, 1 at the middle and 0 at the end,
                 // giving the upward bow.
                 percent = 1 - Mathf.Abs(percent);
             }
