@@ -454,6 +454,7 @@ public class EndGameCinematic : MonoBehaviour
 
     private void EndGameDispersePeople()
     {
+        allowDialog = false;
         // A throwaway runner is built at runtime for every visitor with a DummyMind, each given a
         // random start delay of 0 to 14.5 s and a two-point path leading far down off screen.
         GameObject endGameCinematicDisperseCops = new GameObject();
