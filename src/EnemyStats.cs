@@ -229,11 +229,11 @@ public class EnemyStats : MonoBehaviour
   public void RemoveModificator(string key) {    
     EnemyStatModificator statMod;
     if (_modificators.TryGetValue(key, out statMod)) {
-      // Stats are reverted only when the last holder of the key removes it. The entry stays in the
-      // dictionary, so a later add with the same key only increments the count and does not
-      // reapply stats.
+      // Stats are reverted only when the last holder of the key removes it. The entry is then
+      // dropped from the dictionary, so a later add with the same key reapplies stats.
       if (statMod.Decrement() == 0) {
         InternalRemoveModificator(statMod);
+        _modificators.Remove(key);
       }
     }
   }
@@ -261,9 +261,9 @@ public class EnemyStats : MonoBehaviour
 
     // Recalculate health based on ratios
     if (oldMaxHealth != maxHealth) {
-      // When max health rises, the ratio is below 1 and clamps to 1, so current health is
-      // unchanged; when it falls, e.g. 100 to 50, current health doubles.
-      float healthMod = Mathf.Max(1,oldMaxHealth/maxHealth);
+      // A lower max health scales current health down by the same fraction, e.g. max 100 to 50
+      // halves it; a higher max leaves it unchanged.
+      float healthMod = Mathf.Min(1, maxHealth/oldMaxHealth);
       _currentHealth *= healthMod;
     }
     _rigidbody2D.mass = _currentStats.weight;
