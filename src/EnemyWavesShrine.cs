@@ -130,6 +130,7 @@ public class EnemyWavesShrine : MonoBehaviour, IActionable {
                 chests[0].PlayUnlockChestSound();
 
             myRoom.isLocked = false;
+            myRoom.OpenAllDoors ();
 
             // The tier rises once per cleared wave. Reaching 4 unlocks the achievement.
             chestTier++;
@@ -171,8 +172,6 @@ public class EnemyWavesShrine : MonoBehaviour, IActionable {
 
             HeroMerchant.Instance.heroMerchantController.VibrateForTime (Constants.GetFloat ("actionVibrationIntesity"), Constants.GetFloat ("actionVibrationDuration"));
             myRoom.isLocked = true;
-
-            myRoom.isLocked = false;
         }
     }
 
