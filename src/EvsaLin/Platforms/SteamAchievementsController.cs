@@ -146,7 +146,7 @@ namespace EvsaLin.Platforms
         /// </summary>
         private void Update()
         {
-            if (!controller.Initialized)
+            if (controller == null || !controller.Initialized)
                 return;
             // Get statistics from steam.
             if (steamAchievements == null || steamAchievements.Count == 0)
