@@ -44,9 +44,9 @@ public class FirePuppetProyectile : MonoBehaviour
                 // original angle.
                 var angle = Mathf.Sin(time) * amplitude;
                 rotator.eulerAngles = Vector3.forward * (originalAngle + angle);
-                // Moves 8.5 units per update rather than per second, so speed depends on frame
-                // rate.
-                transform.Translate(rotator.right * speed);
+                // Moves 8.5 units per 1/60 s frame, scaled by the frame's delta time, so 510 units
+                // per second at any frame rate.
+                transform.Translate(rotator.right * speed * 60f * Time.deltaTime);
                 
             }).SetUpdate(false);
 
