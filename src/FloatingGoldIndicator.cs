@@ -26,7 +26,7 @@ public class FloatingGoldIndicator : MonoBehaviour
     {
         Vector3 currentPosition = this.gameObject.GetComponent<RectTransform>().localPosition;
 
-        floatingMove = gameObject.transform.DOLocalMove(currentPosition, 1.0f).SetUpdate(false);
+        floatingMove = gameObject.transform.DOLocalMove(endPosition, 1.0f).SetUpdate(false);
         floatingMove.OnComplete(DestroyNow);
         damageText.CrossFadeAlpha(0.0f, 1.0f, false);
         return floatingMove;
