@@ -86,8 +86,9 @@ public class FontSizeManager : MonoBehaviour
             return;
 
         // FindObjectsOfTypeAll also returns inactive objects and components that are not in a
-        // scene. This pass does not skip components that carry FontSizeLocalize.
-        Localize[] localizeComponents = UnityEngine.Resources.FindObjectsOfTypeAll<Localize>();
+        // scene. Components that carry FontSizeLocalize are skipped, as on the per-component path.
+        Localize[] localizeComponents = UnityEngine.Resources.FindObjectsOfTypeAll<Localize>()
+            .Where(l => !l.GetComponent<FontSizeLocalize>()).ToArray();
 
         SetFontSizeForLocalizeComponents(entry, localizeComponents);
         SetFontLineSpacingForLocalizeComponents(entry, localizeComponents);
