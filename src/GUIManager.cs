@@ -210,11 +210,22 @@ public class GUIManager : MonoBehaviour
         // each frame.
         Panel currentPanel = currentPopUp ? currentPopUp : currentInventory;
 
-        // Clears the inventory slot once its panel has closed itself, unless an Enable call is
-        // still scheduled through Invoke. Note that this clears currentInventory even when the
-        // inactive panel is the pop-up.
+        // Clears the slot of a panel that has closed itself, unless an Enable call is still
+        // scheduled through Invoke. A closed pop-up hands focus back to the inventory beneath it.
         if (currentPanel != null && !currentPanel.IsActive() && !currentPanel.IsInvoking("Enable"))
-            currentInventory = null;
+        {
+            if (currentPanel == currentPopUp)
+            {
+                currentPopUp = null;
+
+                if (currentInventory)
+                    currentInventory.RegainFocus();
+            }
+            else
+            {
+                currentInventory = null;
+            }
+        }
 
         if (currentPanel != null)
         {
