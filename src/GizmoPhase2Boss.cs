@@ -218,7 +218,7 @@ public class GizmoPhase2Boss : BossBehaviour {
 			{
 					HeroMerchant.Instance.heroMerchantController.AddForce((whatPoint - heroMerchantTransform.position).normalized * aproach * 1.5f);
 				foreach(Rigidbody2D r in enemyBodies)
-					r.AddForce((whatPoint - heroMerchantTransform.position).normalized * aproach * 500f);
+					r.AddForce(((Vector2)whatPoint - r.position).normalized * aproach * 500f);
 				
 			}).OnComplete(()=> {
 				// Fades over 1 s, then stops the variation once the fade is done.
