@@ -82,9 +82,12 @@ public class GlobalAudioManager : MonoBehaviour
         DOVirtual.DelayedCall(delay, () =>
         {
             var instance = Instance;
-            instance.masterMixer.DOSetFloat("musicVol", Mathf.Lerp(instance.minMusicVolume, instance.maxMusicVolume, instance._musicVolume) + (isPause ? -13 : 0), time);
-            instance.masterMixer.DOSetFloat("sfxVol", Mathf.Lerp(instance.minSoundsVolume, instance.maxSoundsVolume, instance._soundVolume) + (isPause ? -7 : 0), time);
-            instance.masterMixer.DOSetFloat("uiVol", Mathf.Lerp(instance.minUIVolume, instance.maxUIVolume, instance._guiVolume), time);
+            if (!instance._musicMuted)
+                instance.masterMixer.DOSetFloat("musicVol", Mathf.Lerp(instance.minMusicVolume, instance.maxMusicVolume, instance._musicVolume) + (isPause ? -13 : 0), time);
+            if (!instance._soundMuted)
+                instance.masterMixer.DOSetFloat("sfxVol", Mathf.Lerp(instance.minSoundsVolume, instance.maxSoundsVolume, instance._soundVolume) + (isPause ? -7 : 0), time);
+            if (!instance._guiMuted)
+                instance.masterMixer.DOSetFloat("uiVol", Mathf.Lerp(instance.minUIVolume, instance.maxUIVolume, instance._guiVolume), time);
         });
 
     }
