@@ -47,6 +47,7 @@ public class HUDDebug : MonoBehaviour
     private Rect rectShopVisitors;
     private Vector2 shopVisitorScrollPos;
     private Resolution res;
+    private float guiScale = 1;
     private CustomSteamAchievementController steamAchievementController;
     private GameObject[] golemEnemies;
     private GameObject[] forestEnemies;
@@ -114,7 +115,7 @@ public class HUDDebug : MonoBehaviour
 
         }
 
-        GUI.matrix.SetTRS(Vector3.zero, Quaternion.identity, Vector3.one * scale);
+        guiScale = scale;
             
         
         
@@ -141,15 +142,15 @@ public class HUDDebug : MonoBehaviour
                     techEnemies = EnemiesPrefabRegister.GetEnemiesByCulture(ItemMaster.Culture.Tech).ToArray();
                     // The window rects are anchored to the screen width at the moment the lists
                     // are filled, two columns of 200 pixels each from the right edge.
-                    golemEnemiesRect = new Rect(Screen.width - 200, 0, 200, 600);
-                    forestEnemiesRect = new Rect(Screen.width - 200, 600, 200, 600);
-                    desertEnemiesRect = new Rect(Screen.width - 400, 0, 200, 600);
-                    techEnemiesRect = new Rect(Screen.width - 400, 600, 200, 600);
+                    golemEnemiesRect = new Rect(Screen.width / guiScale - 200, 0, 200, 600);
+                    forestEnemiesRect = new Rect(Screen.width / guiScale - 200, 600, 200, 600);
+                    desertEnemiesRect = new Rect(Screen.width / guiScale - 400, 0, 200, 600);
+                    techEnemiesRect = new Rect(Screen.width / guiScale - 400, 600, 200, 600);
                 }
             }
             else if(ShopManager.Instance && ShopManager.Instance.isWillInShop && !ShopManager.Instance.IsShopClosed)
             {
-                rectShopVisitors = new Rect(Screen.width - 200, 0, 200, 600);
+                rectShopVisitors = new Rect(Screen.width / guiScale - 200, 0, 200, 600);
             }
 
             // Time.deltaTime already carries the time scale, so timeScale / deltaTime is about one
@@ -178,7 +179,7 @@ public class HUDDebug : MonoBehaviour
                     }
 
                 }
-                GUI.matrix.SetTRS(Vector3.zero, Quaternion.identity, Vector3.one * scale);
+                guiScale = scale;
             }
 
             // The FPS coroutine starts and stops only when the debug flag flips, which keeps a
@@ -259,6 +260,7 @@ public class HUDDebug : MonoBehaviour
 
     void OnGUI()
     {
+        GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one * guiScale);
         
         if (_showDebugInfo)
         {
@@ -1179,7 +1181,7 @@ public class HUDDebug : MonoBehaviour
                 // flipped.
                 viewportPosition.y = Screen.height - viewportPosition.y;
                 float offset = 10;
-                Rect rect = new Rect(viewportPosition.x, viewportPosition.y, 100, 200);
+                Rect rect = new Rect(viewportPosition.x / guiScale, viewportPosition.y / guiScale, 100, 200);
 
                 GUI.Label(rect,
                     $"Health:{enemy.enemyStats.CurrentHealth}");
