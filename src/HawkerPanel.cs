@@ -158,7 +158,7 @@ public class HawkerPanel : InventoryPanel
                     // Disable it
                     DisableDialog();
                 }
-                else
+                else if (_selectedSlotToBuy != null && _selectedSlotToBuy.item != null)
                 {
                     int cost = ItemPriceManager.Instance.GetCorrectPrice(_selectedSlotToBuy.item);
                     // Ownership is checked before gold, so an owned item always shows the

@@ -116,7 +116,7 @@ public class RivalPanel : InventoryPanel
 		// button cannot buy twice.
 		if ( base.OnAButtonPressed (repeated)  && !repeated)
 		{
-			if ( !_shoperConfirmationPanel.IsWaitingForUserInput () )
+			if ( !_shoperConfirmationPanel.IsWaitingForUserInput () && _selectedSlotToBuy != null && _selectedSlotToBuy.item != null )
 			{
 
 				// Price is the correct price scaled by "rivalGoldModifier" and truncated to int;
