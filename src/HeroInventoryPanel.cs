@@ -273,9 +273,9 @@ public class HeroInventoryPanel : SideInventoryPanelContainer
 				{
 					num = MoveToBag(inventorySlotGUI, null);
 					HeroMerchantInventory heroMerchantInventory = HeroMerchant.Instance.heroMerchantInventory;
-					// If the second weapon went back to the bag while the first set is empty,
-					// switch to set 0 so the active set is never left on an empty slot.
-					if (num > 0 && inventorySlotGUI == weaponSlot[1] && !heroMerchantInventory.GetEquippedStackBySlot(HeroMerchantInventory.EquipmentSlot.Weapon1))
+					// If the second weapon went back to the bag while set 1 is active and the first
+					// set holds a weapon, switch to set 0 so the active set is never left on an empty slot.
+					if (num > 0 && inventorySlotGUI == weaponSlot[1] && heroMerchantInventory.GetEquippedWeaponSet() == 1 && (bool)heroMerchantInventory.GetEquippedStackBySlot(HeroMerchantInventory.EquipmentSlot.Weapon1))
 					{
 						heroMerchantInventory.EquipWeaponSet(0);
 					}
