@@ -686,10 +686,25 @@ public class HeroMerchantInventory : MonoBehaviour
     public void Unequip(HeroMerchantInventory.EquipmentSlot slot)
     {
         ItemStack equippedItemByType = GetEquippedItemByType(slot);
-        if (equippedItemByType != null && TryAddItem(equippedItemByType, 0))
+        if (equippedItemByType != null && CanPlaceWholeItem(equippedItemByType))
         {
             SetEquippedItemByType(null, slot);
+            TryAddItem(equippedItemByType, 0);
+            if (equippedItemByType.Quantity <= 0) Destroy(equippedItemByType.gameObject);
         }
+    }
+
+    private bool CanPlaceWholeItem(ItemStack item)
+    {
+        int room = 0;
+        for (int i = 0; i < slots.Length; ++i)
+        {
+            if (!CanPlaceItemAt(item, i, true)) continue;
+            if (slots[i].item == null) return true;
+            room += slots[i].item.FreeStack;
+            if (room >= item.Quantity) return true;
+        }
+        return false;
     }
 
     public int GetBagItemCount(ItemMaster item)
@@ -863,12 +878,12 @@ public class HeroMerchantInventory : MonoBehaviour
     }
 
     /// <summary>
-    /// Set 1 writes to Weapon1 and Ability1, the reverse of the getters below, where set 0 reads
+    /// Set 0 writes to Weapon1 and Ability1, matching the getters below, where set 0 reads
     /// slot 1.
     /// </summary>
     public void SetWeaponSet(int set, ItemStack weapon, ItemStack ability)
     {
-        if (set == 1)
+        if (set == 0)
         {
             SetEquippedItemByType(weapon, HeroMerchantInventory.EquipmentSlot.Weapon1);
             SetEquippedItemByType(ability, HeroMerchantInventory.EquipmentSlot.Ability1);
