@@ -76,9 +76,8 @@ public class InfoPopUp : Panel
         TextGenerationSettings generationSettings = textInfo.GetGenerationSettings(rectText);
         generationSettings.scaleFactor = 1;
         generator.Populate(text, generationSettings);
-        // Width never drops below rectText.x; height is the line count times the font line height
-        // at scale 1.
-        return new Vector2(Mathf.Max(rectText.x, generator.GetPreferredWidth(text, generationSettings)), generator.lineCount * generationSettings.font.lineHeight);
+        // Width never drops below rectText.x; height is the preferred text height at scale 1.
+        return new Vector2(Mathf.Max(rectText.x, generator.GetPreferredWidth(text, generationSettings)), generator.GetPreferredHeight(text, generationSettings));
     }
 
     private void Resize(string text)
