@@ -305,7 +305,7 @@ public class InventorySlotGUI : MonoBehaviour
         }
         if (tooltip != null)
         {
-            swapOrigin = null;
+            HideTooltip();
         }
         if (_animateArrowsTween != null)
         {
@@ -848,8 +848,9 @@ public class InventorySlotGUI : MonoBehaviour
 
         // Particles are resized every 0.1 s because the tooltip's size can change after the text
         // is set. The chain repeats until HideTooltip kills it.
-        _refreshTooltipParticlesTween = DOVirtual.DelayedCall(0.1f, RefreshTooltipParticles)
-            .OnComplete(() => { _refreshTooltipParticlesTween = null; });
+        Tween refreshTween = DOVirtual.DelayedCall(0.1f, RefreshTooltipParticles);
+        _refreshTooltipParticlesTween = refreshTween
+            .OnComplete(() => { if (_refreshTooltipParticlesTween == refreshTween) { _refreshTooltipParticlesTween = null; } });
 
         tooltip.SetActive(true);
 
@@ -875,8 +876,9 @@ public class InventorySlotGUI : MonoBehaviour
         shape.scale = size * 0.98f;
         // This reschedules itself to form an endless 0.1 s loop. Only the latest call is held in
         // the field, and that is the one HideTooltip kills.
-        _refreshTooltipParticlesTween = DOVirtual.DelayedCall(0.1f, RefreshTooltipParticles)
-            .OnComplete(() => { _refreshTooltipParticlesTween = null; });
+        Tween refreshTween = DOVirtual.DelayedCall(0.1f, RefreshTooltipParticles);
+        _refreshTooltipParticlesTween = refreshTween
+            .OnComplete(() => { if (_refreshTooltipParticlesTween == refreshTween) { _refreshTooltipParticlesTween = null; } });
     }
 
     public void HideTooltip()
@@ -892,7 +894,8 @@ public class InventorySlotGUI : MonoBehaviour
         }
         if (_refreshTooltipParticlesTween != null)
         {
-            _refreshTooltipParticlesTween.Kill(true);
+            _refreshTooltipParticlesTween.Kill(false);
+            _refreshTooltipParticlesTween = null;
         }
     }
 
