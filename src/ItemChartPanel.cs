@@ -108,7 +108,7 @@ public class ItemChartPanel : MonoBehaviour
 
         // Only the equipped labels are written here. The bag labels keep whatever they showed
         // last.
-        var stats = (master as EquipmentItemMaster).stats;
+        var stats = (master as EquipmentItemMaster)?.stats;
         if (stats != null)
         {
             SetValueWithFormat(labelEquippedLife, stats.health);
