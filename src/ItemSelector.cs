@@ -351,7 +351,7 @@ public class ItemSelector : MonoBehaviour
         if (_pageRowOffset <= 0)
             _page = Mathf.Max(_page - 1, 0);
         _pageRowOffset = 0;
-        _startIndex = _startIndex - size;
+        _startIndex = Mathf.Max(_startIndex - size, 0);
         RefreshCurrentItems(_startIndex);
     }
 
@@ -360,7 +360,7 @@ public class ItemSelector : MonoBehaviour
         if (_pageRowOffset >= 0)
             _page = Mathf.Min(_page + 1, _maxPage);
         _pageRowOffset = 0;
-        _startIndex = _startIndex + size;
+        _startIndex = Mathf.Min(_startIndex + size, _maxStartIndex);
         RefreshCurrentItems(_startIndex);
     }
 
@@ -465,7 +465,7 @@ public class ItemSelector : MonoBehaviour
         }
         else
         {
-            if (index < _seen.Count)
+            if (_seen != null && index < _seen.Count)
             {
                 _seen[index] = true;
             }
