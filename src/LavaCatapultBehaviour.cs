@@ -130,6 +130,7 @@ public class LavaCatapultBehaviour : EnemyBehaviour
 
     public void EndRunOverAttack()
     {
+        CancelInvoke("EndRunOverAttack");
         // The mass set here is replaced a few lines later by the weight from the enemy stats.
         SetEnemyMass(9999f);
         enemyAnimator.SetTrigger("endSpin");
@@ -189,8 +190,9 @@ public class LavaCatapultBehaviour : EnemyBehaviour
 
     public void OnCollisionEnter2D(Collision2D other)
     {
-        // Any collision ends the charge before damage is checked.
-        EndRunOverAttack();
+        // A collision while charging ends the charge before damage is checked.
+        if (enemyState == EnemyState.PursuingPlayer)
+            EndRunOverAttack();
         // When collides against player, applies damage to player and tries to take another move
         if (other.gameObject.tag == "Player")
         {
