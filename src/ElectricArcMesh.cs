@@ -71,9 +71,9 @@ public class ElectricArcMesh : LightningMesh
 
             int sign = UnityEngine.Random.Range(-this.aperture, this.aperture + 1);
 
-            direction.x = direction.x * this.GetCos(sign) - direction.y * GetSin(sign);
-            // direction.x was already rotated above, so this line uses the new x value.
+            float rotatedX = direction.x * this.GetCos(sign) - direction.y * GetSin(sign);
             direction.y = direction.x * this.GetSin(sign) + direction.y * GetCos(sign);
+            direction.x = rotatedX;
 
             float maxDistance = (end - lastKnowPosition).magnitude;
             // The step is up to twice an even share of the remaining distance; with 40 left and 4

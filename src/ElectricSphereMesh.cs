@@ -133,8 +133,9 @@ public class ElectricSphereMesh : DynamicMesh
             // -aperture..aperture inclusive.
             int angleToFwrd = UnityEngine.Random.Range(-aperture, aperture + 1);
 
-            forwardVector.x = forwardVector.x * GetCos(angleToFwrd) - forwardVector.y * GetSin(angleToFwrd);
+            float rotatedX = forwardVector.x * GetCos(angleToFwrd) - forwardVector.y * GetSin(angleToFwrd);
             forwardVector.y = forwardVector.x * GetSin(angleToFwrd) + forwardVector.y * GetCos(angleToFwrd);
+            forwardVector.x = rotatedX;
 
 
             // A step is at most twice the remaining distance split over the remaining steps, so on

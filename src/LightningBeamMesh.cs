@@ -112,6 +112,9 @@ public class LightningBeamMesh : MonoBehaviour
 		// point, so a filled list needs at least definition + 1 entries.
 		if (secondaryLightnings.Count == 0)
 			InitializeSecondaryLightnings();
+		else
+			foreach (var secondaryLightning in secondaryLightnings)
+				secondaryLightningsRender.Add(secondaryLightning.GetComponent<MeshRenderer>());
 
 		DisableAllSecondaries();
 		SetLayer();
@@ -316,8 +319,9 @@ public class LightningBeamMesh : MonoBehaviour
 			aperture = aperture >= 0 ? Mathf.Max(minApperture, aperture) : Mathf.Min(-minApperture, aperture);
 			// Integer Random.Range excludes the max, so the +1 makes ±aperture inclusive.
 			int angle = UnityEngine.Random.Range(-aperture, aperture + 1);
-			direction.x = direction.x * GetCos(angle) - direction.y * GetSin(angle);
+			float rotatedX = direction.x * GetCos(angle) - direction.y * GetSin(angle);
 			direction.y = direction.x * GetSin(angle) + direction.y * GetCos(angle);
+			direction.x = rotatedX;
 
 			float minimumDistancePerPoint = 0;
 			// A step is random in [0, 2 × remaining / steps left], so on average it covers its

@@ -177,8 +177,9 @@ public class LightningMesh : DynamicMesh
 
             int angleToFwrd = UnityEngine.Random.Range(-aperture, aperture + 1);
 
-            forwardVector.x = forwardVector.x * GetCos(angleToFwrd) - forwardVector.y * GetSin(angleToFwrd);
+            float rotatedX = forwardVector.x * GetCos(angleToFwrd) - forwardVector.y * GetSin(angleToFwrd);
             forwardVector.y = forwardVector.x * GetSin(angleToFwrd) + forwardVector.y * GetCos(angleToFwrd);
+            forwardVector.x = rotatedX;
 
 
             l = UnityEngine.Random.Range(0f, (end - current).magnitude / (definition - i) * 2);
