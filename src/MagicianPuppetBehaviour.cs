@@ -109,8 +109,8 @@ public class MagicianPuppetBehaviour : EnemyBehaviour
 
         }
 
-        // If no direction fits, the puppet stays put and EndDash is never called, so isDashing
-        // stays true.
+        // If no direction fits, the puppet stays put for the dash's duration and EndDash is
+        // invoked afterwards.
         if (targetPos != transform.position)
         {
             LookToDirection(targetPos - transform.position);
@@ -118,6 +118,10 @@ public class MagicianPuppetBehaviour : EnemyBehaviour
             // motion.
             transform.DOMove(targetPos, 0.4f).SetEase(timesMoved == 0 ? Ease.InQuad : timesMoved == fireAfterMoves - 1 ? Ease.OutQuad : Ease.Linear).OnComplete(EndDash).SetUpdate(false);
             MasterAudio.PlaySound("desert_dungeon_magician_puppet_move");
+        }
+        else
+        {
+            Invoke("EndDash", 0.4f);
         }
 
         if (timesMoved == fireAfterMoves - 1)
@@ -165,12 +169,12 @@ public class MagicianPuppetBehaviour : EnemyBehaviour
     {
         var angle = 360 / numberOfShoots;
         var initialAngle = 0;
-        if (proyectilePack == null)
+        if (proyectilePack == null || proyectilePack.transform.childCount > 0)
         {
             proyectilePack = new GameObject();
             proyectilePack.name = "proyectilePack";
-            // One shared parent per puppet, moved to the puppet on each shot, because projectiles
-            // move in its local space.
+            // One parent per round, reused while empty and moved to the puppet on each shot,
+            // because projectiles move in its local space.
             proyectilePack.transform.parent = enemy.enemyRoom.transform;
         }
         proyectilePack.transform.position = transform.position;
