@@ -61,6 +61,7 @@ public class Main : MonoBehaviour
             for (int j = 0; j < languagesIndex.Count; j++)
             {
                 // Assumes GetAllLanguages returns the same order as when languagesIndex was built.
+                if (languagesIndex[j] < 0) continue;
                 currentLanguageChecking = LocalizationManager.GetAllLanguages()[j];
                 List<string> splitStrings = SplitLabelsForDialogs(keys[i].Languages[languagesIndex[j]]);
                 for (int k = 0; k < splitStrings.Count; k++)
