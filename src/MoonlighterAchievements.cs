@@ -91,7 +91,7 @@ public class MoonlighterAchievements : AchievementDatabase
                new Achievement() {Id = "SELL_ITEMS_PERFECT_TIMES", Name = "Good Merchant", Description = "Sell 20 items for the perfect price", StatID = "ITEMS_PERFECT_SELL_NUM", StatRequirement = 20f },
                new Achievement() {Id = "SELL_ITEMS_CHEAP_TIMES", Name = "Naive Merchant", Description = "Sell 40 items really cheap", StatID = "ITEMS_CHEAP_SELL_NUM", StatRequirement = 40f },
                new Achievement() {Id = "SELL_ITEMS_EXPENSIVE_TIMES", Name = "Scammer", Description = "Receive 60 really expensive valorations", StatID = "ITEMS_HIGH_PRICE_SELL_NUM", StatRequirement = 60f },
-               new Achievement() {Id = "CRAZY_PETE_SPECIAL_PLACE", Name = "Special Place", Description = "Arrive at Crazy Pete special place", StatID = "DESERT_ENEMIES_KILLED_NUM", StatRequirement = 1000f },
+               new Achievement() {Id = "CRAZY_PETE_SPECIAL_PLACE", Name = "Special Place", Description = "Arrive at Crazy Pete special place", StatID = string.Empty, StatRequirement = 0f },
         };
 
         // The progress counters the achievements above read from, each with its IsGlobal flag.
