@@ -142,9 +142,9 @@ public class MoonlighterEffect : MonoBehaviour
 
 			if( enemy && ( enemy is BreakableObject ) == false )
 			{
-				// Only an existing effect whose parent is this effect's own transform counts as a
+				// Only an existing effect that shares this effect's parent counts as a
 				// duplicate here.
-				MoonlighterEffect effect = MoonlighterEffectRegistry.GetEffects( GetType(), EffectDamageTarget.Enemy ).Find( x => x.transform.parent == transform );
+				MoonlighterEffect effect = MoonlighterEffectRegistry.GetEffects( GetType(), EffectDamageTarget.Enemy ).Find( x => x.transform.parent == transform.parent );
 
 				if( effect && effect != this )
 				{
