@@ -47,6 +47,13 @@ public class MorningNightFilter : MonoBehaviour
         TimeManagerV2.Instance.OnDayTimeChange += TimeManagerV2_OnDayTimeChange;
     }
 
+    private void OnDestroy()
+    {
+        DungeonGenerator.OnGeneratedDungeon -= UpdateTime;
+        if (TimeManagerV2.Instance != null)
+            TimeManagerV2.Instance.OnDayTimeChange -= TimeManagerV2_OnDayTimeChange;
+    }
+
     private void TimeManagerV2_OnDayTimeChange(DayTime obj)
     {
         currentDayTime = obj;
