@@ -133,7 +133,7 @@ public class MotherGolemBehaviour : EnemyBehaviour
         }
 
         // If no step is possible, no animation is triggered. Without a move animation, FinishMove
-        // may not be called and isMoving stays true.
+        // is not called, so isMoving is cleared here instead.
         if(newPosition != transform.position)
         {
             LookToPosition(newPosition - transform.position);
@@ -151,6 +151,10 @@ public class MotherGolemBehaviour : EnemyBehaviour
                 enemyAnimator.SetTrigger("MoveEnd");
             }
             transform.DOMove(newPosition, 0.56f).SetEase(Ease.InQuad).SetUpdate(false);
+        }
+        else
+        {
+            isMoving = false;
         }
     }
 
