@@ -18,6 +18,13 @@ public class NextLevelPortal : MonoBehaviour {
     void UnSubscribe() {
         HeroMerchantController.OnSpecialHoleFall -= OnSpecialHoleFall;
     }
+    void OnDestroy() {
+        UnSubscribe();
+        if (room != null) {
+            room.OnRoomEnter -= Subscribe;
+            room.OnRoomExit -= UnSubscribe;
+        }
+    }
 
     void OnSpecialHoleFall() {
         HeroMerchant.Instance.heroMerchantController.ForbidMovement();
