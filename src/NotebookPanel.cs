@@ -828,7 +828,7 @@ public class NotebookPanel : SideInventoryPanelContainer
         int count = _items.Count;
         // Moves the window by one entry and stops at the last full window. Selection stays on the
         // bottom slot.
-        minItemIndex = Mathf.Min(minItemIndex + 1, count - notebookSlots.Count);
+        minItemIndex = Mathf.Max(0, Mathf.Min(minItemIndex + 1, count - notebookSlots.Count));
         InitSlots(minItemIndex);
         EventSystem.current.SetSelectedGameObject(null);
         EventSystem.current.SetSelectedGameObject(notebookSlots[notebookSlots.Count - 1].gameObject);
