@@ -215,6 +215,8 @@ public class OptionsDialog : MonoBehaviour
     public void ShowDialog(string text, string option1Text, string option2Text, Sprite portrait = null, Material portraitMaterial = null)
     {
         gameObject.SetActive(true);
+
+        _dialogCanvas.DOKill(true);
         
         text = Regex.Unescape(text);
         text = string.Join("\n", text.SplitLines(20));
@@ -387,6 +389,8 @@ public class OptionsDialog : MonoBehaviour
         });
 
         _waitingForInput = false;
+        _animating = false;
+        StopDialogInProgressSound();
         _showTweens.Clear();
 
         _dialogTextCanvas.DOFade(0, 0.1f);
