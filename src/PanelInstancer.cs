@@ -12,10 +12,10 @@ public class PanelInstancer : MonoBehaviour
     public bool loadOnAwake = true;
     
     /// <summary>
-    /// True when no canvas is still loading, so it reads the opposite of its name; it is also true
+    /// True while any canvas is still loading; it is false
     /// before Load has started any coroutine.
     /// </summary>
-    public bool isLoading => _panelsLoading == 0;
+    public bool isLoading => _panelsLoading > 0;
 
     void Awake()
     {
