@@ -92,8 +92,8 @@ public class PausePanel : Panel
 				_imageSelectorRight.rectTransform.anchoredPosition = posRight * 2;
 				_imageSelectorLeft.rectTransform.anchoredPosition = -posRight * 2;
 
-				_imageSelectorRight.rectTransform.DOAnchorPos(posRight, 0.2f);
-				_imageSelectorLeft.rectTransform.DOAnchorPos(-posRight, 0.2f);
+				_imageSelectorRight.rectTransform.DOAnchorPos(posRight, 0.2f).SetUpdate(true);
+				_imageSelectorLeft.rectTransform.DOAnchorPos(-posRight, 0.2f).SetUpdate(true);
 				
 				_lastSelectable = button;
 			};
@@ -134,8 +134,8 @@ public class PausePanel : Panel
 				// enable save and exit button only if not tutorial
 				buttons[2].interactable = (!FindObjectOfType<TutorialManager>() || FindObjectOfType<TutorialScene3>()); 
 				
-				_imageSelectorRight.DOFade(1f, animationStepDuration);
-				_imageSelectorLeft.DOFade(1f, animationStepDuration);
+				_imageSelectorRight.DOFade(1f, animationStepDuration).SetUpdate(true);
+				_imageSelectorLeft.DOFade(1f, animationStepDuration).SetUpdate(true);
 				
 				receiveInput = true;
 				GUIManager.Instance.input.Enabled = true;
