@@ -16,7 +16,9 @@ public class PirateBossProjectile : MonoBehaviour {
 	Animator projectileAnimator;
 
     Tweener flyingMove;
+    Tween destroyTimer;
     Rigidbody2D body;
+    bool hasHit;
 
 	public float timeToDestroyAfterCrash = 0.3f;
 
@@ -33,6 +35,14 @@ public class PirateBossProjectile : MonoBehaviour {
     private void OnDisable()
     {
         Destroy(this.gameObject);
+    }
+
+    private void OnDestroy()
+    {
+        if (projectileOwner)
+            projectileOwner.GetComponent<Enemy>().enemyStats.OnDeath -= OnDisable;
+        if (destroyTimer != null)
+            destroyTimer.Kill();
     }
 
     public Tweener StartMove()
@@ -72,7 +82,7 @@ public class PirateBossProjectile : MonoBehaviour {
                 body.velocity = velocity;
         }).SetEase(Ease.InSine);
 
-        DOVirtual.DelayedCall(timeToDestroy, DestroyNow, true).SetUpdate(false);
+        destroyTimer = DOVirtual.DelayedCall(timeToDestroy, DestroyNow, true).SetUpdate(false);
 
         return flyingMove;
     }
@@ -93,8 +103,10 @@ public class PirateBossProjectile : MonoBehaviour {
     }
     private void OnTriggerEnter2D(Collider2D collision)
     {
+        if (hasHit) return;
         if (collision.gameObject.tag == "LevelBoundary" || collision.gameObject.tag == "Rock" || collision.gameObject.tag == "Player" || collision.gameObject.tag == "Shield" || !collision.isTrigger)
         {
+            hasHit = true;
             projectileOwner.GetComponent<GizmoBoss>().AttackHit(collision.gameObject);
             flyingMove.Pause();
             gameObject.GetComponent<BoxCollider2D>().isTrigger = true;
