@@ -107,7 +107,7 @@ public class Recipe
             List<Recipe> otherRecipes = RecipeManager.Instance.GetRecipes(craftedItemName);
             // Remove(this) keeps the recursive check from calling itself on this recipe.
             otherRecipes.Remove(this);
-            return otherRecipes.Find(x => x.IsUnlocked()) != null;
+            return otherRecipes.Find(x => (x.ingredients.Count > 0 || x.unlockedAtStart) && x.IsUnlocked()) != null;
         }
         return _unlocked >= Constants.GetInt("ingredientsDiscoveredToUnlock");
     }
@@ -164,8 +164,8 @@ public class Recipe
             }
         }
 
-        // Subscribes on every Init, so repeated calls add more handlers, and each discovery then
-        // increments the counter more than once.
+        // Removes any earlier handler before subscribing, so repeated calls keep a single handler.
+        CultureManager.Instance.OnItemDiscovered -= CultureManager_OnItemDiscovered;
         CultureManager.Instance.OnItemDiscovered += CultureManager_OnItemDiscovered;
 
         _totalCost = labourCostGold + ingredientsCost;
@@ -223,7 +223,7 @@ public class Recipe
         {
             List<Recipe> otherRecipes = RecipeManager.Instance.GetRecipes(craftedItemName);
             otherRecipes.Remove(this);
-            return otherRecipes.Find(x => x.IsSeen()) != null;
+            return otherRecipes.Find(x => (x.ingredients.Count > 0 || x.unlockedAtStart) && x.IsSeen()) != null;
         }
         return _seen;
     }
