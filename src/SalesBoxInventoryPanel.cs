@@ -202,7 +202,7 @@ public class SalesBoxInventoryPanel : InventoryPanel
 					}
 				}
 			}
-		var outgoingAnimations = _tempChestOccupiedIndexes.FindAll(x=>x.itemStack.CanStackWith(stack));
+		var outgoingAnimations = _tempChestOccupiedIndexes.FindAll(x=>x.itemStack != stack && x.itemStack.CanStackWith(stack));
 		for (i = 0; i < outgoingAnimations.Count; i++) {
 			if (stack.Quantity <= 0)
 				break;
