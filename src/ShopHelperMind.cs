@@ -194,10 +194,10 @@ public class ShopHelperMind : CommonVisitorMind
 			else
 			{
 				_movingToInteresting = true;
-				// When there is no previous point, this pick is replaced by one among points not
-				// in use.
+				// The helper checks a point in use. When there is no previous point, or none in use, this
+				// pick is replaced by one among points not in use.
 				TargetPoint chosenPoint = _interestingPoints.GetRandom( x=> x.InUse && x!=_lastTargetPoint);
-				if (_lastTargetPoint == null)
+				if (_lastTargetPoint == null || chosenPoint == null)
 				{
 					chosenPoint = _interestingPoints.GetRandom( x=> !x.InUse && x!=_lastTargetPoint);
 				}
@@ -207,10 +207,10 @@ public class ShopHelperMind : CommonVisitorMind
 				Vector2 objective = transform.position;
 				float checkMaxDistance = 20;
 				Vector2 dir = objective - centerPoint;
-				// This is the squared length, so dir/scaleFactor has length 1/|dir|. For |dir| = 4
-				// the offset is 0.25, and the fixed +20 on both axes dominates.
-				float scaleFactor = dir.sqrMagnitude;
-				Vector2 target = new Vector2(centerPoint.x + dir.x/scaleFactor + checkMaxDistance, centerPoint.y + dir.y/scaleFactor + checkMaxDistance);
+				// The target lies checkMaxDistance from the point, on the helper's side. With a
+				// zero-length dir the target is the point itself.
+				float scaleFactor = dir.magnitude;
+				Vector2 target = scaleFactor > 0 ? centerPoint + dir / scaleFactor * checkMaxDistance : centerPoint;
 				m_OwnerBody.MoveTo(target);
 			}
 		}

@@ -581,7 +581,7 @@ namespace Game.Tests
             TestGame.PlayTown();
             // The thief's wandering is drawn at random; on this draw the helper reaches him before the door, where
             // he could no longer be caught.
-            Random.InitState(7);
+            Random.InitState(2);
             ShopManager.Instance.PlacePolynavInEnvironment();
             ShopManager.Instance.PlacePolynavInShop();
             ShopHelperMind helper = null;
