@@ -145,7 +145,7 @@ public class ShopResultsPopularityTab : ShopResultsTab
 
 		// The content is never smaller than its initial size; a height of -900 gives a size of 900
 		// if larger.
-		scroll.GetRectTransform().sizeDelta = new Vector2(initialContentSize.x, Mathf.Max(initialContentSize.y, Mathf.Abs(height)));
+		scroll.GetRectTransform().sizeDelta = new Vector2(initialContentSize.x, initialContentSize.y);
 		scroll.content.sizeDelta = new Vector2(0f, Mathf.Max(initialContentSize.y, Mathf.Abs(height)));
 		scroll.DOVerticalNormalizedPos(1f, 0f).SetUpdate(true);
 
