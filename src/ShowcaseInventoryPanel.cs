@@ -52,11 +52,11 @@ public class ShowcaseInventoryPanel : SideInventoryPanelContainer
                 this.labelSelectedItem.transform.parent.parent.gameObject.SetActive(true);
                 // Note items take their name from the quest localization table instead of their
                 // display name.
-                if(slot.item.name.Contains("Notes")) {
+                if(slot.item != null && slot.item.name.Contains("Notes")) {
                     this.labelSelectedItem.text = EvsaLin.Languages.I2.Localization.Get("QUESTS/"+slot.item.nameKey);
                 }
                 else {
-                    this.labelSelectedItem.text = slot.item.displayName;
+                    this.labelSelectedItem.text = slot.item != null ? slot.item.displayName : string.Empty;
                 }
                 this.PlaySelectorMovementSound();
             };
@@ -207,9 +207,8 @@ public class ShowcaseInventoryPanel : SideInventoryPanelContainer
         if (base.OnXButtonPressed())
         {
             if (this._isEditingPrice) {	
-                // Resets the price through the selected label slot, which is the slot being
-                // edited.
-                this._currentSlotWithLabelSelected.ResetEditingPrize();	
+                // Resets the price of the slot being edited.
+                this._currentSlotEditing.ResetEditingPrize();	
             }
 		
             return true;
