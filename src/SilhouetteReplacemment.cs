@@ -48,11 +48,11 @@ public class SilhouetteReplacemment : MonoBehaviour
 
     private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode sceneLoadMode)
     {
-        // This may add the same renderer again on later loads, because the list is appended to and
-        // never deduplicated. Each renderer must have a Renderer component, or the layer check
-        // below fails.
+        // Renderers already in the list and assets that belong to no scene are skipped. Each
+        // renderer must have a Renderer component, or the layer check below fails.
         _renderers.AddRange(new List<SpriteDepthOrderRender>(Resources.FindObjectsOfTypeAll<SpriteDepthOrderRender>())
-            .ConvertAll<Renderer>(sdor => sdor.GetComponent<Renderer>()).FindAll(x => x.sortingLayerName == "Default"));
+            .ConvertAll<Renderer>(sdor => sdor.GetComponent<Renderer>()).FindAll(x => x.sortingLayerName == "Default"
+                && x.gameObject.scene.IsValid() && !_renderers.Contains(x)));
     }
 
     void LateUpdate()
@@ -78,7 +78,7 @@ public class SilhouetteReplacemment : MonoBehaviour
                 Renderer ren = _renderers[i];
                 // Only sprites sorted in front of the hero can hide it, so only those get the
                 // silhouette material.
-                if (ren.sortingOrder > _heroMerchantDepthOrderer.sortingOrder)
+                if (ren && ren.sortingOrder > _heroMerchantDepthOrderer.sortingOrder)
                 {
                     _commandBuffer.DrawRenderer(_renderers[i], _silhouetteCameraMat);
                 }

@@ -19,6 +19,7 @@ namespace UnityEngine.SceneManagement
         public int handle { get { return data == null ? 0 : data.handle; } }
         public string name { get { return data == null ? null : data.name; } }
         public bool isLoaded { get { return data != null && data.isLoaded; } }
+        public bool IsValid() { return data != null; }
 
         internal SceneData Data { get { return data; } }
 
