@@ -68,11 +68,12 @@ public class Slime2_0Behaviour : EnemyBehaviour {
     }
 
     private void ReleaseWithoutAnimation() {
+        bool wasHoldingHero = hasHeroMerchantTrapped;
         hasHeroMerchantTrapped = false;
         HeroMerchant heroMerchant = HeroMerchant.Instance as HeroMerchant;
-        // Only the slime in the room the hero is in may restore his controls, so a slime elsewhere
-        // cannot free a hero trapped by another.
-        if (heroMerchant && DungeonManager.Instance.currentDungeonRoom == enemy.enemyRoom) {
+        // Only a slime holding the hero, in the room the hero is in, may restore his controls, so
+        // another slime cannot free a hero trapped by another.
+        if (wasHoldingHero && heroMerchant && DungeonManager.Instance.currentDungeonRoom == enemy.enemyRoom) {
             heroMerchant.heroMerchantController.AllowMovement();
             heroMerchant.heroMerchantController.AllowAttack();
             heroMerchant.heroMerchantController.isTrapped = false;
