@@ -34,8 +34,8 @@ public class SlimeBehaviour : EnemyBehaviour {
     
     public override void Init () {
         base.Init();
-        // Restores the hero's move input when this slime dies, in case it dies while holding him.
-        enemy.enemyStats.OnDeath += AllowPlayerMovement;
+        // Restores the hero's controls when this slime dies, in case it dies while holding him.
+        enemy.enemyStats.OnDeath += ReleasePlayerOnDeath;
         willAbsorbedPoint = transform.Find("WillAbsorbedPoint");
 
         // Expel bounds span the room floor centred on the room; a 200 by 100 floor at (0,0) gives
@@ -72,6 +72,9 @@ public class SlimeBehaviour : EnemyBehaviour {
                     }
                 } else {
                     buttonCount = 0;
+                    if (HeroMerchant.Instance.heroMerchantController.inputDevice.LeftStick.HasChanged) {
+                        lastButtonPress = Time.time;
+                    }
                 }
             }
         }
@@ -164,9 +167,14 @@ public class SlimeBehaviour : EnemyBehaviour {
         float releaseRadius = 40.0f;
         Vector2 move = GetRandomCircleBorderPoint(releaseRadius);
         LayerMask mask = (1 << LayerMask.NameToLayer("LevelBoundary")) | (1 << LayerMask.NameToLayer("EnemyProjectile"));
-        // Loops with no cap until a 40-unit ray meets no LevelBoundary or EnemyProjectile
-        // collider.
+        // Tries up to 360 random directions until a 40-unit ray meets no LevelBoundary or
+        // EnemyProjectile collider; otherwise releases at the slime's position.
+        int attempts = 0;
         while (Physics2D.Raycast(transform.position, move, releaseRadius, mask).collider != null) {
+            if (++attempts >= 360) {
+                move = Vector2.zero;
+                break;
+            }
             move = GetRandomCircleBorderPoint(releaseRadius);
         }
         HeroMerchant.Instance.heroMerchantController.MoveAutomaticallyToPoint((Vector2)transform.position + move, timeToMovePlayerOutOfSlime, true, false);
@@ -190,6 +198,16 @@ public class SlimeBehaviour : EnemyBehaviour {
     // Invoked by animation do not delete it!
     public void AllowPlayerMovement() {
         HeroMerchant.Instance.heroMerchantController.EnableMoveInput();
+    }
+
+    private void ReleasePlayerOnDeath() {
+        AllowPlayerMovement();
+        if (isPlayerAbsorbed) {
+            isPlayerAbsorbed = false;
+            HeroMerchant.Instance.heroMerchantController.isTrapped = false;
+            HeroMerchant.Instance.heroMerchantController.AllowMovement();
+            HeroMerchant.Instance.heroMerchantController.AllowAttack();
+        }
     }
 
     public void EnableEnemyCollider() {
