@@ -31,7 +31,7 @@ public class SlimeTrapBehaviour : EnemyBehaviour {
 	
 	public override void Init () {
         base.Init();
-        // Pairing runs once at Init with scissors found anywhere by tag; the last free one found
+        // Pairing runs once at Init with scissors found anywhere by tag; the first free one found
         // wins.
         LookForFreeSlimeTrapScissorsAndPairWithIt();
         spawnedSlimes = new List<GameObject>();
@@ -96,6 +96,7 @@ public class SlimeTrapBehaviour : EnemyBehaviour {
             if (scissors != null && scissors.pairedSlimeTrapSlime == null) {
                 pairedScissors = scissors;
                 scissors.pairedSlimeTrapSlime = this;
+                break;
             }
         }
     }
