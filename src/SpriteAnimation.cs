@@ -30,7 +30,7 @@ public class SpriteAnimation : MonoBehaviour
         _index = 0;
         // _loopsRemaining: -1 loops forever, 0 stops at the end of the pass, and n > 0 plays n
         // more passes.
-        _loopsRemaining = 1;
+        _loopsRemaining = -1;
         _playing = false;
 
         if (startPlay) Play();
@@ -53,7 +53,7 @@ public class SpriteAnimation : MonoBehaviour
                 _image.sprite = sprites[_index];
                 _index = (_index + 1) % sprites.Count;
                 _lapse = (1 / fps);
-                if (_index == (sprites.Count - 1))
+                if (_index == 0)
                 {
 
                     // A positive count consumes one pass and restarts.
