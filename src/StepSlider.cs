@@ -83,7 +83,7 @@ public class StepSlider : Selectable {
     public void Init(int step) {
         m_CurrentStep = step;
         for (var i = 0; i < stepCount; i++)
-            if (i <= step)
+            if (i < step)
                 InternalTurnOn(i, 0f);
             else
                 InternalTurnOff(i, 0f);
@@ -120,6 +120,7 @@ public class StepSlider : Selectable {
                 var img = rect.GetComponent<Image>();
 
                 if (!img) {
+                    rect.SetParent(null, false);
                     Destroy(rect.gameObject);
                     m_StepImages.Add(CreateStep(i));
                 } else {
@@ -144,7 +145,13 @@ public class StepSlider : Selectable {
     }
 
     private Image CreateStep(int index) {
-        return new GameObject("Step-" + index, typeof(Image)).GetComponent<Image>();
+        var img = new GameObject("Step-" + index, typeof(Image)).GetComponent<Image>();
+        img.type = Image.Type.Sliced;
+        img.sprite = stepSprite;
+        img.color = stepSpriteColor.Evaluate(0f);
+        PlaceStepInPosition(img.rectTransform, index);
+        img.rectTransform.SetSiblingIndex(index);
+        return img;
     }
 
     private void PlaceStepInPosition(RectTransform rect, int index) {
