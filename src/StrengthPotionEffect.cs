@@ -16,6 +16,7 @@ public class StrengthPotionEffect : MonoBehaviour
 		else
 		{
 			_actualEffect.CancelInvoke("RevertEffect");
+			_factor = _actualEffect._factor;
 			Destroy(_actualEffect.gameObject,1.0f);
 		}
 		
