@@ -338,7 +338,7 @@ public class TeslaBoss : BossBehaviour
         }).SetUpdate(false);
 
         // The hit check starts after 0.1 s and then repeats every 0.02 s. EndHalfCircleAttack
-        // completes the stored tween, so the tween reference has to be kept up to date each loop.
+        // kills the stored tween, so the tween reference has to be kept up to date each loop.
         halfCircleDelayedCall = DOVirtual.DelayedCall(0.1f, () =>
         {
             WhileHalfCircleAttack();
@@ -384,7 +384,7 @@ public class TeslaBoss : BossBehaviour
 
     private void EndHalfCircleAttack()
     {
-        halfCircleDelayedCall.Complete();
+        halfCircleDelayedCall.Kill();
         halfCircleAttack.EndBeamAttack();
     }
 
@@ -516,10 +516,10 @@ public class TeslaBoss : BossBehaviour
     private void ElectrifiedWaveAttackFinished()
     {
         // Clearing the points removes the hit area right away, before the repeating rebuild is
-        // completed.
+        // stopped.
         electrifiedWaveCollider.points = null;
 
-        whileElectrifiedWaveAttack.Complete();
+        whileElectrifiedWaveAttack.Kill();
         foreach (var wave in electrifiedWaveEffects)
         {
             wave.Stop();
