@@ -157,6 +157,8 @@ public class ThiefVisitorMind : CommonVisitorMind
         // The int Range excludes 4, so the start is any of the four facings.
         _searchingVictimFacing = (Facing)UnityEngine.Random.Range(0, 4);
         _searchingVictimCount = 0;
+        _showcaseToSteal = null;
+        _visitorToSteal = null;
     }
 
     protected void ChangeToStealingVisitor(Agent target)
@@ -180,6 +182,7 @@ public class ThiefVisitorMind : CommonVisitorMind
     {
         _movingTo = MovingTo.None;
         _state = State.StealingShowcase;
+        _stealingShowcaseState = StealingShowcaseState.Approaching;
         _showcaseToSteal = target;
     }
 
