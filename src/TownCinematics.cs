@@ -277,10 +277,10 @@ public class TownCinematics : MonoBehaviour
         PlayLastDungeonDoorUnlockAnimation();
 
         // The final portal opening takes longer, so the scene waits 15 s instead of 6.
-        // culturesDefeated is not yet updated here, so this is true only if all bits were already
-        // set before this boss.
+        // culturesDefeated is not yet updated here, so this boss's bit is added before comparing.
         float time = 6;
-        if (GameManager.Instance.currentGameSlot.culturesDefeated == pow0 + pow1 + pow3 + pow2 + pow4)
+        if ((GameManager.Instance.currentGameSlot.culturesDefeated |
+             (int)Mathf.Pow(2, (int)GameManager.Instance.bossDefeatedCulture)) == pow0 + pow1 + pow3 + pow2 + pow4)
         {
             time = 15;
         }
