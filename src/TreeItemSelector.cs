@@ -198,8 +198,8 @@ public class TreeItemSelector : MonoBehaviour {
 			_page = Mathf.Max(_page - 1, 0);
 		}
 		_pageRowOffset = 0;
-		_startIndex -= size;
-		RefreshCurrentItems(_startIndex);
+		_startIndex = Mathf.Max(0, _startIndex - size);
+		RefreshCurrentItems(_startIndex, !_selectedTab.hasCommonInitialItem);
 		if (OnPageChange != null) {
 			OnPageChange(_page, _pageRowOffset);
 		}
@@ -211,8 +211,8 @@ public class TreeItemSelector : MonoBehaviour {
 			_page = Mathf.Min(_page + 1, _maxPage);
 		}
 		_pageRowOffset = 0;
-		_startIndex += size;
-		RefreshCurrentItems(_startIndex);
+		_startIndex = Mathf.Min(_startIndex + size, _maxStartIndex);
+		RefreshCurrentItems(_startIndex, !_selectedTab.hasCommonInitialItem);
 		if (OnPageChange != null) {
 			OnPageChange(_page, _pageRowOffset);
 		}
@@ -362,7 +362,7 @@ public class TreeItemSelector : MonoBehaviour {
 				slots[i].SetItem(null, 0, true);
 				continue;
 			}
-			if (i >= _items.Count) {
+			if (i - ((!ignoreFirstSlot) ? 0 : 1) >= _items.Count) {
 				slots[i].SetItem(null, 0, true);
 				continue;
 			}

@@ -30,6 +30,8 @@ namespace Game.Tests
             var panel = Opened<BlacksmithPanel>();
             Assert.Same(vest, panel.selectedRecipe);
             Assert.True(vest.IsSeen());
+            // The tab's one recipe stands in the grid, after the slot kept for a common item.
+            Assert.Same(ItemDatabase.GetSprite(vest.GetCraftedItem()), panel.itemSelector.slots[1].imageItem.overrideSprite);
             Press(KeyCode.L, 30);
             Assert.False(blacksmith.gameObjectWarningSignal.activeSelf);
         }
