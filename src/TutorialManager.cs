@@ -116,13 +116,14 @@ public class TutorialManager : MonoBehaviour
 		// previous priority is restored in the callback.
 		ThreadPriority _prev = Application.backgroundLoadingPriority;
 		Application.backgroundLoadingPriority = ThreadPriority.Low;
+		int next = _current + 1;
 
 		// Preloads _current + 1, so it must be called after the current scene has started.
 		StartCoroutine(ResourceController.LoadResourceAsync<GameObject>("Tutorial/Scenes/Scene" + (_current + 1),(GameObject scenePrefab) =>
 		{
 			Application.backgroundLoadingPriority = _prev;
 
-			if(!scenePrefab)
+			if(!scenePrefab || next != _current + 1)
 			{
 				return;
 			}
