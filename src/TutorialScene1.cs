@@ -439,7 +439,7 @@ public class TutorialScene1 : TutorialScene
 
         AmbientSoundManager.PlayDungeonEntranceAmbient(true);
 
-        CameraManager.Instance.TeleportCameraToPoint(willStartAnimationPrefab);
+        CameraManager.Instance.TeleportCameraToPoint(_willStartAnimationInstance);
     }
 
     void Scene4_2()
