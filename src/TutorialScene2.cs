@@ -321,7 +321,7 @@ public class TutorialScene2 : TutorialScene
 
     private void Scene9()
     {
-        ItemStack willWeapon = HeroMerchant.Instance.heroMerchantInventory.GetEquippedItemByType(HeroMerchantInventory.EquipmentSlot.Weapon2);
+        ItemStack willWeapon = HeroMerchant.Instance.heroMerchantInventory.GetEquippedItemByType(HeroMerchantInventory.EquipmentSlot.Weapon1);
         willWeapon.itemImage.sortingLayerName = "Default";
         // Resets the dialogue counter for the 9_x keys. Scene9_3 uses 1 to 2, Scene9_6 uses 3 to
         // 4, Scene9_8_1 uses 5, Scene9_9 uses 6 to 7, and Scene9_17 uses 8 to 9. Each stage
