@@ -33,9 +33,12 @@ public class VillageCloudGenerator : MonoBehaviour
         // reuse it.
         if(windDirection == WindDirection.None)
         {
-            // The random pick can return None itself, which matches no case and leaves both points
-            // at zero.
-            windDirection = GetRandomEnum<WindDirection>();
+            // The random pick can return None itself, so it is drawn again until a direction comes
+            // up.
+            do
+            {
+                windDirection = GetRandomEnum<WindDirection>();
+            } while (windDirection == WindDirection.None);
         }
 
         // Diagonal winds start in one eighth-wide corner band and end in the opposite band; e.g. X
@@ -88,11 +91,11 @@ public class VillageCloudGenerator : MonoBehaviour
                     break;
             }
 
-            // Points are local to this object, because each cloud is parented here after spawning
-            // at its world position.
-            var cloudObject = Instantiate(posibleClouds[UnityEngine.Random.Range(0, posibleClouds.Count)], startPoint, Quaternion.identity);
+            // Points are relative to this object, so they are offset by its position, matching the
+            // box drawn around it.
+            var cloudObject = Instantiate(posibleClouds[UnityEngine.Random.Range(0, posibleClouds.Count)], startPoint + transform.position, Quaternion.identity);
             cloudObject.transform.SetParent(gameObject.transform);
-            cloudObject.GetComponent<VillageCloud>().StartMove(endPoint, moveTime);
+            cloudObject.GetComponent<VillageCloud>().StartMove(endPoint + transform.position, moveTime);
             generatedClouds.Add(cloudObject);
         }
     }
