@@ -217,9 +217,9 @@ public class VisitorGenerator : MonoBehaviour
 
 		_maxQuests = Constants.GetInt("maxActiveQuests");
 		float dayTime = Constants.GetFloatArray("timePerShopLvl")[_shopLevel] * 60f;
-		// Integer division: deaths below the per-level maximum give 0 before the clamp, so this
-		// usually sits at minQuestProbability.
-		float t = Mathf.Clamp(HeroStatistics.Instance.totalWillDeaths / Constants.GetIntArray("maxNumberOfDeathsPerShopLvl")[_shopLevel], Constants.GetFloat("minQuestProbability"), Constants.GetFloat("maxQuestProbability"));
+		// Deaths as a fraction of the per-level maximum, clamped between minQuestProbability and
+		// maxQuestProbability.
+		float t = Mathf.Clamp((float)HeroStatistics.Instance.totalWillDeaths / Constants.GetIntArray("maxNumberOfDeathsPerShopLvl")[_shopLevel], Constants.GetFloat("minQuestProbability"), Constants.GetFloat("maxQuestProbability"));
 		float minQuestTime = Constants.GetFloat("minQuestTime");
 		float maxQuestTime = Constants.GetFloat("maxQuestTime");
 
