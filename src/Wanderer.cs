@@ -247,11 +247,12 @@ public class Wanderer : EnemyBehaviour
 	/// </summary>
 	private void ChooseTarget()
 	{
+		target = null;
 		foreach (Chest roomChest in enemy.enemyRoom.roomChests)
 		{
 			if (roomChest.gameObject.activeInHierarchy)
 			{
-				target = enemy.enemyRoom.roomChests[0].transform;
+				target = roomChest.transform;
 				isTargetItem = false;
 			}
 		}
