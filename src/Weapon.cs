@@ -677,10 +677,10 @@ public class Weapon : MonoBehaviour
 			break;
 		}
 		Vector3 position = base.transform.position + vector * 32f;
-		// This spawns the charged-attack prefab, not the miss prefab loaded in Init.
-		if (this._secondaryAttackChargedEffect != null)
+		// This spawns the miss prefab loaded in Init.
+		if (this._missAttackEffect != null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this._secondaryAttackChargedEffect, position, Quaternion.identity);
+			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this._missAttackEffect, position, Quaternion.identity);
 			if (Mathf.Abs(vector.x) > Mathf.Abs(vector.y))
 			{
 				if (Mathf.Sign(vector.x) < 0f)
