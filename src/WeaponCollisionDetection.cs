@@ -68,12 +68,18 @@ public class WeaponCollisionDetection : MonoBehaviour {
 	}
 
 	public void OnCollisionExit2D(Collision2D collision) {
+		if (collision.gameObject != collidingObject) {
+			return;
+		}
 		colliding = false;
 		collidingObject = null;
 		currentAttackCollidedTime = 0f;
 	}
 
 	public void OnTriggerExit2D(Collider2D collision) {
+		if (collision.gameObject != collidingObject) {
+			return;
+		}
 		colliding = false;
 		collidingObject = null;
 		currentAttackCollidedTime = 0f;
