@@ -160,13 +160,13 @@ public class WeightedList<T> : ISerializationCallbackReceiver
 				num += list[i].weight;
 			}
 		}
-		if (list.Count <= 0)
+		if (list.Count <= 0 || num <= 0f)
 		{
 			return default(T);
 		}
 		// Subtracts weights until the roll is used up. Example: weights 5, 3, 2 and a roll of 6: 6
 		// minus 5 is 1, then 1 minus 3 is -2, so the second item is chosen. A roll of exactly 0
-		// makes i - 1 equal -1, which throws.
+		// returns the first item.
 		float num2 = UnityEngine.Random.Range(0f, num);
 		for (i = 0; num2 > 0f; i++)
 		{
@@ -176,22 +176,22 @@ public class WeightedList<T> : ISerializationCallbackReceiver
 			}
 			num2 -= list[i].weight;
 		}
-		return list[i - 1].item;
+		return list[Math.Max(i - 1, 0)].item;
 	}
 
 	public WeightedList<T> Clone()
 	{
 		WeightedList<T> weightedList = new WeightedList<T>();
-		// Copies the list but shares the item objects, so SetItem or SetWeights on one list
-		// changes weights seen by the other.
-		weightedList._items = new List<WeightedListItem>(_items);
+		// Copies the list and the item objects, so SetItem or SetWeights on one list
+		// does not change weights seen by the other.
+		weightedList._items = _items.ConvertAll((WeightedListItem x) => new WeightedListItem(x.item, x.weight));
 		weightedList._maxWeight = _maxWeight;
 		return weightedList;
 	}
 
 	public void MergeWith(WeightedList<T> other)
 	{
-		// Shares item objects with other, in the same way as Clone.
+		// Shares item objects with other.
 		_items.AddRange(other._items);
 		_maxWeight = 0f;
 		_items.ForEach(delegate(WeightedListItem x)
