@@ -114,6 +114,7 @@ public class WindTreeSproutProjectile : MonoBehaviour
             // delay.
             transform.DOKill();
             body.DOKill();
+            flyingMove.Kill();
             body.velocity = Vector2.zero;
             // Stops repeat collisions during the delay before destruction.
             gameObject.GetComponent<BoxCollider2D>().isTrigger = true;
