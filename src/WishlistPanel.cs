@@ -286,6 +286,7 @@ public class WishlistPanel : SideInventoryPanelContainer, ILocalizationParamsMan
                 if (itemIndex == minItemIndex)
                 {
                     minItemIndex = Mathf.Max(0, minItemIndex - 1);
+                    itemIndex = minItemIndex;
                 }
 
                 InitSlots(minItemIndex);
