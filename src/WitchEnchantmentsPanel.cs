@@ -459,15 +459,18 @@ public class WitchEnchantmentsPanel : MonoBehaviour {
         // selection.
         if (index < _itemsPerTab[_tabIndex].Count) {
             _itemEnchanting = _itemsPerTab[_tabIndex][index];
-            // The recipe is looked up without a null check. Armour without a recipe would fail at
-            // MarkAsSeen.
+            // Armour without a recipe clears the details panel and is not marked as seen.
             var equipment = _itemEnchanting.GetComponent<Equipment>();
             if (_itemEnchanting) {
                 _enchantment = RecipeManager.Instance.GetEnchantment(_itemEnchanting.master.name);
-                _enchantment.MarkAsSeen();
-                slot.DisableExclamation();
-                itemSelector.MarkCurrentAsSeen();
-                itemDetailsPanel.DetailItem(_itemEnchanting.master, equipment.enchantmentLevel, _enchantment);
+                if (_enchantment != null) {
+                    _enchantment.MarkAsSeen();
+                    slot.DisableExclamation();
+                    itemSelector.MarkCurrentAsSeen();
+                    itemDetailsPanel.DetailItem(_itemEnchanting.master, equipment.enchantmentLevel, _enchantment);
+                } else {
+                    itemDetailsPanel.DetailItem(null, null, 1f);
+                }
             }
 
             localizeWishlistButtonText.SetTerm(!HeroMerchant.Instance.wishlistManager.ContainsRecipeFor(_itemEnchanting.master) ? I2KeyAddToWishlist : I2KeyRemoveFromWishlist);
