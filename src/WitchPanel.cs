@@ -99,10 +99,12 @@ public class WitchPanel : InventoryPanel {
         // enchantments to potions.
         if(!_inPotionsPanel && !panelWitchEnchantments.OnBButtonPressed())
         {
-            ShowEnchantments(false);
             // The enchantments panel may refuse to close; potions are enabled only when it did.
             if (panelWitchEnchantments.Disable())
+            {
+                ShowEnchantments(false);
                 panelWitchPotions.Enable(this);
+            }
 
             return true;
         }
