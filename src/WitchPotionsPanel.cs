@@ -264,7 +264,8 @@ public class WitchPotionsPanel : MonoBehaviour
 
         // hasEnoughGold being true here means gold was not the problem, so only materials are
         // missing.
-        if (this.selectedRecipe.hasEnoughGold(1f)) {
+        float afternoonModifier = TimeManagerV2.Instance.CurrrentDayTime == DayTime.Afternoon ? Constants.GetFloat("witchAfternoonGoldModifier") : 1;
+        if (this.selectedRecipe.hasEnoughGold(afternoonModifier)) {
             List<RecipeIngredient> ingredientsMissing = this.selectedRecipe.GetLackingIngredients();
             this._shoperConfirmationPanel.Show(I2KeyNotEnoughMaterials, false, new KeyValuePair<string, string>("ITEMS_LACKING", string.Join(", ", ingredientsMissing.ConvertAll<string>(x => x.GetRequiredItem().displayName).ToArray())) );
         }
