@@ -110,6 +110,9 @@ public class WoodMimic : Mimic
         // The hero's position plus up to 50 units of random scatter. The subtraction and addition
         // of the mimic's position cancel out.
         Destination = heroMerchantTransform.position - transform.position + transform.position + (Vector3)Random.insideUnitCircle * 50;
+        // A blocked point is drawn again, up to ten points in all, before the slam gives way to a bite.
+        for (int tries = 1; tries < 10 && gameObject.activeInHierarchy && !PointIsValid(Destination); tries++)
+            Destination = heroMerchantTransform.position + (Vector3)Random.insideUnitCircle * 50;
         if (gameObject.activeInHierarchy && PointIsValid(Destination))
         {
             enemyAnimator.SetTrigger("Slam");
@@ -132,7 +135,12 @@ public class WoodMimic : Mimic
         else
         {
             enemyState = EnemyState.Idle;
-            AttackPlayer();
+            if (gameObject.activeInHierarchy)
+            {
+                // No clear landing point in ten draws near the hero, so bite toward the hero instead.
+                enemyState = EnemyState.Attacking;
+                TryBiteAttack();
+            }
         }
     }
 
