@@ -69,10 +69,10 @@ public class ElectricArcMesh : LightningMesh
             // Magnitude is held at least minApperture, so the shrinking angle never reaches zero.
             this.aperture = this.aperture >= 0 ? Mathf.Max(this.minApperture, this.aperture) : Mathf.Min(-this.minApperture, this.aperture);
 
-            int sign = UnityEngine.Random.Range(-this.aperture, this.aperture + 1);
+            int angle = UnityEngine.Random.Range(-this.aperture, this.aperture + 1);
 
-            float rotatedX = direction.x * this.GetCos(sign) - direction.y * GetSin(sign);
-            direction.y = direction.x * this.GetSin(sign) + direction.y * GetCos(sign);
+            float rotatedX = direction.x * this.GetCos(angle) - direction.y * GetSin(angle);
+            direction.y = direction.x * this.GetSin(angle) + direction.y * GetCos(angle);
             direction.x = rotatedX;
 
             float maxDistance = (end - lastKnowPosition).magnitude;
