@@ -64,7 +64,7 @@ namespace Start
                 prefab.image = go.AddComponent<Image>();
                 // The image takes its sprite's size, none for the blank art: the button is a tile's size over it.
                 prefab.button = Part<Button>(go, "Button");
-                Place(prefab.button, Vector2.zero, new Vector2(24f, 24f));
+                Place(prefab.button, Vector2.zero, Vector2.one * RoomTileSize);
                 Calls(prefab.button, prefab, "OnButtonClick");
                 GameObject info = Child(go, "Info", typeof(RectTransform));
                 info.SetActive(false);
