@@ -34,26 +34,6 @@ namespace Game.Tests
             return (T)room.Boss;
         }
 
-        // The moves given (the boss's animation events, made by name) log no error.
-        static void WithoutErrors(System.Action moves)
-        {
-            var errors = new List<string>();
-            Application.LogCallback record = (message, stack, type) =>
-            {
-                if (type == LogType.Error || type == LogType.Exception) errors.Add(message);
-            };
-            Application.logMessageReceived += record;
-            try
-            {
-                moves();
-            }
-            finally
-            {
-                Application.logMessageReceived -= record;
-            }
-            Assert.True(errors.Count == 0, string.Join("\n", errors.Distinct()));
-        }
-
         // The hero entering a boss's hit area (the engine's trigger message) is hurt.
         static void AssertHurtsTheHero(Collider2D area)
         {
@@ -98,7 +78,7 @@ namespace Game.Tests
             // The slime arm: aimed at the hero, shot, swept across the room (the hero hit by it), drawn back; the
             // eyeball and the books of his other animations.
             Stat health = HeroMerchant.Instance.heroMerchantStats.currentHealth;
-            WithoutErrors(() =>
+            TestGame.WithoutErrors(() =>
             {
                 king.StartChasingPlayer();
                 EngineLoop.Run(10);
@@ -143,7 +123,7 @@ namespace Game.Tests
             List<CuttingBehaviour> cuttings = Object.FindObjectsOfType<CuttingBehaviour>().ToList();
             Assert.Equal(mutae.maxSpawnedEnemies, cuttings.Count);
             // A cutting's shot flies at the hero.
-            WithoutErrors(() =>
+            TestGame.WithoutErrors(() =>
             {
                 cuttings[0].ShootProjectile();
                 Transform shot = Object.FindObjectOfType<CuttingProjectile>().transform;
@@ -195,7 +175,7 @@ namespace Game.Tests
             // the pieces bounce round the room for ten seconds.
             Animator animator = naja.GetComponent<Animator>();
             Collider2D wall = DungeonManager.Instance.bossRoom.roomDoorsBoundaries[DungeonLevelBlueprint.North].GetComponent<Collider2D>();
-            WithoutErrors(() =>
+            TestGame.WithoutErrors(() =>
             {
                 for (int i = 0; i < 20 && animator.GetInteger("curentMovemment") != 0; i++)
                     naja.OnMovemmentEnded();
@@ -280,7 +260,7 @@ namespace Game.Tests
             }
 
             // The half circle's beam sweeps; the electrified wave's collider takes its shape.
-            WithoutErrors(() =>
+            TestGame.WithoutErrors(() =>
             {
                 tesla.PrepareHalfCirlcleAttack();
                 tesla.HalfCircleAttack();
@@ -305,7 +285,7 @@ namespace Game.Tests
         // the first time; A goes through it, and its end gives the panels back (the pause is allowed from the wake on).
         static void TalkToGizmo(GizmoBoss gizmo)
         {
-            WithoutErrors(() =>
+            TestGame.WithoutErrors(() =>
             {
                 foreach (string step in new[] { "ShowBossGUI", "PlayBossWakeUpSound", "OnWakeUpFinished" })
                     gizmo.machine.SendMessage(step);
@@ -357,7 +337,7 @@ namespace Game.Tests
             // The crack sends the tentacles to their warps; each tentacle's clip opens its own, which brings an enemy.
             Enemy[] before = Object.FindObjectsOfType<Enemy>();
             List<Enemy> minions = null;
-            WithoutErrors(() =>
+            TestGame.WithoutErrors(() =>
             {
                 phase2.SpawnCrack();
                 phase2.leftTentacle.SendMessage("ActivateSpawner");

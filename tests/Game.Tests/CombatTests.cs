@@ -360,15 +360,9 @@ namespace Game.Tests
             panel.teleportToSelector.value = 1;
             TestGame.WaitForFloor();
 
-            var errors = new List<string>();
-            Application.LogCallback record = (message, stack, type) =>
+            var spawned = new List<Enemy>();
+            TestGame.WithoutErrors(() =>
             {
-                if (type == LogType.Error || type == LogType.Exception) errors.Add(message);
-            };
-            Application.logMessageReceived += record;
-            try
-            {
-                var spawned = new List<Enemy>();
                 for (int page = 0; page < panel.enemySpawnerPageSelector.options.Count; page++)
                 {
                     panel.enemySpawnerPageSelector.value = page;
@@ -386,14 +380,9 @@ namespace Game.Tests
                 spawned.Single(x => x.name == "BladeTreeSprout").SendMessage("ShootProjectile");
 
                 EngineLoop.Run(120);
-                Assert.True(errors.Count == 0, string.Join("\n", errors.Distinct()));
-                Assert.Empty(Object.FindObjectsOfType<BladeTreeLeafProjectile>());
-                Assert.All(spawned, x => Assert.True(x != null && x.enemyBehaviour.isActiveAndEnabled && x.enemyStats.isAlive));
-            }
-            finally
-            {
-                Application.logMessageReceived -= record;
-            }
+            });
+            Assert.Empty(Object.FindObjectsOfType<BladeTreeLeafProjectile>());
+            Assert.All(spawned, x => Assert.True(x != null && x.enemyBehaviour.isActiveAndEnabled && x.enemyStats.isAlive));
         }
     }
 }

@@ -1,6 +1,8 @@
 // Sets the game up for a test as the program starts it (Start.Program.Setup), in a data folder of its own.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -82,6 +84,26 @@ namespace Game.Tests
                 EngineLoop.Step();
             }
             Assert.True(condition(), what + " did not happen within " + maxFrames + " frames");
+        }
+
+        // The moves given (animation events made by name, the loop's frames) log no error.
+        public static void WithoutErrors(Action moves)
+        {
+            var errors = new List<string>();
+            Application.LogCallback record = (message, stack, type) =>
+            {
+                if (type == LogType.Error || type == LogType.Exception) errors.Add(message);
+            };
+            Application.logMessageReceived += record;
+            try
+            {
+                moves();
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
+            Assert.True(errors.Count == 0, string.Join("\n", errors.Distinct()));
         }
 
         // A program runs Platform.Init once; tests start the game many times in one process, so the platform's
