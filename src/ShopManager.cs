@@ -793,8 +793,8 @@ public class ShopManager : MonoBehaviour
     void RecoverRescuedItems()
     {
         List<ItemStack> rescuedItemStacks = new List<ItemStack>(_rescuedItemsParent.GetComponentsInChildren<ItemStack>());
-        // Each pass removes item 0 or drops it; an item placed nowhere leaves the inner loop
-        // through the drop branch.
+        // Each pass removes item 0, placed or dropped; an item placed nowhere leaves the inner
+        // loop through the drop branch.
         while (rescuedItemStacks.Count > 0)
         {
             var item = rescuedItemStacks[0];
@@ -834,6 +834,7 @@ public class ShopManager : MonoBehaviour
                     // Needs at least one shop chest.
                     item.transform.position = references.shopChests[0].transform.position - Vector3.up * 30;
                     item.Drop(references.shopChests[0].transform.position - Vector3.up * 30, 20);
+                    rescuedItemStacks.RemoveAt(0);
                     placed = true;
                 }
             }

@@ -343,5 +343,27 @@ namespace Game.Tests
             Assert.Equal(2, DungeonManager.Instance.currentDungeonRoom.GetComponentsInChildren<ItemStack>().Length);
             Assert.True(chest.GetComponent<Animator>().GetBool("DeSpawn"));
         }
+
+        // Sent home beyond the room in the shop's chests (the send-to-shop effect asks for none), a stack lies
+        // before the first chest once the town has loaded.
+        [Fact]
+        public void WhatTheShopsChestsHaveNoRoomForIsDroppedBeforeThemAsTheTownLoads()
+        {
+            EnterGolemDungeon(30);
+            Transform rescued = GameObject.Find("RescuedItems").transform;
+            int free = GameManager.Instance.currentGameSlot.shopSaveInfo.shopChests.Sum(c => c.items.Count(i => string.IsNullOrEmpty(i.name)));
+            var swords = new List<ItemStack>();
+            for (int i = 0; i <= free; i++)
+            {
+                swords.Add(ItemStack.Create(ItemDatabase.GetItemByName("Training Sword"), 1));
+                swords[i].transform.SetParent(rescued);
+            }
+
+            HeroMerchant.Instance.LoadTownScene();
+            TestGame.RunUntil(() => GameManager.Instance.IsTownSceneLoaded() && GameManager.Instance.NotLoadingScene && ShopManager.Instance != null, 900, "the town");
+            Assert.Equal(0, rescued.childCount);
+            Assert.Equal(free, ShopManager.Instance.references.shopChests.Sum(c => c.ChestContent.Count(x => x)));
+            Assert.Single(swords, x => x.transform.parent == GameObject.FindGameObjectWithTag("ItemCanvas").transform);
+        }
     }
 }
