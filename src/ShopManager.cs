@@ -130,6 +130,8 @@ public class ShopManager : MonoBehaviour
                 }
             }
         }
+        // The bed comes before the chests, since a surplus chest's items drop at its start point.
+        UpgradeBedTo(savedInfo.townboardSaveInfo.GetBedLevel());
         for (int k = 0; k < saveInfo.shopChests.Count; k++)
         {
             Chest chest = null;
@@ -177,7 +179,7 @@ public class ShopManager : MonoBehaviour
                                 else
                                 {
                                     // Relies on willStartPoint, which is only set by
-                                    // UpdateBedSpawnPoints.
+                                    // UpdateBedSpawnPoints (through UpgradeBedTo above).
                                     tempStack.Drop(willStartPoint.transform.position, 30);
                                 }
                             }
@@ -199,7 +201,6 @@ public class ShopManager : MonoBehaviour
 
         // The bed must exist before the bed chest: UpgradeBedChestTo reads bedChestStartPoint from
         // the bed and parents the chest beside it.
-        UpgradeBedTo(savedInfo.townboardSaveInfo.GetBedLevel());
         UpgradeBedChestTo(savedInfo.townboardSaveInfo.GetBedChestLevel());
 
         // Runs after the chest is created, since bedChest is null until UpgradeBedChestTo.

@@ -133,6 +133,23 @@ namespace Game.Tests
             Assert.Equal(gold + 3 * (int)(ItemPriceManager.Instance.GetCorrectPrice(stack.master) * (1f - share)), Gold);
         }
 
+        // A save from a bigger shop holds one chest more than this level has: its stack is dropped at the hero's
+        // place by the bed as the town loads.
+        [Fact]
+        public void AStackSavedInAChestThatTheShopsLevelLacksIsDroppedByTheBed()
+        {
+            TestGame.PlayTown(0, TutorialTests.SavedSlot(slot =>
+            {
+                while (slot.shopSaveInfo.shopChests.Count < 2)
+                    slot.shopSaveInfo.shopChests.Add(new ChestSaveInfo());
+                slot.shopSaveInfo.shopChests[1].items.Add(new ItemSaveInfo { name = "Iron Ore", prefabName = "ItemStack", quantity = 3 });
+            }));
+            Assert.Single(ShopManager.Instance.references.shopChests);
+            ItemStack ore = System.Array.Find(Object.FindObjectsOfType<ItemStack>(), x => x.master.name == "Iron Ore");
+            Assert.Equal(3, ore.Quantity);
+            Assert.Same(GameObject.FindGameObjectWithTag("ItemCanvas").transform, ore.transform.parent);
+        }
+
         [Fact]
         public void AStackPricedFarAboveItsValueIsRefusedAndTheRefusalRemembered()
         {
