@@ -637,13 +637,13 @@ public class TownBoardShopPanel : MonoBehaviour
 			key = "townboardSalesBoxUpgradeCost";
 			break;
 		case TownBoardShopEntry.Type.CashMachine:
-			key = "townboardBedUpgradeCost";
+			key = "townboardCashMachineUpgradeCost";
 			break;
 		case TownBoardShopEntry.Type.Bed:
-			key = "townboardBedChestUpgradeCost";
+			key = "townboardBedUpgradeCost";
 			break;
 		case TownBoardShopEntry.Type.BedChest:
-			key = "townboardCashMachineUpgradeCost";
+			key = "townboardBedChestUpgradeCost";
 			break;
 		}
 		return Constants.GetIntArray(key)[index];
@@ -661,13 +661,13 @@ public class TownBoardShopPanel : MonoBehaviour
 			key = "townboardSalesBoxUpgradeCost";
 			break;
 		case TownBoardShopEntry.Type.CashMachine:
-			key = "townboardBedUpgradeCost";
+			key = "townboardCashMachineUpgradeCost";
 			break;
 		case TownBoardShopEntry.Type.Bed:
-			key = "townboardBedChestUpgradeCost";
+			key = "townboardBedUpgradeCost";
 			break;
 		case TownBoardShopEntry.Type.BedChest:
-			key = "townboardCashMachineUpgradeCost";
+			key = "townboardBedChestUpgradeCost";
 			break;
 		}
 		// The max level is the number of cost entries. It shares its key with GetCost, so both

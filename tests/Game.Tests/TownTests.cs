@@ -306,7 +306,7 @@ namespace Game.Tests
             TestGame.Press(KeyCode.S);
             BuyOnTheBoard();
             Assert.Equal(1, Slot.townboardSaveInfo.GetCashMachineLevel());
-            int spent = shopCosts[0] + Constants.GetIntArray("townboardSalesBoxUpgradeCost")[0] + Constants.GetIntArray("townboardBedUpgradeCost")[0];
+            int spent = shopCosts[0] + Constants.GetIntArray("townboardSalesBoxUpgradeCost")[0] + Constants.GetIntArray("townboardCashMachineUpgradeCost")[0];
             Assert.Equal(40000 - spent, Gold);
             TestGame.Press(KeyCode.W);
             TestGame.Press(KeyCode.W);
