@@ -85,8 +85,8 @@ public class ShopManager : MonoBehaviour
         
         ResetShopStats();
         // The shop prefab's visitor cap is folded into the overcapacity stat here, after the
-        // reset; UpgradeShopTo swaps the old level's share for the new one so the stat carries
-        // exactly one level's cap.
+        // reset; UpgradeShopTo resets the stats too and adds the new level's cap, so the stat
+        // carries exactly one level's cap.
         shopStats["overcapacity"] = shopStats["overcapacity"] + Constants.GetIntArray("maxNumberOfVisitorsPerShop")[shopLevel];
 
         var townScene = SceneManager.GetSceneByName("Town");
@@ -398,9 +398,7 @@ public class ShopManager : MonoBehaviour
         var townScene = SceneManager.GetSceneByName("Town");
         SceneManager.MoveGameObjectToScene(_shop, townScene);
 
-        // Removes the old level's visitor cap before adding the new one; shopLevel must still hold
-        // the old level at this point.
-        shopStats["overcapacity"] = shopStats["overcapacity"] - Constants.GetIntArray("maxNumberOfVisitorsPerShop")[shopLevel];
+        // The stats were just reset, so only the new level's visitor cap is added, once.
         shopLevel = level;
         shopStats["overcapacity"] = shopStats["overcapacity"] + Constants.GetIntArray("maxNumberOfVisitorsPerShop")[shopLevel];
         
@@ -511,8 +509,6 @@ public class ShopManager : MonoBehaviour
 
 
         RefreshItemPositions();
-        // Adds the new level's cap once more after the swap above.
-        shopStats["overcapacity"] = shopStats["overcapacity"] + Constants.GetIntArray("maxNumberOfVisitorsPerShop")[shopLevel];
 
         visitorGenerator.Init(references.shopExit);
 

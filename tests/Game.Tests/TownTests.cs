@@ -294,6 +294,8 @@ namespace Game.Tests
             int[] shopCosts = Constants.GetIntArray("townboardShowUpgradeCost");
 
             BuyShopLevel(1, worker);
+            // The new level's visitor cap takes the old one's place.
+            Assert.Equal(Constants.GetIntArray("maxNumberOfVisitorsPerShop")[1], ShopManager.Instance.shopStats["overcapacity"]);
 
             // The first level lets the sales box and the cash machine be bought, below the shop's row.
             Talk(Board.stand);
