@@ -143,10 +143,15 @@ public class Recipe
         for (i = 0; i < ingredients.Count; ++i)
         {
             RecipeIngredient ingredient = ingredients[i];
-            // The ingredient's recipe must be initialised first, or its total cost is still 0.
+            // An ingredient's recipe not yet initialised (its lists are made by Init) is
+            // initialised first, or its total cost would still be 0.
             Recipe ingredientRecipe = RecipeManager.Instance.GetRecipe(ingredient.GetRequiredItem().name);
             if (ingredientRecipe != null)
             {
+                if (ingredientRecipe.lackingIngredients == null)
+                {
+                    ingredientRecipe.Init();
+                }
                 ingredientsCost += ingredientRecipe.GetTotalCost();
             }
             else

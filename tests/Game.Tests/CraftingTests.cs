@@ -62,6 +62,26 @@ namespace Game.Tests
             Assert.Equal(3, Bag.GetBagItemCount(ItemDatabase.GetItemByName("Iron Ore")));
         }
 
+        // The recipes' file may list a recipe before the one that makes its ingredient: the sword forged from the
+        // training sword still counts what that sword's own recipe costs.
+        [Fact]
+        public void ARecipeCountsTheCostOfItsIngredientsRecipeListedAfterIt()
+        {
+            string folder = NewFolder();
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(folder, "game_Data", "Resources"));
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "game_Data", "Resources", "recipes.json"),
+                @"{""blacksmithRecipes"": [{""collectionName"": ""Short Swords"", ""recipes"": [
+                {""ingredients"": [{""itemName"": ""Training Sword"", ""quantity"": 1}, {""itemName"": ""Iron Ore"", ""quantity"": 3}],
+                 ""labourCostGold"": 200, ""unlockedAtStart"": true, ""craftedItemName"": ""Iron Sword"", ""craftedItemNameKey"": ""IRON_SWORD""},
+                {""ingredients"": [{""itemName"": ""Iron Ore"", ""quantity"": 1}],
+                 ""labourCostGold"": 50, ""unlockedAtStart"": true, ""craftedItemName"": ""Training Sword"", ""craftedItemNameKey"": ""TRAINING_SWORD""}]}],
+                ""witchRecipes"": [], ""enchantmentRecipes"": []}");
+            PlayTown(0, folder);
+            int ore = ItemDatabase.GetItemByName("Iron Ore").goldValue;
+            Assert.Equal(50 + ore, RecipeManager.Instance.GetRecipe("Training Sword").GetTotalCost());
+            Assert.Equal(200 + 50 + ore + 3 * ore, RecipeManager.Instance.GetRecipe("Iron Sword").GetTotalCost());
+        }
+
         [Fact]
         public void TheWitchsPotionsCostHalfAgainInTheAfternoon()
         {
