@@ -87,11 +87,12 @@ public class CitizenDialog : MonoBehaviour
 
     public void ShowDialog(string text, Sprite portrait = null, Material portraitMaterial = null, params KeyValuePair<string, string>[] textParams)
     {
-        conversationOpened = this;
         Active = true;
         // Completing rather than just killing the hide tweens makes their fade-outs and OnComplete
-        // run now, so a pending close cannot finish later over this new dialog.
+        // run now, so a pending close cannot finish later over this new dialog; the conversation
+        // is marked as this one after that OnComplete has cleared it.
         DOTween.Kill(HIDE_TWEEN_ID, true);
+        conversationOpened = this;
         // Only a bubble that was hidden starts from alpha 0; one already on screen fades up from
         // whatever alpha it has.
         if (gameObject.activeInHierarchy == false) _dialogCanvas.alpha = 0;

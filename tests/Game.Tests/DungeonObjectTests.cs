@@ -178,11 +178,18 @@ namespace Game.Tests
             Assert.True(corner.GetComponentInChildren<SkeletonNotes>().advisor.activeSelf);
 
             // Reading Crazy Pete's note counts toward the achievement.
-            corner.GetComponentInChildren<CrazyPeteNotes>().GetComponentInChildren<ActionTrigger>().onExecuteAction.Invoke();
+            ActionTrigger note = corner.GetComponentInChildren<CrazyPeteNotes>().GetComponentInChildren<ActionTrigger>();
+            note.onExecuteAction.Invoke();
             Assert.Equal(new List<int> { 0 }, GameManager.Instance.currentGameSlot.achievements.crazyPeteNotesRead);
             float read;
             Steamworks.SteamUserStats.GetStat("CRAZY_PETE_READ_NOTES", out read);
             Assert.Equal(1f, read);
+            // Read to its end and opened again at once, as its bubble still fades out, the note holds the conversation.
+            CitizenDialog bubble = CitizenDialog.conversationOpened;
+            for (int i = 0; i < 40 && bubble.Active; i++)
+                note.onExecuteAction.Invoke();
+            note.onExecuteAction.Invoke();
+            Assert.Same(bubble, CitizenDialog.conversationOpened);
 
             // The pursuer comes for the hero who stays, with its music, but keeps out of the room.
             TestGame.RunUntil(() => manager.isWandererActive, 200 * 60, "the pursuer");
