@@ -108,13 +108,15 @@ public class DamageOverTimeEffect : MoonlighterEffect
 				yield return null;
 			}
 
-			// Invincibility is cleared before each tick so this damage lands even while the enemy
-			// would otherwise ignore hits.
+			// Invincibility is lifted for each tick so this damage lands even while the enemy
+			// would otherwise ignore hits, and is given back after it.
+			bool wasInvencible = enemy.enemyStats.Invencible;
 			enemy.enemyStats.Invencible = false;
 
 			// Enemy damage scales with the hero stats passed to Create or Init, so the enemy path
 			// needs _heroMerchantStats set.
 			enemy.DealDamageToEnemy( damagePerTick * _heroMerchantStats.strength.Value, effect: true );
+			enemy.enemyStats.Invencible = wasInvencible;
 			PlaySound();
 
 			_ticks--;
