@@ -1882,11 +1882,11 @@ public class HeroMerchantController : MonoBehaviour
         Vector3 viewDirection = Vector3.zero;
         if (characterAnimator.GetBool("UpDirection"))
         {
-            viewDirection = -1f * Vector3.up;
+            viewDirection = Vector3.up;
         }
         if (characterAnimator.GetBool("DownDirection"))
         {
-            viewDirection = Vector3.up;
+            viewDirection = -1f * Vector3.up;
         }
         if (characterAnimator.GetBool("RightDirection"))
         {
