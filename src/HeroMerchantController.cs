@@ -2964,7 +2964,7 @@ public class HeroMerchantController : MonoBehaviour
 
     public bool CheckIfPlayerIsInASunkenObstacle()
     {
-        return gameObject.GetComponent<BoxCollider2D>().IsTouchingLayers(LayerMask.NameToLayer("SunkenObstacle"));
+        return gameObject.GetComponent<BoxCollider2D>().IsTouchingLayers(LayerMask.GetMask("SunkenObstacle"));
     }
 
     public void ConsumeHotkeyItem()
