@@ -334,10 +334,10 @@ public class ButtonPlatformIconManager : MonoBehaviour
 			if ((bool)config.targetSprite)
 			{
 				config.targetSprite.sprite = outSprite;
-				// A zero-duration fade sets alpha at once: it keeps the current alpha when a
-				// sprite exists and makes it 0 otherwise; independent update lets this apply while
-				// the game is paused.
-				config.targetSprite.DOFade(((bool)outSprite) ? config.targetSprite.color.a : 0f, 0f).SetUpdate(isIndependentUpdate: true);
+				// A zero-duration fade sets alpha at once: full when a sprite exists, as the image's
+				// white above, so a sprite hidden for a layout without one shows again, and 0
+				// otherwise; independent update lets this apply while the game is paused.
+				config.targetSprite.DOFade(((bool)outSprite) ? 1f : 0f, 0f).SetUpdate(isIndependentUpdate: true);
 			}
 			if ((bool)config.targetOutlineSprite)
 			{
