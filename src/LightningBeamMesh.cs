@@ -381,7 +381,7 @@ public class LightningBeamMesh : MonoBehaviour
 			// the full size.
 			size_interpolated = (isDecrease && i > 1) ? size * OutQuad(1f - t) : size;
 			Vector2 normal;
-			normal = new Vector2(-direction.y, direction.x).normalized * size_interpolated;
+			normal = new Vector2(-direction.y, direction.x).normalized;
 			lastNormal = normal;
 
 			Vector3 tl = point - normal * size_interpolated;

@@ -264,7 +264,14 @@ namespace Game.Tests
             {
                 tesla.PrepareHalfCirlcleAttack();
                 tesla.HalfCircleAttack();
-                EngineLoop.Run(70);
+                EngineLoop.Run(30);
+                // As it sweeps, the beam's branches are as wide as their size.
+                LightningBeamMesh beam = tesla.halfCircleAttack.mesh;
+                Vector3[] branch = null;
+                TestGame.RunUntil(() => (branch = beam.GetComponentsInChildren<MeshFilter>().Where(x => x.gameObject != beam.gameObject)
+                    .Select(x => x.mesh.vertices).FirstOrDefault(x => x.Length > 0)) != null, 30, "a branch of the beam");
+                Assert.Equal(2 * beam.secondaryRaysSize, Vector3.Distance(branch[0], branch[1]), 3);
+                EngineLoop.Run(40);
                 tesla.ElectrifiedWaveAdvise();
                 tesla.ElectrifiedWaveAttack();
                 EngineLoop.Run(30);
