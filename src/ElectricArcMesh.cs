@@ -141,9 +141,9 @@ public class ElectricArcMesh : LightningMesh
                 sectionDirection = (Vector2) this.estimatedPoints[(j - 2) % this.estimatedPoints.Count] - currentPosition;
             }
 
-            // The perpendicular already has length size and is multiplied by size again below, so
-            // the half-width is size squared.
-            lastNormal = new Vector2(-sectionDirection.y, sectionDirection.x).normalized * size;
+            // The perpendicular is of unit length; multiplied by size below, it makes the
+            // half-width size.
+            lastNormal = new Vector2(-sectionDirection.y, sectionDirection.x).normalized;
 
             Vector3 normal = (Vector3) (currentPosition - lastNormal * size);
             Vector3 normal2 = (Vector3) (currentPosition + lastNormal * size);

@@ -204,7 +204,7 @@ public class ElectricSphereMesh : DynamicMesh
 
             Vector2 tangent = Vector2.zero;
             Vector2 pp = new Vector2(-dir.y, dir.x);
-            tangent = pp.normalized * raySize;
+            tangent = pp.normalized;
 
             prevTan = tangent;
 

@@ -233,7 +233,7 @@ public class LightningMesh : DynamicMesh
 
             Vector2 tangent = Vector2.zero;
             Vector2 pp = new Vector2(-dir.y, dir.x);
-            tangent = pp.normalized * size;
+            tangent = pp.normalized;
 
             prevTan = tangent;
 
